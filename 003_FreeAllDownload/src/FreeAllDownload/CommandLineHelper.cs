@@ -35,10 +35,10 @@ public class CommandLineHelper
             while (++i < cmdArgsArray.Length && !cmdArgsArray[i].StartsWith(YouTubeHelper.YoutubePrefix))
                 arg = arg + cmdArgsArray[i] + '\u0000';
 
-            // Only trailing spaces are trimmed. The final NUL stays in the value.
+            // Trailing spaces and the final NUL are trimmed, so "-dir" gives a usable path.
             arg = arg.TrimEnd(new char[]
             {
-                ' '
+                ' ', '\u0000'
             });
 
             CommandLine.Add(key, arg);

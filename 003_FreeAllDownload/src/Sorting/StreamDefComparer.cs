@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using AlnoZa.Utils.VssHelpers;
+using static AlnoZa.Utils.VssHelpers;
 using AlnoZa.dlhpr_extern;
 using SortOrder = System.Windows.Forms.SortOrder;
 using System.Runtime.CompilerServices;
