@@ -18,7 +18,7 @@ using AlnoZa.Resources;
 using AlnoZa.Utils;
 using AlnoZa.YouTubeResources;
 using AlnoZa.TroubleShooter;
-using Comparers;
+using ItemSorting;
 using VideoDownloader;
 
 namespace FreeAllDownload

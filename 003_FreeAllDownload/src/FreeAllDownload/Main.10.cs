@@ -8,7 +8,6 @@ namespace FreeAllDownload
     using AlnoZa.AppFxApi;
     using AlnoZa.Presets;
     using AlnoZa.Utils;
-    using Downloader;
     using VideoDownloader;
 
     public partial class Main : DvsMain

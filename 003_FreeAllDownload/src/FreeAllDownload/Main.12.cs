@@ -81,9 +81,9 @@ namespace FreeAllDownload
             if (audioHelper == null)
             {
                 audioHelper = new VideoDownloadHelper(GetProvider(), SelectedPreset() != null ? SelectedPreset().Extension : "", Log);
-                audioHelper.detectCompletedEventHandler = new VideoDownloadHelper.OnDetectCompletedEventHandler(detector_onDetectCompleted);
+                audioHelper.detectCompletedEventHandler = new VideoDownloadHelper.OnDetectCompletedEventHandler(OnDetectCompleted);
                 audioHelper.errorEventHandler = new VideoDownloadHelper.OnErrorEventHandler(HandleDownloadError);
-                audioHelper.playlistDetectCompletedEventHandler = new VideoDownloadHelper.OnPlaylistCompletedEventHandler(playlistDetector_onDetectCompleted);
+                audioHelper.playlistDetectCompletedEventHandler = new VideoDownloadHelper.OnPlaylistCompletedEventHandler(OnPlaylistCompleted);
             }
             return audioHelper;
         }
@@ -99,7 +99,7 @@ namespace FreeAllDownload
                 downloadHelper = new VideoDownloadHelper(GetProvider(), SelectedPreset() != null ? SelectedPreset().Extension : "", Log);
 
                 downloadHelper.progressEventHandler =
-                    new VideoDownloadHelper.OnProgressEventHandler(downloader_onProgressChanged);
+                    new VideoDownloadHelper.OnProgressEventHandler(OnProgress);
 
                 downloadHelper.downloadCompletedEventHandler =
                     new VideoDownloadHelper.OnCompletedEventHandler(HandleDownloadCompleted);
@@ -108,7 +108,7 @@ namespace FreeAllDownload
                     new VideoDownloadHelper.OnErrorEventHandler(HandleDownloadError);
 
                 downloadHelper.detectCompletedEventHandler =
-                    new VideoDownloadHelper.OnDetectCompletedEventHandler(detector_onDetectCompleted);
+                    new VideoDownloadHelper.OnDetectCompletedEventHandler(OnDetectCompleted);
 
                 downloadHelper.playlistDownloadCompletedEventHandler =
                     new VideoDownloadHelper.OnPlaylistCompletedEventHandler(ProcessItemById);
@@ -117,7 +117,7 @@ namespace FreeAllDownload
                     new VideoDownloadHelper.OnFullCompleteEventHandler(OnAllItemsFinished);
 
                 downloadHelper.calcDownloadSpeedEventHandler =
-                    new VideoDownloadHelper.OnCalcDownloadSpeedEventHandler(downloader_onCalcDownloadSpeed);
+                    new VideoDownloadHelper.OnCalcDownloadSpeedEventHandler(OnCalcDownloadSpeed);
             }
             return downloadHelper;
         }

@@ -10,19 +10,19 @@ namespace FreeAllDownload
 	using AlnoZa.VideoUtils;
 	using System.IO;
 
-	public partial class Main : BrareniaMain
+	public partial class Main : DvsMain
 	{
 		[MethodImpl (MethodImplOptions.NoInlining)]
 		private PlaylistParser GetPlaylistParser ()
 		{
 			// Created lazily once, then reused, so the completion handler is attached a single
 			// time.
-			if (ximbWLeum2 != null) {
-				return ximbWLeum2;
+			if (playlistParser != null) {
+				return playlistParser;
 			}
-			ximbWLeum2 = new PlaylistParser (Log);
-			ximbWLeum2.completedEventHandler = HandlePlaylistParsed;
-			return ximbWLeum2;
+			playlistParser = new PlaylistParser (Log);
+			playlistParser.completedEventHandler = HandlePlaylistParsed;
+			return playlistParser;
 		}
 
 		[MethodImpl (MethodImplOptions.NoInlining)]

@@ -9,6 +9,7 @@ using AlnoZa.VideoUtils;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
     public partial class Main : DvsMain
     {
         /// <summary>
@@ -175,7 +176,7 @@ namespace FreeAllDownload
             // tried again outside this playlist path.
             if (string.IsNullOrEmpty(sEntries) && dli_info.OriginalUrlSubtype == 1) {
                 RemoveItem(dli, false);
-                AddUrl(dli_info.OriginalUrl, false, true, true, false, false);
+                ProcessUrls(dli_info.OriginalUrl, false, true, true, false, false);
             }
 
             // Header fields come first. The first field not starting with '$' ends the scan. A

@@ -168,7 +168,7 @@ namespace FreeAllDownload
             string urlBase64 = addTimer.Tag as string;
         
             if (!string.IsNullOrEmpty(urlBase64))
-                PrepareToAddUrls(urlBase64, true, false, false, false, false);
+                ProcessUrls(urlBase64, true, false, false, false, false);
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]

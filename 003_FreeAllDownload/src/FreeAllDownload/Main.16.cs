@@ -307,18 +307,18 @@ namespace FreeAllDownload
       downloadView.Items.Remove(item, single);
       downloadView.Refresh(true);
 
-      downloadQueue.PendingItems.Remove(item);
-      downloadQueue.ActiveItems.Remove(item);
+      downloadQueue.RestoredItems.Remove(item);
+      downloadQueue.Items.Remove(item);
 
       // CurrentItem becomes the last pending item, or null when the pending list is empty; the
       // next check also clears it if that item is no longer in the view.
-      downloadQueue.CurrentItem = downloadQueue.PendingItems.Count == 0
+      downloadQueue.SelectedItem = downloadQueue.RestoredItems.Count == 0
           ? null
-          : downloadQueue.PendingItems[downloadQueue.PendingItems.Count - 1];
+          : downloadQueue.RestoredItems[downloadQueue.RestoredItems.Count - 1];
 
-      if (!downloadView.Items.Contains(downloadQueue.CurrentItem))
+      if (!downloadView.Items.Contains(downloadQueue.SelectedItem))
       {
-        downloadQueue.CurrentItem = null;
+        downloadQueue.SelectedItem = null;
       }
 
       queuedItems.Remove(item);

@@ -14,7 +14,6 @@ using AlnoZa.Presets;
 using AlnoZa.VideoUtils;
 using AlnoZa.YouTubeResources;
 using AlnoZa.SlibPinv;
-using RtmpDownloader;
 using VideoDownloader;
 
 namespace FreeAllDownload
@@ -51,7 +50,7 @@ namespace FreeAllDownload
                 itemsToRemove = new List<DliItem>();
                 foreach (DliItem item in downloadView.Items)
                 {
-                    if (!downloadQueue.PendingItems.Contains(item))
+                    if (!downloadQueue.RestoredItems.Contains(item))
                     {
                         itemsToRemove.Add(item);
                     }

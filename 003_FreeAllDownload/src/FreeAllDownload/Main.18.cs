@@ -11,7 +11,7 @@ namespace FreeAllDownload
 	using VideoDownloader;
 	using StringTable;
 
-	public partial class Main : AlnoZa.AppFx.BrareniaMain
+	public partial class Main : AlnoZa.AppFx.DvsMain
 	{
 		/// <summary>
 		/// Calls PauseProgress only when no item is both in progress and not paused; one running
@@ -65,7 +65,7 @@ namespace FreeAllDownload
 					DliItem current = enumerator.Current;
 					// Items still waiting in the download queue are skipped and never decide the
 					// result.
-					if (!downloadQueue.PendingItems.Contains(current))
+					if (!downloadQueue.RestoredItems.Contains(current))
 					{
 						DliItemInfo dliItemInfo;
 						if (!DownloadHelpers.TryGetItemInfo(current, out dliItemInfo))
@@ -264,7 +264,7 @@ namespace FreeAllDownload
 					{
 						return false;
 					}
-					if (!downloadQueue.PendingItems.Contains(current))
+					if (!downloadQueue.RestoredItems.Contains(current))
 					{
 						flag = true;
 					}

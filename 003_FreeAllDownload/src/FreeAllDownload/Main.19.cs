@@ -115,7 +115,7 @@ namespace FreeAllDownload
             string url = str.Trim();
             // Whitespace-only input adds nothing, but both debug lines are still written.
             if (!string.IsNullOrEmpty(url))
-                AddLinks(url, fAutoClose, fImmediateAdd, true, false, false);
+                ProcessUrls(url, fAutoClose, fImmediateAdd, true, false, false);
             Log.Debug(StringTable.StringTable.Get(13410));
         }
 
@@ -124,7 +124,7 @@ namespace FreeAllDownload
             if (Log.IsInfoEnabled)
                 Log.Info(StringTable.StringTable.Get(13438));
 
-            downloadQueue.Reload();
+            downloadQueue.LoadFromBackup();
 
             // Suppresses per-count refreshes while queued downloads start, so the view redraws
             // once with the final state after the flag is restored.
@@ -153,7 +153,7 @@ namespace FreeAllDownload
         /// </summary>
         private void ClearHistory()
         {
-            foreach (DliItem item in downloadQueue.PendingItems)
+            foreach (DliItem item in downloadQueue.RestoredItems)
             {
                 item.Stop();
                 if (downloadView.Items.IndexOf(item) >= 0)
@@ -165,9 +165,9 @@ namespace FreeAllDownload
                 }
             }
 
-            downloadQueue.ClearPending();
+            downloadQueue.RestoredItems.Clear();
 
-            foreach (DliItem item in downloadQueue.ActiveItems)
+            foreach (DliItem item in downloadQueue.Items)
             {
                 item.Stop();
             }
@@ -180,8 +180,8 @@ namespace FreeAllDownload
             downloadView.Refresh();
             // Clearing runs after the view refresh and before the playlist file is written, so the
             // written playlist reflects the emptied queue.
-            downloadQueue.Clear();
-            downloadQueue.WritePlaylistFile(true);
+            downloadQueue.ClearItems();
+            downloadQueue.SaveItems(true);
             UpdateButtons();
         }
 
@@ -213,7 +213,7 @@ namespace FreeAllDownload
                 urls += itm.Url;
             }
 
-            AddLinks(urls, false, false, false, false, false);
+            ProcessUrls(urls, false, false, false, false, false);
         }
 
         private void CopySelectedTitles(object sender, EventArgs e)

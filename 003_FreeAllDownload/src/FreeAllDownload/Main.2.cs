@@ -12,9 +12,8 @@ namespace FreeAllDownload
         /// Returns the preset behind the selected drop-down entry, or null. Entries may be of
         /// either of two wrapper types, so both are tried in turn.
         /// </summary>
-        private Preset SelectedPreset
+        private Preset SelectedPreset()
         {
-            get
             {
                 if (presetComboBox.SelectedItem != null)
                 {

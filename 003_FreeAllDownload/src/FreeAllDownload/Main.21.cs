@@ -40,7 +40,7 @@ namespace FreeAllDownload
             // prerequisite form have run, so those dialogs come before any download starts.
             if (!string.IsNullOrEmpty(this.m_sUrlFromTheCommandLine))
             {
-                this.GetVideoURLs(this.m_sUrlFromTheCommandLine, true, false, true, false, false);
+                this.ProcessUrls(this.m_sUrlFromTheCommandLine, true, false, true, false, false);
             }
         }
 
@@ -293,11 +293,11 @@ namespace FreeAllDownload
         {
             // Only playlist items have a parser to stop, and only while one exists. Any exception
             // from Stop is swallowed, so a cancel never propagates an error to the caller.
-            if (item.Kind == DliItem.ItemKind.Playlist && this.m_playlistParser != null)
+            if (item.Kind == DliItem.ItemKind.Playlist && this.playlistParser != null)
             {
                 try
                 {
-                    this.m_playlistParser.Stop();
+                    this.playlistParser.Stop();
                 }
                 catch (Exception)
                 {

@@ -85,7 +85,7 @@ namespace FreeAllDownload
 				return;
 
 			string url = Clipboard.GetText();
-			AddItemURLProcessing(url, false, false, true, false, false);
+			ProcessUrls(url, false, false, true, false, false);
 		}
 
 		private void OnProgressReset(object sender, EventArgs e)

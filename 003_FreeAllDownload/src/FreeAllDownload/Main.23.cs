@@ -20,7 +20,6 @@ using AlnoZa.Controls;
 using AlnoZa.AdsHelper;
 
 using DvsCommonData = AlnoZa.Resources.CommonData;
-using RtmpDownloader;
 using AlnoZa.YouTubeResources;
 
 using AlnoZa.RockIdHelper;

@@ -15,7 +15,7 @@ namespace FreeAllDownload
 
     using Res = StringTable.StringTable;
 
-    public partial class Main : BrareniaMain
+    public partial class Main : DvsMain
     {
         /// <summary>
         /// Returns false only when at least one item is checked and the user declines; with no

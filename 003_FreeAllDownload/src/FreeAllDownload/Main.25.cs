@@ -333,7 +333,7 @@ namespace FreeAllDownload
                 Log.Debug(StringTable.StringTable.Get(16742));
             }
 
-            AddDownloadUrl(e, false, true, false, false, false);
+            ProcessUrls(e, false, true, false, false, false);
         }
 
         void OnCheckForUpdateClick(object e, EventArgs args)

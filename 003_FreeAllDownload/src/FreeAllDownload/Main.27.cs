@@ -7,6 +7,7 @@ using VideoDownloader;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
 	public partial class Main : DvsMain
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]

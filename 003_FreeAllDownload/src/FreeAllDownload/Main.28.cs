@@ -8,6 +8,7 @@ using VideoDownloader;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
     public partial class Main : DvsMain
     {
         /// <summary>

@@ -34,7 +34,7 @@ namespace FreeAllDownload
 
             state.silent = (bool)silentMode;
 
-            string updateInfo = GetUpdateInfo();
+            string updateInfo = DownloadUpdateInfo();
 
             if (string.IsNullOrEmpty(updateInfo))
             {
@@ -265,9 +265,9 @@ namespace FreeAllDownload
             pingServerThread.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;
             pingServerThread.Start();
 
-            downloadQueue.Load();
+            downloadQueue.LoadItems();
 
-            if (!downloadQueue.HasPopularItems)
+            if (downloadQueue.PopularItems.Count == 0)
             {
                 downloadQueue.PopularItems = GetPopularItems2();
             }
@@ -310,7 +310,7 @@ namespace FreeAllDownload
 
             if (!string.IsNullOrEmpty(CommandLineHelper.Urls))
             {
-                AddUrls(CommandLineHelper.Urls, true, false, true, false, false);
+                ProcessUrls(CommandLineHelper.Urls, true, false, true, false, false);
             }
 
             if (!string.IsNullOrEmpty(CommandLineHelper.UrlsFilePath))
@@ -333,7 +333,7 @@ namespace FreeAllDownload
 
             if (GetProvider().getBool(Defs.PN.AutoPasteUrl.ToString()) && Clipboard.ContainsText())
             {
-                AddUrls(Clipboard.GetText(), true, false, true, false, false);
+                ProcessUrls(Clipboard.GetText(), true, false, true, false, false);
             }
 
             if (GetProvider().getBool(PreferenceKeys.NotifyAboutRunningAvg.ToString()) && Functions.checkForAVG())

@@ -12,6 +12,7 @@ using System.Windows.Forms;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
     public partial class Main : DvsMain
     {
         private void ApplyWindowState(bool value)
@@ -65,9 +66,9 @@ namespace FreeAllDownload
                 || legacyDvsProgId == Programs.ID.FreeNicoVideoDownload
                 || legacyDvsProgId == Programs.ID.FreeInstagramDownload)
             {
-                menuStrip.Items.Remove(popularMenu);
+                mainMenuStrip.Items.Remove(popularMenu);
             }
-            menuStrip.Items.Remove(popularMenu);
+            mainMenuStrip.Items.Remove(popularMenu);
 
             RebuildPresetMenu();
             BuildMoreProgramsMenu();

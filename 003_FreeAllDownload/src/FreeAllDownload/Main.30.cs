@@ -151,7 +151,7 @@ namespace FreeAllDownload
 			
 			if (plItem != null)
 			{
-				AcceptURI(plItem.Url, false, false, false, false, false);
+				ProcessUrls(plItem.Url, false, false, false, false, false);
 			}
 		}
 		#endregion

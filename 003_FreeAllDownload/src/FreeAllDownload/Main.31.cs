@@ -8,6 +8,7 @@ using VideoDownloader;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
 	public partial class Main : DvsMain
 	{
 		#region Cleanup
@@ -294,7 +295,7 @@ namespace FreeAllDownload
 				// Pending items are skipped here and counted in the next loop, so each item is
 				// counted once. For example, 5 view items with 2 pending singles give 3
 				// non-pending and 2 pending.
-				if (downloadQueue.PendingItems.Contains(item))
+				if (downloadQueue.RestoredItems.Contains(item))
 					continue;
 
 				if (item.IsMultiItem)
@@ -303,7 +304,7 @@ namespace FreeAllDownload
 					++singleItems;
 			}
 
-			foreach (DliItem item in downloadQueue.PendingItems)
+			foreach (DliItem item in downloadQueue.RestoredItems)
 			{
 				if (item.IsMultiItem)
 					++pendingMultiItems;

@@ -302,13 +302,13 @@ namespace FreeAllDownload
         {
             // Nothing happens when the queue has no format names. Otherwise the queued text also
             // replaces the clipboard contents.
-            if (downloadQueue.GetFormatNames().Count > 0)
+            if (downloadQueue.GetPendingUrls().Count > 0)
             {
-                string queuedText = downloadQueue.ToString();
+                string queuedText = downloadQueue.JoinFileNames();
 
                 Clipboard.SetText(queuedText);
 
-                SaveDownloadListToFile(queuedText, true, false, true, true, false);
+                ProcessUrls(queuedText, true, false, true, true, false);
             }
         }
 

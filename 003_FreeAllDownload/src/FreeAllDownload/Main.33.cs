@@ -9,7 +9,7 @@ using AlnoZa.Utils;
 
 namespace FreeAllDownload
 {
-    public partial class Main : BrareniaMain
+    public partial class Main : DvsMain
     {
         #region Private methods
 
@@ -83,7 +83,7 @@ namespace FreeAllDownload
             {
                 items.Add(item);
             }
-            foreach (DliItem item in downloadQueue.ActiveItems)
+            foreach (DliItem item in downloadQueue.Items)
             {
                 items.Add(item);
             }
@@ -112,7 +112,7 @@ namespace FreeAllDownload
 
         private void RunTroubleshooter(object sender, EventArgs e)
         {
-            AlnoZa.Troubleshooter.Troubleshooter troubleshooter = new AlnoZa.Troubleshooter.Troubleshooter(GetProvider(), BrareniaMain.Log);
+            AlnoZa.Troubleshooter.Troubleshooter troubleshooter = new AlnoZa.Troubleshooter.Troubleshooter(GetProvider(), DvsMain.Log);
             // The proxy-changed handler must be attached before the modal dialog is shown. Changes
             // made while the dialog is open are reported only through it.
             AddProxyChangedHandler(troubleshooter, new VoidDelegate(ApplyProxySettings));
@@ -151,7 +151,7 @@ namespace FreeAllDownload
             // the user sees no message.
             if (NetUtils.OpenUrlInBrowser(address) != 0)
             {
-                BrareniaMain.Log.Error(string.Concat(StringTable.StringTable.Lookup(22432), address, StringTable.StringTable.Lookup(22474)));
+                DvsMain.Log.Error(string.Concat(StringTable.StringTable.Lookup(22432), address, StringTable.StringTable.Lookup(22474)));
             }
         }
 
@@ -175,7 +175,7 @@ namespace FreeAllDownload
             string address = string.Concat(url, StringTable.StringTable.Lookup(22570));
             if (NetUtils.OpenUrlInBrowser(address) != 0)
             {
-                BrareniaMain.Log.Error(string.Concat(StringTable.StringTable.Lookup(22646), address, StringTable.StringTable.Lookup(22688)));
+                DvsMain.Log.Error(string.Concat(StringTable.StringTable.Lookup(22646), address, StringTable.StringTable.Lookup(22688)));
             }
         }
 

@@ -96,11 +96,11 @@ namespace FreeAllDownload
             {
                 sb = new StringBuilder();
                 // Format names are written before pending URLs, one formatted entry per value.
-                foreach (string name in downloadQueue.GetFormatNames())
+                foreach (string name in downloadQueue.GetPendingUrls())
                 {
                     sb.AppendFormat(StringTable.StringTable.Lookup(25538), name);
                 }
-                foreach (DliItem item in downloadQueue.PendingItems)
+                foreach (DliItem item in downloadQueue.RestoredItems)
                 {
                     sb.AppendFormat(StringTable.StringTable.Lookup(25552), item.Url);
                 }
@@ -120,7 +120,7 @@ namespace FreeAllDownload
             menuRepeat.Enabled = this.menuRepeat.Visible
                 && this.downloadView.SelectedItems.Count > 0;
             this.downloadStatusMenuItem.Enabled = this.downloadStatusMenuItem.Visible
-                && this.downloadQueue.PendingItems.Count > 0 && IsWorkerCancelled(this.downloadQueue);
+                && this.downloadQueue.RestoredItems.Count > 0 && IsWorkerCancelled(this.downloadQueue);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

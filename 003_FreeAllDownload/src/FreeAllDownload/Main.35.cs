@@ -130,7 +130,7 @@ namespace FreeAllDownload {
 			if (files == null)
 			{
 				string text = (string)e.Data.GetData(DataFormats.Text);
-				this.AddUrlsFromText(text, false, false, true, false, false);
+				this.ProcessUrls(text, false, false, true, false, false);
 				return;
 			}
 			foreach (string file in files)

@@ -8,7 +8,7 @@ using AlnoZa.Controls;
 using AlnoZa.VideoUtils;
 
 namespace FreeAllDownload {
-	public partial class Main : AlnoZa.AppFx.BrareniaMain {
+	public partial class Main : AlnoZa.AppFx.DvsMain {
 
 		protected override void OnUpdateCheckerComplete(AlnoZa.Utils.UpdateCheckResult result, string sNewVersion) {
 			switch (result) {
@@ -22,7 +22,7 @@ namespace FreeAllDownload {
 						nResult = AlnoZa.Utils.dlforms.showUpdateAvailable(updateChecker.sWhatsNew, AlnoZa.Utils.Programs.GetHumanName(this.legacyBrareniaProgId));
 					}
 					catch (Exception ex) {
-						AlnoZa.AppFx.BrareniaMain.Log.Error("Error checking for updates: " + ex);
+						AlnoZa.AppFx.DvsMain.Log.Error("Error checking for updates: " + ex);
 					}
 
 					if (nResult == 3) {
@@ -50,7 +50,7 @@ namespace FreeAllDownload {
 
 		private AlnoZa.AppFx.DownloadInstallHelper GetInstallHelper() {
 			if (downloadHelper2 == null) {
-				downloadHelper2 = new AlnoZa.AppFx.DownloadInstallHelper(AlnoZa.AppFx.BrareniaMain.Log, this.legacyBrareniaProgId);
+				downloadHelper2 = new AlnoZa.AppFx.DownloadInstallHelper(AlnoZa.AppFx.DvsMain.Log, this.legacyBrareniaProgId);
 				downloadHelper2.progressEventHandler = this.OnDownloadProgress;
 				downloadHelper2.errorEventHandler = this.OnDownloadError;
 				downloadHelper2.completedEventHandler = this.OnInstallCompleted;
@@ -99,7 +99,7 @@ namespace FreeAllDownload {
 						try {
 							AlnoZa.Utils.Regedit regedit = new AlnoZa.Utils.Regedit(AlnoZa.Utils.Regedit.HKEY.HKEY_CURRENT_USER, AlnoZa.Utils.Programs.GetRegKey(AlnoZa.Utils.Programs.ID.FreeStudio), false);
 							if (regedit.Open(true)) {
-								regedit.DeleteValue(AlnoZa.AppFx.BrareniaMain.REGKEY_LAST_UPDTCHK, false);
+								regedit.DeleteValue(AlnoZa.AppFx.DvsMain.REGKEY_LAST_UPDTCHK, false);
 							}
 						}
 						catch { }
@@ -109,7 +109,7 @@ namespace FreeAllDownload {
 					}
 					catch (Exception ex) {
 						ex.ToString();
-						AlnoZa.AppFx.BrareniaMain.Log.Debug("Error trying to start downloaded Installer: " + i.ToString() + ", exception: " + ex.ToString());
+						AlnoZa.AppFx.DvsMain.Log.Debug("Error trying to start downloaded Installer: " + i.ToString() + ", exception: " + ex.ToString());
 						i++;
 						if (i > 5) {
 							break;

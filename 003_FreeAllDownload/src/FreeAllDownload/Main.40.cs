@@ -104,7 +104,7 @@ namespace FreeAllDownload
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal static void SetActivatableFlag(object e, bool m) {
-			((Playlists.PlaylistManager)e).HasChanges = m;
+			((YouTubeDownloadQueue.DownloadListStore)e).HasPendingChanges = m;
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		internal static void ClearDliList(object e) {

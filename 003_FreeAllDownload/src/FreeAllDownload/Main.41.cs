@@ -5,7 +5,7 @@ namespace FreeAllDownload
     using AlnoZa.Resources;
     using AlnoZa.Utils;
     using AlnoZa.YouTubeResources;
-    using Playlists;
+    using YouTubeDownloadQueue;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -275,7 +275,7 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void AddItemToQueue(object manager, object item)
         {
-            ((PlaylistManager) manager).CurrentItem = (DliItem) item;
+            ((DownloadListStore)manager).SelectedItem = (DliItem) item;
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetQueueSnapshot(object manager)
         {
-            return ((PlaylistManager) manager).CurrentItem;
+            return ((DownloadListStore)manager).SelectedItem;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -361,7 +361,7 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RunQueueItem(object manager)
         {
-            ((PlaylistManager) manager).LoadFromPlaylist();
+            ((DownloadListStore)manager).LoadFromFile();
         }
 
         /// <summary>
@@ -370,7 +370,7 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void PauseQueueItem(object manager)
         {
-            ((PlaylistManager) manager).ReadTempFile();
+            ((DownloadListStore)manager).LoadFromBackup();
         }
 
         /// <summary>
@@ -379,7 +379,7 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void CancelQueueItem(object manager)
         {
-            ((PlaylistManager) manager).ResetState();
+            ((DownloadListStore)manager).ResetChangeFlag = false;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -8,7 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
-using Playlists;
+using YouTubeDownloadQueue;
 
 namespace FreeAllDownload
 {
@@ -137,7 +137,7 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void StartWorker(object manager)
         {
-            ((PlaylistManager)manager).LoadItems();
+            ((DownloadListStore)manager).LoadItems();
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetWorkerResult(object manager)
         {
-            return ((PlaylistManager)manager).GetXmlPath();
+            return ((DownloadListStore)manager).ListFilePath;
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void StopWorker(object manager)
         {
-            ((PlaylistManager)manager).DeleteTempFile();
+            ((DownloadListStore)manager).DeleteBackupFile();
         }
 
         /// <summary>
@@ -320,7 +320,7 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetWorkerState(object manager)
         {
-            return ((PlaylistManager)manager).JoinFormatNames();
+            return ((DownloadListStore)manager).JoinFileNames();
         }
 
         /// <summary>
@@ -329,7 +329,7 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void ResetWorker(object manager)
         {
-            ((PlaylistManager)manager).EmptyDataFolder();
+            ((DownloadListStore)manager).EmptyStorageFolder();
         }
 
         /// <summary>
@@ -397,7 +397,7 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static bool IsWorkerBusy(object manager)
         {
-            return ((PlaylistManager)manager).HasChanges;
+            return ((DownloadListStore)manager).HasPendingChanges;
         }
 
         /// <summary>
@@ -406,7 +406,7 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static bool IsWorkerCancelled(object manager)
         {
-            return ((PlaylistManager)manager).HasCompletedItems;
+            return ((DownloadListStore)manager).RefreshChangeState;
         }
 
         /// <summary>
@@ -476,7 +476,7 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void ReleaseWorker(object manager)
         {
-            ((PlaylistManager)manager).SavePopularList();
+            ((DownloadListStore)manager).SavePopularItems();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

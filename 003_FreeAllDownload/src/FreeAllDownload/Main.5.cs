@@ -203,7 +203,7 @@ namespace FreeAllDownload
                             // on and fetching the URL again. The code does not state why it is
                             // needed.
                             Thread.Sleep(1500);
-                            fillInfoAboutMediaAsync(dliItem.Url, true, false, false, false, false);
+                            ProcessUrls(dliItem.Url, true, false, false, false, false);
                             RemoveItemById(lUrlId);
                             return;
                         }
@@ -215,7 +215,7 @@ namespace FreeAllDownload
                     {
                         SetUseCookies(true);
                         Thread.Sleep(1500);
-                        fillInfoAboutMediaAsync(dliItem.Url, true, false, false, false, false);
+                        ProcessUrls(dliItem.Url, true, false, false, false, false);
                         RemoveItemById(lUrlId);
                         return;
                     }
@@ -266,7 +266,7 @@ namespace FreeAllDownload
                     // detection call.
                     string strUrl = dliItem.Url;
                     RemoveItem(dliItem, false);
-                    fillInfoAboutMediaAsync(strUrl, false, true, false, false, false);
+                    ProcessUrls(strUrl, false, true, false, false, false);
                 }
 
                 dliItemInfo.LastErrorMessage = strErr;
@@ -343,7 +343,7 @@ namespace FreeAllDownload
 
                 foreach (string url in listCmdLineUrls)
                 {
-                    fillInfoAboutMediaAsync(url, false, false, true, false, false);
+                    ProcessUrls(url, false, false, true, false, false);
                 }
 
                 m_bProxyIsChanged = false;

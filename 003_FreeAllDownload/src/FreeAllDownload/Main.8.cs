@@ -13,6 +13,7 @@ using AlnoZa.Controls;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
     public partial class Main : DvsMain
     {
         /// <summary>

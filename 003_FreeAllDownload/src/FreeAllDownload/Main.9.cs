@@ -5,7 +5,6 @@ using AlnoZa;
 using AlnoZa.AppFx;
 using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
-using FreeAllDownload.YVForms;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using AlnoZa.Controls;
@@ -453,7 +452,7 @@ namespace FreeAllDownload
                 {
                     continue;
                 }
-                if (downloadQueue.PendingItems.IndexOf(item) >= 0)
+                if (downloadQueue.RestoredItems.IndexOf(item) >= 0)
                 {
                     continue;
                 }

@@ -12,6 +12,7 @@ using VideoDownloader;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
     public partial class Main : DvsMain
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -99,7 +100,7 @@ namespace FreeAllDownload
                 // A clipboard URL is pasted only when auto-paste changes from off to on; if it was
                 // already on, nothing is navigated.
                 if (!autoPasteUrl && GetProvider().getBool(Defs.PN.AutoPasteUrl.ToString()) && ClipboardHasUrl())
-                    NavigateToUrl(GetClipboardText(), true, false, true, false, false);
+                    ProcessUrls(GetClipboardText(), true, false, true, false, false);
 
                 // Presets are reloaded only when the desired quality changed, and before
                 // ApplyDesiredQuality so the new quality is matched against the fresh list.
@@ -188,13 +189,13 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnHomepageLinkClick(object sender, EventArgs e)
         {
-            NavigateToUrl(DownloadHelpers.DefaultTitle, false, false, true, false, false);
+            ProcessUrls(DownloadHelpers.DefaultTitle, false, false, true, false, false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnReleaseNotesMenuClick(object sender, EventArgs e)
         {
-            NavigateToUrl(DownloadHelpers.DefaultStatus, false, false, true, false, false);
+            ProcessUrls(DownloadHelpers.DefaultStatus, false, false, true, false, false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

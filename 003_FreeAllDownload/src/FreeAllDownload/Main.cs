@@ -134,7 +134,7 @@ namespace FreeAllDownload
 
         private PresetCollection presets;
 
-        private Playlists.PlaylistManager downloadQueue;
+        private YouTubeDownloadQueue.DownloadListStore downloadQueue;
 
         private HistoryForm historyForm;
 

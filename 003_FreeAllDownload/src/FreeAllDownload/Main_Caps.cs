@@ -241,7 +241,7 @@ namespace FreeAllDownload
 
 			string sDefaultPresetFile = GetProfileXmlFileName();
 
-			string sUserPresetFilePath = appRoamingPath + @"\" + sDefaultPresetFile;
+			string sUserPresetFilePath = AppRoamingPath + @"\" + sDefaultPresetFile;
 
 			string sInstalledPresetFilePath = propman[Defs.PN.AppPath.ToString()] + sDefaultPresetFile;
 

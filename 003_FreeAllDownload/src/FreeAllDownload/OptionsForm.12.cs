@@ -7,6 +7,7 @@ using AlnoZa.DialogForms;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
     public partial class OptionsForm : OptionsFormBase
     {
         /// <summary>

@@ -12,6 +12,7 @@ using Defs = AlnoZa.AppFxApi.Defs;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
     /// <summary>
     /// Options Form
     /// </summary>

@@ -10,6 +10,7 @@ using AlnoZa.DialogForms;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
 	public partial class OptionsForm : OptionsFormBase
 	{
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -11,6 +11,7 @@ using AlnoZa.Utils;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
 	public partial class OptionsForm : OptionsFormBase
 	{
 		#region

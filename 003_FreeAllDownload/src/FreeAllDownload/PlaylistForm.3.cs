@@ -11,6 +11,7 @@ using VideoDownloader;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
     public partial class PlaylistForm : LocalizableForm, IPlaylist
     {
         #region private

@@ -16,6 +16,7 @@ using VideoDownloader;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
     public partial class PlaylistForm : LocalizableForm, IPlaylist
     {
         [MethodImpl(MethodImplOptions.NoInlining)]

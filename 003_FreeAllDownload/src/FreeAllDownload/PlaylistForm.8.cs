@@ -7,6 +7,7 @@ using AlnoZa.Controls;
 
 namespace FreeAllDownload
 {
+    using StringTable = global::StringTable.StringTable;
     public partial class PlaylistForm : LocalizableForm, IPlaylist
     {
         /// <summary>

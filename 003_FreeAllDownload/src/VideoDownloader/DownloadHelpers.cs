@@ -14,6 +14,7 @@ using AlnoZa.Utils;
 using FreeAllDownload;
 
 namespace VideoDownloader {
+    using StringTable = global::StringTable.StringTable;
     internal partial class DownloadHelpers {
         internal static Object DefaultTitle;
         internal static Object DefaultStatus;

@@ -9,7 +9,7 @@ namespace YouTubeDownloadQueue
 	using System.Xml;
 	using AlnoZa.AppFx;
 	using AlnoZa.Utils;
-	using EmbeddedStrings;
+	using StringTable = global::StringTable.StringTable;
 	using Startup;
 
 	internal partial class DownloadListStore
