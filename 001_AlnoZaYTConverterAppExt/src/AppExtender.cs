@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using AlnoZa.AppFxApi;
-using AlnoZa.AppFxApi.Defs;
+using static AlnoZa.AppFxApi.Defs;
 using AlnoZa.Controls;
 using AlnoZa.Presets;
 using AlnoZa.Resources;

@@ -8,6 +8,7 @@ namespace FreeAllDownload
 	using AlnoZa.AppFxApi;
 	using AlnoZa.Resources;
 	using AlnoZa.Utils;
+	using AlnoZa.YouTubeResources;
 	using VideoDownloader;
 	using StringTable;
 

@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using AlnoZa.AppFx;
-using AlnoZa.AppFxApi.Defs;
+using static AlnoZa.AppFxApi.Defs;
 using AlnoZa.Utils;
 using VideoDownloader;
 

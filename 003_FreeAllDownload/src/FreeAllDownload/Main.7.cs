@@ -10,6 +10,7 @@ using AlnoZa.Presets;
 using AlnoZa.Resources;
 using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
+using AlnoZa.YouTubeResources;
 using VideoDownloader;
 
 namespace FreeAllDownload

@@ -12,6 +12,7 @@ using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
 using AlnoZa.Controls;
 using AlnoZa.DialogForms;
+using AlnoZa.YouTubeResources;
 #endregion
 
 namespace FreeAllDownload

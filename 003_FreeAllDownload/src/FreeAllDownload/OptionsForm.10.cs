@@ -13,6 +13,7 @@ using AlnoZa.DialogForms;
 using AlnoZa.Presets;
 using AlnoZa.AppFxApi;
 using AlnoZa.SubscriptionMgr2;
+using AlnoZa.YouTubeResources;
 using System.Threading;
 
 namespace FreeAllDownload

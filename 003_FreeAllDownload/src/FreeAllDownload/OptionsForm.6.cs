@@ -5,7 +5,7 @@ using AlnoZa.AppFx.ToolBar;
 using AlnoZa.AppFxApi;
 using AlnoZa.Utils;
 using AlnoZa.Resources;
-using AlnoZa.AppFxApi.Defs;
+using static AlnoZa.AppFxApi.Defs;
 using AlnoZa.DialogForms;
 using AlnoZa.VideoUtils;
 using FreeAllDownload.Properties;

@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+
+namespace AlnoZa.AppFxApi
+{
+    /// <summary>
+    /// The program's properties kept in memory, filled by the program at start.
+    /// </summary>
+    public class PropMan : IPropMan
+    {
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        public string this[string key]
+        {
+            get
+            {
+                object value = GetObject(key);
+                return value == null ? null : value.ToString();
+            }
+            set { SetObject(key, value); }
+        }
+
+        public bool ContainsKey(string key)
+        {
+            lock (values)
+                return values.ContainsKey(key);
+        }
+
+        public object GetObject(string key)
+        {
+            object value;
+            lock (values)
+                return values.TryGetValue(key, out value) ? value : null;
+        }
+
+        public void SetObject(string key, object value)
+        {
+            lock (values)
+                values[key] = value;
+        }
+
+        public object GetCodeObject(string key)
+        {
+            string typeName = this[key];
+            if (string.IsNullOrEmpty(typeName))
+                return null;
+
+            Type type = Type.GetType(typeName, false);
+            return type == null ? null : Activator.CreateInstance(type);
+        }
+    }
+}
