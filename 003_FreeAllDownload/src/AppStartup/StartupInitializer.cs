@@ -49,3 +49,27 @@ namespace FreeInstagramDownload
         static void PUwns2vXNVSEtEmIVKG(object instance) { }
     }
 }
+
+namespace FreeAllDownload
+{
+    public partial class VideoDownloadHelper
+    {
+        static void InitializeInstance(object instance) { }
+    }
+}
+
+namespace VideoDownloader
+{
+    internal partial class DownloadHelpers
+    {
+        static void InitializeInstance(object instance) { }
+    }
+}
+
+namespace YouTubeDownloadQueue
+{
+    internal partial class DownloadListStore
+    {
+        static void AttachInstance(object instance) { }
+    }
+}

@@ -36,7 +36,14 @@ namespace FreeAllDownload
         DetectionFailed     = 3 ,
         DownloadingFailed   = 4 ,
         ConversionFailed    = 5 ,
-        Unknown             = 6
+        Unknown             = 6,
+        PlaylistDetectionSuccess = 7,
+        DownloadingUnknownUrlItem = 8,
+        PlaylistCompleted   = 9,
+        DownloadSuccess     = 10,
+        DownloadFailed      = 11,
+        NoStreams           = 12,
+        PlaylistFailed      = 13
     };
 
     public interface IPlaylist

@@ -12,7 +12,6 @@ using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
 using AlnoZa.Controls;
 using AlnoZa.DialogForms;
-using AlnoZa.DialogForms.StatusMessage;
 using AlnoZa.Presets;
 using AlnoZa.Resources;
 using AlnoZa.Utils;
@@ -23,7 +22,7 @@ using VideoDownloader;
 
 namespace FreeAllDownload
 {
-  public class HistoryForm : LocalizableForm
+  public partial class HistoryForm : LocalizableForm
   {
     private const uint MONITOR_DEFAULTTONEAREST = 2;
 
@@ -114,8 +113,8 @@ namespace FreeAllDownload
         return;
       }
       ItemComparer comparer = new ItemComparer();
-      comparer.SortOrder(System.Windows.Forms.SortOrder.Descending);
-      comparer.SortType(MediaFormatHelper.SortType.ByDownloadDate);
+      comparer.SortOrder = System.Windows.Forms.SortOrder.Descending;
+      comparer.SortType = MediaFormatHelper.SortType.ByDownloadDate;
       (historyItems as List<DliItem>).Sort(comparer); 
       DateTime prevDate = (historyItems[0].UserData as DliItemInfo).DownloadDate;
       DateTime currDate;
@@ -183,12 +182,11 @@ namespace FreeAllDownload
     }
 
     /// <summary>
-    /// A null argument removes every item currently shown. The stored ItemsToRemove list is
-    /// replaced with the removed items so callers can read it afterwards.
+    /// A null argument removes every item currently shown. The removed items are added to
+    /// ItemsToRemove so callers can read them afterwards.
     /// </summary>
     private void RemoveItems(IList<DliItem> itemsToRemove)
     { 
-      this.itemsToRemove.Clear();
       if (itemsToRemove == null)
       {
         itemsToRemove = new List<DliItem>();
@@ -196,7 +194,7 @@ namespace FreeAllDownload
           itemsToRemove.Add(itm);
         }        
       }
-      this.itemsToRemove = itemsToRemove;
+      foreach (DliItem item in itemsToRemove) this.itemsToRemove.Add(item);
       int focusedItemIndex = -1;
       // Selection is restored near the last removed item only when more than one item was removed.
       if (itemsToRemove.Count > 1)
@@ -268,8 +266,8 @@ namespace FreeAllDownload
       int savedHeight = provider.getInt(Main.PreferenceKeys.HistoryFormHeight.ToString());
       Height = savedHeight > MinimumSize.Height ? savedHeight : MinimumSize.Height;
       dl2View.Height = ClientSize.Height - dl2View.Top;
-      int x = 0;
-      int y = 0;
+      int x = -1;
+      int y = -1;
       FormattingFunctions.ParseSizeString(provider.getString(Main.PreferenceKeys.HistoryFormLocation.ToString()), ref x, ref y);
       Rectangle screen = Screen.PrimaryScreen.Bounds;
       // A saved position outside the primary screen is replaced by the default offset from the
@@ -283,8 +281,6 @@ namespace FreeAllDownload
         dl2View.SelectItem(dl2View.Items[0]);
       }
       dl2View.Refresh();
-      // Pairs with the self-removal in HistoryForm_FormClosing.
-      this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.HistoryForm_FormClosing);
     }
      
     public override void SetCulture(string culture)
@@ -306,7 +302,7 @@ namespace FreeAllDownload
     private void InitializeComponent()
     {
       this.components = new System.ComponentModel.Container();
-      System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(HistoryForm));
+      System.ComponentModel.ComponentResourceManager resources = new DesignerResources(typeof(HistoryForm));
       this.contextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
       this.removeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripSeparator();
@@ -395,6 +391,7 @@ namespace FreeAllDownload
       resources.ApplyResources(this.textBoxSx1, "textBoxSx1");
       this.textBoxSx1.BackColor = System.Drawing.Color.White;
       this.textBoxSx1.Name = "textBoxSx1";
+      this.textBoxSx1.TextChanged += new System.EventHandler(this.TextBoxSx1_TextChanged);
 
       resources.ApplyResources(this, "$this");
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
@@ -490,14 +487,13 @@ namespace FreeAllDownload
 
     /// <summary>
     /// Closing never destroys the form: it is cancelled and the form is hidden, so the same
-    /// instance can be shown again. The handler removes itself after saving height and position,
-    /// and HistoryForm_Shown adds it again on each show.
+    /// instance can be shown again. When the owner or the program closes, the form closes too.
     /// </summary>
     private void HistoryForm_FormClosing(object sender, FormClosingEventArgs e)
     {
-      this.FormClosing -= new System.Windows.Forms.FormClosingEventHandler(this.HistoryForm_FormClosing);
       provider.set(Main.PreferenceKeys.HistoryFormHeight.ToString(), Height);
-      provider.set(Main.PreferenceKeys.HistoryFormLocation.ToString(), String.Format(Props.CoreProps.SO_POINT.getValue(), Left, Top));
+      provider.set(Main.PreferenceKeys.HistoryFormLocation.ToString(), String.Format("{0};{1}", Left, Top));
+      if (e.CloseReason == CloseReason.FormOwnerClosing || e.CloseReason == CloseReason.ApplicationExitCall || e.CloseReason == CloseReason.WindowsShutDown) return;
       e.Cancel = true; 
       Hide();
     }

@@ -267,7 +267,7 @@ namespace FreeAllDownload
                         (subDi.UserData as DliItemInfo).DownloadSpeed = speed;
                     }
 
-                    float totalProgress = DownloadHelpers.CalcMultiItemProgress(di, GetProvider().getBool(PreferenceKeys.ConversionNeeded.ToString()));
+                    float totalProgress = DownloadHelpers.CalculateItemProgress(di, GetProvider().getBool(PreferenceKeys.ConversionNeeded.ToString()));
                     di.Progress = totalProgress;
                     // Status shows the total rounded to a whole percent, e.g. 42.6 becomes "43%".
                     di.Status = string.Format("{0:0}%", totalProgress);

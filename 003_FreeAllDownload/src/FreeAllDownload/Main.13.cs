@@ -9,6 +9,7 @@ namespace FreeAllDownload
 	using AlnoZa.AppFxApi;
 	using AlnoZa.VideoUtils;
 	using System.IO;
+	using VideoDownloader;
 
 	public partial class Main : DvsMain
 	{
@@ -56,7 +57,7 @@ namespace FreeAllDownload
 			if (parent.IsMultiItem) {
 				subItem.State = DliItem.ItemState.Converting;
 				subItem.Progress = (float)progress;
-				float num = GetMultiItemProgress (parent, GetProvider ().getBool (PreferenceKeys.ConversionNeeded.ToString ()));
+				float num = DownloadHelpers.CalculateItemProgress (parent, GetProvider ().getBool (PreferenceKeys.ConversionNeeded.ToString ()));
 				// The aggregate is clamped at zero for the bar, while the status text shows the
 				// raw value.
 				parent.Progress = ((num > 0f) ? num : 0f);
@@ -182,12 +183,12 @@ namespace FreeAllDownload
 				DliItemInfo p0 = subitem.UserData as DliItemInfo;
 				subitem.State = DliItem.ItemState.Completed;
 				p0.LastError = (uint)error;
-				string text = GetErrorMessage (p0.LastError);
+				string text = DownloadHelpers.GetErrorMessage (p0.LastError);
 				if (string.IsNullOrEmpty (text)) {
-					text = GetLastErrorMessage ();
+					text = GetUnknownErrorText ();
 				}
 				p0.LastErrorMessage = text;
-				SetItemError (subitem, p0.LastError, GetLastErrorMessage ());
+				DownloadHelpers.SetItemErrorStatus (subitem, p0.LastError, GetUnknownErrorText ());
 				subitem.State = DliItem.ItemState.Failed;
 				WriteTestLog (subitem, TestResult.ConversionFailed, true);
 				// This compares against parent.VideoCount using the index in SubItems, unlike the
@@ -198,12 +199,12 @@ namespace FreeAllDownload
 				}
 			} else {
 				itemInfo.LastError = (uint)error;
-				string text2 = GetErrorMessage (itemInfo.LastError);
+				string text2 = DownloadHelpers.GetErrorMessage (itemInfo.LastError);
 				if (string.IsNullOrEmpty (text2)) {
-					text2 = GetLastErrorMessage ();
+					text2 = GetUnknownErrorText ();
 				}
 				itemInfo.LastErrorMessage = text2;
-				SetItemError (parent, itemInfo.LastError, GetLastErrorMessage ());
+				DownloadHelpers.SetItemErrorStatus (parent, itemInfo.LastError, GetUnknownErrorText ());
 				parent.State = DliItem.ItemState.Failed;
 			}
 			// Same rule as on completion: a playlist parent is finalised only when the failing

@@ -6,6 +6,7 @@ using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
 using AlnoZa.Utils;
 using AlnoZa.VideoUtils;
+using VideoDownloader;
 
 namespace FreeAllDownload
 {
@@ -49,12 +50,12 @@ namespace FreeAllDownload
                 if (itemInfo.LastError == 4003u && TryParseUrls(itemInfo.LastErrorMessage, out signatureUrls))
                     ReportSignatureError(signatureUrls);
                 if (string.IsNullOrEmpty(itemInfo.LastErrorMessage)) {
-                    string sFailedStageDescr = GetErrorMessage(currItemInfo.LastError);
+                    string sFailedStageDescr = DownloadHelpers.GetErrorMessage(currItemInfo.LastError);
                     if (string.IsNullOrEmpty(sFailedStageDescr))
-                        sFailedStageDescr = GetDefaultErrorText();
+                        sFailedStageDescr = GetUnknownErrorText();
                     currItemInfo.LastErrorMessage = sFailedStageDescr;
                 }
-                ReportItemError(currItem, currItemInfo.LastError, GetDefaultErrorText());
+                DownloadHelpers.SetItemErrorStatus(currItem, currItemInfo.LastError, GetUnknownErrorText());
                 currItem.State = DliItem.ItemState.Failed;
                 // The sub-item gets its own test log at once. NoStreams is used when no stream
                 // definitions were found, otherwise DownloadFailed.
@@ -83,12 +84,12 @@ namespace FreeAllDownload
                     ReportSignatureError(signatureUrls);
                 itemInfo.DownloadSpeed = 0d;
                 if (string.IsNullOrEmpty(itemInfo.LastErrorMessage)) {
-                    string sTestShootingMessage = GetErrorMessage(itemInfo.LastError);
+                    string sTestShootingMessage = DownloadHelpers.GetErrorMessage(itemInfo.LastError);
                     if (string.IsNullOrEmpty(sTestShootingMessage))
-                        sTestShootingMessage = GetDefaultErrorText();
+                        sTestShootingMessage = GetUnknownErrorText();
                     itemInfo.LastErrorMessage = sTestShootingMessage;
                 }
-                ReportItemError(mainItem, itemInfo.LastError, GetDefaultErrorText());
+                DownloadHelpers.SetItemErrorStatus(mainItem, itemInfo.LastError, GetUnknownErrorText());
                 mainItem.State = DliItem.ItemState.Failed;
                 if (File.Exists(itemInfo.OutputFileNameAfterDownloading)) {
                     try {
@@ -217,7 +218,7 @@ namespace FreeAllDownload
             if (appExitRequestedEvent.WaitOne(0))
                 return;
 
-            PrepareItem(dli);
+            DownloadHelpers.DownloadThumbnail(dli);
             // sEntries is not null-checked here. The subtype-1 branch above does not return, so it
             // reaches this line too.
             if (sEntries.Length > 0)
@@ -232,11 +233,11 @@ namespace FreeAllDownload
                 dli_info.InfoDetectedSuccessfully = true;
                 // The format caption counts entries. For example, 12 lines give the playlist
                 // caption, 12, and the items caption.
-                dli.SelectedFormat = string.Format(StringTable.GetString(11776), GetPlaylistCaption(), resultLines.Count, GetItemsCaption());
+                dli.SelectedFormat = string.Format(StringTable.GetString(11776), GetPlaylistText(), resultLines.Count, GetItemsCaption());
                 AddPlaylistEntries(dli, resultLines, dli.Thumbnail);
                 dli.State = DliItem.ItemState.Ready;
-                UpdateListView();
-                UpdateActionButtons();
+                RefreshItemList();
+                UpdateCommandState();
                 getBannerParamsAndShowBannerInThread(3000);
 
                 // Downloads start on their own when the AutoDownload preference is set, when
@@ -258,12 +259,12 @@ namespace FreeAllDownload
                 // message lookup.
                 dli_info.LastError = VssErrCodes.ComponentErrorToInternalError((uint)errorCode);
                 if (string.IsNullOrEmpty(dli_info.LastErrorMessage)) {
-                    string sError = GetErrorMessage(dli_info.LastError);
+                    string sError = DownloadHelpers.GetErrorMessage(dli_info.LastError);
                     if (string.IsNullOrEmpty(sError))
-                        sError = GetDefaultErrorText();
+                        sError = GetUnknownErrorText();
                     dli_info.LastErrorMessage = sError;
                 }
-                ReportItemError(dli, dli_info.LastError, GetDefaultErrorText());
+                DownloadHelpers.SetItemErrorStatus(dli, dli_info.LastError, GetUnknownErrorText());
 
                 // The detection-failure test log is written only when EnableTestLogs equals 1.
                 if (GetProvider().@get<int>(((object)Main.PreferenceKeys.EnableTestLogs).ToString(), 0) == 1) {

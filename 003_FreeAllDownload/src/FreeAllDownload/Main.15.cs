@@ -196,7 +196,7 @@ namespace FreeAllDownload
         
             if (item != null)
             {
-                if (!CanStartItem(item, true))
+                if (!CheckItemForStart(item, true))
                     return;
         
                 AddDownloadItem(item);
@@ -206,7 +206,7 @@ namespace FreeAllDownload
                 bool anyQueued = false;
                 foreach (DliItem dli in downloadView.Items)
                 {
-                    if (!CanStartItem(dli, false))
+                    if (!CheckItemForStart(dli, false))
                         continue;
         
                     EnqueueItem(dli);
@@ -224,7 +224,7 @@ namespace FreeAllDownload
                     if (!HasEnoughDiskSpace(null, out requiredSpace))
                     {
                         MessageBox.Show(
-                            string.Format(Tr.tr("NotEnoughDiskSpace").Replace("\\n", "\n"), FormatSize(requiredSpace, false), Path.GetPathRoot(getOutputFolder())),
+                            string.Format(Tr.tr("NotEnoughDiskSpace").Replace("\\n", "\n"), FormatByteSize(requiredSpace, false), Path.GetPathRoot(getOutputFolder())),
                             Tr.tr("ApplicationName"),
                             MessageBoxButtons.OK,
                             MessageBoxIcon.Asterisk);
@@ -254,8 +254,8 @@ namespace FreeAllDownload
             }
         
             hasPendingItems = true;
-            RefreshToolbar();
-            RefreshStatusBar();
+            UpdateCommandState();
+            UpdateStatusBar();
             Log.Debug("Downloads started");
         }
         

@@ -97,13 +97,13 @@ namespace FreeAllDownload
             GetProvider().getString(Defs.PN.OutputFolder.ToString()), true);
       }
 
-      UpdateStatus();
-      UpdateActionButton();
+      UpdateStatusBar();
+      UpdateCommandState();
 
-      // The action button being enabled is taken as the sign that work is still pending; the
-      // preset combo is only usable when nothing is pending.
-      hasPendingItems = actionButton.Enabled;
-      SetPresetComboEnabled(!actionButton.Enabled);
+      // Work is still pending while items are in progress; the preset combo is only usable when
+      // nothing is pending.
+      hasPendingItems = HasItemsInProgress();
+      SetPresetComboEnabled(!hasPendingItems);
 
       if (!hasPendingItems)
       {
@@ -189,7 +189,7 @@ namespace FreeAllDownload
         }
       }
 
-      UpdateStatus();
+      UpdateStatusBar();
 
       if (Log.IsDebugEnabled)
       {
@@ -228,8 +228,8 @@ namespace FreeAllDownload
         }
       }
 
-      UpdateStatus();
-      UpdateActionButton();
+      UpdateStatusBar();
+      UpdateCommandState();
 
       if (Log.IsDebugEnabled)
       {
@@ -257,10 +257,10 @@ namespace FreeAllDownload
 
       if (!GetProvider().getBool(PreferenceKeys.SaveCover.ToString()))
       {
-        DeleteCoverFile(item);
+        DownloadHelpers.ClearItemArtworks(item);
       }
 
-      DeleteItemFiles(item);
+      DownloadHelpers.LoadItemImages(item);
 
       // With single set, the download, detect and converter queues are left alone; the item is
       // still taken off the view and the local lists.

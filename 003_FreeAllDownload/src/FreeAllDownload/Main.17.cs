@@ -94,18 +94,18 @@ namespace FreeAllDownload
                 downloadView.SelectItem(downloadView.Items[startPosToSelect]);
             }
 
-            updateUIDependsOnSelectedItem();
+            UpdateControls();
 
-            // Pending work is read from whether actionButton is visible. With none left, the
+            // Pending work is read from whether items are in progress. With none left, the
             // system is allowed to sleep again.
-            hasPendingItems = actionButton.Visible;
+            hasPendingItems = HasItemsInProgress();
             if (!hasPendingItems)
             {
                 int x = SysUtils.ActivateSystemSleep();
                 Log.Debug("prevent sleeping state: " + x);
             }
 
-            updateStatus();
+            UpdateStatusBar();
             StartDownloadWorker();
 
             // Once the list is empty, idleTimer runs. Its tick switches itself off and clears the
@@ -121,7 +121,7 @@ namespace FreeAllDownload
         private void OnIdleTimerTick(object sender, EventArgs e)
         {
             (sender as System.Windows.Forms.Timer).Enabled = false;
-            removeErrorMessage();
+            UpdateProgramLinks();
         }
 
         private void RemoveItemById(ulong id)
@@ -133,7 +133,7 @@ namespace FreeAllDownload
 
             downloadView.Items.Remove(item, false);
 
-            updateStatus();
+            UpdateStatusBar();
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace FreeAllDownload
                 conversionInfo.Title = GetProvider().getBool(Main.PreferenceKeys.UseYTTitle.ToString()) ? item.Title : "";
                 conversionInfo.AttachPicture = GetProvider().getBool(Defs.PN.AddArtwork.ToString());
                 conversionInfo.Comment = GetProvider().getString(Defs.PN.DefaultComment.ToString());
-                conversionInfo.Year = GetProvider().getBool(Defs.PN.WriteCurrentYearToTags.ToString()) ? getCurrentDate().Year.ToString() : "";
+                conversionInfo.Year = GetProvider().getBool(Defs.PN.WriteCurrentYearToTags.ToString()) ? GetCurrentTime().Year.ToString() : "";
                 conversionInfo.Track = 1;
                 ConversionItem convItem = new ConversionItem("", "", conversionInfo, null, new TagsFormStateData());
                 (item.UserData as DliItemInfo).ConvItem = convItem;
@@ -265,7 +265,7 @@ namespace FreeAllDownload
                     WriteTestLog(item, result, true);
                 }
 
-                if (!hasActiveTasks() && CommandLineHelper.Exit)
+                if (!HasItemsInProgress() && CommandLineHelper.Exit)
                 {
                     System.Windows.Forms.Application.Exit();
                 }
@@ -302,7 +302,7 @@ namespace FreeAllDownload
                         // view. The remaining children are skipped.
                         if (appExitRequestedEvent.WaitOne(0)) break;
                         if (!downloadView.Items.Contains(playlistItem)) break;
-                        detectDuration(flavorItem);
+                        DownloadHelpers.DownloadThumbnail(flavorItem);
                     }
                 }
             }
@@ -442,7 +442,7 @@ namespace FreeAllDownload
         {
             if (!e.IsMultiItem) return;
 
-            float progress = getProgressForFlavorDetection(e, GetProvider().getBool(Main.PreferenceKeys.ConversionNeeded.ToString()));
+            float progress = DownloadHelpers.CalculateItemProgress(e, GetProvider().getBool(Main.PreferenceKeys.ConversionNeeded.ToString()));
             // Negative detection progress is shown as 0, while the status text uses the raw value.
             e.Progress = progress > 0f ? progress : 0f;
             e.Status = string.Format(Loc.Get("i18n_aiStatusDownloading"), progress);

@@ -112,7 +112,8 @@ namespace FreeAllDownload
         private void StartDownload(string str, bool fAutoClose = false, bool fImmediateAdd = false)
         {
             Log.Debug(StringTable.StringTable.Get(13374) + str);
-            string url = str.Trim();
+            // A list file (imported, named on the command line or dropped) gives its text.
+            string url = (System.IO.File.Exists(str) ? (string)ReadFileText(str) : str).Trim();
             // Whitespace-only input adds nothing, but both debug lines are still written.
             if (!string.IsNullOrEmpty(url))
                 ProcessUrls(url, fAutoClose, fImmediateAdd, true, false, false);
@@ -176,13 +177,13 @@ namespace FreeAllDownload
             // LastClearHistoryTme preference key.
             GetProvider().set(PreferenceKeys.LastClearHistoryTme.ToString(), WinApi.GetTimeNow().Ticks);
 
-            UpdateStatus();
+            UpdateStatusBar();
             downloadView.Refresh();
             // Clearing runs after the view refresh and before the playlist file is written, so the
             // written playlist reflects the emptied queue.
             downloadQueue.ClearItems();
             downloadQueue.SaveItems(true);
-            UpdateButtons();
+            UpdateCommandState();
         }
 
         private void OnContextMenuOpening(object sender, CancelEventArgs e)
@@ -193,7 +194,7 @@ namespace FreeAllDownload
 
         private void OnRefreshRequested(object sender, EventArgs e)
         {
-            RefreshItems();
+            RefreshItemList();
         }
 
         private void DownloadSelectedAgain(object sender, EventArgs e)

@@ -2,6 +2,7 @@ using System;
 using AlnoZa.AppFx;
 using AlnoZa.Presets;
 using AlnoZa.Utils;
+using Downloads2;
 
 namespace FreeAllDownload
 {

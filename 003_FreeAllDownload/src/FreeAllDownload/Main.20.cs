@@ -53,7 +53,7 @@ namespace FreeAllDownload
                     if (focusedIndex != -1)
                         RemoveItem(downloadView.Items[focusedIndex], false);
 
-                    AOmhdKm7O();
+                    updateRecentUrlList();
                 }
                 else
                 {
@@ -76,7 +76,7 @@ namespace FreeAllDownload
             }
             else
             {
-                iFjAuVXGuh(sender, e);
+                StopSelectedItems(sender, e);
             }
         }
 
@@ -88,7 +88,7 @@ namespace FreeAllDownload
                 return;
             }
 
-            RmVAWO0VXe(sender, e);
+            PauseSelectedItems(sender, e);
         }
 
         private void ExportUrlListToFile(object sender, EventArgs e)
@@ -272,7 +272,7 @@ namespace FreeAllDownload
 
         private void OnHelpButtonClicked(object sender, HelpEventArgs e)
         {
-            OnHelpRequested();
+            OpenHelpPage(sender, e);
         }
 
         private void UpdateProgramLinks()

@@ -188,8 +188,8 @@ namespace FreeAllDownload
                         // After a row is removed, the toolbar states and status bar are refreshed
                         // to match the new list.
                         this.RemoveItem(e.Item, false);
-                        this.CheckToolstripStates();
-                        this.RefreshStatusBar();
+                        this.UpdateCommandState();
+                        this.UpdateStatusBar();
                     }
                     break;
 

@@ -114,7 +114,7 @@ namespace FreeAllDownload
 
 			// The selected format is left alone while the item is downloading, so the menu has no
 			// effect on a running download.
-			if (DliInfo_item.State == DliState.Downloading)
+			if (DliInfo_item.State == DliItem.ItemState.Downloading)
 				return;
 
 			// The ID is stored first because both labels below are built from the newly selected

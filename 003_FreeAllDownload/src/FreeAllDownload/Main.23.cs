@@ -17,7 +17,6 @@ using AlnoZa.AppFxApi;
 using AlnoZa.Resources;
 using AlnoZa.Presets;
 using AlnoZa.Controls;
-using AlnoZa.AdsHelper;
 
 using DvsCommonData = AlnoZa.Resources.CommonData;
 using AlnoZa.YouTubeResources;
@@ -85,13 +84,13 @@ public partial class Main : DvsMain
 
 		if(!allCompleted)
 		{
-			MessageBox.Show(GetItemsNotDownloadedText(), GetMessageCaption(), MessageBoxButtons.OK);
+			MessageBox.Show((string)GetTagsAfterDownloadText(), GetMessageCaption(), MessageBoxButtons.OK);
 			return;
 		}
 
 		conv_infos = CollectConversionInfos(downloadView.SelectedItems, out state_data);
 
-		if(!CreateTagsForm().ShowModal(this, conv_infos, out new_state_data, state_data, true))
+		if(!GetTagsEditor().ShowModal(this, conv_infos, out new_state_data, state_data, true))
 			return;
 
 		ApplyConversionInfos(conv_infos, new_state_data);
@@ -219,7 +218,7 @@ public partial class Main : DvsMain
 
 	private void OnHelpLinkClicked(object e, LinkLabelLinkClickedEventArgs m)
 	{
-		OpenHelpPage();
+		OpenHelpPage(e, m);
 	}
 
 	private void UpdateProgress(bool e = false)
@@ -228,11 +227,11 @@ public partial class Main : DvsMain
 		int count = 0, value = 0;
 		DliItem item;
 
-		max = GetOverallProgress();
+		max = GetTotalProgress();
 
-		// A negative overall progress, or NaN, which fails the >= test, means nothing is running,
-		// so the progress display is cleared.
-		if(!actionButton.Visible || !(max >= 0f))
+		// No pending work, a negative overall progress, or NaN, which fails the >= test, means
+		// nothing is running, so the progress display is cleared.
+		if(!hasPendingItems || !(max >= 0f))
 		{
 			changeProgressState(UIProgressState.NoProgress);
 			return;
@@ -246,7 +245,7 @@ public partial class Main : DvsMain
 			// Only running or queued items are counted. A multi item adds one per checked sub
 			// item, and Completed or Failed both count as done: 3 checked sub items with one
 			// failed and one completed give value 2 of count 3.
-			if(CheckItemInProcess(item) || queuedItems.Contains(item))
+			if(VideoDownloader.DownloadHelpers.IsItemInProgress(item) || queuedItems.Contains(item))
 			{
 				if(item.IsMultiItem)
 				{
@@ -355,7 +354,7 @@ public partial class Main : DvsMain
 
 		url = DvsUrls.CompanyWwwRoot + urlTail + DvsUrls.FromDvsAppPart;
 
-		if(NetUtils.OpenUrlInBrowser(url))
+		if(NetUtils.OpenUrlInBrowser(url) != 0)
 		{
 			Main.Log.Error("visit_us_LinkClicked: Trying to follow url '" + url + "'");
 		}

@@ -170,9 +170,9 @@ namespace FreeAllDownload
         void OpenSupportPage(object e, LinkLabelLinkClickedEventArgs m)
         {
             string url = BrareniaUrls.SupportUrl;
-            // A return value of zero is treated as failure and only logged; no message is shown to
+            // A nonzero return value is treated as failure and only logged; no message is shown to
             // the user.
-            if (NetUtils.OpenUrlInBrowser(url) == 0)
+            if (NetUtils.OpenUrlInBrowser(url) != 0)
             {
                 Log.Error(string.Concat(Res.GetString(16036), url, Res.GetString(16078)));
             }
@@ -193,7 +193,7 @@ namespace FreeAllDownload
             // LinkData that is not a string becomes null here, and that null is passed on to the
             // browser call.
             string url = m.Link.LinkData as string;
-            if (NetUtils.OpenUrlInBrowser(url) == 0)
+            if (NetUtils.OpenUrlInBrowser(url) != 0)
             {
                 Log.Error(string.Concat(Res.GetString(16106), url, Res.GetString(16148)));
             }

@@ -47,7 +47,7 @@ namespace FreeAllDownload
             // launch ends handling with no further message.
             if (errorCode == 4002u)
             {
-                string text = GetAlternativeDownloadText();
+                string text = DownloadHelpers.GetErrorMessage(errorCode);
                 if (MessageBox.Show(text, GetMessageCaption(), MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk) != DialogResult.OK)
                     return;
 
@@ -148,9 +148,9 @@ namespace FreeAllDownload
             // a message box; live streams always get the message box.
             if (!isLiveStream &&
                 (string.IsNullOrEmpty(status) ||
-                 status == GetDownloadFailedStatus() ||
+                 status == (string)GetDownloadingErrorMessage() ||
                  status == GetErrorStatus() ||
-                 status == GetUnknownErrorStatus()))
+                 status == GetUnknownErrorText()))
             {
                 NetUtils.OpenUrlInBrowser(faqUrl);
                 return;
@@ -191,6 +191,8 @@ namespace FreeAllDownload
                 playlistForm.TagsButtonClick += new TagsClickDelegate(EditTags);
                 playlistForm.showAllFormatsClick += new TaskActionClickDelegate(OnShowAllFormatsClick);
                 playlistForm.setDefaultFormatClick += new VoidDelegate(OnSetDefaultFormatClick);
+                playlistForm.PauseActionClick += new TaskActionClickDelegate(PauseSelectedItems);
+                playlistForm.ResumeActionClick += new TaskActionClickDelegate(ResumeSelectedItems);
             }
 
             return playlistForm;
@@ -198,8 +200,8 @@ namespace FreeAllDownload
 
         void OnSetDefaultFormatClick()
         {
-            SetDefaultFormat();
-            RefreshFormatControls();
+            ApplyDesiredQuality();
+            UpdateFormatsList();
         }
 
         /// <summary>
@@ -250,7 +252,7 @@ namespace FreeAllDownload
             IList<ConversionInfo> tagsItems = CollectConversionInfos(items, out savedTagsFormStateData);
 
             TagsFormStateData newTaskSettings;
-            if (GetTagsForm().ShowModal(this, tagsItems, out newTaskSettings, savedTagsFormStateData, true))
+            if (GetTagsEditor().ShowModal(this, tagsItems, out newTaskSettings, savedTagsFormStateData, true))
             {
                 ApplyConversionInfos(tagsItems, newTaskSettings);
                 // Conversions are queued on a separate thread after the modal form closes.
@@ -284,7 +286,7 @@ namespace FreeAllDownload
                 e.VideoCount = dliItemInfo.SubItems.Count;
                 e.CheckedVideoCount = videoCheckedCount;
 
-                UpdateControlsState();
+                UpdateControls();
             }
 
             // The form is disposed on every path, including Cancel and the early returns, so the
@@ -358,7 +360,7 @@ namespace FreeAllDownload
 
         void OnPremiumOfferClick()
         {
-            LaunchPremiumMembershipOffer();
+            ShowPremiumOffer();
         }
     }
 }

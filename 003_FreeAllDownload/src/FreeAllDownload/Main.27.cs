@@ -82,7 +82,7 @@ namespace FreeAllDownload
 			{
 				// The warning names the drive of the current output folder, even when the size was
 				// measured against the item's own folder.
-				System.Windows.Forms.MessageBox.Show(string.Format(GetLocalizedString(StringTable.Get(17150), StringTable.Get(17158)), FormatSize(m, false), GetDriveRoot(getOutputFolder())), GetProductTitle(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+				System.Windows.Forms.MessageBox.Show(string.Format(GetLocalizedString(StringTable.Get(17150), StringTable.Get(17158)), FormatByteSize(m, false), GetDirectoryRootPath(getOutputFolder())), GetAppTitle(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 				// Passing null clears all downloads, not just e, when space runs out.
 				this.ClearAllDownloads(null);
 				return;
@@ -182,7 +182,7 @@ namespace FreeAllDownload
 			{
 				e.State = DliItem.ItemState.Paused;
 			}
-			if (e.Kind == default(DliItem.EnumKind))
+			if (e.Kind == default(DliItem.ItemKind))
 			{
 				return;
 			}
@@ -255,7 +255,7 @@ namespace FreeAllDownload
 				Log.Debug(StringTable.Get(17568));
 			}
 			// Items of the default kind have no sub-items, so only their own state changes.
-			if (e.Kind == default(DliItem.EnumKind))
+			if (e.Kind == default(DliItem.ItemKind))
 			{
 				if (e.State == DliItem.ItemState.Paused)
 				{

@@ -184,7 +184,7 @@ namespace FreeAllDownload
             {
                 // Only parts that are Completed or of Video kind are reset to Ready; other parts
                 // keep their state.
-                if (subItem.State != DliItem.ItemState.Completed && subItem.Kind != DliItem.KindOfItem.Video)
+                if (subItem.State != DliItem.ItemState.Completed && subItem.Kind != DliItem.ItemKind.Video)
                 {
                     continue;
                 }

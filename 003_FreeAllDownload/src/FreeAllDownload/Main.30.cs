@@ -11,7 +11,6 @@ using AlnoZa.AppFxApi;
 using System.IO;
 using AlnoZa.Presets;
 using AlnoZa;
-using AlnoZa.AdsHelper;
 using AlnoZa.YouTubeResources;
 using System.Collections;
 using AlnoZa.Controls;

@@ -9,7 +9,7 @@ namespace FreeAllDownload {
 	
 	using AlnoZa.Controls;
 	using AlnoZa.Utils;
-	using AlnoZa.Utils.AdsHelper;
+	using static AlnoZa.Utils.AdsHelper;
 	using AlnoZa.AppFx;
 	using AlnoZa.TroubleShooter;
 	using AlnoZa.AppFxApi;

@@ -13,12 +13,10 @@ using System.Security.Principal;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using AlnoZa.AdsHelper;
 using AlnoZa.AppFx;
 using AlnoZa.Controls;
 using AlnoZa.RockIdHelper;
 using AlnoZa.Utils;
-using AlnoZa.Utils.Localization;
 using AlnoZa.VideoUtils;
 using AlnoZa.YouTubeResources;
 using Microsoft.Win32;
@@ -223,14 +221,6 @@ namespace FreeAllDownload
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void SetTrayVisible(object e, bool m){
 			((System.Windows.Forms.NotifyIcon)e).Visible = m;
-		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetHostActive(object e, bool m){
-			((StreamSorting.StreamComparer)e).SetActive(m);
-		}
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void SetHostEnabled(object e, bool m){
-			((StreamSorting.StreamComparer)e).SetEnabled(m);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static bool IsInvokeRequired(object e){

@@ -40,9 +40,9 @@ namespace FreeAllDownload
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool IsUrlTypeSupported(dlhpr_extern.UrlType urlType)
+        internal static bool IsUrlTypeSupported(AlnoZa.dlhpr_extern.UrlType urlType)
         {
-            return DownloadHelpers.IsUrlTypeSupported(urlType);
+            return DownloadHelpers.IsPlaylistUrl(urlType);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -191,8 +191,8 @@ namespace FreeAllDownload
                     if (!bUseCookies)
                     {
                         DialogResult dr = MessageBox.Show(this,
-                            string.Format(GetResString("Str_3007_UrlDontWork"), LConsts._6686, LConsts._6694),
-                            TryGetLangStr("Str_3007_Title"),
+                            string.Format(tr("Str_3007_UrlDontWork"), LConsts._6686, LConsts._6694),
+                            tr("Str_3007_Title"),
                             MessageBoxButtons.YesNo,
                             MessageBoxIcon.Information);
 
@@ -242,11 +242,11 @@ namespace FreeAllDownload
                     HandleProxyError(103007, dliItem.Url);
                 }
 
-                string strErr = LangStrs.GetErrorMessage(dliItemInfo.LastError);
+                string strErr = DownloadHelpers.GetErrorMessage(dliItemInfo.LastError);
 
                 if (string.IsNullOrEmpty(strErr))
                 {
-                    strErr = LangStrs.UnknownError;
+                    strErr = GetUnknownErrorText();
                 }
 
                 // A multi-item link whose URL contains the marker is removed and detected again.
@@ -277,7 +277,7 @@ namespace FreeAllDownload
             // dliItemInfo is null when TryGetItemInfo fails, so the captcha info step is skipped.
             if (dliItemInfo != null)
             {
-                fillInfoCaptchaNeeded(dliItem, dliItemInfo.LastError, LangStrs.UnknownError);
+                fillInfoCaptchaNeeded(dliItem, dliItemInfo.LastError, GetUnknownErrorText());
             }
 
             dliItem.State = DliItem.ItemState.Failed;

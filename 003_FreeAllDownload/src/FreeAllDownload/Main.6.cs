@@ -13,10 +13,10 @@ namespace FreeAllDownload {
       // A null culture falls through to the same string as any culture not matched below.
       if ((culture = locMgr.CurrentCulture) == null) {
         result = StringTable.StringTable.GetString(7044);
-      } else if (StringEquals(culture, StringTable.
+      } else if (AreStringsEqual(culture, StringTable.
         StringTable.GetString(6764))) {
         result = StringTable.StringTable.GetString(6792);
-      } else if (StringEquals(culture, StringTable.
+      } else if (AreStringsEqual(culture, StringTable.
         StringTable.GetString(6778))) {
         result = StringTable.StringTable.GetString(6904);
       } else {
@@ -37,11 +37,11 @@ namespace FreeAllDownload {
       if ((culture = locMgr.CurrentCulture) == null) {
         result = StringTable.StringTable.GetString(
           7904);
-      } else if (StringEquals(culture, StringTable.
+      } else if (AreStringsEqual(culture, StringTable.
         StringTable.GetString(7180))) {
         result = StringTable.StringTable.GetString(
           7208);
-      } else if (StringEquals(culture, StringTable.
+      } else if (AreStringsEqual(culture, StringTable.
         StringTable.GetString(7194))) {
         result = StringTable.StringTable.GetString(
           7506);
@@ -64,7 +64,7 @@ namespace FreeAllDownload {
 
       // Any answer but Yes, including Cancel or closing the box, stops here before a browser is
       // opened.
-      if (ShowMessageBox(this, firstMessage, GetAppTitle(),
+      if (ShowMessageBoxWithOwner(this, firstMessage, GetAppTitle(),
         System.Windows.Forms.MessageBoxButtons.YesNoCancel, System.
         Windows.Forms.MessageBoxIcon.Asterisk) != System.Windows.
         Forms.DialogResult.Yes) {
@@ -80,7 +80,7 @@ namespace FreeAllDownload {
 
       // The method returns true only when both prompts are accepted, whether or not the page
       // opened.
-      if (ShowMessageBox(this, secondMessage, GetAppTitle(),
+      if (ShowMessageBoxWithOwner(this, secondMessage, GetAppTitle(),
         System.Windows.Forms.MessageBoxButtons.OKCancel, System.
         Windows.Forms.MessageBoxIcon.Asterisk) != System.Windows.
         Forms.DialogResult.OK) {
@@ -114,7 +114,7 @@ namespace FreeAllDownload {
       // A line is written only when progress is more than 10 above the last logged value: with a
       // baseline of 20, 30 is skipped and 31 is logged and becomes the new baseline.
       if (value - progressByKey[key] > 10) {
-        WriteDebugLog((string)ConcatAll(new object[] {
+        WriteDebugLog((string)ConcatObjectArray(new object[] {
           StringTable.StringTable.GetString(8376), streamId, StringTable.StringTable.GetString(
           8456), sessionId.ToString(), StringTable.StringTable.GetString(8462) }), StringTable.
         StringTable.GetString(8470), "", (float)progress);
@@ -134,20 +134,20 @@ namespace FreeAllDownload {
       // This assumes UserData is a DliItemInfo; any other type makes the cast null and the access
       // throws.
       folder = (item.UserData as AlnoZa.Utils.DliItemInfo).OutputFolder;
-      if (IsNullOrEmpty(folder)) {
+      if (IsNullOrEmptyText(folder)) {
         folder = (string)GetDefaultOutputFolder();
       }
 
-      path = (string)ConcatPair(
+      path = (string)ConcatTwo(
         AlnoZa.Utils.FileUtils.GetTempFileName(item.Title, folder,
-        (string)ConcatPair(StringTable.StringTable.
+        (string)ConcatTwo(StringTable.StringTable.
         GetString(8520), item.Title)), StringTable.StringTable.
         GetString(8544));
 
       // A failed save returns null instead of throwing, and ApplyArtwork then falls back to frame
       // artwork.
       try {
-        SaveThumbnail(item.Thumbnail, path);
+        SaveImageToFile(item.Thumbnail, path);
       } catch {
         AlnoZa.AppFx.DvsMain.Log.Debug(StringTable.
           StringTable.GetString(8556));
@@ -178,10 +178,10 @@ namespace FreeAllDownload {
 
         // When no output path is set, the converted file name is used, or the downloaded file name
         // when conversion gave none.
-        if (IsNullOrEmpty((item.UserData as AlnoZa.Utils.DliItemInfo).
+        if (IsNullOrEmptyText((item.UserData as AlnoZa.Utils.DliItemInfo).
           ConvItem.OutFilePath)) {
           (item.UserData as AlnoZa.Utils.DliItemInfo).ConvItem.OutFilePath = 
-            IsNullOrEmpty((item.UserData as AlnoZa.Utils.
+            IsNullOrEmptyText((item.UserData as AlnoZa.Utils.
             DliItemInfo).OutputFileNameAfterConversion) ? (item.UserData as
             AlnoZa.Utils.DliItemInfo).OutputFileNameAfterDownloading :
             (item.UserData as AlnoZa.Utils.DliItemInfo).
@@ -190,10 +190,10 @@ namespace FreeAllDownload {
 
         // Artwork from the video site is used when its file exists; only otherwise is the item
         // thumbnail written to disk.
-        artworkPath = PathExists(item.YTArtworkPath) ? item.YTArtworkPath :
+        artworkPath = FileExists(item.YTArtworkPath) ? item.YTArtworkPath :
           CreateThumbnailPath(item);
 
-        if (PathExists(artworkPath)) {
+        if (FileExists(artworkPath)) {
           ((item.UserData as AlnoZa.Utils.DliItemInfo).ConvItem.Info as
             AlnoZa.Utils.ConversionInfo).Artworks.Add(AlnoZa.
             Utils.ArtworkType.FromYoutube, artworkPath);
@@ -234,11 +234,11 @@ namespace FreeAllDownload {
       try {
         // With an empty output path no tags are written; writer errors are logged at debug level
         // only.
-        if (!IsNullOrEmpty(conversionItem.OutFilePath)) {
+        if (!IsNullOrEmptyText(conversionItem.OutFilePath)) {
           GetTagWriter().Write(conversionItem.OutFilePath, info);
         }
       } catch (System.Exception ex) {
-        AlnoZa.AppFx.DvsMain.Log.Debug((string)ConcatPair(
+        AlnoZa.AppFx.DvsMain.Log.Debug((string)ConcatTwo(
           StringTable.StringTable.GetString(8648),
           GetExceptionMessage(ex)));
       }
@@ -256,21 +256,21 @@ namespace FreeAllDownload {
 
       builder = new System.Text.StringBuilder(message);
 
-      AppendFormatTo(builder, StringTable.
+      AppendFormattedToBuilder(builder, StringTable.
         StringTable.GetString(8694), source);
 
-      if (IsNullOrEmpty(details)) {
-        AppendTo(builder, StringTable.StringTable.
+      if (IsNullOrEmptyText(details)) {
+        AppendToBuilder(builder, StringTable.StringTable.
           GetString(8722));
       } else {
-        AppendFormatTo(builder, StringTable.StringTable.
+        AppendFormattedToBuilder(builder, StringTable.StringTable.
           GetString(8708), details);
       }
 
       // A zero or negative value is left out of the line, so progress of exactly 0 is never
       // printed.
       if (value > 0f) {
-        AppendFormatTo(builder, StringTable.StringTable.
+        AppendFormattedToBuilder(builder, StringTable.StringTable.
           GetString(8728), (object)value);
       }
 
@@ -357,7 +357,7 @@ namespace FreeAllDownload {
         // The engine is set up before the .NET proxy, and even when the address is empty.
         AlnoZa.Utils.dlhpr.init(address, portText, userName, password);
 
-        if (!IsNullOrEmpty(address)) {
+        if (!IsNullOrEmptyText(address)) {
           string url = (string)ConcatFour(StringTable.
             StringTable.GetString(8878), FormatProxyHost(address),
             StringTable.StringTable.GetString(8896),
@@ -369,23 +369,23 @@ namespace FreeAllDownload {
             // address.
             uri = new Uri(url);
           } catch (System.Exception ex) {
-            AlnoZa.AppFx.DvsMain.Log.Error((string)ConcatPair(
+            AlnoZa.AppFx.DvsMain.Log.Error((string)ConcatTwo(
               StringTable.StringTable.GetString(8902),
               ex.ToString()));
           }
 
-          if (!IsNullOrEmpty(userName)) {
-            SetDefaultProxy(new System.Net.WebProxy(uri, false, null,
+          if (!IsNullOrEmptyText(userName)) {
+            SetDefaultWebProxy(new System.Net.WebProxy(uri, false, null,
               new System.Net.NetworkCredential(userName, password)));
           } else {
-            SetDefaultProxy(new System.Net.WebProxy(uri));
+            SetDefaultWebProxy(new System.Net.WebProxy(uri));
           }
         } else {
           // An empty address clears the default proxy, so requests go direct.
-          SetDefaultProxy(null);
+          SetDefaultWebProxy(null);
         }
       } catch (System.Exception ex) {
-        AlnoZa.AppFx.DvsMain.Log.Error((string)ConcatPair(
+        AlnoZa.AppFx.DvsMain.Log.Error((string)ConcatTwo(
           StringTable.StringTable.GetString(8962), GetExceptionMessage(
           ex)));
       }

@@ -31,7 +31,7 @@ namespace FreeAllDownload
                 // items outside the queue do not move the total.
                 foreach (DliItem item in this.downloadView.Items)
                 {
-                    bool inProgress = IsItemInProgress(item);
+                    bool inProgress = VideoDownloader.DownloadHelpers.IsItemInProgress(item);
                     if (!inProgress && !this.queuedItems.Contains(item))
                     {
                         continue;
@@ -92,7 +92,7 @@ namespace FreeAllDownload
             }
             // An empty or null error falls back to the generic unknown-error text, so a failed
             // item always shows a message.
-            SetItemError(item, (item.UserData as DliItemInfo).LastError, string.IsNullOrEmpty(error) ? GetUnknownErrorText() : error);
+            VideoDownloader.DownloadHelpers.SetItemErrorStatus(item, (item.UserData as DliItemInfo).LastError, string.IsNullOrEmpty(error) ? GetUnknownErrorText() : error);
             // The state is set only after the error text is stored.
             item.State = DliItem.ItemState.Failed;
         }

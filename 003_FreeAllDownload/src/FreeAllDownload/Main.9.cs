@@ -318,7 +318,7 @@ namespace FreeAllDownload
                         bool asVideo = forceVideo;
                         if (!asVideo)
                         {
-                            bool isPlaylistType = IsUrlTypeSupported((dlhpr_extern.UrlType)unpArgs.UrlType);
+                            bool isPlaylistType = IsUrlTypeSupported((AlnoZa.dlhpr_extern.UrlType)unpArgs.UrlType);
                             // For a playlist-capable type with subtype 1, the preferences decide
                             // how it is added. If PasteVideoAsPlaylist is false, it is added as a
                             // single video. Other playlist-capable types always become playlists

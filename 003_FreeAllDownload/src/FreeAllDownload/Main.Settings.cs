@@ -99,8 +99,8 @@ namespace FreeAllDownload
 
                 // A clipboard URL is pasted only when auto-paste changes from off to on; if it was
                 // already on, nothing is navigated.
-                if (!autoPasteUrl && GetProvider().getBool(Defs.PN.AutoPasteUrl.ToString()) && ClipboardHasUrl())
-                    ProcessUrls(GetClipboardText(), true, false, true, false, false);
+                if (!autoPasteUrl && GetProvider().getBool(Defs.PN.AutoPasteUrl.ToString()) && ClipboardHasText())
+                    ProcessUrls((string)GetClipboardText(), true, false, true, false, false);
 
                 // Presets are reloaded only when the desired quality changed, and before
                 // ApplyDesiredQuality so the new quality is matched against the fresh list.

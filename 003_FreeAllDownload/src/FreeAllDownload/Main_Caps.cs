@@ -157,7 +157,7 @@ namespace FreeAllDownload
 
 			ApplyDefaultFormatToSubItems();
 
-			downloadView.OnCultureChanged(api.Locale.LocaleStrings.GetLanguage());
+			downloadView.OnCultureChanged(locMgr.CurrentCulture);
 
 			accelerationEnabled = false;
 

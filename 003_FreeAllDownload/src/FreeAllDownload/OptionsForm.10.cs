@@ -84,9 +84,9 @@ namespace FreeAllDownload
 			ActivationResult result = new ActivationResult();
 			try
 			{
-				if ( performRegistration != null )
+				if ( PerformRegistration != null )
 				{
-					result = performRegistration( activationData );
+					result = PerformRegistration( activationData );
 				}
 			}
 			catch ( SubscriptionMgrException exc )
@@ -170,7 +170,7 @@ namespace FreeAllDownload
 
 			switch ( tag )
 			{
-			case LinkType.AboutStore:
+			case LinkType.BuySubscription:
 				if ( NetUtils.OpenStoreUrl() != 0 )
 				{
 					logWriter.Error( "Failed to open store url" );
@@ -178,9 +178,9 @@ namespace FreeAllDownload
 				return;
 
 			case LinkType.InstallToolbar:
-				if ( installToolbar != null )
+				if ( InstallToolbar != null )
 				{
-					installToolbar();
+					InstallToolbar();
 				}
 				break;
 			}

@@ -12,10 +12,9 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnItemChecked(object sender, ItemCheckedEventArgs e)
         {
-            // The image index of a list item identifies its section, so reordering the image list
-            // changes which section a tick controls. Any other index changes nothing except the
-            // reset below.
-            switch ((int)e.Item.ImageIndex)
+            // The Tag of a list item (its NamePart) identifies its section. Any other value changes
+            // nothing except the reset below.
+            switch ((int)e.Item.Tag)
             {
                 case 0:
                     // Section 0 also enables or disables its own controls along with marking the

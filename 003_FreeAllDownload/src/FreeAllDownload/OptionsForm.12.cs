@@ -17,7 +17,7 @@ namespace FreeAllDownload
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(OptionsForm));
+            System.ComponentModel.ComponentResourceManager resources = new DesignerResources(typeof(OptionsForm));
             this.ToolTipHelper = new System.Windows.Forms.ToolTip(this.components);
             this.contextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.resetMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -163,6 +163,15 @@ namespace FreeAllDownload
             this.scheduleStartLabel = new System.Windows.Forms.Label();
             this.scheduleEndLabel = new System.Windows.Forms.Label();
             this.folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog();
+            // The code reaches these designer parts under a second name as well.
+            this.DenafX4per = this.components;
+            this.hQW1gyes6T = this.dividerLabel;
+            this.speedTextBox = this.noteLabel;
+            this.gnX4dodcKe = this.delayUpDown;
+            this.maxPlaylistVideosUpDown = this.delayUpDown;
+            this.separateEnumerationCheck = this.pluginOptionCheck;
+            this.xhm1LAbosc = this.pluginOptionCheck;
+            this.Dcca57Kyss = this.folderBrowserDialog;
             this.contextMenu.SuspendLayout();
             this.generalPage.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.TimeoutUpDown)).BeginInit();
@@ -496,13 +505,13 @@ namespace FreeAllDownload
                 this.nameColumn});
             resources.ApplyResources(this.itemsListView, StringTable.Get(55560));
             this.itemsListView.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.None;
-            this.itemsListView.Items.AddRange(new System.Windows.Forms.ListViewItem[] {
+            this.itemsListView.Items.AddRange(System.Array.FindAll(new System.Windows.Forms.ListViewItem[] {
                 ((System.Windows.Forms.ListViewItem)(resources.GetObject(StringTable.Get(55582)))),
                 ((System.Windows.Forms.ListViewItem)(resources.GetObject(StringTable.Get(55616)))),
                 ((System.Windows.Forms.ListViewItem)(resources.GetObject(StringTable.Get(55652)))),
                 ((System.Windows.Forms.ListViewItem)(resources.GetObject(StringTable.Get(55688)))),
                 ((System.Windows.Forms.ListViewItem)(resources.GetObject(StringTable.Get(55724)))),
-                ((System.Windows.Forms.ListViewItem)(resources.GetObject(StringTable.Get(55760))))});
+                ((System.Windows.Forms.ListViewItem)(resources.GetObject(StringTable.Get(55760))))}, item => item != null));
             this.itemsListView.Name = StringTable.Get(55796);
             this.itemsListView.ShowGroups = false;
             this.itemsListView.UseCompatibleStateImageBehavior = false;
@@ -625,7 +634,7 @@ namespace FreeAllDownload
             resources.ApplyResources(this.fourthOptionCheckBox, StringTable.Get(57864));
             this.fourthOptionCheckBox.Name = StringTable.Get(57914);
             this.fourthOptionCheckBox.UseVisualStyleBackColor = true;
-            this.fourthOptionCheckBox.CheckedChanged += new System.EventHandler(this.OnFourthOptionChanged);
+            this.fourthOptionCheckBox.CheckedChanged += new System.EventHandler(this.SyncThirdOptionState);
             resources.ApplyResources(this.largeIconsCheck, StringTable.Get(57964));
             this.largeIconsCheck.Name = StringTable.Get(57996);
             this.largeIconsCheck.UseVisualStyleBackColor = true;
@@ -933,5 +942,20 @@ namespace FreeAllDownload
             this.ResumeLayout(false);
             this.PerformLayout();
         }
+
+        private Button saveButton;
+        private Label noteLabel;
+        private Label dividerLabel;
+        private CheckBox pluginOptionCheck;
+        private NumericUpDown delayUpDown;
+        private FolderBrowserDialog folderBrowserDialog;
+        private IContainer DenafX4per;
+        private Label hQW1gyes6T;
+        private Label speedTextBox;
+        private NumericUpDown gnX4dodcKe;
+        private NumericUpDown maxPlaylistVideosUpDown;
+        private CheckBox separateEnumerationCheck;
+        private CheckBox xhm1LAbosc;
+        private FolderBrowserDialog Dcca57Kyss;
     }
 }

@@ -116,9 +116,9 @@ namespace FreeAllDownload
             }
 
             languageComboBox.Items.Clear();
+            languageComboBox.Items.Add(GlobalConst.CommonPN.ProxySetting.No);
             languageComboBox.Items.Add(GlobalConst.CommonPN.ProxySetting.System);
             languageComboBox.Items.Add(GlobalConst.CommonPN.ProxySetting.Manual);
-            languageComboBox.Items.Add(GlobalConst.CommonPN.ProxySetting.No);
 
             languageComboBox.SelectedIndex = (index >= 0 && index < languageComboBox.Items.Count) ? index : 0;
         }
@@ -155,9 +155,9 @@ namespace FreeAllDownload
 
             try
             {
-                if (performRegistration != null)
+                if (PerformRegistration != null)
                 {
-                    e.Result = performRegistration(activationData);
+                    e.Result = PerformRegistration(activationData);
                 }
             }
             catch (SubscriptionMgrException ex)

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using AlnoZa.AppFx.ToolBar;
 using AlnoZa.AppFxApi;
 using AlnoZa.Utils;
 using AlnoZa.Resources;
@@ -17,9 +16,11 @@ namespace FreeAllDownload
     {
         private void InitializeAccelerationOptions()
         {
-            provider.get<bool>(Defs.PN.IsActivated.ToString(), false);
+            if (provider.get<bool>(Defs.PN.IsActivated.ToString(), false))
+            {
             accelerationConnectionsUpDown.Value = Main.MAX_NR_OF_CONNECTIONS_WITH_ACCELERATION;
             TimeoutUpDown.Value = Main.MAX_NR_OF_CONNECTIONS_WITH_ACCELERATION;
+            }
 
             EGpuTranscoder gpu = (EGpuTranscoder)provider.get<int>(Defs.PN.TranscoderAvailableType.ToString(), 0);
             // The default of -1 makes a missing availability value count as not available, since

@@ -80,7 +80,7 @@ namespace FreeAllDownload
 			foreach (ListViewItem item in itemsListView.Items)
 			{
 				if (item.Tag != null)
-					maskOrder = maskOrder + (!string.IsNullOrEmpty(maskOrder) ? StringTable.StringTable.GetString(50226) : "") + (int)item.Tag;
+					maskOrder = maskOrder + (!string.IsNullOrEmpty(maskOrder) ? ";" : "") + (int)item.Tag;
 
 				// This cast runs even when the tag is null, unlike the check above, so every list
 				// item is expected to carry a NamePart tag.
@@ -196,10 +196,10 @@ namespace FreeAllDownload
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string GetSeparatorChar(int index)
 		{
-			// Walks Separators in enumeration order, so the stored SeparatorIndex picks the key at
+			// Walks the separators in enumeration order, so the stored SeparatorIndex picks the key at
 			// that position; index 0 gives the first key.
 			int current = 0;
-			foreach (KeyValuePair<string, string> pair in Separators)
+			foreach (KeyValuePair<string, string> pair in MCbax5DtDR)
 			{
 				if (current++ == index)
 					return pair.Key;

@@ -33,7 +33,7 @@ namespace FreeAllDownload
 			{
 				NamedStr selectedItem = (NamedStr)PresetCombo.SelectedItem;
 
-				separator = selectedItem.Value;
+				separator = selectedItem.Name;
 			}
 			else
 			{

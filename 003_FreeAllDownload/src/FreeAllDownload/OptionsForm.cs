@@ -281,10 +281,11 @@ namespace FreeAllDownload
 			// The designer controls must exist before the DPI adjuster and the steps below touch
 			// them, so this call comes first.
 			InitializeComponent();
+			ApplyLayout();
 
 			// This is built once the controls exist so it can adjust their layout for the current
 			// DPI.
-			dpiLayoutHelper = new DpiLayoutAdjuster(this);
+			dpiLayoutHelper = new DpiLayoutAdjuster { Owner = this };
 
 			// The list reference is kept rather than copied, so changes the caller makes to it
 			// later are visible to this form.

@@ -208,7 +208,7 @@ namespace FreeAllDownload
         public IList<DliItem> GetSelectedVideoItems()
         {
             IList<DliItem> selectedItems;
-            if (!IsListViewMode())
+            if (!IsLargePlaylist())
                 return TmEnkSfenl.SelectedItems;
 
             selectedItems = new List<DliItem>();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 
 using AlnoZa.AppFx;
@@ -27,7 +28,7 @@ namespace FreeAllDownload
 				if (IsItemSelectable(childItem))
 					childItem.Checked = !childItem.Checked;
 
-			GetItemsView().Invalidate();
+			GetPlaylistControl().Invalidate();
 
 			UpdateVideosInfo();
 
@@ -36,11 +37,11 @@ namespace FreeAllDownload
 
 		private void CheckAllAvailableItems(Object sender, EventArgs e)
         {
-			foreach (DliItem childItem in TmEnkSfenl.Items)
+			foreach (DliItem childItem in IsLargePlaylist() ? itemListView.Items.Cast<ListViewItem>().Select(row => row.Tag as DliItem) : TmEnkSfenl.Items)
 				if (IsItemSelectable(childItem))
 					childItem.Checked = true;
 
-			GetItemsView().Invalidate();
+			GetPlaylistControl().Invalidate();
 
             UpdateVideosInfo();
 
@@ -64,7 +65,7 @@ namespace FreeAllDownload
 				if (IsItemSelectable(child))
 					child.Checked = chk;
 
-			GetItemsView().Invalidate();
+			GetPlaylistControl().Invalidate();
 
 			if (itemListView.CheckBoxes)
 				itemListView.ItemChecked += OnListItemChecked;
@@ -89,7 +90,7 @@ namespace FreeAllDownload
 				}
 				case ListItemActionType.OutputFolderButtonClicked:
 				{
-					ChangeOutputFolder(e.Item);
+					OpenItemOutputFolder(e.Item);
 					break;
 				}
 				case ListItemActionType.FormatButtonClicked:

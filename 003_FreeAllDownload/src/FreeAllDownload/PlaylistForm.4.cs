@@ -208,7 +208,7 @@ namespace FreeAllDownload
             if (GetSelectedVideoItems().Count == 0)
             {
                 int isel = IsLargePlaylist()
-                    ? itemListView.FocusedItem.Index
+                    ? (itemListView.FocusedItem != null ? itemListView.FocusedItem.Index : -1)
                     : TmEnkSfenl.FocusedIndex;
 
                 if (isel != -1)
@@ -235,9 +235,8 @@ namespace FreeAllDownload
 
                         if (IsLargePlaylist())
                         {
-                            // The row index in itemListView is taken as the item's position in
-                            // playlistInfo.SubItems, so both must stay in the same order.
-                            int job = playlistInfo.SubItems.IndexOf(li);
+                            // The row of li is the selected row at the same place in the selection.
+                            int job = itemListView.SelectedItems[index].Index;
                             itemListView.Items.RemoveAt(job);
                         }
                         else
@@ -351,7 +350,7 @@ namespace FreeAllDownload
         {
             // The simplified-playlist preference chooses itemListView; otherwise TmEnkSfenl is
             // used.
-            if (propsProvider.getBool(Main.PreferenceKeys.SimplifiedPlaylist.ToString()))
+            if (IsLargePlaylist())
             {
                 return itemListView;
             }

@@ -1,4 +1,3 @@
-using AlnoZa.AdsHelper;
 using AlnoZa.AppFx;
 using AlnoZa.AppFxApi;
 using AlnoZa.Controls;
@@ -24,7 +23,7 @@ namespace FreeAllDownload
         {
             // An item stays editable only while it is not Completed, Cancelled or Failed and the
             // extra check on it returns false.
-            return currentItem.State != DliItem.ItemState.Completed && currentItem.State != DliItem.ItemState.Cancelled && currentItem.State != DliItem.ItemState.Failed && !RO9fNQsU9V4LmtwwJJR(currentItem);
+            return currentItem.State != DliItem.ItemState.Completed && currentItem.State != DliItem.ItemState.Cancelled && currentItem.State != DliItem.ItemState.Failed && !CheckHelperState(currentItem);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -55,7 +54,7 @@ namespace FreeAllDownload
                 SetItemChecksEnabled(false);
             }
             UpdateSelectAllState();
-            if (mwcopD9jHc())
+            if (IsLargePlaylist())
             {
                 // The check handler is attached only after the items are loaded and their states
                 // set, so the checks made during loading do not raise it.
@@ -75,7 +74,7 @@ namespace FreeAllDownload
             for (int i = 0; i < items.Count; i++)
             {
                 DliItem item = items[i];
-                if (mwcopD9jHc())
+                if (IsLargePlaylist())
                 {
                     CreateListViewItem(item);
                     itemListView.Refresh();
@@ -166,8 +165,8 @@ namespace FreeAllDownload
             Text = currentItem.Title;
             // Auto width is the inverse of editability.
             autoWidthEnabled = !editable;
-            itemListView.Visible = mwcopD9jHc();
-            TmEnkSfenl.Visible = !mwcopD9jHc();
+            itemListView.Visible = IsLargePlaylist();
+            TmEnkSfenl.Visible = !IsLargePlaylist();
             UpdateSelectAllState(editable);
             UpdateVideosInfo();
             UpdateSelectAllState();
@@ -258,10 +257,10 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)]
         private ToolStripMenuItem BuildPresetsMenu()
         {
-            presetsMenu = new ToolStripMenuItem(GetString(StringTable.iO0wWheBQc(93)));
+            presetsMenu = new ToolStripMenuItem(GetLocalizedString(StringTable.iO0wWheBQc(93)));
             presetsMenu.DropDownItemClicked += OnFormatMenuItemClicked;
             presetsMenu.DropDownOpening += OnPresetsMenuOpening;
-            ResourceManager resourceManager = new ResourceManager(StringTable.iO0wWheBQc(44598), typeof(CommonData).Assembly);
+            ResourceManager resourceManager = CommonData.ResourceManager;
             foreach (Preset item in presetList)
             {
                 string text = resourceManager.GetString(item.Name);

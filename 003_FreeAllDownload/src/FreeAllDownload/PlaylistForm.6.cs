@@ -7,6 +7,7 @@ using AlnoZa.AppFx.Resources;
 using System.Collections;
 using AlnoZa.AppFxApi;
 using AlnoZa.Presets;
+using ItemSorting;
 namespace FreeAllDownload
 {
     /// <summary>
@@ -26,7 +27,7 @@ namespace FreeAllDownload
         private void OnShowAllFormatsItemClick(object sender, EventArgs e)
         {
             if (showAllFormatsClickHandler != null)
-                showAllFormatsClickHandler(currentItem, (itemsView.SelectedItems[0].UserData as DliItemInfo).Id);
+                showAllFormatsClickHandler(currentItem, (contextMenu.Tag as DliItemInfo).Id);
         }
 
         void OnFormatMenuItemClicked(object sender, ToolStripItemClickedEventArgs e)
@@ -190,7 +191,7 @@ namespace FreeAllDownload
             return sortComparer;
         }
 
-        private void SortByColumn(MediaFormatHelper.SortType sortType)
+        private void SortItems(MediaFormatHelper.SortType sortType)
         {
             foreach (ToolStripMenuItem item in sortMenu.DropDownItems)
             {
@@ -205,20 +206,20 @@ namespace FreeAllDownload
                 // Pressing the current sort again flips the direction, except for the default sort
                 // type, which always restarts ascending. Any other type resets the comparer and
                 // starts ascending.
-                if (GetSortComparer().GetSortType() == sortType &&
+                if (GetSortComparer().SortType == sortType &&
                         sortType != default(MediaFormatHelper.SortType)) // Revert sort direction
                 {
-                    GetSortComparer().SetOrder(GetSortComparer().OrderByColumn == SortOrder.Ascending ?
-                                                 SortOrder.Descending : SortOrder.Ascending);
+                    GetSortComparer().SortOrder = GetSortComparer().SortOrder == SortOrder.Ascending ?
+                                                 SortOrder.Descending : SortOrder.Ascending;
                 }
                 else
                 {
-                    GetSortComparer().Init(sortType);
-                    GetSortComparer().SetOrder(SortOrder.Ascending);
+                    GetSortComparer().SortType = sortType;
+                    GetSortComparer().SortOrder = SortOrder.Ascending;
                 }
 
                 logWriter.Debug("Sorting format '" + sortType + "' with order '" +
-                        GetSortComparer().OrderByColumn);
+                        GetSortComparer().SortOrder);
 
                 // The view is filled from a sorted copy, and then both playlist lists are sorted
                 // with the same comparer, so the view order and the list orders stay the same.

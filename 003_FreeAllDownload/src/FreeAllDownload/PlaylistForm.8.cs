@@ -17,7 +17,7 @@ namespace FreeAllDownload
         void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(PlaylistForm));
+            System.ComponentModel.ComponentResourceManager resources = new DesignerResources(typeof(PlaylistForm));
             this.listContextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.contextMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.contextMenuItem2 = new System.Windows.Forms.ToolStripMenuItem();
@@ -54,7 +54,7 @@ namespace FreeAllDownload
             this.invertSelectionMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.updateTimer = new System.Windows.Forms.Timer(this.components);
             this.contextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.saveFileDialog = new System.Windows.Forms.SaveFileDialog();
+            this.exportSaveDialog = new System.Windows.Forms.SaveFileDialog();
             this.selectAllCheckBox = new System.Windows.Forms.CheckBox();
             this.statusLabel = new System.Windows.Forms.Label();
             this.sizeLabel = new System.Windows.Forms.Label();
@@ -66,6 +66,25 @@ namespace FreeAllDownload
             this.columnHeader2 = new System.Windows.Forms.ColumnHeader();
             this.columnHeader3 = new System.Windows.Forms.ColumnHeader();
             this.columnHeader4 = new System.Windows.Forms.ColumnHeader();
+            // The names the code gives the list menu's items (UpdateContextMenuState enables them by
+            // these names). Two of them stand for no item of the menu.
+            this.copyLinkMenuItem = this.contextMenuItem1;
+            this.menuCopyUrl = this.contextMenuItem2;
+            this.helpMenuItem = this.contextMenuItem4;
+            this.menuDelete = this.contextMenuItem6;
+            this.menuCancel = this.contextMenuItem7;
+            this.menuOpenItemFolder = this.contextMenuItem8;
+            this.w8knIrAVEU = this.contextMenuItem9;
+            this.menuPause = this.contextMenuItem10;
+            this.oD9noghIBv = this.contextMenuItem11;
+            this.menuStart = this.checkAllMenuItem;
+            this.menuStartAll = this.checkAvailableMenuItem;
+            this.exportMenuItem = this.uncheckAllMenuItem;
+            this.largeIconsMenuItem = this.checkVisibleMenuItem;
+            this.deselectMenuItem = this.uncheckVisibleMenuItem;
+            this.menuMoveUp = this.invertSelectionMenuItem;
+            this.menuExportUrls = new System.Windows.Forms.ToolStripMenuItem();
+            this.menuOpenFile = new System.Windows.Forms.ToolStripMenuItem();
             this.listContextMenu.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -102,25 +121,25 @@ namespace FreeAllDownload
                 this.invertSelectionMenuItem});
             this.listContextMenu.Name = StringTable.Get(44736);
             resources.ApplyResources(this.listContextMenu, StringTable.Get(44766));
-            this.listContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnListContextMenuOpening);
+            this.listContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.UpdateContextMenuState);
             // 
             // contextMenuItem1
             // 
             this.contextMenuItem1.Name = StringTable.Get(44796);
             resources.ApplyResources(this.contextMenuItem1, StringTable.Get(44824));
-            this.contextMenuItem1.Click += new System.EventHandler(this.OnContextMenuItem1Click);
+            this.contextMenuItem1.Click += new System.EventHandler(this.CopySelectedTitles);
             // 
             // contextMenuItem2
             // 
             this.contextMenuItem2.Name = StringTable.Get(44852);
             resources.ApplyResources(this.contextMenuItem2, StringTable.Get(44876));
-            this.contextMenuItem2.Click += new System.EventHandler(this.OnContextMenuItem2Click);
+            this.contextMenuItem2.Click += new System.EventHandler(this.CopySelectedUrls);
             // 
             // contextMenuItem3
             // 
             this.contextMenuItem3.Name = StringTable.Get(44900);
             resources.ApplyResources(this.contextMenuItem3, StringTable.Get(44924));
-            this.contextMenuItem3.Click += new System.EventHandler(this.OnContextMenuItem3Click);
+            this.contextMenuItem3.Click += new System.EventHandler(this.OpenSelectedUrlsInBrowser);
             // 
             // separator1
             // 
@@ -178,7 +197,7 @@ namespace FreeAllDownload
             // 
             this.contextMenuItem4.Name = StringTable.Get(45588);
             resources.ApplyResources(this.contextMenuItem4, StringTable.Get(45606));
-            this.contextMenuItem4.Click += new System.EventHandler(this.OnContextMenuItem4Click);
+            this.contextMenuItem4.Click += new System.EventHandler(this.ExportUrlsToFile);
             // 
             // separator3
             // 
@@ -189,25 +208,25 @@ namespace FreeAllDownload
             // 
             this.contextMenuItem5.Name = StringTable.Get(45708);
             resources.ApplyResources(this.contextMenuItem5, StringTable.Get(45738));
-            this.contextMenuItem5.Click += new System.EventHandler(this.OnContextMenuItem5Click);
+            this.contextMenuItem5.Click += new System.EventHandler(this.SendSelectedUrls);
             // 
             // contextMenuItem6
             // 
             this.contextMenuItem6.Name = StringTable.Get(45768);
             resources.ApplyResources(this.contextMenuItem6, StringTable.Get(45818));
-            this.contextMenuItem6.Click += new System.EventHandler(this.OnContextMenuItem6Click);
+            this.contextMenuItem6.Click += new System.EventHandler(this.RemoveSelectedItems);
             // 
             // contextMenuItem7
             // 
             resources.ApplyResources(this.contextMenuItem7, StringTable.Get(45868));
             this.contextMenuItem7.Name = StringTable.Get(45890);
-            this.contextMenuItem7.Click += new System.EventHandler(this.OnContextMenuItem7Click);
+            this.contextMenuItem7.Click += new System.EventHandler(this.ClearAndReloadItems);
             // 
             // contextMenuItem8
             // 
             resources.ApplyResources(this.contextMenuItem8, StringTable.Get(45912));
             this.contextMenuItem8.Name = StringTable.Get(45940);
-            this.contextMenuItem8.Click += new System.EventHandler(this.OnContextMenuItem8Click);
+            this.contextMenuItem8.Click += new System.EventHandler(this.OpenSelectedItem);
             // 
             // separator4
             // 
@@ -218,7 +237,7 @@ namespace FreeAllDownload
             // 
             this.contextMenuItem9.Name = StringTable.Get(46064);
             resources.ApplyResources(this.contextMenuItem9, StringTable.Get(46094));
-            this.contextMenuItem9.Click += new System.EventHandler(this.OnContextMenuItem9Click);
+            this.contextMenuItem9.Click += new System.EventHandler(this.ScrollToCurrent);
             // 
             // separator5
             // 
@@ -229,7 +248,7 @@ namespace FreeAllDownload
             // 
             this.contextMenuItem10.Name = StringTable.Get(46212);
             resources.ApplyResources(this.contextMenuItem10, StringTable.Get(46252));
-            this.contextMenuItem10.Click += new System.EventHandler(this.OnContextMenuItem10Click);
+            this.contextMenuItem10.Click += new System.EventHandler(this.SendItemUrls);
             // 
             // tagsSeparator
             // 
@@ -240,7 +259,7 @@ namespace FreeAllDownload
             // 
             this.tagsMenuItem.Name = StringTable.Get(46364);
             resources.ApplyResources(this.tagsMenuItem, StringTable.Get(46382));
-            this.tagsMenuItem.Click += new System.EventHandler(this.OnTagsMenuItemClick);
+            this.tagsMenuItem.Click += new System.EventHandler(this.NotifyItemsSelected);
             // 
             // separator6
             // 
@@ -263,7 +282,7 @@ namespace FreeAllDownload
             // 
             this.contextMenuItem11.Name = StringTable.Get(46612);
             resources.ApplyResources(this.contextMenuItem11, StringTable.Get(46660));
-            this.contextMenuItem11.Click += new System.EventHandler(this.OnContextMenuItem11Click);
+            this.contextMenuItem11.Click += new System.EventHandler(this.ApplyFileNames);
             // 
             // uncheckAllMenuItem
             // 
@@ -307,18 +326,18 @@ namespace FreeAllDownload
             // 
             this.contextMenu.Name = StringTable.Get(47236);
             resources.ApplyResources(this.contextMenu, StringTable.Get(47268));
-            this.contextMenu.Closing += new System.Windows.Forms.ToolStripDropDownClosingEventHandler(this.OnContextMenuClosing);
+            this.contextMenu.Closing += new System.Windows.Forms.ToolStripDropDownClosingEventHandler(this.OnMenuDropDownClosing);
             // 
             // saveFileDialog
             // 
-            this.saveFileDialog.DefaultExt = StringTable.Get(47300);
+            this.exportSaveDialog.DefaultExt = StringTable.Get(47300);
             // 
             // selectAllCheckBox
             // 
             resources.ApplyResources(this.selectAllCheckBox, StringTable.Get(47310));
             this.selectAllCheckBox.Name = StringTable.Get(47338);
             this.selectAllCheckBox.UseVisualStyleBackColor = true;
-            this.selectAllCheckBox.Click += new System.EventHandler(this.OnSelectAllCheckBoxClick);
+            this.selectAllCheckBox.Click += new System.EventHandler(this.OnPlaylistSelectAllClicked);
             // 
             // statusLabel
             // 
@@ -334,10 +353,10 @@ namespace FreeAllDownload
             // closeButton
             // 
             resources.ApplyResources(this.closeButton, StringTable.Get(47498));
-            this.closeButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.closeButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.closeButton.Name = StringTable.Get(47518);
             this.closeButton.UseVisualStyleBackColor = true;
-            this.closeButton.Click += new System.EventHandler(this.OnCloseButtonClick);
+            this.closeButton.Click += new System.EventHandler(this.OnConfirmClicked);
             // 
             // downloadView
             // 
@@ -414,13 +433,55 @@ namespace FreeAllDownload
             this.ShowInTaskbar = false;
             this.Activated += new System.EventHandler(this.OnFormActivated);
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.OnFormClosing);
-            this.Load += new System.EventHandler(this.OnFormLoad);
-            this.Shown += new System.EventHandler(this.OnFormShown);
+            this.Load += new System.EventHandler(this.OnResizeLayout);
+            this.Shown += new System.EventHandler(this.OnRefreshTimerTick);
             this.listContextMenu.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
 
         }
 
+        private System.Windows.Forms.ContextMenuStrip listContextMenu;
+        private System.Windows.Forms.ToolStripMenuItem contextMenuItem1;
+        private System.Windows.Forms.ToolStripMenuItem contextMenuItem2;
+        private System.Windows.Forms.ToolStripMenuItem contextMenuItem3;
+        private System.Windows.Forms.ToolStripMenuItem contextMenuItem4;
+        private System.Windows.Forms.ToolStripMenuItem contextMenuItem5;
+        private System.Windows.Forms.ToolStripMenuItem contextMenuItem6;
+        private System.Windows.Forms.ToolStripMenuItem contextMenuItem7;
+        private System.Windows.Forms.ToolStripMenuItem contextMenuItem8;
+        private System.Windows.Forms.ToolStripMenuItem contextMenuItem9;
+        private System.Windows.Forms.ToolStripMenuItem contextMenuItem10;
+        private System.Windows.Forms.ToolStripMenuItem contextMenuItem11;
+        private System.Windows.Forms.ToolStripSeparator separator1;
+        private System.Windows.Forms.ToolStripSeparator separator2;
+        private System.Windows.Forms.ToolStripSeparator separator3;
+        private System.Windows.Forms.ToolStripSeparator separator4;
+        private System.Windows.Forms.ToolStripSeparator separator5;
+        private System.Windows.Forms.ToolStripSeparator separator6;
+        private System.Windows.Forms.ToolStripSeparator separator7;
+        private System.Windows.Forms.ToolStripSeparator separator8;
+        private System.Windows.Forms.ToolStripMenuItem sortByIdMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem sortByTitleMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem sortByDurationMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem checkAllMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem checkAvailableMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem uncheckAllMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem checkVisibleMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem uncheckVisibleMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem invertSelectionMenuItem;
+        private System.Windows.Forms.Button closeButton;
+        private System.Windows.Forms.ColumnHeader columnHeader1;
+        private System.Windows.Forms.ColumnHeader columnHeader2;
+        private System.Windows.Forms.ColumnHeader columnHeader3;
+        private System.Windows.Forms.ColumnHeader columnHeader4;
+        // The code's names: "go to the current video" and "tick videos not on disk yet" of the
+        // list menu, the "select format" item of the format menu (made by
+        // CreateShowAllFormatsItem), and the download view.
+        private System.Windows.Forms.ToolStripMenuItem w8knIrAVEU;
+        private System.Windows.Forms.ToolStripMenuItem oD9noghIBv;
+        private System.Windows.Forms.ToolStripMenuItem showAllFormatsMenuItem;
+        private System.Windows.Forms.ToolStripItem BSinueeVQP { get { return showAllFormatsMenuItem; } }
+        private AlnoZa.Controls.Dl2View TmEnkSfenl { get { return downloadView; } }
     }
 }

@@ -9,6 +9,7 @@ using AlnoZa.AppFxApi;
 using System.ComponentModel;
 using AlnoZa.Utils;
 using AlnoZa.Presets;
+using ItemSorting;
 
 namespace FreeAllDownload
 {

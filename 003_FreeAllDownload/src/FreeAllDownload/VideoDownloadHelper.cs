@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Net;
 using AlnoZa.Utils;
-using AlnoZa.Utils.NetUtils;
+using static AlnoZa.Utils.NetUtils;
 using AlnoZa.VideoUtils;
 using RtmpDownloadDotNet;
 
@@ -1026,7 +1026,7 @@ namespace FreeAllDownload
 						int ccUrls = AlnoZa.Utils.dlhpr.getCcUrls(dliItemInfo.Id, stringBuilder2, num4);
 						if (ccUrls == 0)
 						{
-							dliItemInfo.CcUrls = (string[])SplitString(stringBuilder2.ToString(), ConvertToCharArray(StringTable.StringTable.iO0wWheBQc(67164)), StringSplitOptions.RemoveEmptyEntries);
+							dliItemInfo.CcUrls = stringBuilder2.ToString().Split(new[] { StringTable.StringTable.iO0wWheBQc(67164) }, StringSplitOptions.RemoveEmptyEntries);
 						}
 					}
 					// The helper can succeed and still return an error payload. That case is

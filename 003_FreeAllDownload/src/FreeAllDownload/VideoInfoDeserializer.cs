@@ -171,6 +171,16 @@ namespace FreeAllDownload
             {
                m_propsCache.set(key, (int)root[key]);
             }
+
+            // The other top-level values (title, duration, owner, upload date, ...) are kept under
+            // their own names for the readers of those keys.
+            foreach (var property in root.Properties())
+            {
+               if (property.Value.Type == JTokenType.Integer)
+                  m_propsCache.set(property.Name, (int)property.Value);
+               else if (property.Value.Type == JTokenType.String)
+                  m_propsCache.set(property.Name, unbashe64(property.Value.ToString()));
+            }
          }
 
          catch(Exception e)

@@ -15,10 +15,11 @@ using FreeAllDownload;
 
 namespace VideoDownloader {
     using StringTable = global::StringTable.StringTable;
+    using PreferenceKeys = FreeAllDownload.Main.PreferenceKeys;
     internal partial class DownloadHelpers {
-        internal static Object DefaultTitle;
-        internal static Object DefaultStatus;
-        internal static Object DefaultCaption;
+        internal static String DefaultTitle;
+        internal static String DefaultStatus;
+        internal static String DefaultCaption;
         internal static IList<String> ExcludedNames;
         internal static readonly Object NameSeparator;
         private static Object PresetParamsMarker;

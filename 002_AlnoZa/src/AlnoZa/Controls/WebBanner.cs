@@ -1,6 +1,7 @@
 // Stand-in for the advertising banner (a web page shown above the status bar). It shows nothing,
-// sends nothing and loads no page: it has no height, never raises onBannerReady, onPageLoaded or
-// onBlackLinkNavigation, and UpdateBanner reports that no banner is available.
+// sends nothing and loads no page: it never becomes visible and has no height, never raises
+// onBannerReady, onPageLoaded or onBlackLinkNavigation, and UpdateBanner reports that no banner
+// is available.
 using System;
 using System.Windows.Forms;
 using AlnoZa.AppFxApi;
@@ -26,6 +27,12 @@ namespace AlnoZa.Controls
 
         /// <summary>The text of the upgrade link that the banner would show under the page.</summary>
         public string LinkText { get; set; }
+
+        protected override void SetVisibleCore(bool value)
+        {
+            // The banner never shows, so the host never makes room for it.
+            base.SetVisibleCore(false);
+        }
 
         protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
         {

@@ -90,7 +90,8 @@ namespace AlnoZa.Utils
         }
 
         /// <summary>
-        /// The checked videos, in the order of SubItems; null until the first video is added.
+        /// The checked videos, in the order of SubItems; null until the first video is added. A
+        /// change of a video's check mark replaces the list.
         /// </summary>
         public List<DliItem> CheckedSubItems
         {
@@ -198,12 +199,15 @@ namespace AlnoZa.Utils
         {
             if (e.FieldType != DliItem.FieldType.Checked)
                 return;
-            checkedSubItems.Clear();
+            // A new list is made rather than the old one changed, so a thread walking the old
+            // list is not disturbed.
+            List<DliItem> list = new List<DliItem>();
             foreach (DliItem item in subItems)
             {
                 if (item.Checked)
-                    checkedSubItems.Add(item);
+                    list.Add(item);
             }
+            checkedSubItems = list;
         }
 
         public VssHelpers.StreamDef GetSelectedFormat()

@@ -142,6 +142,32 @@ namespace AlnoZa.Utils
             return get(key, defaultValue);
         }
 
+        public bool GetBool(string key)
+        {
+            return getBool(key);
+        }
+
+        public int GetInt(string key)
+        {
+            return getInt(key);
+        }
+
+        public string GetString(string key)
+        {
+            return getString(key);
+        }
+
+        public bool ContainsKey(string key)
+        {
+            return containsKey(key);
+        }
+
+        internal Dictionary<string, object> CopyValues()
+        {
+            lock (syncRoot)
+                return new Dictionary<string, object>(values);
+        }
+
         /// <summary>
         /// Loads every saved setting that the key holds a value for.
         /// </summary>
@@ -245,6 +271,19 @@ namespace AlnoZa.Utils
             {
                 return null;
             }
+        }
+    }
+
+    /// <summary>
+    /// A copy of all the values a settings store holds at the moment it is made.
+    /// </summary>
+    public class PropsBuffer
+    {
+        private readonly Dictionary<string, object> values;
+
+        public PropsBuffer(PropsProvider provider)
+        {
+            values = provider.CopyValues();
         }
     }
 

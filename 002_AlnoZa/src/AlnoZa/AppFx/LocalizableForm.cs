@@ -4,8 +4,9 @@ using System.Drawing;
 using System.Globalization;
 using System.Threading;
 using System.Windows.Forms;
+using AlnoZa.Utils;
 
-namespace AlnoZa.DialogForms
+namespace AlnoZa.AppFx
 {
     /// <summary>
     /// A form whose texts follow the program's user interface language: the language list calls

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-namespace AlnoZa.DialogForms
+namespace AlnoZa.Utils
 {
     /// <summary>
     /// MessageBox over an owner window: it is shown on the owner's thread even when called from

@@ -1,6 +1,7 @@
 using System.Windows.Forms;
+using AlnoZa.DialogForms;
 
-namespace AlnoZa.DialogForms
+namespace AlnoZa.AppFx
 {
     /// <summary>
     /// The notice that AVG antivirus is running, which may slow or break downloads, with a

@@ -1,6 +1,7 @@
 using System.Windows.Forms;
+using AlnoZa.DialogForms;
 
-namespace AlnoZa.DialogForms
+namespace AlnoZa.AppFx
 {
     /// <summary>
     /// A question or notice with a check box under the text, such as "Don't show this again".

@@ -1,0 +1,560 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using AlnoZa.AppFx;
+using AlnoZa.AppFxApi;
+using AlnoZa.Controls;
+using AlnoZa.Utils;
+
+namespace FreeAllDownload
+{
+    public partial class Main : DvsMain
+    {
+        private Label textItem1;
+        private Label textItem2;
+        private Label textItem3;
+        private Label textItem4;
+        private Label textItem5;
+        private Label textItem6;
+        private Label textItem7;
+        private Label textItem8;
+        private Label textItem9;
+        private Label textItem10;
+        private Label textItem11;
+        private Label textItem12;
+        private Label textItem13;
+        private Label textItem14;
+        private Label textItem15;
+        private Label textItem16;
+        private Label textItem17;
+        private Label textItem18;
+        private Label textItem19;
+        private Label textItem20;
+        private Label textItem21;
+        private Label textItem22;
+        private Label textItem23;
+        private Label textItem24;
+        private Label textItem25;
+        private Label textItem26;
+        private Label textItem27;
+        private Label textItem28;
+        private ToolStripMenuItem standardMenuItem1;
+        private ToolStripMenuItem standardMenuItem2;
+        private ToolStripMenuItem standardMenuItem3;
+        private ToolStripMenuItem standardMenuItem4;
+        private ToolStripMenuItem standardMenuItem5;
+        private ToolStripMenuItem standardMenuItem6;
+        private ToolStripMenuItem standardMenuItem7;
+        private ToolStripMenuItem standardMenuItem8;
+        private ToolStripMenuItem standardMenuItem9;
+        private ToolStripMenuItem DownloadExToolStripMenuItem;
+        private ToolStripMenuItem tagsMenuItem;
+        private ToolStripSeparator tagsSeparator;
+        private ToolStripMenuItem DownloadMusicStripMenuItem;
+        private ToolStripMenuItem ChangeMusicVideoModeStripMenuItem;
+        private ToolStripMenuItem PrimaryToolStripMenuItem;
+        private ToolStripMenuItem moreProgramsMenuItem;
+        private System.Windows.Forms.Timer l18emag6W5;
+        private ToolStripMenuItem Tfve2j7lo4;
+        private ToolStripMenuItem J47eIObldC;
+
+        public Main()
+        {
+            InitializeComponent();
+
+            itemsLock = new object();
+            playlistFormLock = new object();
+            pendingConversionState = new object();
+            syncLock = new object();
+            syncLock2 = new object();
+            itunesLock = new object();
+            workerToken = new object();
+            pauseEvent = new ManualResetEvent(true);
+            cancelEvent = new ManualResetEvent(true);
+            queuedItems = new List<DliItem>();
+            activeItems = new List<DliItem>();
+            completedItems = new List<DliItem>();
+            processedItems = new List<DliItem>();
+            random = new Random();
+            ViewStateHolder = new StreamSorting.StreamComparer();
+            CurrentBannerUrl = "";
+            connectionCountCap = MAX_NR_OF_CONNECTIONS_WITH_ACCELERATION;
+
+            AppRoamingPath = AppDataFolder;
+            string logsFolder = Path.Combine(AppRoamingPath, "Logs");
+            s_sExtraDebugFileName = Path.Combine(logsFolder, "ExtraDebug.log");
+            s_sTestLogFileName = Path.Combine(logsFolder, "Test.log");
+            downloadQueue = new YouTubeDownloadQueue.DownloadListStore(downloadView.Items, AppRoamingPath);
+            workerState = new DownloadWorker(this);
+            LayoutAdjuster = workerState;
+
+            CheckAndRepairRegistry();
+            Init();
+            InitializeExtender();
+            InitPropertyDescriptors();
+            InitProperties();
+            if (string.IsNullOrEmpty(GetProvider().getString(Defs.PN.OutputFolder.ToString())))
+                GetProvider().set(Defs.PN.OutputFolder.ToString(), GetDefaultOutputFolder());
+            LoadConversionSettings();
+            ThemeManager.Init(this);
+            InitializeWindow();
+            LoadPresetList();
+            InitializeBanner();
+            InitCpuCounter();
+            ConfigureHistoryTimer();
+
+            Load += new EventHandler(OnMainFormLoad);
+            Shown += new EventHandler(HandleFormShown);
+            Resize += new EventHandler(HandleMainResize);
+            Activated += new EventHandler(HandleMainActivated);
+            DragEnter += new DragEventHandler(OnDragEnter);
+            DragOver += new DragEventHandler(OnDragOver);
+            DragDrop += new DragEventHandler(OnDragDrop);
+        }
+
+        /// <summary>
+        /// The window's controls, created and laid out plainly: the menu, the tool row with the
+        /// preset combo and the paste, download and settings buttons, the download list, and the
+        /// links panel with the status line.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.components = new Container();
+            this.audioMenuItem = new ToolStripMenuItem();
+            this.subtitleMenuItem = new ToolStripMenuItem();
+            this.idleTimer = new System.Windows.Forms.Timer(this.components);
+            this.nameColumn = new DataGridViewTextBoxColumn();
+            this.sizeColumn = new DataGridViewTextBoxColumn();
+            this.urlColumn = new DataGridViewTextBoxColumn();
+            this.statusColumn = new DataGridViewTextBoxColumn();
+            this.pathColumn = new DataGridViewTextBoxColumn();
+            this.durationColumn = new DataGridViewTextBoxColumn();
+            this.formatColumn = new DataGridViewTextBoxColumn();
+            this.listContextMenu = new ContextMenuStrip(this.components);
+            this.menuAddItem = new ToolStripMenuItem();
+            this.menuDelete = new ToolStripMenuItem();
+            this.menuRetryFailed = new ToolStripMenuItem();
+            this.menuSeparator01 = new ToolStripSeparator();
+            this.menuRemove = new ToolStripMenuItem();
+            this.filterMenuItem = new ToolStripMenuItem();
+            this.menuClearSelection = new ToolStripMenuItem();
+            this.presetComboBox = new ComboBox();
+            this.selectAllMenuItem = new ToolStripMenuItem();
+            this.menuSeparator02 = new ToolStripSeparator();
+            this.menuOpenFolder = new ToolStripMenuItem();
+            this.actionButton2 = new Button();
+            this.menuSeparator03 = new ToolStripSeparator();
+            this.menuPresets = new ToolStripMenuItem();
+            this.saveMenuItem = new ToolStripMenuItem();
+            this.menuSeparator04 = new ToolStripSeparator();
+            this.menuSeparator05 = new ToolStripSeparator();
+            this.exportSaveDialog = new SaveFileDialog();
+            this.importOpenDialog = new OpenFileDialog();
+            this.menuSeparator06 = new ToolStripSeparator();
+            this.menuPause = new ToolStripMenuItem();
+            this.aboutMenuItem = new ToolStripMenuItem();
+            this.updateMenuItem = new ToolStripMenuItem();
+            this.exitMenuItem = new ToolStripMenuItem();
+            this.mainToolTip = new ToolTip(this.components);
+            this.actionButton = new Button();
+            this.settingsMenuItem2 = new ToolStripMenuItem();
+            this.languageMenuItem = new ToolStripMenuItem();
+            this.proxyMenuItem = new ToolStripMenuItem();
+            this.activateMenuItem = new ToolStripMenuItem();
+            this.historyMenuItem = new ToolStripMenuItem();
+            this.presetMenuItem = new ToolStripMenuItem();
+            this.clearMenuItem = new ToolStripMenuItem();
+            this.playlistMenuItem = new ToolStripMenuItem();
+            this.autoDownloadMenuItem = new ToolStripMenuItem();
+            this.shutDownMenuItem = new ToolStripMenuItem();
+            this.viewMenuItem = new ToolStripMenuItem();
+            this.menuQuality = new ToolStripMenuItem();
+            this.menuSeparator07 = new ToolStripSeparator();
+            this.registerMenuItem = new ToolStripMenuItem();
+            this.menuSeparator08 = new ToolStripSeparator();
+            this.supportMenuItem = new ToolStripMenuItem();
+            this.feedbackMenuItem = new ToolStripMenuItem();
+            this.checkUpdateMenuItem = new ToolStripMenuItem();
+            this.websiteMenuItem = new ToolStripMenuItem();
+            this.donateMenuItem = new ToolStripMenuItem();
+            this.privacyMenuItem = new ToolStripMenuItem();
+            this.licenseMenuItem = new ToolStripMenuItem();
+            this.creditsMenuItem = new ToolStripMenuItem();
+            this.logMenuItem = new ToolStripMenuItem();
+            this.debugMenuItem = new ToolStripMenuItem();
+            this.resetMenuItem = new ToolStripMenuItem();
+            this.menuSeparator09 = new ToolStripSeparator();
+            this.menuSeparator10 = new ToolStripSeparator();
+            this.menuSeparator11 = new ToolStripSeparator();
+            this.trayMenuItem = new ToolStripMenuItem();
+            this.trayShowMenuItem = new ToolStripMenuItem();
+            this.trayExitMenuItem = new ToolStripMenuItem();
+            this.downloadView = new Dl2View();
+            this.menuStart = new ToolStripMenuItem();
+            this.mainMenuStrip = new MenuStrip();
+            this.menuSeparator12 = new ToolStripSeparator();
+            this.editMenuItem = new ToolStripMenuItem();
+            this.menuSeparator13 = new ToolStripSeparator();
+            this.menuSeparator14 = new ToolStripSeparator();
+            this.menuSeparator15 = new ToolStripSeparator();
+            this.downloadMenuItem = new ToolStripMenuItem();
+            this.menuSeparator16 = new ToolStripSeparator();
+            this.formatMenu = new ToolStripMenuItem();
+            this.menuSeparator17 = new ToolStripSeparator();
+            this.pauseMenuItem = new ToolStripMenuItem();
+            this.menuSeparator18 = new ToolStripSeparator();
+            this.resumeMenuItem = new ToolStripMenuItem();
+            this.TopLinkLabel = new LinkLabel();
+            this.contextMenu = new ContextMenuStrip(this.components);
+            this.statusLabel5 = new Label();
+            this.statusLabel4 = new Label();
+            this.menuRepeat = new ToolStripMenuItem();
+            this.addButton = new Button();
+            this.linksPanel = new Panel();
+            this.FooterLinkLabel = new LinkLabel();
+            this.statusLabel = new Label();
+            this.menuStop = new ToolStripMenuItem();
+            this.fitMenuItem = new ToolStripMenuItem();
+            this.menuSeparator19 = new ToolStripSeparator();
+            this.popularMenu = new ToolStripMenuItem();
+            this.recentFileMenuItem = new ToolStripMenuItem();
+            this.clearRecentMenuItem = new ToolStripMenuItem();
+            this.showLogMenuItem = new ToolStripMenuItem();
+            this.showStatsMenuItem = new ToolStripMenuItem();
+            this.refreshMenuItem = new ToolStripMenuItem();
+            this.sortByNameMenuItem = new ToolStripMenuItem();
+            this.addTimer = new System.Windows.Forms.Timer(this.components);
+            this.menuSeparator20 = new ToolStripSeparator();
+            this.menuSeparator21 = new ToolStripSeparator();
+            this.optionsMenuItem = new ToolStripMenuItem();
+            this.AddIconButton = new IconButton();
+            this.RemoveIconButton = new IconButton();
+            this.SettingsIconButton = new IconButton();
+            this.menuOpenFile = new ToolStripMenuItem();
+            this.stopMenuItem = new ToolStripMenuItem();
+            this.restartMenuItem = new ToolStripMenuItem();
+            this.pauseAllMenuItem = new ToolStripMenuItem();
+            this.menuSeparator22 = new ToolStripSeparator();
+            this.resumeAllMenuItem = new ToolStripMenuItem();
+            this.cancelAllMenuItem = new ToolStripMenuItem();
+            this.retryMenuItem = new ToolStripMenuItem();
+            this.skipMenuItem = new ToolStripMenuItem();
+            this.menuSeparator23 = new ToolStripSeparator();
+            this.moveUpMenuItem = new ToolStripMenuItem();
+            this.moveDownMenuItem = new ToolStripMenuItem();
+            this.copyMenuItem = new ToolStripMenuItem();
+            this.pasteMenuItem = new ToolStripMenuItem();
+            this.cutMenuItem = new ToolStripMenuItem();
+            this.undoMenuItem = new ToolStripMenuItem();
+            this.redoMenuItem = new ToolStripMenuItem();
+            this.findMenuItem = new ToolStripMenuItem();
+            this.replaceMenuItem = new ToolStripMenuItem();
+            this.gotoMenuItem = new ToolStripMenuItem();
+            this.bookmarkMenuItem = new ToolStripMenuItem();
+            this.downloadButton = new IconButton();
+            this.historyTimer = new System.Windows.Forms.Timer(this.components);
+            this.downloadStatusMenuItem = new ToolStripMenuItem();
+            this.refreshTimer = new System.Windows.Forms.Timer(this.components);
+            this.exportListMenuItem = new ToolStripMenuItem();
+            this.importListMenuItem = new ToolStripMenuItem();
+            this.menuSeparator24 = new ToolStripSeparator();
+            this.printMenuItem = new ToolStripMenuItem();
+            this.emailMenuItem = new ToolStripMenuItem();
+            this.shareMenuItem = new ToolStripMenuItem();
+            this.reportMenuItem = new ToolStripMenuItem();
+            this.screenshotMenuItem = new ToolStripMenuItem();
+            this.menuSeparator25 = new ToolStripSeparator();
+            this.HelpLinkLabel = new LinkLabel();
+            this.popularSeparator = new ToolStripSeparator();
+            this.fallbackMenuItem = new ToolStripMenuItem();
+            this.statusTimer = new System.Windows.Forms.Timer(this.components);
+            this.notifyMenuItem = new ToolStripMenuItem();
+            this.trayIcon = new NotifyIcon(this.components);
+            this.trayContextMenu = new ContextMenuStrip(this.components);
+            this.notifyShowMenuItem = new ToolStripMenuItem();
+            this.menuCancel = new ToolStripMenuItem();
+            this.headerPanel = new Panel();
+            this.statusLabel2 = new Label();
+            this.iconPictureBox = new PictureBox();
+            this.statusLabel3 = new Label();
+            this.progressBar = new AdvancedProgressBar();
+            this.progressContextMenu = new ContextMenuStrip(this.components);
+            this.progressCopyMenuItem = new ToolStripMenuItem();
+            this.progressOpenMenuItem = new ToolStripMenuItem();
+            this.progressFolderMenuItem = new ToolStripMenuItem();
+            this.CloseTimer = new System.Windows.Forms.Timer(this.components);
+            this.menuSeparator27 = new ToolStripSeparator();
+            this.pasteUrlMenuItem = new ToolStripMenuItem();
+            this.downloadAllMenuItem = new ToolStripMenuItem();
+            this.removeAllMenuItem = new ToolStripMenuItem();
+            this.clearCompletedMenuItem = new ToolStripMenuItem();
+            this.updateLinkLabel = new LinkLabel();
+            this.settingsMenuItem = new ToolStripMenuItem();
+            this.helpMenuItem = new ToolStripMenuItem();
+            this.textItem1 = new Label();
+            this.textItem2 = new Label();
+            this.textItem3 = new Label();
+            this.textItem4 = new Label();
+            this.textItem5 = new Label();
+            this.textItem6 = new Label();
+            this.textItem7 = new Label();
+            this.textItem8 = new Label();
+            this.textItem9 = new Label();
+            this.textItem10 = new Label();
+            this.textItem11 = new Label();
+            this.textItem12 = new Label();
+            this.textItem13 = new Label();
+            this.textItem14 = new Label();
+            this.textItem15 = new Label();
+            this.textItem16 = new Label();
+            this.textItem17 = new Label();
+            this.textItem18 = new Label();
+            this.textItem19 = new Label();
+            this.textItem20 = new Label();
+            this.textItem21 = new Label();
+            this.textItem22 = new Label();
+            this.textItem23 = new Label();
+            this.textItem24 = new Label();
+            this.textItem25 = new Label();
+            this.textItem26 = new Label();
+            this.textItem27 = new Label();
+            this.textItem28 = new Label();
+            this.standardMenuItem1 = new ToolStripMenuItem();
+            this.standardMenuItem2 = new ToolStripMenuItem();
+            this.standardMenuItem3 = new ToolStripMenuItem();
+            this.standardMenuItem4 = new ToolStripMenuItem();
+            this.standardMenuItem5 = new ToolStripMenuItem();
+            this.standardMenuItem6 = new ToolStripMenuItem();
+            this.standardMenuItem7 = new ToolStripMenuItem();
+            this.standardMenuItem8 = new ToolStripMenuItem();
+            this.standardMenuItem9 = new ToolStripMenuItem();
+            this.DownloadExToolStripMenuItem = new ToolStripMenuItem();
+            this.tagsMenuItem = new ToolStripMenuItem();
+            this.tagsSeparator = new ToolStripSeparator();
+            this.DownloadMusicStripMenuItem = new ToolStripMenuItem();
+            this.ChangeMusicVideoModeStripMenuItem = new ToolStripMenuItem();
+            this.PrimaryToolStripMenuItem = new ToolStripMenuItem();
+            this.moreProgramsMenuItem = new ToolStripMenuItem();
+            this.l18emag6W5 = new System.Windows.Forms.Timer(this.components);
+            this.Tfve2j7lo4 = new ToolStripMenuItem();
+            this.J47eIObldC = new ToolStripMenuItem();
+
+            this.SuspendLayout();
+
+            // Menu
+            this.downloadMenuItem.Text = "&Downloads";
+            this.editMenuItem.Text = "&Edit";
+            this.viewMenuItem.Text = "&View";
+            this.popularMenu.Text = "&Popular";
+            this.settingsMenuItem.Text = "&Tools";
+            this.helpMenuItem.Text = "&Help";
+            this.mainMenuStrip.Items.AddRange(new ToolStripItem[] {
+                this.downloadMenuItem, this.editMenuItem, this.viewMenuItem, this.popularMenu, this.settingsMenuItem, this.helpMenuItem });
+
+            this.pasteUrlMenuItem.Text = "&Paste URL";
+            this.pasteUrlMenuItem.ShortcutKeys = Keys.Control | Keys.V;
+            this.pasteUrlMenuItem.Click += new EventHandler(this.OnOpenFolderClick);
+            this.importListMenuItem.Text = "&Import list...";
+            this.exportListMenuItem.Text = "E&xport list...";
+            this.downloadAllMenuItem.Text = "&Download all";
+            this.downloadAllMenuItem.Click += new EventHandler(this.OnMainFormLoad2);
+            this.pauseAllMenuItem.Text = "Pa&use";
+            this.resumeAllMenuItem.Text = "&Resume";
+            this.cancelAllMenuItem.Text = "&Cancel all";
+            this.retryMenuItem.Text = "Retry &failed";
+            this.clearMenuItem.Text = "C&lear list";
+            this.exitMenuItem.Text = "E&xit";
+            this.exitMenuItem.Click += (sender, e) => this.Close();
+            this.downloadMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
+                this.pasteUrlMenuItem, this.importListMenuItem, this.exportListMenuItem, this.menuSeparator20,
+                this.downloadAllMenuItem, this.pauseAllMenuItem, this.resumeAllMenuItem, this.cancelAllMenuItem, this.retryMenuItem,
+                this.menuSeparator21, this.clearMenuItem, this.menuSeparator22, this.exitMenuItem });
+
+            this.selectAllMenuItem.Text = "Select &all";
+            this.copyMenuItem.Text = "&Copy titles";
+            this.editMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.selectAllMenuItem, this.copyMenuItem });
+
+            this.historyMenuItem.Text = "&History";
+            this.historyMenuItem.Click += new EventHandler(this.ShowHistoryDialog);
+            this.showStatsMenuItem.Text = "&Statistics";
+            this.languageMenuItem.Text = "&Language";
+            this.viewMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.historyMenuItem, this.showStatsMenuItem, this.languageMenuItem });
+
+            this.settingsMenuItem2.Text = "&Options...";
+            this.settingsMenuItem2.Click += new EventHandler(this.ApplySettings);
+            this.Tfve2j7lo4.Text = "Download &subtitles";
+            this.Tfve2j7lo4.CheckOnClick = true;
+            this.Tfve2j7lo4.Click += new EventHandler(this.OnDownloadSubtitlesChanged);
+            this.J47eIObldC.Text = "&Full detection";
+            this.J47eIObldC.CheckOnClick = true;
+            this.J47eIObldC.Click += new EventHandler(this.toolStripMenuItemFullDetection_Click);
+            this.tagsMenuItem.Text = "&Tags...";
+            this.moreProgramsMenuItem.Text = "&More programs";
+            this.settingsMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
+                this.settingsMenuItem2, this.Tfve2j7lo4, this.J47eIObldC, this.tagsSeparator, this.tagsMenuItem, this.moreProgramsMenuItem });
+
+            this.checkUpdateMenuItem.Text = "Check for &updates";
+            this.aboutMenuItem.Text = "&About";
+            this.helpMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.checkUpdateMenuItem, this.menuSeparator19, this.aboutMenuItem });
+
+            // Context menu of the list
+            this.menuStart.Text = "&Start";
+            this.menuPause.Text = "&Pause";
+            this.menuStop.Text = "S&top";
+            this.menuRepeat.Text = "Download &again";
+            this.menuRetryFailed.Text = "&Retry";
+            this.menuOpenFolder.Text = "Open output &folder";
+            this.menuOpenFile.Text = "P&lay";
+            this.menuPresets.Text = "Pre&set";
+            this.menuQuality.Text = "&Quality";
+            this.menuDelete.Text = "&Remove";
+            this.listContextMenu.Items.AddRange(new ToolStripItem[] {
+                this.menuStart, this.menuPause, this.menuStop, this.menuSeparator01, this.menuRepeat, this.menuRetryFailed,
+                this.menuOpenFolder, this.menuOpenFile, this.menuSeparator02, this.menuPresets, this.menuQuality, this.menuSeparator03, this.menuDelete });
+            this.listContextMenu.Opening += new CancelEventHandler(this.OnContextMenuOpening);
+
+            // Tray
+            this.trayShowMenuItem.Text = "&Show";
+            this.trayExitMenuItem.Text = "E&xit";
+            this.trayExitMenuItem.Click += (sender, e) => this.Close();
+            this.trayContextMenu.Items.AddRange(new ToolStripItem[] { this.trayShowMenuItem, this.trayExitMenuItem });
+            this.trayIcon.ContextMenuStrip = this.trayContextMenu;
+            this.trayIcon.Icon = global::FreeAllDownload.Properties.Resources.main_icon;
+            this.trayIcon.MouseClick += new MouseEventHandler(this.RestoreOnLeftClick);
+
+            // Update notice above the tool row
+            this.headerPanel.Dock = DockStyle.Top;
+            this.headerPanel.Height = 26;
+            this.headerPanel.Visible = false;
+            this.statusLabel3.AutoSize = true;
+            this.statusLabel3.Location = new Point(8, 6);
+            this.statusLabel3.Text = "A new version is available";
+            this.progressBar.Location = new Point(260, 6);
+            this.progressBar.Size = new Size(200, 14);
+            this.progressBar.Visible = false;
+            this.headerPanel.Controls.AddRange(new Control[] { this.statusLabel3, this.progressBar });
+
+            // Tool row
+            this.AddIconButton.Location = new Point(8, 34);
+            this.AddIconButton.Size = new Size(32, 28);
+            this.AddIconButton.Text = "+";
+            this.AddIconButton.Click += new EventHandler(this.OnOpenFolderClick);
+            this.addButton.Name = "buttonPaste";
+            this.addButton.Location = new Point(44, 34);
+            this.addButton.Size = new Size(96, 28);
+            this.addButton.Text = "Paste";
+            this.addButton.Click += new EventHandler(this.OnOpenFolderClick);
+            this.RemoveIconButton.Location = new Point(144, 34);
+            this.RemoveIconButton.Size = new Size(32, 28);
+            this.RemoveIconButton.Text = "-";
+            this.RemoveIconButton.Click += new EventHandler(this.OnListItemActivated);
+            this.presetComboBox.Name = "cmbPreset";
+            this.presetComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.presetComboBox.Location = new Point(184, 37);
+            this.presetComboBox.Size = new Size(300, 24);
+            this.presetComboBox.SelectedIndexChanged += new EventHandler(this.OnPresetSelectionChanged);
+            this.actionButton.Location = new Point(492, 34);
+            this.actionButton.Size = new Size(110, 28);
+            this.actionButton.Text = "Download";
+            this.actionButton.Click += new EventHandler(this.OnMainFormLoad2);
+            this.actionButton2.Location = new Point(492, 34);
+            this.actionButton2.Size = new Size(110, 28);
+            this.actionButton2.Text = "Download";
+            this.actionButton2.Visible = false;
+            this.actionButton2.Click += new EventHandler(this.OnMainFormLoad2);
+            this.SettingsIconButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            this.SettingsIconButton.Location = new Point(752, 34);
+            this.SettingsIconButton.Size = new Size(40, 28);
+            this.SettingsIconButton.Text = "...";
+            this.SettingsIconButton.Click += new EventHandler(this.ApplySettings);
+            this.iconPictureBox.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            this.iconPictureBox.Location = new Point(716, 34);
+            this.iconPictureBox.Size = new Size(28, 28);
+
+            // Download list
+            this.downloadView.Name = "downloadView";
+            this.downloadView.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            this.downloadView.Location = new Point(0, 68);
+            this.downloadView.Size = new Size(800, 392);
+            this.downloadView.ContextMenuStrip = this.listContextMenu;
+            this.downloadView.RowAction += new EventHandler<Dl2View.RowActionEventArgs>(this.HandleRowAction);
+
+            // Links panel with the status line
+            this.linksPanel.Dock = DockStyle.Bottom;
+            this.linksPanel.Height = 80;
+            this.downloadButton.Location = new Point(340, 4);
+            this.downloadButton.Size = new Size(120, 30);
+            this.downloadButton.Text = "Download";
+            this.downloadButton.Click += new EventHandler(this.OnActionClick);
+            this.statusLabel.AutoSize = true;
+            this.statusLabel.Location = new Point(8, 40);
+            this.statusLabel2.Location = new Point(480, 40);
+            this.TopLinkLabel.AutoSize = true;
+            this.TopLinkLabel.Location = new Point(8, 8);
+            this.FooterLinkLabel.AutoSize = true;
+            this.FooterLinkLabel.Location = new Point(8, 58);
+            this.HelpLinkLabel.AutoSize = true;
+            this.HelpLinkLabel.Location = new Point(600, 58);
+            this.HelpLinkLabel.Text = "Help";
+            this.statusLabel2.AutoSize = true;
+            this.statusLabel4.Dock = DockStyle.Bottom;
+            this.statusLabel4.Height = 1;
+            this.statusLabel5.AutoSize = true;
+            this.linksPanel.Controls.AddRange(new Control[] {
+                this.downloadButton, this.statusLabel, this.TopLinkLabel, this.FooterLinkLabel, this.HelpLinkLabel,
+                this.statusLabel2, this.statusLabel5 });
+            foreach (Label textItem in new[] { textItem1, textItem2, textItem3, textItem4, textItem5, textItem6, textItem7,
+                textItem8, textItem9, textItem10, textItem11, textItem12, textItem13, textItem14, textItem15, textItem16,
+                textItem17, textItem18, textItem19, textItem20, textItem21, textItem22, textItem23, textItem24, textItem25,
+                textItem26, textItem27, textItem28 })
+            {
+                textItem.AutoSize = true;
+                textItem.Visible = false;
+                this.linksPanel.Controls.Add(textItem);
+            }
+
+            // Timers and dialogs
+            this.addTimer.Interval = 1000;
+            this.addTimer.Tick += new EventHandler(this.OnCloseTimerTick);
+            this.CloseTimer.Interval = 5000;
+            this.CloseTimer.Tick += new EventHandler(this.OnPollTimerTick);
+            this.historyTimer.Tick += new EventHandler(this.OnHistoryTimerTick);
+            this.idleTimer.Tick += new EventHandler(this.OnIdleTimerTick);
+            this.l18emag6W5.Interval = 30000;
+            this.l18emag6W5.Tick += new EventHandler(this.OnRefreshBanner);
+            this.refreshTimer.Interval = 1000;
+            this.exportSaveDialog.Filter = "Text files (*.txt)|*.txt|All files (*.*)|*.*";
+            this.importOpenDialog.Filter = "Text files (*.txt)|*.txt|All files (*.*)|*.*";
+
+            // Form
+            this.AllowDrop = true;
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.ClientSize = new Size(800, 540);
+            this.MinimumSize = new Size(640, 400);
+            this.Icon = global::FreeAllDownload.Properties.Resources.main_icon;
+            this.MainMenuStrip = this.mainMenuStrip;
+            this.Controls.Add(this.downloadView);
+            this.Controls.AddRange(new Control[] {
+                this.AddIconButton, this.addButton, this.RemoveIconButton, this.presetComboBox, this.actionButton,
+                this.actionButton2, this.iconPictureBox, this.SettingsIconButton });
+            this.Controls.Add(this.statusLabel4);
+            this.Controls.Add(this.linksPanel);
+            this.Controls.Add(this.headerPanel);
+            this.Controls.Add(this.mainMenuStrip);
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+
+        private partial class DownloadWorker
+        {
+            public DownloadWorker(Main form)
+            {
+                this.form = form;
+            }
+        }
+    }
+}
