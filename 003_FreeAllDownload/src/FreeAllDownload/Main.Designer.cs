@@ -501,8 +501,11 @@ namespace FreeAllDownload
             this.HelpLinkLabel.Location = new Point(600, 58);
             this.HelpLinkLabel.Text = "Help";
             this.statusLabel2.AutoSize = true;
-            this.statusLabel4.Dock = DockStyle.Bottom;
-            this.statusLabel4.Height = 1;
+            // The line the list ends at; an edition's extender finds it by name and moves it up to
+            // make room for its own controls below the list.
+            this.statusLabel4.Name = "lInfo2Num";
+            this.statusLabel4.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Bottom;
+            this.statusLabel4.Bounds = new Rectangle(0, 459, 800, 1);
             this.statusLabel5.AutoSize = true;
             this.linksPanel.Controls.AddRange(new Control[] {
                 this.downloadButton, this.statusLabel, this.TopLinkLabel, this.FooterLinkLabel, this.HelpLinkLabel,

@@ -1,3 +1,5 @@
+// Stands in for the usage statistics reporter (a native library in the original): nothing is
+// collected or sent.
 namespace AlnoZa.SlibPinv
 {
     /// <summary>
