@@ -100,7 +100,7 @@ namespace FreeAllDownload
                 else if (item.State == DliItem.ItemState.Failed)
                     failed++;
             }
-            statusLabel2.Text = string.Format("{0}: {1}  {2}: {3}  {4}: {5}", tr("Items"), downloadView.Items.Count, tr("Completed"), completed, tr("Failed"), failed);
+            statusLabel4.Text = string.Format("{0}: {1}  {2}: {3}  {4}: {5}", tr("Items"), downloadView.Items.Count, tr("Completed"), completed, tr("Failed"), failed);
         }
 
         /// <summary>
@@ -193,6 +193,7 @@ namespace FreeAllDownload
         private void UpdateCommandState()
         {
             bool hasItems = downloadView.Items.Count > 0;
+            linksPanel.Visible = !hasItems;
             bool hasSelection = downloadView.SelectedItems.Count > 0;
             downloadButton.Enabled = hasItems;
             RemoveIconButton.Enabled = hasSelection;
@@ -345,8 +346,7 @@ namespace FreeAllDownload
 
         private void AdjustToolbar()
         {
-            downloadButton.Left = AddIconButton.Right + 4;
-            SettingsIconButton.Left = ClientSize.Width - SettingsIconButton.Width - 8;
+            presetComboBox.Left = addButton.Right + 8;
         }
 
         private void ApplyLocalizedMenuText()

@@ -444,7 +444,7 @@ namespace FreeAllDownload
             this.AddIconButton.Text = "+";
             this.AddIconButton.Click += new EventHandler(this.OnOpenFolderClick);
             this.addButton.Name = "buttonPaste";
-            this.addButton.Location = new Point(44, 34);
+            this.addButton.Location = new Point(8, 34);
             this.addButton.Size = new Size(96, 28);
             this.addButton.Text = "Paste";
             this.addButton.Click += new EventHandler(this.OnOpenFolderClick);
@@ -454,14 +454,14 @@ namespace FreeAllDownload
             this.RemoveIconButton.Click += new EventHandler(this.OnListItemActivated);
             this.presetComboBox.Name = "cmbPreset";
             this.presetComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-            this.presetComboBox.Location = new Point(184, 37);
-            this.presetComboBox.Size = new Size(300, 24);
+            this.presetComboBox.Location = new Point(112, 37);
+            this.presetComboBox.Size = new Size(220, 24);
             this.presetComboBox.SelectedIndexChanged += new EventHandler(this.OnPresetSelectionChanged);
-            this.actionButton.Location = new Point(492, 34);
+            this.actionButton.Location = new Point(340, 34);
             this.actionButton.Size = new Size(110, 28);
             this.actionButton.Text = "Download";
             this.actionButton.Click += new EventHandler(this.OnMainFormLoad2);
-            this.actionButton2.Location = new Point(492, 34);
+            this.actionButton2.Location = new Point(340, 34);
             this.actionButton2.Size = new Size(110, 28);
             this.actionButton2.Text = "Download";
             this.actionButton2.Visible = false;
@@ -479,15 +479,18 @@ namespace FreeAllDownload
             this.downloadView.Name = "downloadView";
             this.downloadView.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.downloadView.Location = new Point(0, 68);
-            this.downloadView.Size = new Size(800, 392);
+            this.downloadView.Size = new Size(800, 452);
             this.downloadView.ContextMenuStrip = this.listContextMenu;
             this.downloadView.RowAction += new EventHandler<Dl2View.RowActionEventArgs>(this.HandleRowAction);
 
             // Links panel with the status line
-            this.linksPanel.Dock = DockStyle.Bottom;
-            this.linksPanel.Height = 80;
-            this.downloadButton.Location = new Point(340, 4);
-            this.downloadButton.Size = new Size(120, 30);
+            // The links panel is the empty list's hint, laid over the middle of the list.
+            this.linksPanel.Anchor = AnchorStyles.Left | AnchorStyles.Right;
+            this.linksPanel.Location = new Point(0, 200);
+            this.linksPanel.Size = new Size(800, 80);
+            this.linksPanel.BackColor = SystemColors.Window;
+            this.downloadButton.Location = new Point(340, 34);
+            this.downloadButton.Size = new Size(120, 28);
             this.downloadButton.Text = "Download";
             this.downloadButton.Click += new EventHandler(this.OnActionClick);
             this.statusLabel.AutoSize = true;
@@ -508,7 +511,7 @@ namespace FreeAllDownload
             this.statusLabel4.Bounds = new Rectangle(0, 459, 800, 1);
             this.statusLabel5.AutoSize = true;
             this.linksPanel.Controls.AddRange(new Control[] {
-                this.downloadButton, this.statusLabel, this.TopLinkLabel, this.FooterLinkLabel, this.HelpLinkLabel,
+                this.statusLabel, this.TopLinkLabel, this.FooterLinkLabel, this.HelpLinkLabel,
                 this.statusLabel2, this.statusLabel5 });
             foreach (Label textItem in new[] { textItem1, textItem2, textItem3, textItem4, textItem5, textItem6, textItem7,
                 textItem8, textItem9, textItem10, textItem11, textItem12, textItem13, textItem14, textItem15, textItem16,
@@ -540,12 +543,12 @@ namespace FreeAllDownload
             this.MinimumSize = new Size(640, 400);
             this.Icon = global::FreeAllDownload.Properties.Resources.main_icon;
             this.MainMenuStrip = this.mainMenuStrip;
+            this.Controls.Add(this.linksPanel);
             this.Controls.Add(this.downloadView);
             this.Controls.AddRange(new Control[] {
-                this.AddIconButton, this.addButton, this.RemoveIconButton, this.presetComboBox, this.actionButton,
+                this.AddIconButton, this.addButton, this.RemoveIconButton, this.presetComboBox, this.downloadButton, this.actionButton,
                 this.actionButton2, this.iconPictureBox, this.SettingsIconButton });
             this.Controls.Add(this.statusLabel4);
-            this.Controls.Add(this.linksPanel);
             this.Controls.Add(this.headerPanel);
             this.Controls.Add(this.mainMenuStrip);
             this.ResumeLayout(false);
