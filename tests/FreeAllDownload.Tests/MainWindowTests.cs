@@ -13,6 +13,8 @@ public class MainWindowTests
     {
         Main main = AppFixture.StartMain(folder);
         main.GetProvider().set(Main.PreferenceKeys.AutoDownload.ToString(), autoDownload);
+        // "Default": the download is kept as the site serves it, with no conversion.
+        AppFixture.Get<ComboBox>(main, "presetComboBox").SelectedIndex = 0;
         return main;
     }
 
@@ -54,6 +56,21 @@ public class MainWindowTests
     }
 
     [Fact]
+    public void UrlDroppedOnTheListIsAdded()
+    {
+        Main main = StartWithAutoDownload(AppFixture.NewFolder(), false);
+        try
+        {
+            string url = AppFixture.SiteUrl("/video/v3");
+            Dl2View view = AppFixture.Get<Dl2View>(main, "downloadView");
+            var drop = new DragEventArgs(new DataObject(DataFormats.Text, url), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+            typeof(Control).GetMethod("OnDragDrop", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(view, new object[] { drop });
+            Assert.True(AppFixture.Pump(() => view.Items.Cast<DliItem>().Any(i => i.State == DliItem.ItemState.Ready && i.Title == Site.Videos[2].Title), 20));
+        }
+        finally { main.Close(); }
+    }
+
+    [Fact]
     public void PastedUrlDownloadsIntoTheOutputFolder()
     {
         string folder = AppFixture.NewFolder();
@@ -71,6 +88,7 @@ public class MainWindowTests
     public void ListIsWrittenOnCloseAndReadBackByTheNextWindow()
     {
         string url = AppFixture.SiteUrl("/video/v2");
+        AppFixture.Pump(() => false, 3);
         Main main = StartWithAutoDownload(AppFixture.NewFolder(), false);
         DliItem item = Paste(main, url);
         AppFixture.Pump(() => item.State == DliItem.ItemState.Ready, 20);
@@ -89,7 +107,7 @@ public class MainWindowTests
     public void CommandLineDownloadsIntoTheGivenFolderAndExits()
     {
         string folder = AppFixture.NewFolder();
-        int exitCode = AppFixture.RunProgram("-dir " + folder + " -urls " + AppFixture.SiteUrl("/video/v1") + " -exit", AppFixture.NewFolder(), 120);
+        int exitCode = AppFixture.RunProgram("-dir " + folder + " -presetCIndex 0 -urls " + AppFixture.SiteUrl("/video/v1") + " -exit", AppFixture.NewFolder(), 120);
         Assert.Equal(0, exitCode);
         AssertHoldsServedMedia(folder, Site.Videos[0]);
     }
@@ -97,6 +115,34 @@ public class MainWindowTests
     static void AssertHoldsServedMedia(string folder, Site.Video video)
     {
         byte[][] served = { Site.GetMedia(Site.MuxedPath(video)), Site.GetMedia(Site.VideoOnlyPath(video)), Site.GetMedia(Site.AudioPath(video)) };
-        Assert.Contains(Directory.GetFiles(folder), file => served.Any(bytes => bytes.SequenceEqual(File.ReadAllBytes(file))));
+        Assert.Contains(Directory.GetFiles(folder), file => served.Any(bytes => HoldsMedia(File.ReadAllBytes(file), bytes)));
+    }
+
+    /// <summary>
+    /// The file is what the site served, or (once the program wrote its tags) holds the served
+    /// MP4's media data unchanged.
+    /// </summary>
+    static bool HoldsMedia(byte[] file, byte[] served)
+    {
+        if (file.SequenceEqual(served))
+            return true;
+        int box = IndexOf(served, System.Text.Encoding.ASCII.GetBytes("mdat"), 0);
+        if (box < 4)
+            return false;
+        int size = (served[box - 4] << 24) | (served[box - 3] << 16) | (served[box - 2] << 8) | served[box - 1];
+        return IndexOf(file, served.Skip(box + 4).Take(size - 8).ToArray(), 0) >= 0;
+    }
+
+    static int IndexOf(byte[] data, byte[] part, int from)
+    {
+        for (int i = from; i <= data.Length - part.Length; i++)
+        {
+            int j = 0;
+            while (j < part.Length && data[i + j] == part[j])
+                j++;
+            if (j == part.Length)
+                return i;
+        }
+        return -1;
     }
 }

@@ -482,6 +482,10 @@ namespace FreeAllDownload
             this.downloadView.Size = new Size(800, 452);
             this.downloadView.ContextMenuStrip = this.listContextMenu;
             this.downloadView.RowAction += new EventHandler<Dl2View.RowActionEventArgs>(this.HandleRowAction);
+            this.downloadView.AllowDrop = true;
+            this.downloadView.DragEnter += new DragEventHandler(this.OnDragEnter);
+            this.downloadView.DragOver += new DragEventHandler(this.OnDragOver);
+            this.downloadView.DragDrop += new DragEventHandler(this.OnDragDrop);
 
             // Links panel with the status line
             // The links panel is the empty list's hint, laid over the middle of the list.
