@@ -956,6 +956,7 @@ namespace FreeAllDownload
 						if (num3 != 0)
 						{
 							logWriter.Error((string)ConcatObjects(StringTable.StringTable.iO0wWheBQc(66840), num3));
+							dliItemInfo.LastError = VssErrCodes.ComponentErrorToInternalError((uint)num3);
 							ReportDetectionError((int)dliItemInfo.LastError);
 							SignalEvent(detectEvent);
 							return;
@@ -1295,6 +1296,9 @@ namespace FreeAllDownload
 				return;
 			}
 			info.StartDownloadTime = GetNow();
+			// The phase and stream kind are this item's own, not those left by the previous item.
+			state = (info.DownloadAudioId > 0) ? State.DownloadVideoSuccessful : State.DetectionSucceeded;
+			isVideoOnly = VssHelpers.GetStreamDefById(info.StreamDefs, info.SelectedItemFileId).VideoFormat == AlnoZa.dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_VIDEO_ONLY;
 			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(68468));
 			TrackProgress(e);
 			// Post-processing only follows a resumed video phase. A resumed audio phase goes

@@ -78,9 +78,14 @@ namespace VideoDownloader {
             {
                 Uri uri = new Uri(((DliItem)item).ThumbnailUrl);
                 client = new WebClient();
-                image = Image.FromStream(client.OpenRead(uri));
-                ((DliItem)item).Thumbnail = AlnoZa.Utils.GraphicsUtils.AdjustYouTubeThumbnail(image, 70, 40);
-                image.Dispose();
+                // The response is closed once the thumbnail is made; an open one keeps its
+                // connection, and the host's connections run out after a few items.
+                using (Stream stream = client.OpenRead(uri))
+                {
+                    image = Image.FromStream(stream);
+                    ((DliItem)item).Thumbnail = AlnoZa.Utils.GraphicsUtils.AdjustYouTubeThumbnail(image, 70, 40);
+                    image.Dispose();
+                }
             }
             catch (Exception)
             {

@@ -884,11 +884,9 @@ namespace YouTubeDownloadQueue
 								if (item.State == DliItem.ItemState.Completed && WriteItem(writer, item))
 									writer.WriteFullEndElement();
 							}
-							// Walks the view backwards, starting just above the selected row, or
-							// at the last row when nothing is selected. With ten rows and the
-							// sixth row (index 5) selected, rows 4 down to 0 are written. With no
-							// selection, rows 9 down to 0 are written.
-							int index = SelectedItem != null ? viewItems.IndexOf(SelectedItem) - 1 : viewItems.Count - 1;
+							// Walks the view backwards from the last row, so every row is written
+							// whatever row is selected.
+							int index = viewItems.Count - 1;
 							for (; index >= 0; index--)
 							{
 								DliItem item = viewItems[index];
