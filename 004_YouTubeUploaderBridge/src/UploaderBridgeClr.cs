@@ -427,7 +427,7 @@ namespace YouTubeUploaderBridge
 				result.messageEx = eXcp.ExtendedErrorMessage;
 				// The code numbers from 1000 to 1010 must stay in step with the same mapping in
 				// queryYoutubeUserId, because callers compare them as numbers.
-				switch (eXcp.ErrorCode)
+				switch (eXcp.Code)
 				{
 				case YouTubeCredentialsException.ErrorCode.ErrorEmptyUserName:
 					result.errorCode = 1000;	
@@ -489,7 +489,7 @@ namespace YouTubeUploaderBridge
 				// ErrorEmptyPassword is not listed here, so it falls to default and becomes 1000,
 				// the same as in checkYoutubeUserCredentials. No messages are copied in this
 				// method, only the code.
-				switch (eXcp.ErrorCode)
+				switch (eXcp.Code)
 				{
 				case YouTubeCredentialsException.ErrorCode.ErrorEmptyUserName:
 					result.errorCode = 1000;	

@@ -141,7 +141,9 @@ namespace AlnoZa.AppFx
             bRememberPasswd = provider.getString(Defs.PN.ProxyPassword.ToString()) != "";
 
             propman[App_Title_PN] = Programs.GetHumanName(Id);
-            propman[Defs.PN.AppPath.ToString()] = AppDomain.CurrentDomain.BaseDirectory;
+            // The program's folder, ending with a separator (a test runner's base folder has none).
+            propman[Defs.PN.AppPath.ToString()] = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + System.IO.Path.DirectorySeparatorChar;
+            propman.Load(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Id + ".props"));
             locMgr = new LocalizedFormList(provider, appRegKey);
             themeLoader = new ThemeLoader(this);
             updateChecker.Completed += OnUpdateCheckCompleted;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace AlnoZa.AppFxApi
 {
@@ -37,6 +38,22 @@ namespace AlnoZa.AppFxApi
         {
             lock (values)
                 values[key] = value;
+        }
+
+        /// <summary>
+        /// Adds the properties of a key=value file (one a line; blank lines and lines starting
+        /// with '#' are skipped). A missing file adds none.
+        /// </summary>
+        public void Load(string path)
+        {
+            if (!File.Exists(path))
+                return;
+            foreach (string line in File.ReadAllLines(path))
+            {
+                int separator = line.IndexOf('=');
+                if (separator > 0 && !line.TrimStart().StartsWith("#"))
+                    SetObject(line.Substring(0, separator).Trim(), line.Substring(separator + 1).Trim());
+            }
         }
 
         public object GetCodeObject(string key)

@@ -99,6 +99,10 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 						lInfo1Occupied.Text = CommonData.OccupiedSpace;
 						ShiftControlsUp();
 						break;
+
+					default:
+						ret = base.DoAction(action, form, obj1, obj2, obj3);
+						break;
 				}
 			}
 			catch (Exception e)
@@ -148,9 +152,9 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 
 				parentMainForm.Controls.Add(discSizeBar);
 
-				// The bar sits 25 px above the paste button, and the labels are positioned
-				// relative to the bar.
-				discSizeBar.Location = new Point(btnPaste.Left, btnPaste.Top - 25 -
+				// The bar sits 25 px above the bottom of the room freed below the list, and the
+				// labels are positioned relative to the bar.
+				discSizeBar.Location = new Point(btnPaste.Left, mgrDownload.Bottom + 65 - 25 -
 					discSizeBar.Height);
 
 				discSizeBar.Width = discSizeBar.Width + 10;
@@ -219,7 +223,7 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 				case Defs.PN.DVDVIDEO_TEMP_FOLDER:
 					return tempVideoFolder;
 				case Defs.PN.DVDVIDEO_MODE:
-					return _dlg.FEAT41HRC();
+					return _dlg.IsActive;
 			}
 			return null;
 		}
@@ -297,10 +301,10 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 
 			FormProgress progress = CreateProgressForm();
 
-			_dlg.Caption(tempVideoFolder);
-			_dlg.Stage(provider.getInt(Defs.PN.DVD_MEDIA_SIZE.ToString()));
-			_dlg.IsActive(provider.getBool(Defs.PN.DVDVIDEO_MODE.ToString()));
-			_dlg.IsCompleting(provider.getBool(Defs.PN.BURNER_GENERATE_ISO.ToString()));
+			_dlg.Caption = tempVideoFolder;
+			_dlg.Stage = provider.getInt(Defs.PN.DVD_MEDIA_SIZE.ToString());
+			_dlg.IsActive = provider.getBool(Defs.PN.DVDVIDEO_MODE.ToString());
+			_dlg.IsCompleting = provider.getBool(Defs.PN.BURNER_GENERATE_ISO.ToString());
 
 			// The list is kept for OnConversionComplete, which deletes these files unless keeping
 			// converted video is enabled.
@@ -374,7 +378,7 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 
 			// Separators in the date and time become '_', so the stamp is usable in a folder name
 			// (':' is not allowed in Windows paths).
-			char[] digits = "-_:".ToCharArray();
+			char[] digits = "-_:/. ".ToCharArray();
 			for (int i = 0; i < digits.Length; i++)
 			{
 				char ch = digits[i];

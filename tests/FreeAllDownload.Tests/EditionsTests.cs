@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using AlnoZa.AppFxApi;
+using AlnoZa.DialogForms;
+using AlnoZa.Presets;
+using AlnoZa.Utils;
+using FreeAllDownload;
+using Xunit;
+using YouTubeUploaderBridge;
+
+public class EditionsTests
+{
+    /// <summary>The main window with the extender that the program's props name (the key Main reads) taken into use.</summary>
+    static Main StartWithExtender(Type extender, string folder)
+    {
+        Main main = AppFixture.StartMain(folder);
+        ((PropMan)main.PropMan)[StringTable.StringTable.Get(4940)] = extender.FullName;
+        AppFixture.Call(main, "installAppExtender");
+        return main;
+    }
+
+    static string MakeClip(string folder, int seconds)
+    {
+        string clip = Path.Combine(folder, "clip.mp4");
+        var info = new ProcessStartInfo("ffmpeg", "-nostdin -y -loglevel error -f lavfi -i testsrc=duration=" + seconds +
+            ":size=320x240:rate=25 -f lavfi -i sine=duration=" + seconds + " -c:v mpeg4 -c:a aac -shortest \"" + clip + "\"")
+        { UseShellExecute = false };
+        using (Process p = Process.Start(info))
+            p.WaitForExit();
+        return clip;
+    }
+
+    /// <summary>Hands a finished file to the DVD extender as Main does when all downloads are done; returns the DVD folder.</summary>
+    static string ConvertToDvd(Main main, string clip)
+    {
+        var extender = AppFixture.Get<IAppExtender>(main, "appExtender");
+        Preset preset = AppFixture.Get<PresetCollection>(main, "presetCollection").Presets.First(p => !p.IsAudioOnly());
+        extender.DoAction(Defs.ACT.OnAllItemsComplete, main, new List<string> { clip }, preset);
+        return ((string)extender.Get(Defs.PN.OutputFolder)).Replace('\\', '/');
+    }
+
+    /// <summary>
+    /// Runs test with the window thread's Windows Forms context current, as under Application.Run,
+    /// so the DVD worker's completion comes back through the window's message loop.
+    /// </summary>
+    static void WithFormsContext(Action test)
+    {
+        SynchronizationContext previous = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        try { test(); }
+        finally { SynchronizationContext.SetSynchronizationContext(previous); }
+    }
+
+    [Fact]
+    public void CategoryComboFiltersThePresets()
+    {
+        Main main = StartWithExtender(typeof(AlnoZa.YTConverterAppExt.AppExtender), AppFixture.NewFolder());
+        try
+        {
+            var categories = (ComboBox)main.Controls["cmbCategory"];
+            var presets = AppFixture.Get<ComboBox>(main, "presetComboBox");
+            var collection = AppFixture.Get<PresetCollection>(main, "presetCollection");
+            Assert.True(categories.Items.Count >= 2);
+            for (int i = categories.Items.Count - 1; i >= 0; i--)
+            {
+                categories.SelectedIndex = i;
+                var shown = presets.Items.Cast<ComboBoxItem<CustomListItem<CustomListItemRow>>>().Select(item => (Preset)item.Value.Object);
+                Assert.Equal(collection.Presets.Where(p => p.Category == collection.Categories[i]), shown);
+                // The choice is kept in the settings, where the next start reads it.
+                Assert.Equal(i, main.GetProvider().getInt(Defs.PN.PN_SEL_CATEGORY_INDEX.ToString()));
+            }
+        }
+        finally { main.Close(); }
+    }
+
+    [Fact]
+    public void DvdExtenderAuthorsAVideoTsFolderFromTheFinishedFiles()
+    {
+        WithFormsContext(() =>
+        {
+            string folder = AppFixture.NewFolder();
+            string clip = MakeClip(folder, 1);
+            Main main = StartWithExtender(typeof(AlnoZa.DownloaderYT2DvdAppExt.AppExtender), folder);
+            try
+            {
+                string vob = Path.Combine(ConvertToDvd(main, clip), "VIDEO_TS", "VTS_01_1.VOB");
+                // The finished files are removed once the DVD is done.
+                Assert.True(AppFixture.Pump(() => !File.Exists(clip), 60));
+                byte[] start = File.ReadAllBytes(vob).Take(4).ToArray();
+                Assert.Equal(new byte[] { 0, 0, 1, 0xBA }, start);
+            }
+            finally { main.Close(); }
+        });
+    }
+
+    [Fact]
+    public void StopInTheProgressFormCancelsTheDvd()
+    {
+        WithFormsContext(() =>
+        {
+            string folder = AppFixture.NewFolder();
+            string clip = MakeClip(folder, 60);
+            Main main = StartWithExtender(typeof(AlnoZa.DownloaderYT2DvdAppExt.AppExtender), folder);
+            try
+            {
+                string dvd = ConvertToDvd(main, clip);
+                FormProgress progress = main.OwnedForms.OfType<FormProgress>().Single();
+                Assert.True(AppFixture.Pump(() => File.Exists(Path.Combine(dvd, "temp", "VTS_01_1.VOB")), 30));
+                progress.Controls.OfType<Button>().Single().PerformClick();
+                Assert.True(AppFixture.Pump(() => !File.Exists(clip), 30));
+                Assert.False(File.Exists(Path.Combine(dvd, "VIDEO_TS", "VTS_01_1.VOB")));
+            }
+            finally { main.Close(); }
+        });
+    }
+
+    [Fact]
+    public void BridgeMapsTheUploadersCredentialErrorsToItsCodes()
+    {
+        CheckCredentialsResult empty = UploaderBridgeClr.checkYoutubeUserCredentials("", "secret");
+        Assert.Equal(1000, empty.errorCode);
+        Assert.Contains("user name is empty", empty.message);
+        Assert.Equal(1001, UploaderBridgeClr.checkYoutubeUserCredentials("no such user", "secret").errorCode);
+        Assert.Equal(1001, UploaderBridgeClr.queryYoutubeUserId("no such user", "secret").errorCode);
+
+        // The sign-in service can't be reached here: refused with the bridge's general code.
+        CheckCredentialsResult unreachable = UploaderBridgeClr.checkYoutubeUserCredentials("someone", "secret");
+        Assert.Equal(1000, unreachable.errorCode);
+        Assert.Contains("WebException", unreachable.message);
+        YotubeUserIdResult id = UploaderBridgeClr.queryYoutubeUserId("someone", "secret");
+        Assert.Equal(1000, id.errorCode);
+        Assert.Equal("", id.yotubeUserId);
+    }
+}
