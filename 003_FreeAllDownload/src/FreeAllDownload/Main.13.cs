@@ -120,8 +120,8 @@ namespace FreeAllDownload
 					DownloadSubtitles (parent);
 				}
 				completedCount++;
-				UpdateItemView (parent);
 				parent.State = DliItem.ItemState.Completed;
+				UpdateItemView (parent);
 				StampDownloadDate (parent);
 				ApplyArtwork (parent);
 				if (!GetProvider ().getBool (AlnoZa.AppFxApi.Defs.PN.SaveOriginalFiles.ToString ())) {

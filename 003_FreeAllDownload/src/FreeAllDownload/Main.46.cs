@@ -346,7 +346,8 @@ namespace FreeAllDownload
 
         private void AdjustToolbar()
         {
-            presetComboBox.Left = addButton.Right + 8;
+            if (appExtender is DummyExtender)
+                presetComboBox.Left = addButton.Right + 8;
         }
 
         private void ApplyLocalizedMenuText()

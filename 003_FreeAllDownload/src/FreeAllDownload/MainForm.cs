@@ -250,7 +250,7 @@ namespace FreeAllDownload
             if (GetProvider().getBool(Defs.PN.ShutDown.ToString()) &&
                    ((appExtender == null) ||
                    (appExtender is DummyExtender) ||
-                   ((bool)appExtender.Get(Defs.PN.ShutDown))))
+                   ((appExtender.Get(Defs.PN.ShutDown) as bool?) == true)))
             {
                 ShutDownWarningForm sd = new ShutDownWarningForm(this);
                 DialogResult dr = sd.ShowModal();
