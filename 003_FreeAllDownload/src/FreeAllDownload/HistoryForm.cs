@@ -95,8 +95,6 @@ namespace FreeAllDownload
       }
       ProcessDates(historyItems);
       dl2View.SetItems(historyItems);
-      Location = new Point(owner.Left + 50, owner.Top + 120);
-      Height = MinimumSize.Height;
       ResizeLblPath();
       Show(owner);
     }
@@ -167,6 +165,7 @@ namespace FreeAllDownload
       {
         ClearHistory();
       }
+      historyItems.Clear();
       dl2View.ShowItems(false);
       dl2View.Items.Clear();
       dl2View.ShowItems(true);
@@ -457,6 +456,7 @@ namespace FreeAllDownload
       {
         ClearHistory();
       }
+      historyItems.Clear();
       dl2View.ShowItems(false);
       dl2View.Items.Clear();
       dl2View.ShowItems(true);

@@ -154,7 +154,7 @@ namespace FreeAllDownload
         /// </summary>
         private void ClearHistory()
         {
-            foreach (DliItem item in downloadQueue.RestoredItems)
+            foreach (DliItem item in new List<DliItem>(activeItems))
             {
                 item.Stop();
                 if (downloadView.Items.IndexOf(item) >= 0)

@@ -83,7 +83,7 @@ namespace FreeAllDownload
             {
                 items.Add(item);
             }
-            foreach (DliItem item in downloadQueue.Items)
+            foreach (DliItem item in downloadQueue.RestoredItems)
             {
                 items.Add(item);
             }

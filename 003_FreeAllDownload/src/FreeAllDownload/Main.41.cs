@@ -365,11 +365,13 @@ namespace FreeAllDownload
         }
 
         /// <summary>
-        /// Calls PlaylistManager.ReadTempFile; the call itself does not pause anything.
+        /// Calls PlaylistManager.ReadTempFile (the history kept in the backup file, read afresh
+        /// each time); the call itself does not pause anything.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void PauseQueueItem(object manager)
         {
+            ((DownloadListStore)manager).RestoredItems.Clear();
             ((DownloadListStore)manager).LoadFromBackup();
         }
 

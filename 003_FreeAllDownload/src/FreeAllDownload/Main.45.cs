@@ -63,7 +63,8 @@ namespace FreeAllDownload
 
         /// <summary>
         /// Takes the items removed in the history window out of the lists the history is made
-        /// from. ShowHistoryDialog subscribes on each show, so each close unsubscribes once.
+        /// from, and out of the download list, which is saved as the next start's history.
+        /// ShowHistoryDialog subscribes on each show, so each close unsubscribes once.
         /// </summary>
         private void OnHistoryFormClosing(object sender, FormClosingEventArgs e)
         {
@@ -74,10 +75,12 @@ namespace FreeAllDownload
             foreach (DliItem item in removed)
             {
                 activeItems.Remove(item);
+                downloadView.Items.Remove(item, true);
                 downloadQueue.Items.Remove(item);
                 downloadQueue.RestoredItems.Remove(item);
             }
             removed.Clear();
+            downloadView.Refresh(true);
             downloadQueue.SaveItems(true);
         }
     }
