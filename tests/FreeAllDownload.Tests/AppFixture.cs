@@ -8,6 +8,9 @@ using System.Threading;
 using System.Windows.Forms;
 using LocalSite;
 
+// The tests share one program data folder, registry and clipboard: they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// The local site on a free loopback port and the main window as the launcher creates it, with a
 /// way to let the window work until a condition holds.

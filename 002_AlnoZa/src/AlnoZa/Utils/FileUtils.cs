@@ -257,7 +257,7 @@ namespace AlnoZa.Utils
 
         public static void OpenDirectory(string folder)
         {
-            Process.Start(folder);
+            StartShell(folder, null);
         }
 
         /// <summary>
@@ -266,9 +266,26 @@ namespace AlnoZa.Utils
         public static void OpenContainingFolder(string file)
         {
             if (Environment.OSVersion.Platform == PlatformID.Win32NT)
-                Process.Start("explorer.exe", "/select,\"" + file + "\"");
+                StartShell("explorer.exe", "/select,\"" + file + "\"");
             else
-                Process.Start(Path.GetDirectoryName(file));
+                StartShell(Path.GetDirectoryName(file), null);
+        }
+
+        /// <summary>
+        /// A machine with no program registered for folders opens nothing, as the shell does.
+        /// </summary>
+        private static void StartShell(string target, string arguments)
+        {
+            try
+            {
+                if (arguments == null)
+                    Process.Start(target);
+                else
+                    Process.Start(target, arguments);
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+            }
         }
     }
 }
