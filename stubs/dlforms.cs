@@ -1,6 +1,7 @@
 // Stands in for dlforms, the native (Qt) dialogs library: the premium offer, the "update available"
 // and "update downloaded" questions and the error box with its code. The questions and the error box
-// are shown as Windows Forms message boxes and their buttons give the codes the native dialogs gave;
+// are shown as Windows Forms message boxes (the error box as a small form with its three choices) and
+// their buttons give the codes the native dialogs gave;
 // the premium offer, like every offer and advert, shows nothing and answers as a dialog closed
 // without a choice (0).
 using System.Windows.Forms;
@@ -48,10 +49,41 @@ namespace AlnoZa.Utils
             }
         }
 
+        public const int SendLogReport = 8;
+        public const int ProxySettings = 13;
+
+        /// <summary>
+        /// The connection error box: the error and the address that failed, with the native
+        /// dialog's choices: ProxySettings, SendLogReport, or Closed.
+        /// </summary>
         public static int showInfoErrorForm(string qtLang, string errorCode, string message)
         {
-            MessageBox.Show(message + "\n\nError code: " + errorCode, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-            return Closed;
+            using (var form = new Form())
+            {
+                form.Text = "Connection error";
+                form.FormBorderStyle = FormBorderStyle.FixedDialog;
+                form.MaximizeBox = form.MinimizeBox = false;
+                form.ShowInTaskbar = false;
+                form.StartPosition = FormStartPosition.CenterScreen;
+                form.ClientSize = new System.Drawing.Size(420, 130);
+                var text = new Label { Location = new System.Drawing.Point(12, 12), Size = new System.Drawing.Size(396, 70),
+                    Text = "The connection failed (error " + errorCode + ").\n" + message + "\n\nCheck your connection and the proxy settings." };
+                var proxy = new Button { Text = "Proxy settings", DialogResult = DialogResult.Yes, Location = new System.Drawing.Point(12, 94), Size = new System.Drawing.Size(120, 26) };
+                var report = new Button { Text = "Send log report", DialogResult = DialogResult.No, Location = new System.Drawing.Point(140, 94), Size = new System.Drawing.Size(120, 26) };
+                var close = new Button { Text = "Close", DialogResult = DialogResult.Cancel, Location = new System.Drawing.Point(328, 94), Size = new System.Drawing.Size(80, 26) };
+                form.Controls.AddRange(new Control[] { text, proxy, report, close });
+                form.AcceptButton = close;
+                form.CancelButton = close;
+                switch (form.ShowDialog())
+                {
+                    case DialogResult.Yes:
+                        return ProxySettings;
+                    case DialogResult.No:
+                        return SendLogReport;
+                    default:
+                        return Closed;
+                }
+            }
         }
     }
 }

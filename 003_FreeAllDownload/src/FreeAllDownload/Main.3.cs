@@ -68,7 +68,6 @@ namespace FreeAllDownload
             {
                 mainMenuStrip.Items.Remove(popularMenu);
             }
-            mainMenuStrip.Items.Remove(popularMenu);
 
             RebuildPresetMenu();
             BuildMoreProgramsMenu();

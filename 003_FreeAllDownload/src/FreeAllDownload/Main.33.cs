@@ -183,6 +183,7 @@ namespace FreeAllDownload
         {
             // Only the first selected item is edited, so this handler expects a non-empty
             // selection.
+            if (downloadView.SelectedItems.Count == 0) return;
             downloadView.SelectedItems[0].EditTitle();
         }
 

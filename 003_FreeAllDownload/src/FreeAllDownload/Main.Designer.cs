@@ -61,6 +61,9 @@ namespace FreeAllDownload
         private System.Windows.Forms.Timer l18emag6W5;
         private ToolStripMenuItem Tfve2j7lo4;
         private ToolStripMenuItem J47eIObldC;
+        private ToolStripMenuItem copyUrlsMenuItem;
+        private ToolStripMenuItem openInBrowserMenuItem;
+        private ToolStripMenuItem renameMenuItem;
 
         public Main()
         {
@@ -103,13 +106,21 @@ namespace FreeAllDownload
             ThemeManager.Init(this);
             InitializeWindow();
             LoadPresetList();
+            CreateQualityMenu();
+            CreateSubtitleMenu();
+            BuildLanguageMenu();
             InitializeBanner();
             InitCpuCounter();
             ConfigureHistoryTimer();
+            historyTimer.Start();
+            MinimizeToTray = GetProvider().getBool(PreferenceKeys.MinimizeToSystemTray.ToString());
+            trayIcon.Visible = MinimizeToTray;
 
             Load += new EventHandler(OnMainFormLoad);
             Shown += new EventHandler(HandleFormShown);
             Resize += new EventHandler(HandleMainResize);
+            Resize += new EventHandler(OnMinimizedToTray);
+            HelpRequested += new HelpEventHandler(OnHelpButtonClicked);
             Activated += new EventHandler(HandleMainActivated);
             DragEnter += new DragEventHandler(OnDragEnter);
             DragOver += new DragEventHandler(OnDragOver);
@@ -124,8 +135,6 @@ namespace FreeAllDownload
         private void InitializeComponent()
         {
             this.components = new Container();
-            this.audioMenuItem = new ToolStripMenuItem();
-            this.subtitleMenuItem = new ToolStripMenuItem();
             this.idleTimer = new System.Windows.Forms.Timer(this.components);
             this.nameColumn = new DataGridViewTextBoxColumn();
             this.sizeColumn = new DataGridViewTextBoxColumn();
@@ -342,6 +351,9 @@ namespace FreeAllDownload
             this.l18emag6W5 = new System.Windows.Forms.Timer(this.components);
             this.Tfve2j7lo4 = new ToolStripMenuItem();
             this.J47eIObldC = new ToolStripMenuItem();
+            this.copyUrlsMenuItem = new ToolStripMenuItem();
+            this.openInBrowserMenuItem = new ToolStripMenuItem();
+            this.renameMenuItem = new ToolStripMenuItem();
 
             this.SuspendLayout();
 
@@ -355,35 +367,67 @@ namespace FreeAllDownload
             this.mainMenuStrip.Items.AddRange(new ToolStripItem[] {
                 this.downloadMenuItem, this.editMenuItem, this.viewMenuItem, this.popularMenu, this.settingsMenuItem, this.helpMenuItem });
 
+            // Downloads: the commands for the whole list. Pause and resume act on the selection
+            // when there is one.
             this.pasteUrlMenuItem.Text = "&Paste URL";
             this.pasteUrlMenuItem.ShortcutKeys = Keys.Control | Keys.V;
             this.pasteUrlMenuItem.Click += new EventHandler(this.OnOpenFolderClick);
             this.importListMenuItem.Text = "&Import list...";
+            this.importListMenuItem.Click += new EventHandler(this.OnImportListClick);
             this.exportListMenuItem.Text = "E&xport list...";
+            this.exportListMenuItem.Click += new EventHandler(this.ExportUrlListToFile);
             this.downloadAllMenuItem.Text = "&Download all";
             this.downloadAllMenuItem.Click += new EventHandler(this.OnMainFormLoad2);
             this.pauseAllMenuItem.Text = "Pa&use";
+            this.pauseAllMenuItem.Click += new EventHandler(this.OnListSelectionUpdated);
             this.resumeAllMenuItem.Text = "&Resume";
+            this.resumeAllMenuItem.Click += new EventHandler(this.OnRemoveSelectedClick);
+            this.stopMenuItem.Text = "&Stop all";
+            this.stopMenuItem.Click += new EventHandler(this.OnProgressReset);
             this.cancelAllMenuItem.Text = "&Cancel all";
+            this.cancelAllMenuItem.Click += (sender, e) => this.CollectActiveItems();
             this.retryMenuItem.Text = "Retry &failed";
+            this.retryMenuItem.Click += new EventHandler(this.OnRetryFailedClick);
             this.clearMenuItem.Text = "C&lear list";
+            this.clearMenuItem.Click += new EventHandler(this.OnClearAllClick);
             this.exitMenuItem.Text = "E&xit";
-            this.exitMenuItem.Click += (sender, e) => this.Close();
+            this.exitMenuItem.Click += new EventHandler(this.OnExitClick);
             this.downloadMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
                 this.pasteUrlMenuItem, this.importListMenuItem, this.exportListMenuItem, this.menuSeparator20,
-                this.downloadAllMenuItem, this.pauseAllMenuItem, this.resumeAllMenuItem, this.cancelAllMenuItem, this.retryMenuItem,
-                this.menuSeparator21, this.clearMenuItem, this.menuSeparator22, this.exitMenuItem });
+                this.downloadAllMenuItem, this.pauseAllMenuItem, this.resumeAllMenuItem, this.stopMenuItem, this.cancelAllMenuItem,
+                this.retryMenuItem, this.menuSeparator21, this.clearMenuItem, this.menuSeparator22, this.exitMenuItem });
 
-            this.selectAllMenuItem.Text = "Select &all";
+            // Edit: the commands for the selected items.
             this.copyMenuItem.Text = "&Copy titles";
-            this.editMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.selectAllMenuItem, this.copyMenuItem });
+            this.copyMenuItem.Click += new EventHandler(this.CopySelectedTitles);
+            this.copyUrlsMenuItem.Text = "Copy &URLs";
+            this.copyUrlsMenuItem.Click += new EventHandler(this.videoItemCopyURLToolStripMenuItem_Click);
+            this.openInBrowserMenuItem.Text = "Open in &browser";
+            this.openInBrowserMenuItem.Click += new EventHandler(this.OpenSelectedInBrowser);
+            this.renameMenuItem.Text = "Re&name";
+            this.renameMenuItem.ShortcutKeys = Keys.F2;
+            this.renameMenuItem.Click += new EventHandler(this.EditSelectedTitle);
+            this.menuRemove.Text = "&Remove selected";
+            this.menuRemove.Click += new EventHandler(this.OnListItemActivated);
+            this.editMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
+                this.copyMenuItem, this.copyUrlsMenuItem, this.openInBrowserMenuItem, this.renameMenuItem, this.menuSeparator23, this.menuRemove });
 
+            // View
             this.historyMenuItem.Text = "&History";
             this.historyMenuItem.Click += new EventHandler(this.ShowHistoryDialog);
             this.showStatsMenuItem.Text = "&Statistics";
-            this.languageMenuItem.Text = "&Language";
-            this.viewMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.historyMenuItem, this.showStatsMenuItem, this.languageMenuItem });
+            this.showStatsMenuItem.Click += new EventHandler(this.OnStatisticsClicked);
+            // The language items are made by BuildLanguageMenu; a click runs OnPresetChosen.
+            this.formatMenu.Text = "&Language";
+            this.viewMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.historyMenuItem, this.showStatsMenuItem, this.formatMenu });
 
+            // Popular: BuildPopularMenu fills it with the lists, the separator and the item that
+            // configures them.
+            this.fallbackMenuItem.Text = "&Configure...";
+            this.fallbackMenuItem.Click += new EventHandler(this.OnConfigurePopularListClick);
+            this.popularMenu.DropDownItems.AddRange(new ToolStripItem[] { this.popularSeparator, this.fallbackMenuItem });
+
+            // Tools. SetCulture hides the tag items when the edition doesn't edit tags.
             this.settingsMenuItem2.Text = "&Options...";
             this.settingsMenuItem2.Click += new EventHandler(this.ApplySettings);
             this.Tfve2j7lo4.Text = "Download &subtitles";
@@ -392,36 +436,107 @@ namespace FreeAllDownload
             this.J47eIObldC.Text = "&Full detection";
             this.J47eIObldC.CheckOnClick = true;
             this.J47eIObldC.Click += new EventHandler(this.toolStripMenuItemFullDetection_Click);
-            this.tagsMenuItem.Text = "&Tags...";
+            this.tagsMenuItem.Text = "Edit &tags...";
+            this.tagsMenuItem.Click += new EventHandler(this.OnConvertClicked);
+            this.DownloadExToolStripMenuItem.Text = "&Get tags";
+            this.DownloadExToolStripMenuItem.Click += new EventHandler(this.OnGetTagsClick);
+            this.proxyMenuItem.Text = "Connection &troubleshooter...";
+            this.proxyMenuItem.Click += new EventHandler(this.RunTroubleshooter);
+            // BuildMoreProgramsMenu adds the company's programs installed here.
             this.moreProgramsMenuItem.Text = "&More programs";
             this.settingsMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
-                this.settingsMenuItem2, this.Tfve2j7lo4, this.J47eIObldC, this.tagsSeparator, this.tagsMenuItem, this.moreProgramsMenuItem });
+                this.settingsMenuItem2, this.Tfve2j7lo4, this.J47eIObldC, this.tagsSeparator, this.tagsMenuItem,
+                this.DownloadExToolStripMenuItem, this.menuSeparator24, this.proxyMenuItem, this.moreProgramsMenuItem });
 
+            // Help: the company's pages, the reports and the update check.
+            this.standardMenuItem1.Text = "&Help";
+            this.standardMenuItem1.Click += new EventHandler(this.OpenHelpUrl);
+            this.standardMenuItem2.Text = "&Frequently asked questions";
+            this.standardMenuItem2.Click += new EventHandler(this.OpenFaqPage);
+            this.standardMenuItem3.Text = "&Tutorial";
+            this.standardMenuItem3.Click += new EventHandler(this.OpenTutorialPage);
+            this.supportMenuItem.Text = "&Support";
+            this.supportMenuItem.Click += new EventHandler(this.OpenSupportPage);
+            this.standardMenuItem4.Text = "Support f&orum";
+            this.standardMenuItem4.Click += new EventHandler(this.OpenSupportForumPage);
+            this.standardMenuItem5.Text = "Fo&rum";
+            this.standardMenuItem5.Click += new EventHandler(this.OpenForumPage);
+            this.feedbackMenuItem.Text = "Send f&eedback";
+            this.feedbackMenuItem.Click += new EventHandler(this.OpenFeedbackPage);
+            this.standardMenuItem6.Text = "&Contact us";
+            this.standardMenuItem6.Click += new EventHandler(this.OpenContactPage);
+            this.standardMenuItem7.Text = "&News";
+            this.standardMenuItem7.Click += new EventHandler(this.OpenNewsPage);
+            this.websiteMenuItem.Text = "Company &web site";
+            this.websiteMenuItem.Click += new EventHandler(this.OpenCompanyWebsite);
+            this.PrimaryToolStripMenuItem.Text = "&Product page";
+            this.PrimaryToolStripMenuItem.Click += new EventHandler(this.OpenProductPage);
+            this.privacyMenuItem.Text = "Pri&vacy policy";
+            this.privacyMenuItem.Click += new EventHandler(this.OpenPrivacyPage);
+            this.standardMenuItem8.Text = "Terms of &use";
+            this.standardMenuItem8.Click += new EventHandler(this.OpenTermsPage);
+            this.licenseMenuItem.Text = "&Licence";
+            this.licenseMenuItem.Click += new EventHandler(this.OpenLicensePage);
+            this.donateMenuItem.Text = "&Donate";
+            this.donateMenuItem.Click += new EventHandler(this.OpenDonatePage);
+            this.standardMenuItem9.Text = "Reso&urces";
+            this.standardMenuItem9.Click += new EventHandler(this.OpenResourcesPage);
+            this.logMenuItem.Text = "Send &log report";
+            this.logMenuItem.Click += new EventHandler(this.OnLogReportClick);
+            this.reportMenuItem.Text = "System re&port";
+            this.reportMenuItem.Click += new EventHandler(this.OnSystemReportClick);
             this.checkUpdateMenuItem.Text = "Check for &updates";
+            this.checkUpdateMenuItem.Click += new EventHandler(this.OnCheckForUpdateClick);
             this.aboutMenuItem.Text = "&About";
-            this.helpMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.checkUpdateMenuItem, this.menuSeparator19, this.aboutMenuItem });
+            this.aboutMenuItem.Click += new EventHandler(this.OpenAboutPage);
+            this.helpMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
+                this.standardMenuItem1, this.standardMenuItem2, this.standardMenuItem3, this.menuSeparator09,
+                this.supportMenuItem, this.standardMenuItem4, this.standardMenuItem5, this.feedbackMenuItem, this.standardMenuItem6,
+                this.standardMenuItem7, this.menuSeparator10, this.websiteMenuItem, this.PrimaryToolStripMenuItem, this.privacyMenuItem,
+                this.standardMenuItem8, this.licenseMenuItem, this.donateMenuItem, this.standardMenuItem9, this.menuSeparator11,
+                this.logMenuItem, this.reportMenuItem, this.menuSeparator19, this.checkUpdateMenuItem, this.aboutMenuItem });
 
-            // Context menu of the list
-            this.menuStart.Text = "&Start";
+            // Context menu of the list. UpdateMenuState enables each item by what it acts on when
+            // the menu opens (the item names don't always say it): Play/Open shows for one
+            // completed item, "Retry failed" needs a failed item and nothing running, "Output
+            // folder" a selected item not downloaded yet, Resume an unfinished item.
+            this.menuAddItem.Text = "&Paste URL";
+            this.menuAddItem.Click += new EventHandler(this.OnOpenFolderClick);
+            this.menuStart.Text = "&Download";
+            this.menuStart.Click += new EventHandler(this.OnMainFormLoad2);
             this.menuPause.Text = "&Pause";
-            this.menuStop.Text = "S&top";
-            this.menuRepeat.Text = "Download &again";
-            this.menuRetryFailed.Text = "&Retry";
+            this.menuPause.Click += new EventHandler(this.OnListSelectionUpdated);
+            this.menuRetryFailed.Text = "R&esume";
+            this.menuRetryFailed.Click += new EventHandler(this.OnRemoveSelectedClick);
+            this.menuStop.Text = "S&top all";
+            this.menuStop.Click += new EventHandler(this.OnProgressReset);
+            this.menuOpenFile.Text = "Retry &failed";
+            this.menuOpenFile.Click += new EventHandler(this.OnRetryFailedClick);
+            this.menuQuality.Text = "P&lay";
+            this.menuQuality.Click += new EventHandler(this.OpenSelectedFiles);
             this.menuOpenFolder.Text = "Open output &folder";
-            this.menuOpenFile.Text = "P&lay";
+            this.menuOpenFolder.Click += new EventHandler(this.OnOpenOutputClicked);
+            this.menuCancel.Text = "&Output folder...";
+            this.menuCancel.Click += new EventHandler(this.OnBrowseOutputClicked);
             this.menuPresets.Text = "Pre&set";
-            this.menuQuality.Text = "&Quality";
+            this.menuClearSelection.Text = "Download &again";
+            this.menuClearSelection.Click += new EventHandler(this.DownloadSelectedAgain);
             this.menuDelete.Text = "&Remove";
+            this.menuDelete.Click += new EventHandler(this.OnListItemActivated);
             this.listContextMenu.Items.AddRange(new ToolStripItem[] {
-                this.menuStart, this.menuPause, this.menuStop, this.menuSeparator01, this.menuRepeat, this.menuRetryFailed,
-                this.menuOpenFolder, this.menuOpenFile, this.menuSeparator02, this.menuPresets, this.menuQuality, this.menuSeparator03, this.menuDelete });
+                this.menuAddItem, this.menuSeparator01, this.menuStart, this.menuPause, this.menuRetryFailed, this.menuStop,
+                this.menuOpenFile, this.menuSeparator02, this.menuQuality, this.menuOpenFolder, this.menuCancel, this.menuPresets,
+                this.menuSeparator03, this.menuClearSelection, this.menuDelete });
             this.listContextMenu.Opening += new CancelEventHandler(this.OnContextMenuOpening);
+            this.listContextMenu.Closing += new ToolStripDropDownClosingEventHandler(this.OnDropDownClosing);
 
             // Tray
             this.trayShowMenuItem.Text = "&Show";
+            this.trayShowMenuItem.Click += (sender, e) => this.RestoreOnLeftClick(sender, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
             this.trayExitMenuItem.Text = "E&xit";
-            this.trayExitMenuItem.Click += (sender, e) => this.Close();
-            this.trayContextMenu.Items.AddRange(new ToolStripItem[] { this.trayShowMenuItem, this.trayExitMenuItem });
+            this.trayExitMenuItem.Click += new EventHandler(this.OnExitClick);
+            this.trayContextMenu.Items.AddRange(new ToolStripItem[] {
+                this.trayShowMenuItem, this.trayExitMenuItem });
             this.trayIcon.ContextMenuStrip = this.trayContextMenu;
             this.trayIcon.Icon = global::FreeAllDownload.Properties.Resources.main_icon;
             this.trayIcon.MouseClick += new MouseEventHandler(this.RestoreOnLeftClick);
@@ -433,10 +548,14 @@ namespace FreeAllDownload
             this.statusLabel3.AutoSize = true;
             this.statusLabel3.Location = new Point(8, 6);
             this.statusLabel3.Text = "A new version is available";
-            this.progressBar.Location = new Point(260, 6);
+            this.updateLinkLabel.AutoSize = true;
+            this.updateLinkLabel.Location = new Point(200, 6);
+            this.updateLinkLabel.Text = "Download it";
+            this.updateLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnDownloadLinkClicked);
+            this.progressBar.Location = new Point(300, 6);
             this.progressBar.Size = new Size(200, 14);
             this.progressBar.Visible = false;
-            this.headerPanel.Controls.AddRange(new Control[] { this.statusLabel3, this.progressBar });
+            this.headerPanel.Controls.AddRange(new Control[] { this.statusLabel3, this.updateLinkLabel, this.progressBar });
 
             // Tool row
             this.AddIconButton.Location = new Point(8, 34);
@@ -472,7 +591,7 @@ namespace FreeAllDownload
             this.SettingsIconButton.Text = "...";
             this.SettingsIconButton.Click += new EventHandler(this.ApplySettings);
             this.iconPictureBox.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            this.iconPictureBox.Location = new Point(716, 34);
+            this.iconPictureBox.Location = new Point(556, 34);
             this.iconPictureBox.Size = new Size(28, 28);
 
             // Download list
@@ -500,13 +619,20 @@ namespace FreeAllDownload
             this.statusLabel.AutoSize = true;
             this.statusLabel.Location = new Point(8, 40);
             this.statusLabel2.Location = new Point(480, 40);
+            // The company's site, at the right end of the tool row (LayoutControls places it).
             this.TopLinkLabel.AutoSize = true;
-            this.TopLinkLabel.Location = new Point(8, 8);
+            this.TopLinkLabel.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            this.TopLinkLabel.Location = new Point(720, 40);
+            this.TopLinkLabel.Text = "Web site";
+            this.TopLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnWebsiteLinkClicked);
             this.FooterLinkLabel.AutoSize = true;
             this.FooterLinkLabel.Location = new Point(8, 58);
+            this.FooterLinkLabel.Text = "How to download";
+            this.FooterLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OpenLinkInBrowser);
             this.HelpLinkLabel.AutoSize = true;
             this.HelpLinkLabel.Location = new Point(600, 58);
             this.HelpLinkLabel.Text = "Help";
+            this.HelpLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.OnHelpLinkClicked);
             this.statusLabel2.AutoSize = true;
             // The line the list ends at; an edition's extender finds it by name and moves it up to
             // make room for its own controls below the list.
@@ -515,7 +641,7 @@ namespace FreeAllDownload
             this.statusLabel4.Bounds = new Rectangle(0, 459, 800, 1);
             this.statusLabel5.AutoSize = true;
             this.linksPanel.Controls.AddRange(new Control[] {
-                this.statusLabel, this.TopLinkLabel, this.FooterLinkLabel, this.HelpLinkLabel,
+                this.statusLabel, this.FooterLinkLabel, this.HelpLinkLabel,
                 this.statusLabel2, this.statusLabel5 });
             foreach (Label textItem in new[] { textItem1, textItem2, textItem3, textItem4, textItem5, textItem6, textItem7,
                 textItem8, textItem9, textItem10, textItem11, textItem12, textItem13, textItem14, textItem15, textItem16,
@@ -551,7 +677,7 @@ namespace FreeAllDownload
             this.Controls.Add(this.downloadView);
             this.Controls.AddRange(new Control[] {
                 this.AddIconButton, this.addButton, this.RemoveIconButton, this.presetComboBox, this.downloadButton, this.actionButton,
-                this.actionButton2, this.iconPictureBox, this.SettingsIconButton });
+                this.actionButton2, this.iconPictureBox, this.SettingsIconButton, this.TopLinkLabel });
             this.Controls.Add(this.statusLabel4);
             this.Controls.Add(this.headerPanel);
             this.Controls.Add(this.mainMenuStrip);

@@ -57,6 +57,7 @@ namespace FreeAllDownload
 			{
 				e.Cancel = true;
 				Hide();
+				return;
 			}
 
 			updateTimer.Stop();
