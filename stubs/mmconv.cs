@@ -15,17 +15,21 @@ namespace AlnoZa.VideoUtils
         public static string LastError { get; private set; }
 
         // The video of videoIn and the sound of audioIn into output, copied as they are; encoded for
-        // output's container when they can't be copied into it.
+        // output's container when they can't be copied into it. An output whose name tells no
+        // container becomes an MP4 file.
         public static int uniteStreams(string videoIn, string audioIn, string output)
         {
             int result = Ffmpeg("-i", videoIn, "-i", audioIn, "-map", "0:v:0", "-map", "1:a:0", "-c", "copy", output);
             if (result != 0)
                 result = Ffmpeg("-i", videoIn, "-i", audioIn, "-map", "0:v:0", "-map", "1:a:0", output);
+            if (result != 0)
+                result = Ffmpeg("-i", videoIn, "-i", audioIn, "-map", "0:v:0", "-map", "1:a:0", "-c", "copy", "-f", "mp4", output);
             return result;
         }
 
         // The sound of input into output: copied for MP4-type outputs, encoded for the others
-        // (.mp3, .ogg, .opus, .wav, .flac) as the extension asks.
+        // (.mp3, .ogg, .opus, .wav, .flac) as the extension asks. An output whose name tells no
+        // container gets the sound copied into an MP4 file.
         public static int audioConvRaw(string input, string output)
         {
             string codec;
@@ -41,6 +45,8 @@ namespace AlnoZa.VideoUtils
             int result = Ffmpeg("-i", input, "-vn", "-c:a", codec, output);
             if (result != 0 && codec == "copy")
                 result = Ffmpeg("-i", input, "-vn", output);
+            if (result != 0 && codec == "copy")
+                result = Ffmpeg("-i", input, "-vn", "-c:a", "copy", "-f", "mp4", output);
             return result;
         }
 

@@ -179,8 +179,9 @@ namespace FreeAllDownload
 
             presetComboBox.Items.Clear();
             presetComboBox.Items.Add(new ComboBoxItem<Preset>(null, DefaultPresetName));
-            presetComboBox.Items.Add(new ComboBoxItem<Preset>(null, ProtectedPresetName));
-            presetComboBox.Items.Add(new ComboBoxItem<Preset>(null, CustomPresetName));
+            // The presets of the profile follow "Default" (no conversion), so item i + 1 is preset i.
+            foreach (Preset preset in presetCollection.Presets)
+                presetComboBox.Items.Add(new ComboBoxItem<Preset>(preset, preset.Category + " - " + preset.Name));
 
             if (index == -1)
                 index = GetProvider().get<int>(Defs.PN.LastPresetIndex.ToString(), presetComboBox.SelectedIndex);

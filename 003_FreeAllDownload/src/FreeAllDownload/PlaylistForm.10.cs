@@ -210,6 +210,20 @@ namespace FreeAllDownload
             DownloadHelpers.UpdateEstimatedSize(currentItem, isPartialDownload);
         }
 
+        /// <summary>
+        /// Escape closes the dialog as Cancel, like the close box; only the OK button keeps the
+        /// choice (the designer makes OK both the accept and the cancel button).
+        /// </summary>
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            if (keyData == Keys.Escape)
+            {
+                DialogResult = DialogResult.Cancel;
+                return true;
+            }
+            return base.ProcessDialogKey(keyData);
+        }
+
         private int OpeningIndex(DliItem item)
         {
             VideoChoice choice;

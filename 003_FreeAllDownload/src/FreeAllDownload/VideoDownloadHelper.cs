@@ -925,6 +925,12 @@ namespace FreeAllDownload
 			ResetEvent(detectEvent);
 			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(66714));
 			DliItemInfo dliItemInfo = e.UserData as DliItemInfo;
+			// A playlist child may have got its job from the other helper while this one waited at
+			// the gate; its reports then carry that id.
+			if (dliItemInfo.BelongsToPlaylist && dliItemInfo.Id != 0)
+			{
+				childId = dliItemInfo.Id;
+			}
 			StringBuilder stringBuilder;
 			EnterLock(stringBuilder = GetInfoBuffer());
 			try

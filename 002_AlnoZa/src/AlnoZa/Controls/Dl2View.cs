@@ -765,10 +765,14 @@ namespace AlnoZa.Controls
                 case DliItem.ItemState.Ready:
                 case DliItem.ItemState.Paused:
                 case DliItem.ItemState.Cancelled:
-                    actions.Add(ListItemActionType.StartButtonClicked);
+                    // In the checking list (a playlist's videos) the tick chooses a video; only a
+                    // paused one is started from its row.
+                    if (!CheckingMode || item.State == DliItem.ItemState.Paused)
+                        actions.Add(ListItemActionType.StartButtonClicked);
                     break;
                 case DliItem.ItemState.Failed:
-                    actions.Add(ListItemActionType.StartButtonClicked);
+                    if (!CheckingMode)
+                        actions.Add(ListItemActionType.StartButtonClicked);
                     actions.Add(ListItemActionType.LearnMoreButtonClicked);
                     break;
                 case DliItem.ItemState.Completed:
@@ -779,7 +783,8 @@ namespace AlnoZa.Controls
                 default:
                     // Queued, downloading, converting, processing and any waiting state.
                     actions.Add(ListItemActionType.PauseButtonClicked);
-                    actions.Add(ListItemActionType.StopButtonClicked);
+                    if (!CheckingMode)
+                        actions.Add(ListItemActionType.StopButtonClicked);
                     break;
             }
             if (!CheckingMode)
@@ -860,6 +865,13 @@ namespace AlnoZa.Controls
                 layout.InfoText = string.IsNullOrEmpty(item.SelectedFormat) ? item.EstimatedSize
                     : string.IsNullOrEmpty(item.EstimatedSize) ? item.SelectedFormat : item.SelectedFormat + "   " + item.EstimatedSize;
             }
+            // A playlist also shows how many of its videos are ticked: "3 videos", "2 of 3 videos".
+            if (item.IsMultiItem && item.VideoCount > 0)
+            {
+                string count = (item.CheckedVideoCount != item.VideoCount ? item.CheckedVideoCount + " " + AlnoZa.Resources.CommonData.Of + " " : "")
+                    + item.VideoCount + " " + AlnoZa.Resources.CommonData.Videos;
+                layout.InfoText = string.IsNullOrEmpty(layout.InfoText) ? count : count + "   " + layout.InfoText;
+            }
             layout.Info = new Rectangle(infoLeft, infoTop, Math.Max(0, textRight - infoLeft), lineHeight);
             return layout;
         }
@@ -867,6 +879,15 @@ namespace AlnoZa.Controls
         private static bool IsItemEnabled(DliItem item)
         {
             return item.Enabled;
+        }
+
+        /// <summary>
+        /// Whether a row's link button answers clicks. An item's Enabled locks the choices made on
+        /// it (its tick and its format); play, output folder, pause, start and learn more still work.
+        /// </summary>
+        private bool IsButtonEnabled(DliItem item, ListItemActionType action)
+        {
+            return Enabled && (action != ListItemActionType.FormatButtonClicked || IsItemEnabled(item));
         }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -956,7 +977,7 @@ namespace AlnoZa.Controls
             {
                 bool hot = item == hoverItem && button.Action == hoverAction;
                 bool pressed = item == pressedItem && button.Action == pressedAction;
-                Color color = !enabled ? SystemColors.GrayText : pressed ? Color.DarkRed : hot ? Color.FromArgb(0, 102, 204) : Color.FromArgb(17, 88, 206);
+                Color color = !IsButtonEnabled(item, button.Action) ? SystemColors.GrayText : pressed ? Color.DarkRed : hot ? Color.FromArgb(0, 102, 204) : Color.FromArgb(17, 88, 206);
                 TextRenderer.DrawText(g, button.Text, hot || pressed ? linkFont : Font, button.Bounds, color, flags);
             }
         }
@@ -1036,10 +1057,10 @@ namespace AlnoZa.Controls
                 return;
             Invalidate();
             int index = IndexAt(e.Location);
-            if (index < 0 || items[index] != item || !IsItemEnabled(item))
+            if (index < 0 || items[index] != item)
                 return;
             RowButton button = ButtonAt(LayoutRow(index, item), e.Location);
-            if (button != null && button.Action == action)
+            if (button != null && button.Action == action && IsButtonEnabled(item, button.Action))
                 RaiseRowAction(button.Action, item, null);
         }
 
@@ -1068,7 +1089,7 @@ namespace AlnoZa.Controls
             {
                 DliItem rowItem = items[index];
                 RowButton button = ButtonAt(LayoutRow(index, rowItem), e.Location);
-                if (button != null && IsItemEnabled(rowItem))
+                if (button != null && IsButtonEnabled(rowItem, button.Action))
                 {
                     item = rowItem;
                     action = button.Action;

@@ -35,8 +35,8 @@ namespace AlnoZa.VideoUtils
         public static int convPriority;
 
         /// <summary>
-        /// 1 asks for GPU encoding. No GPU encoder is present on these machines, so encoding stays
-        /// in software as it does on a PC without one.
+        /// 1 asks for GPU acceleration: ffmpeg then uses a hardware decoder where the machine has
+        /// one, and software where it has none.
         /// </summary>
         public static int acceleratorActivated;
 
@@ -305,7 +305,10 @@ namespace AlnoZa.VideoUtils
         static string BuildArguments(ConversionTask task, string input, string output)
         {
             Settings s = task.Settings;
-            var args = new List<string> { "-nostdin", "-y", "-hide_banner", "-i", input };
+            var args = new List<string> { "-nostdin", "-y", "-hide_banner" };
+            if (acceleratorActivated != 0)
+                args.AddRange(new[] { "-hwaccel", "auto" });
+            args.AddRange(new[] { "-i", input });
 
             if (string.IsNullOrEmpty(s.VideoCodec))
             {
@@ -369,7 +372,7 @@ namespace AlnoZa.VideoUtils
         int RunFfmpeg(ConversionTask task, string arguments)
         {
             if (log != null && log.IsDebugEnabled)
-                log.Debug("MediaConverter: ffmpeg " + arguments + (acceleratorActivated != 0 ? " (no GPU encoder present)" : ""));
+                log.Debug("MediaConverter: ffmpeg " + arguments);
             var info = new ProcessStartInfo("ffmpeg", arguments)
             {
                 UseShellExecute = false,
