@@ -79,6 +79,25 @@ public class EditionsTests
     }
 
     [Fact]
+    public void PresetShownUnderTheChosenCategoryConvertsTheDownload()
+    {
+        Main main = StartWithExtender(typeof(AlnoZa.YTConverterAppExt.AppExtender), AppFixture.NewFolder());
+        main.GetProvider().set(Main.PreferenceKeys.AutoDownload.ToString(), true);
+        try
+        {
+            var categories = (ComboBox)main.Controls["cmbCategory"];
+            var collection = AppFixture.Get<PresetCollection>(main, "presetCollection");
+            categories.SelectedIndex = collection.Categories.IndexOf(collection.Presets.First(p => !p.IsAudioOnly()).Category);
+            var shown = (Preset)((ComboBoxItem<CustomListItem<CustomListItemRow>>)AppFixture.Get<ComboBox>(main, "presetComboBox").SelectedItem).Value.Object;
+
+            DliItem item = ConversionTests.Paste(main, AppFixture.SiteUrl("/video/v1"));
+            ConversionTests.AssertEnds(item, DliItem.ItemState.Completed);
+            Assert.Contains("height=" + shown.VideoHeight, ConversionTests.Probe(((DliItemInfo)item.UserData).OutputFileNameAfterConversion));
+        }
+        finally { main.Close(); }
+    }
+
+    [Fact]
     public void DvdExtenderAuthorsAVideoTsFolderFromTheFinishedFiles()
     {
         WithFormsContext(() =>

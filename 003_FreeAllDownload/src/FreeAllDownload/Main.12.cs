@@ -38,6 +38,8 @@ namespace FreeAllDownload
                 converter.outputNameChanged = new MediaConverter.OnOutputNameChangedEventHandler(SetOutputFileName);
                 converter.errorEventHandler = new MediaConverter.OnErrorEventHandler(OnConversionError);
             }
+            // The preset shown in the combo when a task is queued is the one it converts to.
+            ApplyConversionPresets();
             return converter;
         }
 

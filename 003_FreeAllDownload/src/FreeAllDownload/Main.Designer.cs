@@ -104,8 +104,9 @@ namespace FreeAllDownload
                 GetProvider().set(Defs.PN.OutputFolder.ToString(), GetDefaultOutputFolder());
             LoadConversionSettings();
             ThemeManager.Init(this);
-            InitializeWindow();
+            // The program's own preset list first: an extender replaces it with its own in InitializeWindow.
             LoadPresetList();
+            InitializeWindow();
             CreateQualityMenu();
             CreateSubtitleMenu();
             BuildLanguageMenu();

@@ -239,7 +239,6 @@ namespace FreeAllDownload
             }
 
             UpdatePresetDescription();
-            ApplyConversionPresets();
             // The index is stored before the conversion flag and size estimate are recomputed, so
             // those see the current preset.
             GetProvider().set(Defs.PN.LastPresetIndex.ToString(), index);

@@ -7,10 +7,10 @@ using System.Text;
 namespace AlnoZa.Utils
 {
     /// <summary>
-    /// Text conversions for the download helper, the finish sound, shutdown, and starting the
+    /// Text conversions for the download helper, the finish sound, shutdown (stubs/SystemShutdown.cs), and starting the
     /// suite's helper tools.
     /// </summary>
-    public static class Functions
+    public static partial class Functions
     {
         public enum FinishSound
         {
@@ -65,29 +65,6 @@ namespace AlnoZa.Utils
             }
             catch (Exception)
             {
-            }
-        }
-
-        /// <summary>
-        /// Asks Windows to shut down (powerOff) or restart the computer; force closes programs
-        /// without asking. Returns false where there is no Windows shutdown command.
-        /// </summary>
-        public static bool Shutdown(bool force, bool powerOff)
-        {
-            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
-                return false;
-            try
-            {
-                Process.Start(new ProcessStartInfo("shutdown.exe", (powerOff ? "/s" : "/r") + " /t 0" + (force ? " /f" : ""))
-                {
-                    UseShellExecute = false,
-                    CreateNoWindow = true
-                });
-                return true;
-            }
-            catch (Exception)
-            {
-                return false;
             }
         }
 
