@@ -92,9 +92,12 @@ public class TagsTests
                 AppFixture.Get<ToolStripMenuItem>(main, "tagsMenuItem").PerformClick();
 
             string path = ((DliItemInfo)item.UserData).OutputFileNameAfterDownloading;
-            Assert.True(AppFixture.Pump(() => { using (TagLib.File file = ReadTags(path, "taglib/mp4")) return file.Tag.FirstPerformer == "Edited Artist"; }, 10));
-            using (TagLib.File file = ReadTags(path, "taglib/mp4"))
-                Assert.Equal(1999u, file.Tag.Year);
+            // The tags are written on a worker thread; while it holds the file, reading it fails.
+            Assert.True(AppFixture.Pump(() =>
+            {
+                try { using (TagLib.File file = ReadTags(path, "taglib/mp4")) return file.Tag.FirstPerformer == "Edited Artist" && file.Tag.Year == 1999; }
+                catch (IOException) { return false; }
+            }, 10));
         }
         finally { ConversionTests.Close(main); }
     }
