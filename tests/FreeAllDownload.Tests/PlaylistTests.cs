@@ -130,6 +130,39 @@ public class PlaylistTests
     }
 
     [Fact]
+    public void PausingAndResumingOneVideoStillCompletesThePlaylist()
+    {
+        string folder = AppFixture.NewFolder();
+        Main main = Start(folder, false);
+        Site.Throttle = true;
+        try
+        {
+            DliItem playlist = Paste(main, AppFixture.SiteUrl("/playlist/p1"));
+            Assert.True(AppFixture.Pump(() => Detected(playlist), 30), "state " + playlist.State);
+            DliItem first = Videos(playlist)[0];
+            ulong id = ((DliItemInfo)first.UserData).Id;
+            RowAction(main, ListItemActionType.StartButtonClicked, playlist);
+            Assert.True(AppFixture.Pump(() => first.State == DliItem.ItemState.Downloading && ((DliItemInfo)first.UserData).DownloadVideoId > 0, 20), "state " + first.State);
+
+            // The playlist window's row Pause and start buttons call these two with the video's id.
+            var both = new[] { typeof(DliItem), typeof(ulong) };
+            typeof(Main).GetMethod("PauseSelectedItems", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, both, null).Invoke(main, new object[] { playlist, id });
+            Assert.Equal(DliItem.ItemState.Paused, first.State);
+            AppFixture.Pump(() => false, 1);
+            typeof(Main).GetMethod("ResumeSelectedItems", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, both, null).Invoke(main, new object[] { playlist, id });
+
+            Assert.True(AppFixture.Pump(() => playlist.State == DliItem.ItemState.Completed, 60), "state " + playlist.State);
+            foreach (DliItem video in Videos(playlist))
+                Assert.True(video.State == DliItem.ItemState.Completed && File.Exists(((DliItemInfo)video.UserData).OutputFileNameAfterDownloading), video.Title);
+        }
+        finally
+        {
+            Site.Throttle = false;
+            main.Close();
+        }
+    }
+
+    [Fact]
     public void CancellingAPlaylistStillOpeningEndsIt()
     {
         // A site whose playlist page names an info file that never comes, so the playlist stays opening.

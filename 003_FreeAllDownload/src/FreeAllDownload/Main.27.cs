@@ -237,6 +237,14 @@ namespace FreeAllDownload
 				{
 					dliItem.State = DliItem.ItemState.Downloading;
 					this.ResumeDownload(dliItem);
+					// The pause dropped the playlist's task, so its checked videos still queued follow.
+					foreach (DliItem owed in dliItemInfo.CheckedSubItems)
+					{
+						if (owed.State == DliItem.ItemState.Enqueued)
+						{
+							this.GetDownloadHelper().AddTask(owed, VideoDownloadHelper.Mode.Download, -1);
+						}
+					}
 				}
 				return;
 			}

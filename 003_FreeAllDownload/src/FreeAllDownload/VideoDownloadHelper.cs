@@ -830,6 +830,10 @@ namespace FreeAllDownload
 				else
 				{
 					ProcessItem(currentItem);
+					if (currentInfo.ParentId > 0 && !stopRequested && !IsDetectMode() && playlistDownloadCompletedEventHandler != null)
+					{
+						playlistDownloadCompletedEventHandler(taskId);
+					}
 				}
 				if (!IsDetectMode())
 				{
