@@ -163,6 +163,39 @@ public class PlaylistTests
     }
 
     [Fact]
+    public void PausingAndResumingThePlaylistRowDownloadsEachVideoOnce()
+    {
+        Main main = Start(AppFixture.NewFolder(), false);
+        Site.Throttle = true;
+        try
+        {
+            DliItem playlist = Paste(main, AppFixture.SiteUrl("/playlist/p1"));
+            Assert.True(AppFixture.Pump(() => Detected(playlist), 30), "state " + playlist.State);
+            int seen = Site.Requests.Length;
+            RowAction(main, ListItemActionType.StartButtonClicked, playlist);
+            Assert.True(AppFixture.Pump(() => Videos(playlist)[1].State == DliItem.ItemState.Downloading, 30), "state " + Videos(playlist)[1].State);
+
+            // The row's Pause link while the second video downloads, then its start link.
+            RowAction(main, ListItemActionType.PauseButtonClicked, playlist);
+            Assert.Equal(DliItem.ItemState.Paused, playlist.State);
+            AppFixture.Pump(() => false, 1);
+            RowAction(main, ListItemActionType.StartButtonClicked, playlist);
+
+            Assert.True(AppFixture.Pump(() => playlist.State == DliItem.ItemState.Completed, 60), "state " + playlist.State);
+            foreach (DliItem video in Videos(playlist))
+                Assert.True(video.State == DliItem.ItemState.Completed && File.Exists(((DliItemInfo)video.UserData).OutputFileNameAfterDownloading), video.Title);
+            // Each video is fetched from its start once; the paused one goes on with a Range.
+            string[] fetched = Site.Requests.Skip(seen).Where(r => r.StartsWith("GET /media/") && !r.Contains("bytes=")).ToArray();
+            Assert.Equal(Site.Videos.Length, fetched.Length);
+        }
+        finally
+        {
+            Site.Throttle = false;
+            main.Close();
+        }
+    }
+
+    [Fact]
     public void CancellingAPlaylistStillOpeningEndsIt()
     {
         // A site whose playlist page names an info file that never comes, so the playlist stays opening.

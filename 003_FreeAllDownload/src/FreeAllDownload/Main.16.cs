@@ -212,7 +212,7 @@ namespace FreeAllDownload
       if (item != null)
       {
         // Only an item that is downloading is paused; other states are left as they are.
-        if (item.State == DliItem.ItemState.Downloading)
+        if (item.State == DliItem.ItemState.Downloading || item.State == DliItem.ItemState.Processing)
         {
           PauseDownload(item);
         }
@@ -221,7 +221,7 @@ namespace FreeAllDownload
       {
         foreach (DliItem listItem in downloadView.Items)
         {
-          if (listItem.State == DliItem.ItemState.Downloading)
+          if (listItem.State == DliItem.ItemState.Downloading || listItem.State == DliItem.ItemState.Processing)
           {
             PauseDownload(listItem);
           }

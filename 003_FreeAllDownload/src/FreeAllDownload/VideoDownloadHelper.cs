@@ -499,6 +499,12 @@ namespace FreeAllDownload
 		{
 			int e;
 			uint m;
+			DliItem video = currentSubItem;
+			// A playlist has no job of its own: its video being downloaded is paused.
+			if (it.IsMultiItem && (it.UserData as DliItemInfo).SubItems.Contains(video))
+			{
+				return PauseItem(video);
+			}
 			// The audio id is preferred for the same reason as in ResumeDownload. With no job id,
 			// -1 is returned and the helper is not called.
 			if ((it.UserData as DliItemInfo).DownloadAudioId > 0)
@@ -875,7 +881,8 @@ namespace FreeAllDownload
 				return;
 			}
 			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(66586));
-			if (currentTask.TaskMode == Mode.Resume)
+			// A resumed playlist's videos that had no job yet are downloaded as usual.
+			if (currentTask.TaskMode == Mode.Resume && (e.UserData as DliItemInfo).DownloadVideoId > 0)
 			{
 				ResumeDownload(e);
 				return;
