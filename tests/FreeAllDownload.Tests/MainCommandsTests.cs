@@ -200,6 +200,8 @@ public class MainCommandsTests
             Assert.True(AppFixture.Pump(() => item.State == DliItem.ItemState.Paused, 10), "pause: " + item.State);
             // The pause is over when the download helper has let go of the item.
             Assert.True(AppFixture.Pump(() => AppFixture.Get<VideoDownloadHelper>(main, "downloadHelper").IsFinished, 10));
+            // The pausing thread sees the worker gone at its next look (every 100 ms) and only then drops the paused task.
+            AppFixture.Pump(() => false, 1);
             float paused = item.Progress;
             Item(main, "resumeAllMenuItem").PerformClick();
             Assert.True(AppFixture.Pump(() => item.State != DliItem.ItemState.Paused && item.Progress > paused, 10), "resume: " + item.State);
@@ -264,7 +266,8 @@ public class MainCommandsTests
             try
             {
                 Item(main, "importListMenuItem").PerformClick();
-                Assert.True(AppFixture.Pump(() => View(main).Items.Count(i => i.Url == one || i.Url == two) == 2, 20));
+                // Detected before the window closes: a detection cut off by the close keeps the engine's gate shut for the next window.
+                Assert.True(AppFixture.Pump(() => View(main).Items.Count(i => (i.Url == one || i.Url == two) && i.State == DliItem.ItemState.Ready) == 2, 20));
                 // One entry a row, in the (hidden) format the program writes them in.
                 Item(main, "exportListMenuItem").PerformClick();
                 Assert.Equal(StringTable.StringTable.iO0wWheBQc(13600) + StringTable.StringTable.iO0wWheBQc(13600), File.ReadAllText(file));
@@ -346,7 +349,7 @@ public class MainCommandsTests
                 AppFixture.Call(main, "BuildPopularMenu", entries);
                 ToolStripMenuItem popular = Item(main, "popularMenu");
                 ((ToolStripMenuItem)popular.DropDownItems[0]).PerformClick();
-                Assert.True(AppFixture.Pump(() => View(main).Items.Any(i => i.Url == url), 10));
+                Assert.True(AppFixture.Pump(() => View(main).Items.Any(i => i.Url == url && i.State == DliItem.ItemState.Ready), 10));
 
                 Item(main, "fallbackMenuItem").PerformClick();
                 Assert.Single(popular.DropDownItems.Cast<ToolStripItem>(), i => i.Tag is MediaFormatHelper.PopularListItem);
