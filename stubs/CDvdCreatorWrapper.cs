@@ -9,11 +9,11 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
-using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using AlnoZa.Utils;
+using AlnoZa.VideoUtils;
 
 namespace AlnoZa.TaldeBex
 {
@@ -27,8 +27,6 @@ namespace AlnoZa.TaldeBex
             public double Duration;
         }
 
-        private static readonly Regex DurationPattern = new Regex(@"Duration:\s*(\d+):(\d+):(\d+(?:\.\d+)?)");
-        private static readonly Regex TimePattern = new Regex(@"time=\s*(\d+):(\d+):(\d+(?:\.\d+)?)");
         private static readonly object sync = new object();
         private static List<Movie> movies = new List<Movie>();
         private static OnProgressCallback progressCallback;
@@ -141,7 +139,7 @@ namespace AlnoZa.TaldeBex
 
         private static void Encode(Movie movie, string output, double done, double total)
         {
-            var args = new StringBuilder("-nostdin -y -i " + Quote(movie.Path) + " -map 0:v:0 -map 0:a:0? ");
+            var args = new StringBuilder("-nostdin -y -i " + MediaConverter.Quote(movie.Path) + " -map 0:v:0 -map 0:a:0? ");
             args.Append("-target ").Append(pal ? "pal-dvd" : "ntsc-dvd");
             // DVD video is at most 9.8 Mbit/s; the movie's own bitrate is used below that.
             if (movie.Video.nBitRate > 0)
@@ -150,7 +148,7 @@ namespace AlnoZa.TaldeBex
                 args.Append(" -b:a ").Append(movie.Audio.nBitRate).Append('k');
             if (movie.Audio.nChannels > 0)
                 args.Append(" -ac ").Append(Math.Min(movie.Audio.nChannels, 6));
-            args.Append(' ').Append(Quote(output));
+            args.Append(' ').Append(MediaConverter.Quote(output));
 
             var info = new ProcessStartInfo("ffmpeg", args.ToString())
             {
@@ -175,23 +173,14 @@ namespace AlnoZa.TaldeBex
             using (process)
             {
                 var messages = new StringBuilder();
-                var line = new StringBuilder();
-                int c;
-                // ffmpeg ends its running status line with '\r' and other lines with '\n'.
-                while ((c = process.StandardError.Read()) >= 0)
+                MediaConverter.ReadMessages(process, line =>
                 {
-                    if (c != '\r' && c != '\n')
-                    {
-                        line.Append((char)c);
-                        continue;
-                    }
-                    Match m = TimePattern.Match(line.ToString());
+                    Match m = MediaConverter.TimePattern.Match(line);
                     if (m.Success && total > 0 && !cancelled && progressCallback != null)
-                        progressCallback(Math.Min(1.0, (done + Seconds(m)) / total));
+                        progressCallback(Math.Min(1.0, (done + MediaConverter.Seconds(m)) / total));
                     else if (!m.Success && line.Length > 0 && messages.Length < 8192)
-                        messages.AppendLine(line.ToString());
-                    line.Length = 0;
-                }
+                        messages.AppendLine(line);
+                });
                 process.WaitForExit();
                 lock (sync)
                     running = null;
@@ -209,7 +198,7 @@ namespace AlnoZa.TaldeBex
         /// <summary>The movie's duration in seconds as ffmpeg reads it; 0 when it can't be read.</summary>
         private static double ProbeDuration(string path)
         {
-            var info = new ProcessStartInfo("ffmpeg", "-nostdin -hide_banner -i " + Quote(path))
+            var info = new ProcessStartInfo("ffmpeg", "-nostdin -hide_banner -i " + MediaConverter.Quote(path))
             {
                 UseShellExecute = false,
                 RedirectStandardError = true,
@@ -219,26 +208,15 @@ namespace AlnoZa.TaldeBex
             {
                 using (Process process = Process.Start(info))
                 {
-                    Match m = DurationPattern.Match(process.StandardError.ReadToEnd());
+                    Match m = MediaConverter.DurationPattern.Match(process.StandardError.ReadToEnd());
                     process.WaitForExit();
-                    return m.Success ? Seconds(m) : 0;
+                    return m.Success ? MediaConverter.Seconds(m) : 0;
                 }
             }
             catch (Win32Exception)
             {
                 return 0;
             }
-        }
-
-        private static double Seconds(Match m)
-        {
-            return int.Parse(m.Groups[1].Value) * 3600 + int.Parse(m.Groups[2].Value) * 60
-                + double.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture);
-        }
-
-        private static string Quote(string arg)
-        {
-            return "\"" + arg.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
     }
 }

@@ -54,7 +54,7 @@ namespace AlnoZa.VideoUtils
         {
             var line = new StringBuilder("-nostdin -y -loglevel error");
             foreach (string arg in args)
-                line.Append(' ').Append(Quote(AlnoZa.Utils.dlhpr.LocalPath(arg)));
+                line.Append(' ').Append(MediaConverter.Quote(AlnoZa.Utils.dlhpr.LocalPath(arg)));
             var info = new ProcessStartInfo("ffmpeg", line.ToString())
             {
                 UseShellExecute = false,
@@ -77,11 +77,6 @@ namespace AlnoZa.VideoUtils
                 LastError = ex.Message;
                 return -1;
             }
-        }
-
-        static string Quote(string arg)
-        {
-            return "\"" + arg.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
     }
 }

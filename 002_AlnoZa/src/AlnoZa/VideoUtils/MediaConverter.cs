@@ -73,8 +73,9 @@ namespace AlnoZa.VideoUtils
             public bool Removed;
         }
 
-        static readonly Regex DurationPattern = new Regex(@"Duration:\s*(\d+):(\d+):(\d+(?:\.\d+)?)");
-        static readonly Regex TimePattern = new Regex(@"time=\s*(\d+):(\d+):(\d+(?:\.\d+)?)");
+        // ffmpeg's messages as the converter and the DVD muxer stand-in read them.
+        internal static readonly Regex DurationPattern = new Regex(@"Duration:\s*(\d+):(\d+):(\d+(?:\.\d+)?)");
+        internal static readonly Regex TimePattern = new Regex(@"time=\s*(\d+):(\d+):(\d+(?:\.\d+)?)");
 
         readonly ILogWriter log;
         readonly object sync = new object();
@@ -359,7 +360,7 @@ namespace AlnoZa.VideoUtils
 
             var line = new StringBuilder();
             foreach (string arg in args)
-                line.Append(line.Length == 0 ? "" : " ").Append('"').Append(arg.Replace("\\", "\\\\").Replace("\"", "\\\"")).Append('"');
+                line.Append(line.Length == 0 ? "" : " ").Append(Quote(arg));
             return line.ToString();
         }
 
@@ -406,18 +407,8 @@ namespace AlnoZa.VideoUtils
 
                 double duration = 0;
                 var messages = new StringBuilder();
-                var text = new StringBuilder();
-                int c;
-                // ffmpeg ends its running status line with '\r' and other lines with '\n'.
-                while ((c = process.StandardError.Read()) >= 0)
+                ReadMessages(process, line =>
                 {
-                    if (c != '\r' && c != '\n')
-                    {
-                        text.Append((char)c);
-                        continue;
-                    }
-                    string line = text.ToString();
-                    text.Length = 0;
                     Match m;
                     if (duration <= 0 && (m = DurationPattern.Match(line)).Success)
                         duration = Seconds(m);
@@ -429,7 +420,7 @@ namespace AlnoZa.VideoUtils
                     }
                     else if (line.Length > 0 && messages.Length < 8192)
                         messages.AppendLine(line);
-                }
+                });
                 process.WaitForExit();
                 if (process.ExitCode != 0 && !task.Removed && log != null)
                     log.Error("MediaConverter: ffmpeg exited with " + process.ExitCode + ": " + messages);
@@ -437,10 +428,34 @@ namespace AlnoZa.VideoUtils
             }
         }
 
-        static double Seconds(Match m)
+        /// <summary>Hands each line of ffmpeg's messages to onLine as it comes.</summary>
+        internal static void ReadMessages(Process process, Action<string> onLine)
+        {
+            var text = new StringBuilder();
+            int c;
+            // ffmpeg ends its running status line with '\r' and other lines with '\n'.
+            while ((c = process.StandardError.Read()) >= 0)
+            {
+                if (c != '\r' && c != '\n')
+                {
+                    text.Append((char)c);
+                    continue;
+                }
+                onLine(text.ToString());
+                text.Length = 0;
+            }
+        }
+
+        internal static double Seconds(Match m)
         {
             return int.Parse(m.Groups[1].Value) * 3600 + int.Parse(m.Groups[2].Value) * 60
                 + double.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>One ffmpeg argument, quoted for its command line.</summary>
+        internal static string Quote(string arg)
+        {
+            return "\"" + arg.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
 
         static void TryDelete(string path)
