@@ -38,8 +38,6 @@ namespace FreeAllDownload
                 converter.outputNameChanged = new MediaConverter.OnOutputNameChangedEventHandler(SetOutputFileName);
                 converter.errorEventHandler = new MediaConverter.OnErrorEventHandler(OnConversionError);
             }
-            // The preset shown in the combo when a task is queued is the one it converts to.
-            ApplyConversionPresets();
             return converter;
         }
 
@@ -251,6 +249,7 @@ namespace FreeAllDownload
                         FileUtils.MakeCorrectPathLenght(subOutputFile);
 
                     // add file to convert
+                    ApplyConversionPresets();
                     GetConverter().addTask(subInfo.OutputFileNameAfterDownloading, subInfo.OutputFileNameAfterConversion, subInfo, SelectedPreset().AudioFormat == -2, !GetProvider().getBool(PreferenceKeys.ConversionAfterDownload.ToString()));
                 }
                 else
@@ -306,6 +305,7 @@ namespace FreeAllDownload
                         FileUtils.MakeCorrectPathLenght(outputFile);
 
                     // add file to convert
+                    ApplyConversionPresets();
                     GetConverter().addTask(info.OutputFileNameAfterDownloading, info.OutputFileNameAfterConversion, info, SelectedPreset().AudioFormat == -2, !GetProvider().getBool(PreferenceKeys.ConversionAfterDownload.ToString()));
                 }
                 else
