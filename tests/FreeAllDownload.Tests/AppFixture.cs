@@ -1,12 +1,16 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using AlnoZa.Controls;
+using AlnoZa.Utils;
 using LocalSite;
+using Xunit;
 
 // The tests share one program data folder, registry and clipboard: they run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -69,6 +73,17 @@ public static class AppFixture
     /// <summary>
     /// Runs the window's message loop until the condition holds; false after the time-out.
     /// </summary>
+    /// <summary>Pastes url into the window as the Paste button does; returns the list's first item once it is there.</summary>
+    public static DliItem Paste(FreeAllDownload.Main main, string url)
+    {
+        Clipboard.SetText(url);
+        Get<Button>(main, "addButton").PerformClick();
+        Dl2View view = Get<Dl2View>(main, "downloadView");
+        DliItem item = null;
+        Assert.True(Pump(() => (item = view.Items.Cast<DliItem>().FirstOrDefault()) != null, 10));
+        return item;
+    }
+
     public static bool Pump(Func<bool> done, int seconds)
     {
         var watch = Stopwatch.StartNew();

@@ -34,16 +34,6 @@ public class ConversionTests
         return ((ComboBoxItem<Preset>)combo.Items[index]).Value;
     }
 
-    internal static DliItem Paste(Main main, string url)
-    {
-        Clipboard.SetText(url);
-        AppFixture.Get<Button>(main, "addButton").PerformClick();
-        Dl2View view = AppFixture.Get<Dl2View>(main, "downloadView");
-        DliItem item = null;
-        Assert.True(AppFixture.Pump(() => (item = view.Items.Cast<DliItem>().FirstOrDefault()) != null, 10));
-        return item;
-    }
-
     /// <summary>
     /// Closes the window with the choices these tests make set back: the settings are kept for the
     /// next window of the run.
@@ -92,7 +82,7 @@ public class ConversionTests
         try
         {
             ChoosePreset(main, p => p.Extension == "mp3");
-            DliItem item = Paste(main, AppFixture.SiteUrl("/video/v1"));
+            DliItem item = AppFixture.Paste(main, AppFixture.SiteUrl("/video/v1"));
             AssertEnds(item, DliItem.ItemState.Completed);
 
             string converted = ((DliItemInfo)item.UserData).OutputFileNameAfterConversion;
@@ -112,7 +102,7 @@ public class ConversionTests
         {
             main.GetProvider().set(PN.SaveOriginalFiles.ToString(), true);
             Preset preset = ChoosePreset(main, p => p.VideoCodec == "libx264" && p.VideoHeight == 360);
-            DliItem item = Paste(main, AppFixture.SiteUrl("/video/v1"));
+            DliItem item = AppFixture.Paste(main, AppFixture.SiteUrl("/video/v1"));
             AssertEnds(item, DliItem.ItemState.Completed);
 
             string probe = Probe(((DliItemInfo)item.UserData).OutputFileNameAfterConversion);
@@ -132,7 +122,7 @@ public class ConversionTests
             // A preset whose encoder ffmpeg doesn't have.
             AppFixture.Get<PresetCollection>(main, "presetCollection").Presets.First(p => p.VideoHeight == 360).VideoCodec = "no-such-encoder";
             ChoosePreset(main, p => p.VideoCodec == "no-such-encoder");
-            DliItem item = Paste(main, AppFixture.SiteUrl("/video/v1"));
+            DliItem item = AppFixture.Paste(main, AppFixture.SiteUrl("/video/v1"));
             AssertEnds(item, DliItem.ItemState.Failed);
         }
         finally { Close(main); }
@@ -141,7 +131,7 @@ public class ConversionTests
     /// <summary>Downloads the video's stream served at path, chosen in the row's format menu, with no conversion.</summary>
     static DliItemInfo DownloadStream(Main main, string path)
     {
-        DliItem item = Paste(main, AppFixture.SiteUrl("/video/v1"));
+        DliItem item = AppFixture.Paste(main, AppFixture.SiteUrl("/video/v1"));
         AssertEnds(item, DliItem.ItemState.Ready);
         var info = (DliItemInfo)item.UserData;
         AppFixture.Call(main, "PopulateStreamMenu", info);

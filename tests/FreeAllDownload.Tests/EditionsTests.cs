@@ -90,7 +90,7 @@ public class EditionsTests
             categories.SelectedIndex = collection.Categories.IndexOf(collection.Presets.First(p => !p.IsAudioOnly()).Category);
             var shown = (Preset)((ComboBoxItem<CustomListItem<CustomListItemRow>>)AppFixture.Get<ComboBox>(main, "presetComboBox").SelectedItem).Value.Object;
 
-            DliItem item = ConversionTests.Paste(main, AppFixture.SiteUrl("/video/v1"));
+            DliItem item = AppFixture.Paste(main, AppFixture.SiteUrl("/video/v1"));
             ConversionTests.AssertEnds(item, DliItem.ItemState.Completed);
             Assert.Contains("height=" + shown.VideoHeight, ConversionTests.Probe(((DliItemInfo)item.UserData).OutputFileNameAfterConversion));
         }

@@ -9,23 +9,13 @@ using Xunit;
 
 public class MainWindowTests
 {
-    static Main StartWithAutoDownload(string folder, bool autoDownload)
+    internal static Main StartWithAutoDownload(string folder, bool autoDownload)
     {
         Main main = AppFixture.StartMain(folder);
         main.GetProvider().set(Main.PreferenceKeys.AutoDownload.ToString(), autoDownload);
         // "Default": the download is kept as the site serves it, with no conversion.
         AppFixture.Get<ComboBox>(main, "presetComboBox").SelectedIndex = 0;
         return main;
-    }
-
-    static DliItem Paste(Main main, string url)
-    {
-        Clipboard.SetText(url);
-        AppFixture.Get<Button>(main, "addButton").PerformClick();
-        Dl2View view = AppFixture.Get<Dl2View>(main, "downloadView");
-        DliItem item = null;
-        AppFixture.Pump(() => (item = view.Items.Cast<DliItem>().FirstOrDefault()) != null, 10);
-        return item;
     }
 
     [Fact]
@@ -47,7 +37,7 @@ public class MainWindowTests
         Main main = StartWithAutoDownload(AppFixture.NewFolder(), false);
         try
         {
-            DliItem item = Paste(main, AppFixture.SiteUrl("/video/v2"));
+            DliItem item = AppFixture.Paste(main, AppFixture.SiteUrl("/video/v2"));
             Assert.NotNull(item);
             Assert.True(AppFixture.Pump(() => item.State == DliItem.ItemState.Ready, 20));
             Assert.Equal(Site.Videos[1].Title, item.Title);
@@ -77,7 +67,7 @@ public class MainWindowTests
         Main main = StartWithAutoDownload(folder, true);
         try
         {
-            DliItem item = Paste(main, AppFixture.SiteUrl("/video/v1"));
+            DliItem item = AppFixture.Paste(main, AppFixture.SiteUrl("/video/v1"));
             Assert.True(AppFixture.Pump(() => item.State == DliItem.ItemState.Completed, 60), "state " + item.State);
             AssertHoldsServedMedia(folder, Site.Videos[0]);
         }
@@ -90,7 +80,7 @@ public class MainWindowTests
         string url = AppFixture.SiteUrl("/video/v2");
         AppFixture.Pump(() => false, 3);
         Main main = StartWithAutoDownload(AppFixture.NewFolder(), false);
-        DliItem item = Paste(main, url);
+        DliItem item = AppFixture.Paste(main, url);
         AppFixture.Pump(() => item.State == DliItem.ItemState.Ready, 20);
         main.Close();
 

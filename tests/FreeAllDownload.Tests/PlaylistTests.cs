@@ -13,25 +13,6 @@ using Xunit;
 
 public class PlaylistTests
 {
-    static Main Start(string folder, bool autoDownload)
-    {
-        Main main = AppFixture.StartMain(folder);
-        main.GetProvider().set(Main.PreferenceKeys.AutoDownload.ToString(), autoDownload);
-        // "Default": the downloads are kept as the site serves them, with no conversion.
-        AppFixture.Get<ComboBox>(main, "presetComboBox").SelectedIndex = 0;
-        return main;
-    }
-
-    static DliItem Paste(Main main, string url)
-    {
-        Clipboard.SetText(url);
-        AppFixture.Get<Button>(main, "addButton").PerformClick();
-        Dl2View view = AppFixture.Get<Dl2View>(main, "downloadView");
-        DliItem item = null;
-        AppFixture.Pump(() => (item = view.Items.Cast<DliItem>().FirstOrDefault()) != null, 10);
-        return item;
-    }
-
     static DliItem[] Videos(DliItem playlist)
     {
         return ((DliItemInfo)playlist.UserData).SubItems.ToArray();
@@ -50,10 +31,10 @@ public class PlaylistTests
     [Fact]
     public void PlaylistUrlBecomesAPlaylistItemWithTheSiteVideos()
     {
-        Main main = Start(AppFixture.NewFolder(), false);
+        Main main = MainWindowTests.StartWithAutoDownload(AppFixture.NewFolder(), false);
         try
         {
-            DliItem playlist = Paste(main, AppFixture.SiteUrl("/playlist/p1"));
+            DliItem playlist = AppFixture.Paste(main, AppFixture.SiteUrl("/playlist/p1"));
             Assert.True(AppFixture.Pump(() => Detected(playlist), 30), "state " + playlist.State);
             Assert.True(playlist.IsMultiItem);
             Assert.Equal(Site.Videos.Length, playlist.VideoCount);
@@ -67,10 +48,10 @@ public class PlaylistTests
     public void AutoDownloadFetchesEveryVideoAndCompletesThePlaylist()
     {
         string folder = AppFixture.NewFolder();
-        Main main = Start(folder, true);
+        Main main = MainWindowTests.StartWithAutoDownload(folder, true);
         try
         {
-            DliItem playlist = Paste(main, AppFixture.SiteUrl("/playlist/p1"));
+            DliItem playlist = AppFixture.Paste(main, AppFixture.SiteUrl("/playlist/p1"));
             Assert.True(AppFixture.Pump(() => playlist.State == DliItem.ItemState.Completed, 60), "state " + playlist.State);
             foreach (DliItem video in Videos(playlist))
             {
@@ -85,10 +66,10 @@ public class PlaylistTests
     public void VideoUntickedInTheWindowIsLeftOutOfTheDownload()
     {
         string folder = AppFixture.NewFolder();
-        Main main = Start(folder, false);
+        Main main = MainWindowTests.StartWithAutoDownload(folder, false);
         try
         {
-            DliItem playlist = Paste(main, AppFixture.SiteUrl("/playlist/p1"));
+            DliItem playlist = AppFixture.Paste(main, AppFixture.SiteUrl("/playlist/p1"));
             Assert.True(AppFixture.Pump(() => Detected(playlist), 30), "state " + playlist.State);
             DliItem left = Videos(playlist)[1];
 
@@ -133,11 +114,11 @@ public class PlaylistTests
     public void PausingAndResumingOneVideoStillCompletesThePlaylist()
     {
         string folder = AppFixture.NewFolder();
-        Main main = Start(folder, false);
+        Main main = MainWindowTests.StartWithAutoDownload(folder, false);
         Site.Throttle = true;
         try
         {
-            DliItem playlist = Paste(main, AppFixture.SiteUrl("/playlist/p1"));
+            DliItem playlist = AppFixture.Paste(main, AppFixture.SiteUrl("/playlist/p1"));
             Assert.True(AppFixture.Pump(() => Detected(playlist), 30), "state " + playlist.State);
             DliItem first = Videos(playlist)[0];
             ulong id = ((DliItemInfo)first.UserData).Id;
@@ -165,11 +146,11 @@ public class PlaylistTests
     [Fact]
     public void PausingAndResumingThePlaylistRowDownloadsEachVideoOnce()
     {
-        Main main = Start(AppFixture.NewFolder(), false);
+        Main main = MainWindowTests.StartWithAutoDownload(AppFixture.NewFolder(), false);
         Site.Throttle = true;
         try
         {
-            DliItem playlist = Paste(main, AppFixture.SiteUrl("/playlist/p1"));
+            DliItem playlist = AppFixture.Paste(main, AppFixture.SiteUrl("/playlist/p1"));
             Assert.True(AppFixture.Pump(() => Detected(playlist), 30), "state " + playlist.State);
             int seen = Site.Requests.Length;
             RowAction(main, ListItemActionType.StartButtonClicked, playlist);
@@ -226,10 +207,10 @@ public class PlaylistTests
             catch (Exception) { }
         }) { IsBackground = true }.Start();
 
-        Main main = Start(AppFixture.NewFolder(), false);
+        Main main = MainWindowTests.StartWithAutoDownload(AppFixture.NewFolder(), false);
         try
         {
-            DliItem playlist = Paste(main, "http://127.0.0.1:" + port + "/list");
+            DliItem playlist = AppFixture.Paste(main, "http://127.0.0.1:" + port + "/list");
             Assert.True(AppFixture.Pump(() => playlist.State == DliItem.ItemState.Opening, 10), "state " + playlist.State);
             AppFixture.Pump(() => false, 1);
             AppFixture.Call(main, "StopPlaylistParser", playlist);

@@ -17,7 +17,7 @@ public class TagsTests
     /// <summary>A downloaded video of the site, completed in the list and selected.</summary>
     static DliItem Download(Main main, string id)
     {
-        DliItem item = ConversionTests.Paste(main, AppFixture.SiteUrl("/video/" + id));
+        DliItem item = AppFixture.Paste(main, AppFixture.SiteUrl("/video/" + id));
         ConversionTests.AssertEnds(item, DliItem.ItemState.Completed);
         AppFixture.Get<Dl2View>(main, "downloadView").SelectItem(item);
         return item;
