@@ -85,7 +85,7 @@ public class OptionsTests
             });
             // What the name builder reads (the built name itself is hidden behind a StringTable format).
             PropsProvider provider = main.GetProvider();
-            Assert.StartsWith((int)OptionsForm.NamePart.Author + ";", provider.getString(Main.PreferenceKeys.NameFormatOrder.ToString()));
+            Assert.StartsWith((int)OptionsForm.NamePart.Author + StringTable.StringTable.GetString(50226), provider.getString(Main.PreferenceKeys.NameFormatOrder.ToString()));
             Assert.True(provider.getBool(Main.PreferenceKeys.IncludeAuthorName.ToString()));
             Assert.Equal("-", OptionsForm.GetSeparatorChar(provider.getInt(Defs.PN.SeparatorIndex.ToString())));
 

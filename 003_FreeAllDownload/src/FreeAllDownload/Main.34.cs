@@ -139,7 +139,7 @@ namespace FreeAllDownload
             this.audioMenuItem.DropDownItemClicked +=
                 new ToolStripItemClickedEventHandler(this.OnQualityItemClicked);
             this.audioMenuItem.DropDownOpening += new EventHandler(this.OnQualityMenuOpening);
-            var resources = new ResourceManager(CommonData.ResourseBaseFilename,
+            var resources = new ResourceManager(StringTable.StringTable.Lookup(25566),
                                                 typeof(CommonData).Assembly);
             foreach (Preset preset in this.presets.Presets)
             {

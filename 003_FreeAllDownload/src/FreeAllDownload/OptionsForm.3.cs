@@ -89,7 +89,7 @@ namespace FreeAllDownload
                 return;
             }
             AdvancedPresetCombo.Items.Clear();
-            System.Resources.ResourceManager resourceManager = new ResourceManager(typeof(AlnoZa.Resources.CommonData));
+            System.Resources.ResourceManager resourceManager = new ResourceManager(StringTable.StringTable.Get(49090), typeof(AlnoZa.Resources.CommonData).Assembly);
             foreach (AlnoZa.Presets.Preset preset in presets)
             {
                 // Presets of this category are skipped once a saved last preset index above zero

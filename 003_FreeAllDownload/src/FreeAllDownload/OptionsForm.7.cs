@@ -80,7 +80,7 @@ namespace FreeAllDownload
 			foreach (ListViewItem item in itemsListView.Items)
 			{
 				if (item.Tag != null)
-					maskOrder = maskOrder + (!string.IsNullOrEmpty(maskOrder) ? ";" : "") + (int)item.Tag;
+					maskOrder = maskOrder + (!string.IsNullOrEmpty(maskOrder) ? StringTable.StringTable.GetString(50226) : "") + (int)item.Tag;
 
 				// This cast runs even when the tag is null, unlike the check above, so every list
 				// item is expected to carry a NamePart tag.

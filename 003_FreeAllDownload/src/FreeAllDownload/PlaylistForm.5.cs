@@ -260,7 +260,7 @@ namespace FreeAllDownload
             presetsMenu = new ToolStripMenuItem(GetLocalizedString(StringTable.iO0wWheBQc(93)));
             presetsMenu.DropDownItemClicked += OnFormatMenuItemClicked;
             presetsMenu.DropDownOpening += OnPresetsMenuOpening;
-            ResourceManager resourceManager = CommonData.ResourceManager;
+            ResourceManager resourceManager = new ResourceManager(StringTable.iO0wWheBQc(44598), typeof(CommonData).Assembly);
             foreach (Preset item in presetList)
             {
                 string text = resourceManager.GetString(item.Name);

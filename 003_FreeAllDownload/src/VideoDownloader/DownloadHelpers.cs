@@ -206,7 +206,7 @@ namespace VideoDownloader {
             String name = ((PropsProvider)props).getString(AlnoZa.AppFxApi.Defs.PN.NamePrefix.ToString());
             // The saved order is a list of part numbers. Empty entries are dropped, and an empty
             // setting falls back to parts 0 through 3 in that order.
-            String[] savedOrder = ((PropsProvider)props).getString(PreferenceKeys.NameFormatOrder.ToString()).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            String[] savedOrder = ((PropsProvider)props).getString(PreferenceKeys.NameFormatOrder.ToString()).Split(StringTable.iO0wWheBQc(63020).ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             String[] order = savedOrder.Length != 0 ? savedOrder : new String[4] {0.ToString(), 1.ToString(), 2.ToString(), 3.ToString()};
             foreach (String part in order)
             {
