@@ -11,20 +11,6 @@ namespace FreeAllDownload
 {
     public partial class PlaylistForm : LocalizableForm, IPlaylist
     {
-        /// <summary>
-        /// What the user can change of one video in the dialog, as it was when the dialog opened.
-        /// </summary>
-        private sealed class VideoChoice
-        {
-            public int Index;
-            public bool Checked;
-            public DliItem.ItemState State;
-            public ulong FileId;
-        }
-
-        private Dictionary<DliItem, VideoChoice> openingChoice;
-        private MediaFormatHelper.SortType openingSortType;
-
         public PlaylistForm(PropsProvider provider)
         {
             if (logWriter == null)
@@ -40,8 +26,6 @@ namespace FreeAllDownload
             searchBox.TextChanged += OnSearchTextChanged;
             searchBox.KeyPress += OnSearchKeyPress;
             Resize += OnResizeLayout;
-            Load += KeepOpeningChoice;
-            FormClosed += DropChoiceUnlessConfirmed;
         }
 
         /// <summary>
@@ -144,90 +128,6 @@ namespace FreeAllDownload
             uncheckVisibleMenuItem.Text = "Uncheck selected";
             invertSelectionMenuItem.Text = "Invert checks";
             ResumeLayout(false);
-        }
-
-        /// <summary>
-        /// Notes the videos' checks, states, formats and order as the dialog opens, so Cancel can
-        /// put them back.
-        /// </summary>
-        private void KeepOpeningChoice(object sender, EventArgs e)
-        {
-            openingChoice = new Dictionary<DliItem, VideoChoice>();
-            if (playlistInfo == null || playlistInfo.SubItems == null)
-                return;
-
-            openingSortType = playlistInfo.LastSortType;
-            for (int i = 0; i < playlistInfo.SubItems.Count; i++)
-            {
-                DliItem item = playlistInfo.SubItems[i];
-                DliItemInfo info = item.UserData as DliItemInfo;
-                openingChoice[item] = new VideoChoice { Index = i, Checked = item.Checked, State = item.State, FileId = info != null ? info.SelectedItemFileId : 0 };
-            }
-        }
-
-        /// <summary>
-        /// OK keeps what the user chose; any other close (the window's close box) puts the checks,
-        /// formats and order of the videos back as they were when the dialog opened. A video the
-        /// engine has moved on meanwhile keeps its new state and check.
-        /// </summary>
-        private void DropChoiceUnlessConfirmed(object sender, FormClosedEventArgs e)
-        {
-            if (DialogResult == DialogResult.OK || openingChoice == null || playlistInfo == null || playlistInfo.SubItems == null)
-                return;
-
-            foreach (DliItem item in playlistInfo.SubItems)
-            {
-                VideoChoice choice;
-                if (!openingChoice.TryGetValue(item, out choice))
-                    continue;
-
-                // SetItemChecked queues a ready video that gets ticked.
-                if (choice.State == DliItem.ItemState.Ready && (item.State == DliItem.ItemState.Pending || item.State == DliItem.ItemState.Paused))
-                    item.State = DliItem.ItemState.Ready;
-                if (item.State != choice.State)
-                    continue;
-
-                item.Checked = choice.Checked;
-                DliItemInfo info = item.UserData as DliItemInfo;
-                if (info == null || info.SelectedItemFileId == choice.FileId)
-                    continue;
-                info.SelectedItemFileId = choice.FileId;
-                VssHelpers.StreamDef format = info.GetSelectedFormat();
-                if (format != null)
-                {
-                    item.SelectedFormat = VssHelpers.StreamDefToLongString(format, 0);
-                    item.EstimatedSize = VssHelpers.GetStreamSizeStr(format, 0);
-                }
-            }
-
-            Comparison<DliItem> openingOrder = (a, b) => OpeningIndex(a).CompareTo(OpeningIndex(b));
-            playlistInfo.SubItems.Sort(openingOrder);
-            if (playlistInfo.CheckedSubItems != null)
-                playlistInfo.CheckedSubItems.Sort(openingOrder);
-            playlistInfo.LastSortType = openingSortType;
-
-            currentItem.Duration = (int)playlistInfo.SelectedVideosDuration;
-            DownloadHelpers.UpdateEstimatedSize(currentItem, isPartialDownload);
-        }
-
-        /// <summary>
-        /// Escape closes the dialog as Cancel, like the close box; only the OK button keeps the
-        /// choice (the designer makes OK both the accept and the cancel button).
-        /// </summary>
-        protected override bool ProcessDialogKey(Keys keyData)
-        {
-            if (keyData == Keys.Escape)
-            {
-                DialogResult = DialogResult.Cancel;
-                return true;
-            }
-            return base.ProcessDialogKey(keyData);
-        }
-
-        private int OpeningIndex(DliItem item)
-        {
-            VideoChoice choice;
-            return openingChoice.TryGetValue(item, out choice) ? choice.Index : int.MaxValue;
         }
     }
 }

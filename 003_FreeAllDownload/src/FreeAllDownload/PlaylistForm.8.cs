@@ -353,7 +353,7 @@ namespace FreeAllDownload
             // closeButton
             // 
             resources.ApplyResources(this.closeButton, StringTable.Get(47498));
-            this.closeButton.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.closeButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.closeButton.Name = StringTable.Get(47518);
             this.closeButton.UseVisualStyleBackColor = true;
             this.closeButton.Click += new System.EventHandler(this.OnConfirmClicked);
