@@ -70,9 +70,6 @@ public static class AppFixture
         return main;
     }
 
-    /// <summary>
-    /// Runs the window's message loop until the condition holds; false after the time-out.
-    /// </summary>
     /// <summary>Pastes url into the window as the Paste button does; returns the list's first item once it is there.</summary>
     public static DliItem Paste(FreeAllDownload.Main main, string url)
     {
@@ -84,6 +81,9 @@ public static class AppFixture
         return item;
     }
 
+    /// <summary>
+    /// Runs the window's message loop until the condition holds; false after the time-out.
+    /// </summary>
     public static bool Pump(Func<bool> done, int seconds)
     {
         var watch = Stopwatch.StartNew();

@@ -75,7 +75,7 @@ public class ConversionTests
     }
 
     [Fact]
-    public void ChosenMp3PresetConvertsTheDownloadIntoAnMp3AndDropsTheOriginal()
+    public void ChosenMp3PresetConvertsTheDownloadIntoATaggedMp3AndDropsTheOriginal()
     {
         string folder = AppFixture.NewFolder();
         Main main = Start(folder, true);
@@ -89,6 +89,12 @@ public class ConversionTests
             Assert.Contains("format_name=mp3", Probe(converted));
             Assert.Equal(Path.GetFullPath(folder), Path.GetDirectoryName(converted));
             Assert.DoesNotContain(Directory.GetFiles(folder), file => IsServed(file, Site.Videos[0]));
+            // The MP3 carries the video's title and its thumbnail as artwork.
+            using (TagLib.File file = TagLib.File.Create(converted, "taglib/mp3", TagLib.ReadStyle.Average))
+            {
+                Assert.Equal(Site.Videos[0].Title, file.Tag.Title);
+                Assert.Equal("image/jpeg", Assert.Single(file.Tag.Pictures).MimeType);
+            }
         }
         finally { Close(main); }
     }

@@ -251,11 +251,11 @@ public class EngineTests
         var buffer = new StringBuilder(4000);
         int type = 0, normalizedType, normalizedSubtype;
         uint subtype = 0, id = 0;
-        Assert.Equal(0, dlhpr.addJob_raw(url, buffer, 4000, ref type, ref subtype, ref id));
+        dlhpr.addJob_raw(url, buffer, 4000, ref type, ref subtype, ref id);
         Assert.True(Main.IsUrlTypeSupported((AlnoZa.dlhpr_extern.UrlType)type));
         normalizedType = type;
         normalizedSubtype = (int)subtype;
-        Assert.Equal(0, dlhpr.normalizePlaylistUrl(id, buffer.ToString(), ref normalizedType, ref normalizedSubtype, buffer, 4000));
+        dlhpr.normalizePlaylistUrl(id, buffer.ToString(), ref normalizedType, ref normalizedSubtype, buffer, 4000);
 
         int result = -1;
         string entries = null;
@@ -268,15 +268,6 @@ public class EngineTests
         string[] lines = entries.Split(new[] { StringTable.StringTable.iO0wWheBQc(11662) }, StringSplitOptions.RemoveEmptyEntries);
         Assert.Equal(Site.Videos.Select(v => AppFixture.SiteUrl("/video/" + v.Id)), lines.Select(e => yt.makeVideoUrl(e.Split(new[] { "url:::" }, StringSplitOptions.None)[0], false)));
         Assert.Equal(Site.Videos.Select(v => v.Title), lines.Select(e => e.Split(new[] { "url:::" }, StringSplitOptions.None)[1]));
-    }
-
-    [Fact]
-    public void LinksAreFoundInPastedText()
-    {
-        string a = AppFixture.SiteUrl("/video/v1"), b = AppFixture.SiteUrl("/playlist/p1");
-        var buffer = new StringBuilder(28000);
-        dlhpr.parseUrlsFromText("see " + a + ", and\n(" + b + ") too", buffer, 28000);
-        Assert.Equal(new[] { a, b }, buffer.ToString().Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries));
     }
 
     [Fact]

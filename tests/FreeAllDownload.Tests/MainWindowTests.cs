@@ -32,15 +32,15 @@ public class MainWindowTests
     }
 
     [Fact]
-    public void PastedUrlIsDetectedWithTheSiteTitle()
+    public void LinksPastedInTextAreDetectedWithTheSiteTitles()
     {
         Main main = StartWithAutoDownload(AppFixture.NewFolder(), false);
         try
         {
-            DliItem item = AppFixture.Paste(main, AppFixture.SiteUrl("/video/v2"));
-            Assert.NotNull(item);
-            Assert.True(AppFixture.Pump(() => item.State == DliItem.ItemState.Ready, 20));
-            Assert.Equal(Site.Videos[1].Title, item.Title);
+            AppFixture.Paste(main, "see " + AppFixture.SiteUrl("/video/v2") + ", and\n(" + AppFixture.SiteUrl("/video/v3") + ") too");
+            Dl2View view = AppFixture.Get<Dl2View>(main, "downloadView");
+            Assert.True(AppFixture.Pump(() => view.Items.Count == 2 && view.Items.Cast<DliItem>().All(i => i.State == DliItem.ItemState.Ready), 20));
+            Assert.Equal(new[] { Site.Videos[1].Title, Site.Videos[2].Title }.OrderBy(t => t), view.Items.Cast<DliItem>().Select(i => i.Title).OrderBy(t => t));
         }
         finally { main.Close(); }
     }

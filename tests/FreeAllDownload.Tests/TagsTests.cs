@@ -9,7 +9,7 @@ using LocalSite;
 using Xunit;
 
 /// <summary>
-/// Tags and cover pictures written into downloaded files, the tags dialog's edits, and subtitle
+/// Tags written into downloaded files by the tags dialog, and subtitle
 /// tracks saved as .srt.
 /// </summary>
 public class TagsTests
@@ -56,23 +56,6 @@ public class TagsTests
         };
         timer.Start();
         return timer;
-    }
-
-    [Fact]
-    public void ConvertedMp3CarriesTheVideosTitleAndArtwork()
-    {
-        Main main = ConversionTests.Start(AppFixture.NewFolder(), true);
-        try
-        {
-            ConversionTests.ChoosePreset(main, p => p.Extension == "mp3");
-            DliItem item = Download(main, "v2");
-            using (TagLib.File file = ReadTags(((DliItemInfo)item.UserData).OutputFileNameAfterConversion, "taglib/mp3"))
-            {
-                Assert.Equal(Site.Videos[1].Title, file.Tag.Title);
-                Assert.Equal("image/jpeg", Assert.Single(file.Tag.Pictures).MimeType);
-            }
-        }
-        finally { ConversionTests.Close(main); }
     }
 
     [Fact]
