@@ -211,7 +211,7 @@ namespace FreeAllDownload
 
       if (item != null)
       {
-        // Only an item that is downloading is paused; other states are left as they are.
+        // Only an item that is downloading or processing is paused; other states are left as they are.
         if (item.State == DliItem.ItemState.Downloading || item.State == DliItem.ItemState.Processing)
         {
           PauseDownload(item);

@@ -186,8 +186,8 @@ namespace FreeAllDownload
             if (index == -1)
                 index = GetProvider().get<int>(Defs.PN.LastPresetIndex.ToString(), presetComboBox.SelectedIndex);
 
-            // This clamps a stored index that no longer fits the list. With three items, a saved 5
-            // becomes 0, and so does -1.
+            // This clamps a stored index that no longer fits the list: one past the last preset
+            // becomes 0 (Default), and so does -1.
             if (presetComboBox.Items.Count <= 0)
                 index = -1;
             else if (index == -1 || index > presetComboBox.Items.Count - 1)

@@ -181,8 +181,7 @@ namespace FreeAllDownload
 
         private void EditSelectedTitle(object sender, EventArgs e)
         {
-            // Only the first selected item is edited, so this handler expects a non-empty
-            // selection.
+            // Only the first selected item is edited; with no selection nothing is.
             if (downloadView.SelectedItems.Count == 0) return;
             downloadView.SelectedItems[0].EditTitle();
         }

@@ -41,8 +41,8 @@ namespace FreeAllDownload
 			if (Log.IsDebugEnabled)
 				Log.Debug("Form saved state");
 
-			// With MinimizeToTray the close is cancelled and the window is hidden, but the timer
-			// stop, cleanup and RunShutdown below still run.
+			// With MinimizeToTray the close is cancelled and the window is hidden; the timer stop,
+			// cleanup and RunShutdown below don't run.
 			e.Cancel = MinimizeToTray;
 
 			// If the user declines the deletion prompt, the close is cancelled and none of the

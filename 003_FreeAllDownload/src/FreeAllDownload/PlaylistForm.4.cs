@@ -348,8 +348,7 @@ namespace FreeAllDownload
 
         private System.Windows.Forms.Control GetPlaylistControl()
         {
-            // The simplified-playlist preference chooses itemListView; otherwise TmEnkSfenl is
-            // used.
+            // A large playlist (IsLargePlaylist) uses itemListView; otherwise TmEnkSfenl is used.
             if (IsLargePlaylist())
             {
                 return itemListView;
