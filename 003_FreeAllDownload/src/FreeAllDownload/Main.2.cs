@@ -15,33 +15,31 @@ namespace FreeAllDownload
         /// </summary>
         private Preset SelectedPreset()
         {
+            if (presetComboBox.SelectedItem != null)
             {
-                if (presetComboBox.SelectedItem != null)
+                try
+                {
+                    // If the item is not a ComboBoxItem<Preset>, "as" yields null and reading
+                    // .Value throws. The catch then falls through to the second wrapper type.
+                    return (presetComboBox.SelectedItem as ComboBoxItem<Preset>).Value;
+                }
+                catch
                 {
                     try
                     {
-                        // If the item is not a ComboBoxItem<Preset>, "as" yields null and reading
-                        // .Value throws. The catch then falls through to the second wrapper type.
-                        return (presetComboBox.SelectedItem as ComboBoxItem<Preset>).Value;
+                        // This also yields null, without throwing, when the wrapped object
+                        // exists but is not a Preset. Any exception here is swallowed and the
+                        // getter returns null.
+                        return (presetComboBox.SelectedItem as ComboBoxItem<CustomListItem<CustomListItemRow>>).Value.Object as Preset;
                     }
                     catch
                     {
-                        try
-                        {
-                            // This also yields null, without throwing, when the wrapped object
-                            // exists but is not a Preset. Any exception here is swallowed and the
-                            // getter returns null.
-                            return (presetComboBox.SelectedItem as ComboBoxItem<CustomListItem<CustomListItemRow>>).Value.Object as Preset;
-                        }
-                        catch
-                        {
-                        }
                     }
                 }
-                // Reached when nothing is selected or when the item matches neither wrapper type.
-                // Callers must handle null.
-                return null;
             }
+            // Reached when nothing is selected or when the item matches neither wrapper type.
+            // Callers must handle null.
+            return null;
         }
         #endregion
 

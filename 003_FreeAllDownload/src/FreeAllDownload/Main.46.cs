@@ -21,16 +21,6 @@ namespace FreeAllDownload
             get { return tr("Default"); }
         }
 
-        private string ProtectedPresetName
-        {
-            get { return tr("Protected"); }
-        }
-
-        private string CustomPresetName
-        {
-            get { return tr("Custom"); }
-        }
-
         /// <summary>
         /// A version check of the update info: a changed value is announced unless silent.
         /// </summary>

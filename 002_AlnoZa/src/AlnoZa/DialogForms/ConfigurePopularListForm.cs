@@ -12,9 +12,8 @@ namespace AlnoZa.DialogForms
     /// brings back the list the dialog was opened with and raises <see cref="ResetToDefaultClick"/>
     /// so the host can supply its default list through <see cref="UpdatePopularList"/>.
     /// </summary>
-    public class ConfigurePopularListForm : Form
+    public class ConfigurePopularListForm : DialogFormBase
     {
-        private readonly Form owner;
         private readonly ListBox itemsList;
         private readonly Button upButton, downButton, removeButton;
         private List<MediaFormatHelper.PopularListItem> originalItems = new List<MediaFormatHelper.PopularListItem>();
@@ -22,32 +21,22 @@ namespace AlnoZa.DialogForms
         public event VoidDelegate ResetToDefaultClick;
 
         public ConfigurePopularListForm(Form owner)
+            : base(owner)
         {
-            this.owner = owner;
             Text = "Configure popular list";
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = false;
-            ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new Size(420, 300);
-            if (owner != null)
-                Icon = owner.Icon;
-
-            itemsList = new ListBox { Location = new Point(12, 12), Size = new Size(300, 240), DisplayMember = "Title", IntegralHeight = false };
-            upButton = new Button { Location = new Point(324, 12), Size = new Size(84, 26), Text = "Up" };
-            downButton = new Button { Location = new Point(324, 44), Size = new Size(84, 26), Text = "Down" };
-            removeButton = new Button { Location = new Point(324, 76), Size = new Size(84, 26), Text = "Remove" };
-            Button resetButton = new Button { Location = new Point(12, 262), Size = new Size(120, 26), Text = "Reset to default" };
-            Button okButton = new Button { Location = new Point(244, 262), Size = new Size(80, 26), Text = "OK", DialogResult = DialogResult.OK };
-            Button cancelButton = new Button { Location = new Point(328, 262), Size = new Size(80, 26), Text = "Cancel", DialogResult = DialogResult.Cancel };
+            itemsList = AddControl(new ListBox { Size = new Size(396, 240), DisplayMember = "Title", IntegralHeight = false });
+            upButton = new Button { Text = "Up", AutoSize = true };
+            downButton = new Button { Text = "Down", AutoSize = true };
+            removeButton = new Button { Text = "Remove", AutoSize = true };
+            Button resetButton = new Button { Text = "Reset to default", AutoSize = true };
+            AddControl(new FlowLayoutPanel { AutoSize = true }).Controls.AddRange(new Control[] { upButton, downButton, removeButton, resetButton });
             upButton.Click += (s, e) => MoveSelected(-1);
             downButton.Click += (s, e) => MoveSelected(1);
             removeButton.Click += OnRemoveClick;
             resetButton.Click += OnResetClick;
             itemsList.SelectedIndexChanged += (s, e) => UpdateButtons();
-            Controls.AddRange(new Control[] { itemsList, upButton, downButton, removeButton, resetButton, okButton, cancelButton });
-            AcceptButton = okButton;
-            CancelButton = cancelButton;
+            AddButton("OK", DialogResult.OK);
+            AddButton("Cancel", DialogResult.Cancel);
         }
 
         /// <summary>Shows the dialog; returns the edited list on OK, the given list (as a new List) otherwise.</summary>
@@ -55,7 +44,7 @@ namespace AlnoZa.DialogForms
         {
             originalItems = items != null ? new List<MediaFormatHelper.PopularListItem>(items) : new List<MediaFormatHelper.PopularListItem>();
             UpdatePopularList(originalItems);
-            if (ShowDialog(owner) != DialogResult.OK)
+            if (RunModal() != DialogResult.OK)
                 return new List<MediaFormatHelper.PopularListItem>(originalItems);
             List<MediaFormatHelper.PopularListItem> result = new List<MediaFormatHelper.PopularListItem>();
             foreach (MediaFormatHelper.PopularListItem item in itemsList.Items)

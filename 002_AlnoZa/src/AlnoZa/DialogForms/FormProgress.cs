@@ -94,7 +94,7 @@ namespace AlnoZa.DialogForms
 
         public void SetProgress(double percent)
         {
-            RunOnUiThread(() =>
+            RunOnUiThread(this, () =>
             {
                 if (percent < stepProgress)
                     stepStart = DateTime.Now;
@@ -106,12 +106,12 @@ namespace AlnoZa.DialogForms
 
         public void SetTotalProgress(int percent)
         {
-            RunOnUiThread(() => totalBar.Value = Math.Max(0, Math.Min(100, percent)));
+            RunOnUiThread(this, () => totalBar.Value = Math.Max(0, Math.Min(100, percent)));
         }
 
         public void AddProcessString(ProcessingString line, bool replaceLast)
         {
-            RunOnUiThread(() =>
+            RunOnUiThread(this, () =>
             {
                 if (replaceLast && linesView.Items.Count > 0)
                     linesView.Items.RemoveAt(linesView.Items.Count - 1);
@@ -130,7 +130,7 @@ namespace AlnoZa.DialogForms
         /// <summary>Adds a result line with its icon; the job is over, so Stop becomes Close.</summary>
         public void AddProcessString(string text, CommonIcons icon, Color color)
         {
-            RunOnUiThread(() =>
+            RunOnUiThread(this, () =>
             {
                 AddLine(new ListViewItem(text, icon.ToString()) { ForeColor = color });
                 finished = true;
@@ -141,7 +141,7 @@ namespace AlnoZa.DialogForms
 
         public void RemoveLastProcessString()
         {
-            RunOnUiThread(() =>
+            RunOnUiThread(this, () =>
             {
                 if (linesView.Items.Count > 0)
                     linesView.Items.RemoveAt(linesView.Items.Count - 1);
@@ -161,7 +161,7 @@ namespace AlnoZa.DialogForms
 
         public void HideAndClear()
         {
-            RunOnUiThread(() =>
+            RunOnUiThread(this, () =>
             {
                 Hide();
                 linesView.Items.Clear();
@@ -233,14 +233,18 @@ namespace AlnoZa.DialogForms
             base.OnFormClosing(e);
         }
 
-        private void RunOnUiThread(Action action)
+        /// <summary>
+        /// Runs action on the form's thread: at once on it, queued from another thread (once the
+        /// window exists); not at all once the form is disposed.
+        /// </summary>
+        internal static void RunOnUiThread(Control form, Action action)
         {
-            if (IsDisposed)
+            if (form.IsDisposed)
                 return;
-            if (InvokeRequired)
+            if (form.InvokeRequired)
             {
-                if (IsHandleCreated)
-                    BeginInvoke(action);
+                if (form.IsHandleCreated)
+                    form.BeginInvoke(action);
                 return;
             }
             action();

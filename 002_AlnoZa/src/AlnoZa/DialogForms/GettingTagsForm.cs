@@ -60,7 +60,7 @@ namespace AlnoZa.DialogForms
 
         public void SetScannedFileName(string fileName)
         {
-            RunOnUiThread(() => fileLabel.Text = fileName);
+            FormProgress.RunOnUiThread(this, () => fileLabel.Text = fileName);
         }
 
         /// <summary>The work is done: the box closes (or, if not auto-closing, says so and waits).</summary>
@@ -68,7 +68,7 @@ namespace AlnoZa.DialogForms
         {
             lock (sync)
                 closeRequested = true;
-            RunOnUiThread(FinishOnUiThread);
+            FormProgress.RunOnUiThread(this, FinishOnUiThread);
         }
 
         protected override void OnShown(EventArgs e)
@@ -96,19 +96,6 @@ namespace AlnoZa.DialogForms
             fileLabel.Text = "Done.";
             closeButton.Text = "Close";
             closeButton.DialogResult = DialogResult.OK;
-        }
-
-        private void RunOnUiThread(Action action)
-        {
-            if (IsDisposed)
-                return;
-            if (InvokeRequired)
-            {
-                if (IsHandleCreated)
-                    BeginInvoke(action);
-                return;
-            }
-            action();
         }
     }
 }

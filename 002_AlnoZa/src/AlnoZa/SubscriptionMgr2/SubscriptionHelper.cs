@@ -26,33 +26,7 @@ namespace AlnoZa.SubscriptionMgr2
         /// <summary>Tells the user the outcome of an activation in a message box over owner.</summary>
         public static void ShowRegistrationResult(ActivationResult result, Form owner)
         {
-            int code = result.ErrorCode != 0 ? result.ErrorCode : result.ExtendedErrorCode;
-            string message;
-            if (code != 0)
-            {
-                message = GetRegistrationResultString(code);
-            }
-            else if (result.WebServerActivationState == 1)
-            {
-                MessageBox.Show(owner, GetRegistrationResultString(0), CommonData.RegistrationIsComplete, MessageBoxButtons.OK);
-                return;
-            }
-            else
-            {
-                switch ((SubscriptionMgrDefs.SActivationInfo)result.WebServerActivationInfo)
-                {
-                    case SubscriptionMgrDefs.SActivationInfo.HidLimit:
-                        message = CommonData.RegLimitExceeded;
-                        break;
-                    case SubscriptionMgrDefs.SActivationInfo.Expired:
-                        message = CommonData.LicenseHasExpired;
-                        break;
-                    default:
-                        message = CommonData.WrongActivationKey;
-                        break;
-                }
-            }
-            MessageBox.Show(owner, message, CommonData.PremiumMembership, MessageBoxButtons.OK);
+            VideoDownloader.DownloadHelpers.ShowActivationResult(result, owner);
         }
 
         public static void ShowActivationResult(ActivationResult result, Form owner)
