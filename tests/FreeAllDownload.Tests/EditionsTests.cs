@@ -15,13 +15,17 @@ using YouTubeUploaderBridge;
 
 public class EditionsTests
 {
-    /// <summary>The main window with the extender that the program's props name (the key Main reads) taken into use.</summary>
-    static Main StartWithExtender(Type extender, string folder)
+    /// <summary>
+    /// Starts the main window with the extender named in the program's props file (under the key
+    /// Main reads), as the edition starts; the shipped file is put back once the window is made.
+    /// </summary>
+    static Main StartWithExtender(Type extender, string folder, bool keepData = false)
     {
-        Main main = AppFixture.StartMain(folder);
-        ((PropMan)main.PropMan)[StringTable.StringTable.Get(4940)] = extender.FullName;
-        AppFixture.Call(main, "installAppExtender");
-        return main;
+        string props = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FreeAllDownload.props");
+        string shipped = File.ReadAllText(props);
+        File.WriteAllText(props, shipped + Environment.NewLine + StringTable.StringTable.Get(4940) + "=" + extender.FullName + Environment.NewLine);
+        try { return AppFixture.StartMain(folder, keepData); }
+        finally { File.WriteAllText(props, shipped); }
     }
 
     static string MakeClip(string folder, int seconds)
@@ -76,6 +80,29 @@ public class EditionsTests
             }
         }
         finally { main.Close(); }
+    }
+
+    [Fact]
+    public void ChosenCategoryAndPresetComeBackAtTheNextStart()
+    {
+        Main main = StartWithExtender(typeof(AlnoZa.YTConverterAppExt.AppExtender), AppFixture.NewFolder());
+        var presets = AppFixture.Get<ComboBox>(main, "presetComboBox");
+        // The download button shows beside the extender's wider preset combo.
+        Assert.False(presets.Bounds.IntersectsWith(AppFixture.Get<Control>(main, "downloadButton").Bounds));
+        var categories = (ComboBox)main.Controls["cmbCategory"];
+        int category = categories.Items.Count - 1;
+        categories.SelectedIndex = category;
+        presets.SelectedIndex = presets.Items.Count - 1;
+        string chosen = presets.Text;
+        main.Close();
+
+        Main next = StartWithExtender(typeof(AlnoZa.YTConverterAppExt.AppExtender), AppFixture.NewFolder(), true);
+        try
+        {
+            Assert.Equal(category, ((ComboBox)next.Controls["cmbCategory"]).SelectedIndex);
+            Assert.Equal(chosen, AppFixture.Get<ComboBox>(next, "presetComboBox").Text);
+        }
+        finally { next.Close(); }
     }
 
     [Fact]

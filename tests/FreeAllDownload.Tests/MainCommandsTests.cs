@@ -189,11 +189,13 @@ public class MainCommandsTests
     }
 
     [Fact]
-    public void DownloadsMenuPausesResumesStopsAndCancels()
+    public void DownloadsMenuPausesResumesAndStopsTheRunningDownloadOnly()
     {
         Main main = Start(AppFixture.NewFolder(), true);
         try
         {
+            DliItem done = Paste(main, AppFixture.SiteUrl("/video/v1"), DliItem.ItemState.Completed);
+            string doneFile = ((DliItemInfo)done.UserData).OutputFileNameAfterDownloading;
             DliItem item = Paste(main, AppFixture.SiteUrl("/video/v3"), DliItem.ItemState.Downloading);
             AppFixture.Pump(() => item.Progress > 0, 10);
             Item(main, "pauseAllMenuItem").PerformClick();
@@ -205,12 +207,16 @@ public class MainCommandsTests
             float paused = item.Progress;
             Item(main, "resumeAllMenuItem").PerformClick();
             Assert.True(AppFixture.Pump(() => item.State != DliItem.ItemState.Paused && item.Progress > paused, 10), "resume: " + item.State);
+            string partial = ((DliItemInfo)item.UserData).OutputFileNameAfterDownloading;
+            Assert.True(File.Exists(partial));
             Item(main, "stopMenuItem").PerformClick();
-            Assert.True(AppFixture.Pump(() => item.State == DliItem.ItemState.Ready && item.Progress == 0, 10), "stop: " + item.State);
-            Item(main, "downloadAllMenuItem").PerformClick();
-            Assert.True(AppFixture.Pump(() => item.State == DliItem.ItemState.Downloading, 10), "download all: " + item.State);
-            Item(main, "cancelAllMenuItem").PerformClick();
-            Assert.True(AppFixture.Pump(() => item.State == DliItem.ItemState.Cancelled, 10), "cancel: " + item.State);
+            Assert.True(AppFixture.Pump(() => item.State == DliItem.ItemState.Cancelled, 10), "stop: " + item.State);
+            // The running download's partial file goes, the finished download stays.
+            Assert.False(File.Exists(partial));
+            Assert.True(done.State == DliItem.ItemState.Completed && File.Exists(doneFile), "finished: " + done.State);
+            // The stopped row offers no start link, which the start handlers would refuse.
+            var actions = (List<ListItemActionType>)typeof(Dl2View).GetMethod("RowActions", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(View(main), new object[] { item });
+            Assert.DoesNotContain(ListItemActionType.StartButtonClicked, actions);
         }
         finally { main.Close(); }
     }
@@ -232,6 +238,10 @@ public class MainCommandsTests
                 failed.State = DliItem.ItemState.Failed;
                 ClickInContextMenu(main, failed, "menuOpenFile");
                 Assert.True(AppFixture.Pump(() => failed.State == DliItem.ItemState.Completed, 30), "retry: " + failed.State);
+                // The failed row's own Retry link does the same.
+                failed.State = DliItem.ItemState.Failed;
+                RaiseRowAction(main, ListItemActionType.StartButtonClicked, failed);
+                Assert.True(AppFixture.Pump(() => failed.State == DliItem.ItemState.Completed, 30), "row retry: " + failed.State);
 
                 // An item the site refuses gets the error message with its link to the FAQ.
                 DliItem refused = Paste(main, privateUrl, DliItem.ItemState.Failed);
@@ -247,6 +257,22 @@ public class MainCommandsTests
             }
             finally { main.Close(); }
         }
+    }
+
+    [Fact]
+    public void CommandLineOfASecondCopyAddsItsUrls()
+    {
+        string url = AppFixture.SiteUrl("/video/v2");
+        Main main = Start(AppFixture.NewFolder());
+        try
+        {
+            // What AppLauncher sends the first copy's window when a second copy starts.
+            var data = new WinApi.COPYDATASTRUCT { dwData = (IntPtr)100, lpData = "FreeAllDownload.exe " + url + " " };
+            data.cbData = data.lpData.Length + 1;
+            WinApi.SendMessage(main.Handle, 0x4A, 0, ref data);
+            Assert.True(AppFixture.Pump(() => View(main).Items.Any(i => i.Url == url && i.State == DliItem.ItemState.Ready), 20));
+        }
+        finally { main.Close(); }
     }
 
     [Fact]
@@ -337,7 +363,8 @@ public class MainCommandsTests
     {
         string url = AppFixture.SiteUrl("/video/v1");
         Main main = Start(AppFixture.NewFolder());
-        using (new Dialogs().On(f => f is ConfigurePopularListForm, f => { Press(f, "Remove"); Press(f, "OK"); }))
+        int configured = 0;
+        using (new Dialogs().On(f => f is ConfigurePopularListForm, f => { Press(f, configured++ == 0 ? "Remove" : "Reset to default"); Press(f, "OK"); }))
         {
             try
             {
@@ -354,6 +381,11 @@ public class MainCommandsTests
                 Item(main, "fallbackMenuItem").PerformClick();
                 Assert.Single(popular.DropDownItems.Cast<ToolStripItem>(), i => i.Tag is MediaFormatHelper.PopularListItem);
                 Assert.Equal("Other", AppFixture.Get<YouTubeDownloadQueue.DownloadListStore>(main, "downloadQueue").PopularItems.Single().Title);
+
+                // "Reset to default" brings back the program's shipped list.
+                Item(main, "fallbackMenuItem").PerformClick();
+                var shipped = (List<MediaFormatHelper.PopularListItem>)AppFixture.Call(main, "GetPopularItems2");
+                Assert.Equal(shipped.Select(i => i.Title), AppFixture.Get<YouTubeDownloadQueue.DownloadListStore>(main, "downloadQueue").PopularItems.Select(i => i.Title));
             }
             finally { main.Close(); }
         }

@@ -77,29 +77,33 @@ public class MainWindowTests
     [Fact]
     public void ListIsWrittenOnCloseAndReadBackByTheNextWindow()
     {
-        string url = AppFixture.SiteUrl("/video/v2");
+        string[] urls = { AppFixture.SiteUrl("/video/v1"), AppFixture.SiteUrl("/video/v2") };
         AppFixture.Pump(() => false, 3);
         Main main = StartWithAutoDownload(AppFixture.NewFolder(), false);
-        DliItem item = AppFixture.Paste(main, url);
-        AppFixture.Pump(() => item.State == DliItem.ItemState.Ready, 20);
+        AppFixture.Paste(main, string.Join(" ", urls));
+        Dl2View list = AppFixture.Get<Dl2View>(main, "downloadView");
+        AppFixture.Pump(() => list.Items.Count == 2 && list.Items.Cast<DliItem>().All(i => i.State == DliItem.ItemState.Ready), 20);
         main.Close();
 
+        // Each row not yet downloaded comes back as a row of its own.
         Main next = AppFixture.StartMain(AppFixture.NewFolder(), true);
         try
         {
             Dl2View view = AppFixture.Get<Dl2View>(next, "downloadView");
-            Assert.True(AppFixture.Pump(() => view.Items.Cast<DliItem>().Any(i => i.Url == url), 20));
+            Assert.True(AppFixture.Pump(() => urls.All(url => view.Items.Cast<DliItem>().Any(i => i.Url == url && i.State == DliItem.ItemState.Ready)), 20));
         }
         finally { next.Close(); }
     }
 
     [Fact]
-    public void CommandLineDownloadsIntoTheGivenFolderAndExits()
+    public void CommandLineDownloadsEachUrlInTheChosenQualityAndExits()
     {
         string folder = AppFixture.NewFolder();
-        int exitCode = AppFixture.RunProgram("-dir " + folder + " -presetCIndex 0 -urls " + AppFixture.SiteUrl("/video/v1") + " -exit", AppFixture.NewFolder(), 120);
+        // -presetDIndex 4: the last of the shipped download qualities (Presets_default.xml), the sound alone.
+        int exitCode = AppFixture.RunProgram("-dir " + folder + " -presetCIndex 0 -presetDIndex 4 -urls " + AppFixture.SiteUrl("/video/v1") + " " + AppFixture.SiteUrl("/video/v2") + " -exit", AppFixture.NewFolder(), 120);
         Assert.Equal(0, exitCode);
-        AssertHoldsServedMedia(folder, Site.Videos[0]);
+        foreach (Site.Video video in Site.Videos.Take(2))
+            Assert.Contains(Directory.GetFiles(folder), file => HoldsMedia(File.ReadAllBytes(file), Site.GetMedia(Site.AudioPath(video))));
     }
 
     static void AssertHoldsServedMedia(string folder, Site.Video video)

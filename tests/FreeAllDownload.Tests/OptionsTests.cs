@@ -126,6 +126,24 @@ public class OptionsTests
     }
 
     [Fact]
+    public void ProxyPortIsANumber()
+    {
+        Main main = AppFixture.StartMain(AppFixture.NewFolder());
+        try
+        {
+            WithDialog(main, AppFixture.Get<IconButton>(main, "SettingsIconButton").PerformClick, form =>
+            {
+                TextBox port = Control<TextBox>(form, "filterTextBox");
+                port.Text = "abc";
+                Assert.False(form.ValidateChildren());
+                port.Text = "8080";
+                Assert.True(form.ValidateChildren());
+            });
+        }
+        finally { main.Close(); }
+    }
+
+    [Fact]
     public void ActivationIsRefusedAndTheProgramStaysUnactivated()
     {
         Main main = AppFixture.StartMain(AppFixture.NewFolder());

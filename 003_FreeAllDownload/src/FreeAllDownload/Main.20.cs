@@ -164,13 +164,15 @@ namespace FreeAllDownload
             ShowWaitForm();
         }
 
-        private void RetryFailedDownloads(bool flag = false)
+        private void RetryFailedDownloads(bool flag = false, DliItem only = null)
         {
             VideoDownloadHelper.Mode mode;
             mode = VideoDownloadHelper.Mode.ReDownloadOnlyFailed;
 
             foreach (DliItem item in downloadView.Items)
             {
+                if (only != null && item != only)
+                    continue;
                 DliItemInfo info = item.UserData as DliItemInfo;
                 if (item.IsMultiItem)
                 {

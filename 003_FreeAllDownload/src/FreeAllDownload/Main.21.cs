@@ -194,6 +194,12 @@ namespace FreeAllDownload
                     break;
 
                 case ListItemActionType.StartButtonClicked:
+                    // A failed row's Retry queues it again as Retry failed does.
+                    if (e.Item.State == DliItem.ItemState.Failed)
+                    {
+                        this.RetryFailedDownloads(false, e.Item);
+                        break;
+                    }
                     // The start button begins downloads except for the FreeYouTubeToDVDConverter
                     // program while the action button is hidden, where it runs OnMainFormLoad2
                     // instead.

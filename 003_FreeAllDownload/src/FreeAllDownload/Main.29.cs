@@ -277,7 +277,7 @@ namespace FreeAllDownload
 
             if (CommandLineHelper.ReadCmdArgs())
             {
-                if (CommandLineHelper.PresetDIndex > 0 && presets.Presets.Count > CommandLineHelper.PresetDIndex)
+                if (CommandLineHelper.PresetDIndex > 0 && presets.Presets.Count >= CommandLineHelper.PresetDIndex)
                 {
                     GetProvider().set(Defs.PN.DesiredVideoQuality.ToString(), CommandLineHelper.PresetDIndex - 1);
                 }
@@ -288,7 +288,7 @@ namespace FreeAllDownload
 
                 if (CommandLineHelper.PresetCIndex > 0)
                 {
-                    if (presetCollection.Presets.Count > CommandLineHelper.PresetCIndex)
+                    if (presetCollection.Presets.Count >= CommandLineHelper.PresetCIndex)
                     {
                         SelectPreset(CommandLineHelper.PresetCIndex - 1);
                     }

@@ -120,7 +120,7 @@ namespace FreeAllDownload {
 		{
 			if (this.popularListForm.Visible)
 			{
-				this.popularListForm.UpdatePopularList(this.GetPopularItems());
+				this.popularListForm.UpdatePopularList(this.GetPopularItems2());
 			}
 		}
 

@@ -22,6 +22,9 @@ namespace FreeAllDownload
 
             Init();
             LoadSettings();
+            // The settings are registered before they are read below, so the extender's Init
+            // and its combos see the saved values.
+            InitPropertyDescriptors();
 
             // Only an object that implements IAppExtender is kept; anything else, or nothing,
             // falls through to DummyExtender, so appExtender is never null after this block.

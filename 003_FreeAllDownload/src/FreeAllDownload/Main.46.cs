@@ -338,6 +338,10 @@ namespace FreeAllDownload
         {
             if (appExtender is DummyExtender)
                 presetComboBox.Left = addButton.Right + 8;
+            // The download buttons follow the preset combo, which an extender moves and widens; the
+            // combo gives up the room they need before the icon buttons at the row's right end.
+            presetComboBox.Width = Math.Min(presetComboBox.Width, RemoveIconButton.Left - 16 - downloadButton.Width - presetComboBox.Left);
+            downloadButton.Left = actionButton.Left = actionButton2.Left = presetComboBox.Right + 8;
         }
 
         private void ApplyLocalizedMenuText()

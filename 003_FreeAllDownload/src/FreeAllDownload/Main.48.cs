@@ -12,14 +12,29 @@ namespace FreeAllDownload
     {
         /// <summary>
         /// Windows asks for the window's size limits with WM_GETMINMAXINFO (0x24); OnGetMinMaxInfo
-        /// answers, as HistoryForm and PlaylistForm do for theirs.
+        /// answers, as HistoryForm and PlaylistForm do for theirs. WM_COPYDATA brings a second
+        /// copy's command line.
         /// </summary>
         protected override void WndProc(ref Message m)
         {
             if (m.Msg == 0x24)
                 OnGetMinMaxInfo(m.HWnd, m.LParam);
+            else if (m.Msg == 0x4A && ReceiveCommandLine((WinApi.COPYDATASTRUCT)m.GetLParam(typeof(WinApi.COPYDATASTRUCT))))
+                m.Result = (IntPtr)1;
             else
                 base.WndProc(ref m);
+        }
+
+        /// <summary>
+        /// A second copy of the program sends the first one its command line (WM_COPYDATA, 0x4A,
+        /// tagged 100: AppLauncher): its URLs are added as those of the first start are.
+        /// </summary>
+        private bool ReceiveCommandLine(WinApi.COPYDATASTRUCT data)
+        {
+            if (data.dwData != (IntPtr)100)
+                return false;
+            ProcessUrls(data.lpData, true, false, true, false, false);
+            return true;
         }
 
         /// <summary>

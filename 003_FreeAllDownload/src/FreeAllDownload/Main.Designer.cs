@@ -96,13 +96,10 @@ namespace FreeAllDownload
             LayoutAdjuster = workerState;
 
             CheckAndRepairRegistry();
-            Init();
+            // Starts the framework, registers and reads the saved settings, then the extender.
             InitializeExtender();
-            InitPropertyDescriptors();
-            InitProperties();
             if (string.IsNullOrEmpty(GetProvider().getString(Defs.PN.OutputFolder.ToString())))
                 GetProvider().set(Defs.PN.OutputFolder.ToString(), GetDefaultOutputFolder());
-            LoadConversionSettings();
             ThemeManager.Init(this);
             // The program's own preset list first: an extender replaces it with its own in InitializeWindow.
             LoadPresetList();
@@ -384,7 +381,7 @@ namespace FreeAllDownload
             this.resumeAllMenuItem.Text = "&Resume";
             this.resumeAllMenuItem.Click += new EventHandler(this.OnRemoveSelectedClick);
             this.stopMenuItem.Text = "&Stop all";
-            this.stopMenuItem.Click += new EventHandler(this.OnProgressReset);
+            this.stopMenuItem.Click += (sender, e) => this.CollectActiveItems();
             this.cancelAllMenuItem.Text = "&Cancel all";
             this.cancelAllMenuItem.Click += (sender, e) => this.CollectActiveItems();
             this.retryMenuItem.Text = "Retry &failed";
@@ -510,7 +507,7 @@ namespace FreeAllDownload
             this.menuRetryFailed.Text = "R&esume";
             this.menuRetryFailed.Click += new EventHandler(this.OnRemoveSelectedClick);
             this.menuStop.Text = "S&top all";
-            this.menuStop.Click += new EventHandler(this.OnProgressReset);
+            this.menuStop.Click += (sender, e) => this.CollectActiveItems();
             this.menuOpenFile.Text = "Retry &failed";
             this.menuOpenFile.Click += new EventHandler(this.OnRetryFailedClick);
             this.menuQuality.Text = "P&lay";

@@ -279,6 +279,7 @@ namespace FreeAllDownload
             this.valueTextBox.Name = StringTable.Get(52478);
             resources.ApplyResources(this.filterTextBox, StringTable.Get(52512));
             this.filterTextBox.Name = StringTable.Get(52540);
+            this.filterTextBox.Validating += new System.ComponentModel.CancelEventHandler(this.OnValidating);
             this.languageComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.languageComboBox.FormattingEnabled = true;
             resources.ApplyResources(this.languageComboBox, StringTable.Get(52568));

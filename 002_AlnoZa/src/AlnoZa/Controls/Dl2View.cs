@@ -764,7 +764,6 @@ namespace AlnoZa.Controls
                     break;
                 case DliItem.ItemState.Ready:
                 case DliItem.ItemState.Paused:
-                case DliItem.ItemState.Cancelled:
                     // In the checking list (a playlist's videos) the tick chooses a video; only a
                     // paused one is started from its row.
                     if (!CheckingMode || item.State == DliItem.ItemState.Paused)
