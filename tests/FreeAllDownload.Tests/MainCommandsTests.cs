@@ -214,9 +214,8 @@ public class MainCommandsTests
             // The running download's partial file goes, the finished download stays.
             Assert.False(File.Exists(partial));
             Assert.True(done.State == DliItem.ItemState.Completed && File.Exists(doneFile), "finished: " + done.State);
-            // The stopped row offers no start link, which the start handlers would refuse.
-            var actions = (List<ListItemActionType>)typeof(Dl2View).GetMethod("RowActions", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(View(main), new object[] { item });
-            Assert.DoesNotContain(ListItemActionType.StartButtonClicked, actions);
+            // The stopped row offers only Remove: no start link, which the start handlers would refuse.
+            Assert.Equal(ListItemActionType.RemoveButtonClicked, Assert.Single((List<ListItemActionType>)typeof(Dl2View).GetMethod("RowActions", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(View(main), new object[] { item })));
         }
         finally { main.Close(); }
     }
@@ -238,7 +237,10 @@ public class MainCommandsTests
                 failed.State = DliItem.ItemState.Failed;
                 ClickInContextMenu(main, failed, "menuOpenFile");
                 Assert.True(AppFixture.Pump(() => failed.State == DliItem.ItemState.Completed, 30), "retry: " + failed.State);
-                // The failed row's own Retry link does the same.
+                // The failed row's own Retry link does the same, once the engine's worker is gone
+                // (a task queued while it ends waits for the next start).
+                Assert.True(AppFixture.Pump(() => AppFixture.Get<VideoDownloadHelper>(main, "downloadHelper").IsFinished, 10));
+                AppFixture.Pump(() => false, 1);
                 failed.State = DliItem.ItemState.Failed;
                 RaiseRowAction(main, ListItemActionType.StartButtonClicked, failed);
                 Assert.True(AppFixture.Pump(() => failed.State == DliItem.ItemState.Completed, 30), "row retry: " + failed.State);

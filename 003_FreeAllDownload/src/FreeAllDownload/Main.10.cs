@@ -255,9 +255,9 @@ namespace FreeAllDownload
 
             if (di.IsMultiItem && subDi != null)
             {
-                // A paused sub-item keeps its state, and the playlist total is not recomputed for
-                // it.
-                if (subDi.State != DliItem.ItemState.Paused)
+                // A paused or stopped sub-item keeps its state (a report sent just before Stop all
+                // arrives after it), and the playlist total is not recomputed for it.
+                if (subDi.State != DliItem.ItemState.Paused && subDi.State != DliItem.ItemState.Cancelled)
                 {
                     subDi.State = DliItem.ItemState.Downloading;
                     subDi.Progress = (float)progress;
@@ -274,7 +274,7 @@ namespace FreeAllDownload
                     di.State = DliItem.ItemState.Processing;
                 }
             }
-            else if (!di.IsMultiItem && di.State != DliItem.ItemState.Paused)
+            else if (!di.IsMultiItem && di.State != DliItem.ItemState.Paused && di.State != DliItem.ItemState.Cancelled)
             {
                 di.State = DliItem.ItemState.Downloading;
                 di.Progress = (float)progress;

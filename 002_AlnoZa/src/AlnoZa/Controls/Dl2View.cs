@@ -761,6 +761,7 @@ namespace AlnoZa.Controls
                     actions.Add(ListItemActionType.CancelOpeningClick);
                     break;
                 case DliItem.ItemState.PreReady:
+                case DliItem.ItemState.Cancelled:
                     break;
                 case DliItem.ItemState.Ready:
                 case DliItem.ItemState.Paused:
