@@ -83,8 +83,13 @@ public class EditionsTests
     }
 
     [Fact]
-    public void ChosenCategoryAndPresetComeBackAtTheNextStart()
+    public void ChosenCategoryAndPresetComeBackAtTheNextStartAndConvert()
     {
+        // The plain program's first start, before a command line is read, has Default chosen: nothing is converted.
+        Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(Programs.DVS_REG_ROOT, false);
+        using (var plain = new Main())
+            Assert.Null(((ComboBoxItem<Preset>)AppFixture.Get<ComboBox>(plain, "presetComboBox").SelectedItem).Value);
+
         Main main = StartWithExtender(typeof(AlnoZa.YTConverterAppExt.AppExtender), AppFixture.NewFolder());
         var presets = AppFixture.Get<ComboBox>(main, "presetComboBox");
         // The download button shows beside the extender's wider preset combo.
@@ -92,15 +97,20 @@ public class EditionsTests
         var categories = (ComboBox)main.Controls["cmbCategory"];
         int category = categories.Items.Count - 1;
         categories.SelectedIndex = category;
-        presets.SelectedIndex = presets.Items.Count - 1;
-        string chosen = presets.Text;
+        // The first preset of the category, which the next start shows by the same index as the program's Default.
+        presets.SelectedIndex = 0;
+        var chosen = (Preset)((ComboBoxItem<CustomListItem<CustomListItemRow>>)presets.SelectedItem).Value.Object;
         main.Close();
 
         Main next = StartWithExtender(typeof(AlnoZa.YTConverterAppExt.AppExtender), AppFixture.NewFolder(), true);
+        next.GetProvider().set(Main.PreferenceKeys.AutoDownload.ToString(), true);
         try
         {
             Assert.Equal(category, ((ComboBox)next.Controls["cmbCategory"]).SelectedIndex);
-            Assert.Equal(chosen, AppFixture.Get<ComboBox>(next, "presetComboBox").Text);
+            Assert.Equal(chosen.Name, AppFixture.Get<ComboBox>(next, "presetComboBox").Text);
+            DliItem item = AppFixture.Paste(next, AppFixture.SiteUrl("/video/v1"));
+            ConversionTests.AssertEnds(item, DliItem.ItemState.Completed);
+            Assert.Contains("height=" + chosen.VideoHeight, ConversionTests.Probe(((DliItemInfo)item.UserData).OutputFileNameAfterConversion));
         }
         finally { next.Close(); }
     }

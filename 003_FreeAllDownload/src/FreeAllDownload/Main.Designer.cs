@@ -101,8 +101,9 @@ namespace FreeAllDownload
             if (string.IsNullOrEmpty(GetProvider().getString(Defs.PN.OutputFolder.ToString())))
                 GetProvider().set(Defs.PN.OutputFolder.ToString(), GetDefaultOutputFolder());
             ThemeManager.Init(this);
-            // The program's own preset list first: an extender replaces it with its own in InitializeWindow.
-            LoadPresetList();
+            // The program's own preset list; an extender already shows its own, with the saved preset applied.
+            if (appExtender is DummyExtender)
+                LoadPresetList();
             InitializeWindow();
             CreateQualityMenu();
             CreateSubtitleMenu();
