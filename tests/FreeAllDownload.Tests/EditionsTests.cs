@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -168,7 +169,10 @@ public class EditionsTests
                 FormProgress progress = main.OwnedForms.OfType<FormProgress>().Single();
                 Assert.True(AppFixture.Pump(() => File.Exists(Path.Combine(dvd, "temp", "VTS_01_1.VOB")), 30));
                 progress.Controls.OfType<Button>().Single().PerformClick();
-                Assert.True(AppFixture.Pump(() => !File.Exists(clip), 30));
+                // The stopped DVD keeps the file it was made from.
+                BackgroundWorker worker = AppFixture.Get<BackgroundWorker>(AppFixture.Get<object>(AppFixture.Get<IAppExtender>(main, "appExtender"), "_dlg"), "bgw");
+                Assert.True(AppFixture.Pump(() => !worker.IsBusy, 30));
+                Assert.True(File.Exists(clip));
                 Assert.False(File.Exists(Path.Combine(dvd, "VIDEO_TS", "VTS_01_1.VOB")));
             }
             finally { main.Close(); }

@@ -143,6 +143,8 @@ namespace DvdCreator
 				worker.iprogress.SetTotalProgress(1);
 			}
 			this.CreateDvd();
+			// A cancelled or failed creation ends as cancelled, so the caller keeps the source files.
+			e.Cancel = !this.success;
 		}
 
 		private void CreateDvd()

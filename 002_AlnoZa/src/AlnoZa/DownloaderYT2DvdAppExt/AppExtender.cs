@@ -316,7 +316,8 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 
 		private void OnConversionComplete(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
 		{
-			if (!provider.getBool(Defs.PN.DVDVIDEO_KEEP_CONVERTED_VIDEO.ToString()))
+			if (!e.Cancelled && e.Error == null &&
+				!provider.getBool(Defs.PN.DVDVIDEO_KEEP_CONVERTED_VIDEO.ToString()))
 			{
 				// Each file is deleted on its own and failures are swallowed, so one locked file
 				// does not stop the remaining deletions.
