@@ -202,6 +202,7 @@ namespace DvdCreator
 			{
 				try
 				{
+					this.resultMessage = null;
 					CDvdCreatorWrapper.wr_start();
 				}
 				catch (Exception ex)
@@ -222,8 +223,9 @@ namespace DvdCreator
 				{
 				}
 			}
-			// After a cancel, success stays false and no result message is set.
-			if (this.cancelled)
+			// After a cancel, success stays false and no result message is set. After a reported
+			// error, the error result is kept.
+			if (this.cancelled || this.resultMessage != null)
 			{
 				return;
 			}
@@ -339,10 +341,10 @@ namespace DvdCreator
 				'\\'
 			});
 			string text = string.Format("--one-instance \"--open={0}\\VIDEO_TS\\VIDEO_TS.IFO\" --dvdsimple-menu \"--open=dvd://{1}\\VIDEO_TS\"", dvdPath, "");
-			// Stage 1 wraps the arguments built above in an enqueue command.
+			// Stage 1 builds the arguments as an enqueue command instead.
 			if (this.Stage == 1)
 			{
-				text = string.Format("--playlist-enqueue \"--open={0}\\VIDEO_TS\\VIDEO_TS.IFO\" --dvdmenu \"--open=dvd://{1}\\VIDEO_TS\"", text, "");
+				text = string.Format("--playlist-enqueue \"--open={0}\\VIDEO_TS\\VIDEO_TS.IFO\" --dvdmenu \"--open=dvd://{1}\\VIDEO_TS\"", dvdPath, "");
 			}
 			Process process = new Process();
 			process.StartInfo.FileName = fileName;
