@@ -95,8 +95,8 @@ public partial class Main : DvsMain
 
 		ApplyConversionInfos(conv_infos, new_state_data);
 
-		// QueueConversions runs on a new thread and receives the live SelectedItems collection,
-		// not a copy, so a selection change while it iterates can affect what is queued.
+		// QueueConversions runs on a new thread; SelectedItems gives it a copy, so a selection
+		// change while it iterates does not affect what is queued.
 		converterThread = new Thread(new ParameterizedThreadStart(QueueConversions));
 		converterThread.Start(downloadView.SelectedItems);
 	}
