@@ -103,15 +103,15 @@ namespace FreeAllDownload
                 productSupportPage += StringTable.StringTable.Get(16416);
             string faqUrl = productSupportPage + DvsUrls.FaqErrDldPart;
 
-            // dliItemInfo is only assigned when TryGetItemInfo succeeds; the early branches above
-            // all work from errorCode, which stays at its default of 1 on failure.
-            if (dliItemInfo.LastError == 825u)
+            // dliItemInfo is only assigned when TryGetItemInfo succeeds, so every branch works from
+            // errorCode, which stays at its default of 1 on failure.
+            if (errorCode == 825u)
             {
                 MessageBox.Show(this, StringTable.StringTable.Get(16422), GetMessageCaption(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return;
             }
 
-            if (dliItemInfo.LastError == 3000u)
+            if (errorCode == 3000u)
             {
                 // The error message for 3000 is shown as a Yes/No question; only Yes opens the
                 // item URL in the browser.
@@ -126,7 +126,7 @@ namespace FreeAllDownload
 
             // Code 3001 needs an update; after the user agrees, the URL is kept in the timer tag
             // so the item can be re-added later, and the failed row is removed now.
-            if (dliItemInfo.LastError == 3001u)
+            if (errorCode == 3001u)
             {
                 if (!PromptForUpdate())
                     return;
@@ -167,7 +167,7 @@ namespace FreeAllDownload
 
             // Code 2005 always opens the Output options tab, while 10003 does so only when the
             // user confirms with OK.
-            if ((dliItemInfo.LastError == 2005u) || (dliItemInfo.LastError == 10003u && dr == DialogResult.OK))
+            if ((errorCode == 2005u) || (errorCode == 10003u && dr == DialogResult.OK))
             {
                 GetOptionsForm().SetNecessaryTab(OptionsForm.TabType.Output);
                 ApplySettings(this, null);
