@@ -235,9 +235,9 @@ namespace FreeAllDownload
 			s = dictionary.FindEntry (RockIdEntryIds.ReleaseDate.ToString ()).GetValue ();
 			if (!string.IsNullOrEmpty (s))
 			{
-				// Only the year is kept from the release date.
-				DateTime dt = DateTime.Parse(s);
-				tags.Year = dt.Year.ToString();
+				// Only the year is kept from the release date, which may be a year alone.
+				if (s.Length == 4 && int.TryParse (s, out tn)) tags.Year = s;
+				else tags.Year = DateTime.Parse (s).Year.ToString ();
 			}
 
 			s = dictionary.FindEntry (RockIdEntryIds.TrackNumber.ToString ()).GetValue ();
