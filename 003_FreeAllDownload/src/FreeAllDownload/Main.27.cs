@@ -83,8 +83,8 @@ namespace FreeAllDownload
 				// The warning names the drive of the current output folder, even when the size was
 				// measured against the item's own folder.
 				System.Windows.Forms.MessageBox.Show(string.Format(GetLocalizedString(StringTable.Get(17150), StringTable.Get(17158)), FormatByteSize(m, false), GetDirectoryRootPath(getOutputFolder())), GetAppTitle(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-				// Passing null clears all downloads, not just e, when space runs out.
-				this.ClearAllDownloads(null);
+				// Only e is cleared when space runs out; other downloads are kept.
+				this.ClearAllDownloads(e);
 				return;
 			}
 			// Only ready items are queued; a paused item keeps its state and its pending parts are
