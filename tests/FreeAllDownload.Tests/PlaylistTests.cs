@@ -177,6 +177,29 @@ public class PlaylistTests
     }
 
     [Fact]
+    public void StoppingAPlaylistKeepsItsFinishedVideos()
+    {
+        Main main = MainWindowTests.StartWithAutoDownload(AppFixture.NewFolder(), false);
+        Site.Throttle = true;
+        try
+        {
+            DliItem playlist = AppFixture.Paste(main, AppFixture.SiteUrl("/playlist/p1"));
+            Assert.True(AppFixture.Pump(() => Detected(playlist), 30), "state " + playlist.State);
+            RowAction(main, ListItemActionType.StartButtonClicked, playlist);
+            Assert.True(AppFixture.Pump(() => Videos(playlist)[1].State == DliItem.ItemState.Downloading, 30), "state " + Videos(playlist)[1].State);
+
+            AppFixture.Get<ToolStripMenuItem>(main, "stopMenuItem").PerformClick();
+            Assert.Equal(DliItem.ItemState.Completed, playlist.State);
+            Assert.True(File.Exists(((DliItemInfo)Videos(playlist)[0].UserData).OutputFileNameAfterDownloading));
+        }
+        finally
+        {
+            Site.Throttle = false;
+            main.Close();
+        }
+    }
+
+    [Fact]
     public void CancellingAPlaylistStillOpeningEndsIt()
     {
         // A site whose playlist page names an info file that never comes, so the playlist stays opening.

@@ -75,7 +75,7 @@ namespace FreeAllDownload
             }
 
             // Single items lose both downloaded and converted files; multi-part items lose only
-            // files of Completed parts.
+            // files of Completed parts, and only when progress is reset.
             this.GetDownloadHelper().RemoveTask(item, false);
             if (!item.IsMultiItem)
             {
@@ -109,7 +109,7 @@ namespace FreeAllDownload
                         this.GetConverter().removeTask(subItem.UserData);
                     }
 
-                    if (subItem.State != DliItem.ItemState.Completed)
+                    if (subItem.State != DliItem.ItemState.Completed || !resetProgress)
                         continue;
 
                     try
