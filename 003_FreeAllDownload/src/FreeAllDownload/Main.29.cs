@@ -70,6 +70,11 @@ namespace FreeAllDownload
                 }
             }
 
+            if (versions == null)
+            {
+                return;
+            }
+
             separator = versions.IndexOf(StringTable.StringTable.Get(18208));
 
             string appVersion = null;
