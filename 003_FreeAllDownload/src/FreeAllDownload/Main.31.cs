@@ -45,7 +45,6 @@ namespace FreeAllDownload
 			// Stopping comes before saving, so what is written is the queue as it stands after it
 			// was stopped.
 			StopQueue(downloadQueue);
-			StartDownloadWorker();
 			SaveQueue(downloadQueue);
 
 			DownloadHelpers.CountPatternMatchesInDirectory(GetProvider().getString(((object)AlnoZa.AppFxApi.Defs.PN.OutputFolder).ToString()), true);
@@ -202,7 +201,7 @@ namespace FreeAllDownload
 						// Infos are consumed in order across all selected items and their
 						// sub-items. Items beyond the end keep their current info. For example,
 						// with 2 infos and 3 sub-items, the third sub-item is unchanged.
-						if (info_idx < infos.Count)
+						if (info_idx < infos.Count && (sub_item.UserData as DliItemInfo).ConvItem != null)
 						{
 							(sub_item.UserData as DliItemInfo).ConvItem.Info = infos[info_idx++];
 						}
