@@ -51,7 +51,7 @@ namespace FreeAllDownload
                 targetFolder = System.IO.Path.Combine(outputFolder, safeTitle);
             }
 
-            PrepareOutputFolder(outputFolder);
+            PrepareOutputFolder(targetFolder);
 
             itemInfo.OutputFolder = targetFolder;
 
