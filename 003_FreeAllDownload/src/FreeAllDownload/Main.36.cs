@@ -350,9 +350,8 @@ namespace FreeAllDownload
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ReportMediaItemDownloadedWithSizeAndUrl(int urlType, long downloadedBytes, string postProcSrcFileName)
 		{
-			// This method is guarded only by a null check on statManager, not by CanReportStats,
-			// so it reports whenever a manager exists.
-			if (statManager == null)
+			// This method is guarded by CanReportStats like the other reporting methods.
+			if (!CanReportStats())
 			{
 				return;
 			}
