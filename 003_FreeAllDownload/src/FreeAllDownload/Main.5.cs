@@ -102,11 +102,15 @@ namespace FreeAllDownload
 
                 if (!string.IsNullOrEmpty(strOutputFolder) && Directory.Exists(strOutputFolder))
                 {
-                    // Every item's UserData is cast with "as" and used without a null check, so
-                    // each item must carry a DliItemInfo here.
+                    // Every item's UserData is cast with "as"; items without a DliItemInfo are
+                    // skipped.
                     foreach (DliItem dliItem in downloadView.Items)
                     {
                         DliItemInfo dliItemInfo = dliItem.UserData as DliItemInfo;
+                        if (dliItemInfo == null)
+                        {
+                            continue;
+                        }
                         dliItemInfo.OutputFolder = strOutputFolder;
                         // All three output paths get the folder itself, not a file name inside it.
                         dliItemInfo.OutputFileNameAfterConversion = strOutputFolder;
