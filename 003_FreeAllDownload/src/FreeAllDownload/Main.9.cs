@@ -189,6 +189,7 @@ namespace FreeAllDownload
                         downloadView.Refresh();
 
                         ShowSimpleMessageBox(ex.Message);
+                        continue;
                     }
 
                     // addJob_raw writes the resolved URL into this buffer, up to outLength
@@ -255,7 +256,6 @@ namespace FreeAllDownload
                         ProcessUrls(outBufferString, true, false, true, false, true);
                         return;
                     }
-                    item.Url = toRecognize;
                     focusedItem = item;
 
                     Cursor = Cursors.WaitCursor;
