@@ -401,6 +401,8 @@ namespace FreeAllDownload
                 }
 
                 myCurrentTask = GetNewPlaylistTask();
+                if (myCurrentTask == null)
+                    break;
                 // Events are reported under the queue item's id. myIndex is the entry's position
                 // in the playlist, or 0 for a single item.
                 myTaskID = (myCurrentTask.UserData as DliItemInfo).Id;
@@ -729,10 +731,12 @@ namespace FreeAllDownload
 
             info.StartDownloadTime = DateTime.Now;
             myLog.Debug("Download resumed");
+            if (info.DownloadAudioId > 0)
+                state = State.DownloadVideoSuccessful;
             WaitForDownload(e);
 
-            // The audio id is 0 unless the audio stage had started. In that case the file was
-            // already merged, so post-processing runs only when only the video part was resumed.
+            // The audio id is 0 unless the audio stage had started. In that case the video part
+            // had already finished, so post-processing runs only when only the video part was resumed.
             if (info.DownloadAudioId <= 0)
             {
                 VssHelpers.StreamDef streamDef = VssHelpers.GetStreamDefById(info.StreamDefs, info.SelectedItemFileId);
