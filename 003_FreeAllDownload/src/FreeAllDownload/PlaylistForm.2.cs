@@ -282,7 +282,7 @@ namespace FreeAllDownload
                 {
                     // The match is case-insensitive and finds the text anywhere in the title. An
                     // empty search box matches every item.
-                    if (item.Title.ToLower().IndexOf(searchBox.Text.ToLower()) >= 0)
+                    if ((item.Title ?? string.Empty).ToLower().IndexOf(searchBox.Text.ToLower()) >= 0)
                     {
                         foundItems.Add(item);
                         UpdateItemState(item);
