@@ -275,7 +275,8 @@ namespace FreeAllDownload
                         {
                             argument = info.OutputFileNameAfterDownloading;
                         }
-                        Process.Start(argument);
+                        if (File.Exists(argument))
+                            Process.Start(argument);
                     }
                     break;
 

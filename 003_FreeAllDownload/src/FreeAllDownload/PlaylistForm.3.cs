@@ -128,7 +128,8 @@ namespace FreeAllDownload
 					if(!File.Exists(fileName))
 						fileName = dii.OutputFileNameAfterDownloading;
 
-					Process.Start(fileName);
+					if(File.Exists(fileName))
+						Process.Start(fileName);
 					break;
 				}
 				case ListItemActionType.LearnMoreButtonClicked:
