@@ -223,9 +223,10 @@ namespace FreeAllDownload
 			// exited.
 			while (tasks.Count > 0)
 			{
-				currentTask = DequeueTask();
+				PlaylistTask task = DequeueTask();
+				currentTask = task;
 				// The task was already dequeued, so a stop discards it without a callback.
-				if (stopRequested)
+				if (stopRequested || task == null)
 				{
 					break;
 				}
@@ -235,14 +236,14 @@ namespace FreeAllDownload
 				infoBuffer.Length = 0;
 				// The capacities passed here match the sizes the buffers were created with in
 				// Start, so the native side gets the room it is told it has.
-				int errCode = dlhpr.parsePlaylist((string)currentTask.Source, currentTask.OriginalUrlType, currentTask.SubType, infoBuffer, infoBufferSize, urlsBuffer, urlsBufferSize);
+				int errCode = dlhpr.parsePlaylist((string)task.Source, task.OriginalUrlType, task.SubType, infoBuffer, infoBufferSize, urlsBuffer, urlsBufferSize);
 				// The job is removed before the callback runs, even when parsing failed.
-				dlhpr.dlhpr_removeJob(currentTask.TaskId);
+				dlhpr.dlhpr_removeJob(task.TaskId);
 				if (completedEventHandler != null)
 				{
 					// The native helper returns UTF-8 text, which is converted before it reaches
 					// the callback.
-					completedEventHandler(currentTask.TaskId, errCode, Functions.Utf8ToUnicode(infoBuffer.ToString()).ToString(), Functions.Utf8ToUnicode(urlsBuffer.ToString()));
+					completedEventHandler(task.TaskId, errCode, Functions.Utf8ToUnicode(infoBuffer.ToString()).ToString(), Functions.Utf8ToUnicode(urlsBuffer.ToString()));
 				}
 			}
 			urlsBuffer.Length = 0;
@@ -257,6 +258,20 @@ namespace FreeAllDownload
 			if (logWriter != null)
 			{
 				logWriter.Debug(StringTable.StringTable.iO0wWheBQc(70078));
+			}
+			object endLock;
+			Monitor.Enter(endLock = syncRoot);
+			try
+			{
+				workerThread = null;
+				if (tasks.Count > 0)
+				{
+					Start();
+				}
+			}
+			finally
+			{
+				Monitor.Exit(endLock);
 			}
 		}
 
