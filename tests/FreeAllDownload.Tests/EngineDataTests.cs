@@ -34,6 +34,11 @@ public class EngineDataTests
         Assert.Equal("vid1", cache.Values["id"]);
         Assert.Equal("Ann", cache.Values["author"]);
         Assert.Equal(7, cache.Values["viewCount"]);
+
+        // A view count past the int range is kept at its top, and the values after it are still read.
+        Assert.Equal(0u, vid.parse(json.Replace("\"viewCount\":7", "\"viewCount\":3000000000,\"likes\":5")));
+        Assert.Equal(int.MaxValue, cache.Values["viewCount"]);
+        Assert.Equal(5, cache.Values["likes"]);
     }
 
     [Fact]

@@ -145,7 +145,7 @@ namespace FreeAllDownload
             key = "viewCount";
             if (root[key] != null)
             {
-               m_propsCache.set(key, (int)root[key]);
+               m_propsCache.set(key, (int)Math.Min((long)root[key], int.MaxValue));
             }
 
             key = "lengthSeconds";
@@ -177,7 +177,7 @@ namespace FreeAllDownload
             foreach (var property in root.Properties())
             {
                if (property.Value.Type == JTokenType.Integer)
-                  m_propsCache.set(property.Name, (int)property.Value);
+                  m_propsCache.set(property.Name, (int)Math.Min((long)property.Value, int.MaxValue));
                else if (property.Value.Type == JTokenType.String)
                   m_propsCache.set(property.Name, unbashe64(property.Value.ToString()));
             }
