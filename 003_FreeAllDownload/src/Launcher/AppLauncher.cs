@@ -73,10 +73,8 @@ namespace Launcher
                     if (args.Length > 1)
                     {
                         string param = args[1];
-                        // IndexOf returns -1 when the text is absent and 0 only when it starts the
-                        // string, so this passes any argument unless it begins with both texts at
-                        // once.
-                        if (IndexOfText(param, "apalin") != 0 || IndexOfText(param, "spigotIM") != 0)
+                        // Only an argument that begins with one of the two texts is taken as a URL.
+                        if (IndexOfText(param, "apalin") == 0 || IndexOfText(param, "spigotIM") == 0)
                         {
                             main.m_sUrlFromTheCommandLine = param;
                         }

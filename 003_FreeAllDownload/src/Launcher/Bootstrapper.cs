@@ -71,8 +71,8 @@ static object singleInstanceMutex;
             if (args.Length > 1)
             {
                 string urlArgument = args[1];
-                if (IndexOfText(urlArgument, StringTable.StringTable.iO0wWheBQc(47984)) != 0
-                    || IndexOfText(urlArgument, StringTable.StringTable.iO0wWheBQc(48010)) != 0)
+                if (IndexOfText(urlArgument, StringTable.StringTable.iO0wWheBQc(47984)) == 0
+                    || IndexOfText(urlArgument, StringTable.StringTable.iO0wWheBQc(48010)) == 0)
                 {
                     mainForm.m_sUrlFromTheCommandLine = urlArgument;
                 }
