@@ -4,7 +4,7 @@ namespace AlnoZa.Controls.AdaptiveBalloon
 {
     /// <summary>
     /// A balloon tip shown next to a control, placed below it or, where the screen ends, above it.
-    /// (PlaylistForm.7.cs imports this namespace.)
+    /// (PlaylistForm.PlaylistCommands.cs imports this namespace.)
     /// </summary>
     public static class BalloonTip
     {
