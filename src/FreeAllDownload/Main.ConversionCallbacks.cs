@@ -61,7 +61,7 @@ namespace FreeAllDownload
 				// The aggregate is clamped at zero for the bar, while the status text shows the
 				// raw value.
 				parent.Progress = ((num > 0f) ? num : 0f);
-				parent.Status = string.Format (StringTable.StringTable.iO0wWheBQc (11140), num);
+				parent.Status = string.Format (StringTable.StringTable.Get (11140), num);
 				// The parent stays Processing while any sub-item converts; only the sub-item shows
 				// Converting.
 				parent.State = DliItem.ItemState.Processing;
@@ -103,7 +103,7 @@ namespace FreeAllDownload
 					try {
 						File.Delete (itemInfo2.OutputFileNameAfterDownloading);
 					} catch (Exception ex) {
-						Log.Debug (string.Concat (StringTable.StringTable.iO0wWheBQc (11158), itemInfo2.OutputFileNameAfterDownloading, StringTable.StringTable.iO0wWheBQc (11226), ex.ToString ()));
+						Log.Debug (string.Concat (StringTable.StringTable.Get (11158), itemInfo2.OutputFileNameAfterDownloading, StringTable.StringTable.Get (11226), ex.ToString ()));
 					}
 				}
 				ApplyArtwork (subItem);
@@ -128,7 +128,7 @@ namespace FreeAllDownload
 					try {
 						File.Delete (itemInfo.OutputFileNameAfterDownloading);
 					} catch (Exception ex) {
-						Log.Debug (string.Concat (StringTable.StringTable.iO0wWheBQc (11232), itemInfo.OutputFileNameAfterDownloading, StringTable.StringTable.iO0wWheBQc (11300), ex.ToString ()));
+						Log.Debug (string.Concat (StringTable.StringTable.Get (11232), itemInfo.OutputFileNameAfterDownloading, StringTable.StringTable.Get (11300), ex.ToString ()));
 					}
 				}
 			}
@@ -148,7 +148,7 @@ namespace FreeAllDownload
 						});
 						WriteTestLog (parent, result, true);
 					} catch (Exception ex) {
-						Log.Debug (string.Concat (StringTable.StringTable.iO0wWheBQc (11306), ex.ToString ()));
+						Log.Debug (string.Concat (StringTable.StringTable.Get (11306), ex.ToString ()));
 						WriteTestLog (parent, result, false);
 					}
 				} else {
@@ -219,7 +219,7 @@ namespace FreeAllDownload
 						});
 						WriteTestLog (parent, result, true);
 					} catch (Exception ex4) {
-						Log.Debug (string.Concat (StringTable.StringTable.iO0wWheBQc (11356), ex4.ToString ()));
+						Log.Debug (string.Concat (StringTable.StringTable.Get (11356), ex4.ToString ()));
 						WriteTestLog (parent, result, false);
 					}
 				} else {

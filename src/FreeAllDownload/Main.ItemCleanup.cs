@@ -20,7 +20,7 @@ namespace FreeAllDownload
         {
             if (Log.IsDebugEnabled)
             {
-                Log.Debug(StringTable.iO0wWheBQc(17624));
+                Log.Debug(StringTable.Get(17624));
             }
 
             DliItemInfo info;
@@ -71,7 +71,7 @@ namespace FreeAllDownload
         {
             if (Log.IsDebugEnabled)
             {
-                Log.Debug(StringTable.iO0wWheBQc(17660));
+                Log.Debug(StringTable.Get(17660));
             }
 
             // Single items lose both downloaded and converted files; multi-part items lose only
@@ -147,7 +147,7 @@ namespace FreeAllDownload
         {
             if (Log.IsDebugEnabled)
             {
-                Log.Debug(StringTable.iO0wWheBQc(17710));
+                Log.Debug(StringTable.Get(17710));
             }
 
             DliItemInfo info;
@@ -220,7 +220,7 @@ namespace FreeAllDownload
                 }
                 catch (Exception ex)
                 {
-                    Log.Error(StringTable.iO0wWheBQc(17762) + ex + StringTable.iO0wWheBQc(17804) + text + StringTable.iO0wWheBQc(17812));
+                    Log.Error(StringTable.Get(17762) + ex + StringTable.Get(17804) + text + StringTable.Get(17812));
                 }
             }
 
@@ -234,7 +234,7 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private int MoveFileSafely(string source, string destination, bool showMessage = true)
         {
-            Log.Debug(StringTable.iO0wWheBQc(17818));
+            Log.Debug(StringTable.Get(17818));
             if (!File.Exists(source))
             {
                 return 1;
@@ -260,12 +260,12 @@ namespace FreeAllDownload
                     this.Invoke(new MethodInvoker(this.ShowStartupMessage));
                 }
 
-                Log.Error(StringTable.iO0wWheBQc(17856) + accessException);
+                Log.Error(StringTable.Get(17856) + accessException);
                 return 2;
             }
             catch (Exception exception)
             {
-                Log.Error(StringTable.iO0wWheBQc(17898) + exception);
+                Log.Error(StringTable.Get(17898) + exception);
                 return 3;
             }
 
@@ -290,14 +290,14 @@ namespace FreeAllDownload
                         webClient.Proxy = webProxy;
                     }
 
-                    result = webClient.DownloadString(DvsUrls.UpdateDirectoryUrl + StringTable.iO0wWheBQc(17938));
+                    result = webClient.DownloadString(DvsUrls.UpdateDirectoryUrl + StringTable.Get(17938));
                 }
             }
             catch (Exception ex)
             {
                 if (Log != null)
                 {
-                    Log.Error(StringTable.iO0wWheBQc(17958) + ex);
+                    Log.Error(StringTable.Get(17958) + ex);
                 }
 
                 result = null;

@@ -112,7 +112,7 @@ namespace FreeAllDownload
                 index = count - 1;
                 while (index >= 0)
                 {
-                    builder.AppendFormat(StringTable.StringTable.iO0wWheBQc(13600), downloadView.Items[index].Url);
+                    builder.AppendFormat(StringTable.StringTable.Get(13600), downloadView.Items[index].Url);
                     index--;
                 }
 
@@ -236,8 +236,8 @@ namespace FreeAllDownload
                 RestoreIfMinimized();
                 var mb = new CheckedMessageBox(this);
                 mb.Show(GSUUc0QaSuoHQkZXP2m(),
-                        NO4nXUQjlZ5ppORg48j().Replace(StringTable.StringTable.iO0wWheBQc(13614),
-                                                      StringTable.StringTable.iO0wWheBQc(13622)),
+                        NO4nXUQjlZ5ppORg48j().Replace(StringTable.StringTable.Get(13614),
+                                                      StringTable.StringTable.Get(13622)),
                         pggYpBJPY8xQYR5mNoL(), ref dontShowIt,
                         CheckedMessageBox.BtnsMode.SingleBtn);
                 GetProvider().@set(PreferenceKeys.DontShow3rdPartyWarning.ToString(), dontShowIt);
@@ -263,7 +263,7 @@ namespace FreeAllDownload
                 }
 
                 ((IPropsSaveToHelper)GetProvider()).addStorableValue(PreferenceKeys.HistoryFormLocation.ToString(),
-                    string.Format(StringTable.StringTable.iO0wWheBQc(13628), Left + 50, Top + 120));
+                    string.Format(StringTable.StringTable.Get(13628), Left + 50, Top + 120));
             }
             catch
             {
@@ -302,7 +302,7 @@ namespace FreeAllDownload
                                                    isCoub ? coubLabelText : defaultLabelText);
 
             if (isNicoVideo)
-                HelpLinkLabel.Text = StringTable.StringTable.iO0wWheBQc(13646);
+                HelpLinkLabel.Text = StringTable.StringTable.Get(13646);
 
             // The help link shows only for the Dailymotion and NicoVideo editions. The footer link
             // and the download button show only for the default edition, and the button also needs
@@ -320,10 +320,10 @@ namespace FreeAllDownload
             // and it runs after the label has been built above.
             if (isInstagram &&
                 string.Equals(locMgr.CurrentCulture,
-                              StringTable.StringTable.iO0wWheBQc(13680)))
+                              StringTable.StringTable.Get(13680)))
             {
-                statusLabel.Text = statusLabel.Text.Replace(StringTable.StringTable.iO0wWheBQc(13694),
-                                                            StringTable.StringTable.iO0wWheBQc(13704));
+                statusLabel.Text = statusLabel.Text.Replace(StringTable.StringTable.Get(13694),
+                                                            StringTable.StringTable.Get(13704));
             }
         }
     }

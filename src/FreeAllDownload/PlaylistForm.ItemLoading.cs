@@ -65,7 +65,7 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void AddItemsToView(IList<DliItem> items)
         {
-            logWriter.Debug(StringTable.iO0wWheBQc(44458));
+            logWriter.Debug(StringTable.Get(44458));
             TmEnkSfenl.Items.Clear();
             itemListView.Items.Clear();
             // Per-add refreshing stays off for the whole loop and is switched back on only after
@@ -102,7 +102,7 @@ namespace FreeAllDownload
             TmEnkSfenl.RefreshUpdateOnItemCountChanged = true;
             TmEnkSfenl.Refresh(justUpdateVisibleRows: true);
             itemListView.Refresh();
-            logWriter.Debug(StringTable.iO0wWheBQc(44512));
+            logWriter.Debug(StringTable.Get(44512));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -154,9 +154,9 @@ namespace FreeAllDownload
             catch (Exception)
             {
                 // Any failure to read the free space shows this fallback text instead of a number.
-                return GetLocalizedString(StringTable.iO0wWheBQc(44564));
+                return GetLocalizedString(StringTable.Get(44564));
             }
-            return GetLocalizedString(StringTable.iO0wWheBQc(44576), num);
+            return GetLocalizedString(StringTable.Get(44576), num);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -257,10 +257,10 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)]
         private ToolStripMenuItem BuildPresetsMenu()
         {
-            presetsMenu = new ToolStripMenuItem(GetLocalizedString(StringTable.iO0wWheBQc(93)));
+            presetsMenu = new ToolStripMenuItem(GetLocalizedString(StringTable.Get(93)));
             presetsMenu.DropDownItemClicked += OnFormatMenuItemClicked;
             presetsMenu.DropDownOpening += OnPresetsMenuOpening;
-            ResourceManager resourceManager = new ResourceManager(StringTable.iO0wWheBQc(44598), typeof(CommonData).Assembly);
+            ResourceManager resourceManager = new ResourceManager(StringTable.Get(44598), typeof(CommonData).Assembly);
             foreach (Preset item in presetList)
             {
                 string text = resourceManager.GetString(item.Name);

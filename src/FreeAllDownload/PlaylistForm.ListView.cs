@@ -86,9 +86,9 @@ namespace FreeAllDownload
                             // Downloading shows the progress as a whole number, while Processing
                             // and Converting pass the raw progress value to their format.
                             if (it.State == DliItem.ItemState.Downloading)
-                                stateText += string.Format(StringTable.StringTable.iO0wWheBQc(44200), (int)it.Progress);
+                                stateText += string.Format(StringTable.StringTable.Get(44200), (int)it.Progress);
                             if (it.State == DliItem.ItemState.Processing || it.State == DliItem.ItemState.Converting)
-                                stateText += string.Format(StringTable.StringTable.iO0wWheBQc(44216), it.Progress);
+                                stateText += string.Format(StringTable.StringTable.Get(44216), it.Progress);
                             listItem.SubItems[3].Text = stateText;
                             break;
                         case DliItem.FieldType.Title:
@@ -221,10 +221,10 @@ namespace FreeAllDownload
         {
             string formatName;
             formatName = preset.Name;
-            if (preset.Extension.ToLower().Contains(StringTable.StringTable.iO0wWheBQc(44238)))
-                formatName += StringTable.StringTable.iO0wWheBQc(44248);
+            if (preset.Extension.ToLower().Contains(StringTable.StringTable.Get(44238)))
+                formatName += StringTable.StringTable.Get(44248);
 
-            return string.Format(StringTable.StringTable.iO0wWheBQc(44254), formatName, preset.Description);
+            return string.Format(StringTable.StringTable.Get(44254), formatName, preset.Description);
         }
         private void UpdateSelectAllState()
         {
@@ -260,7 +260,7 @@ namespace FreeAllDownload
             totalCount = playlistInfo.SubItems.Count;
             // A null CheckedSubItems list counts as zero checked videos.
             checkedCount = playlistInfo.CheckedSubItems != null ? playlistInfo.CheckedSubItems.Count : 0;
-            statusLabel.Text = string.Format(StringTable.StringTable.iO0wWheBQc(44274), new object[] { checkedCount, StringTable.StringTable.iO0wWheBQc(44292), totalCount, StringTable.StringTable.iO0wWheBQc(44308), currentItem.EstimatedSize, StringTable.StringTable.iO0wWheBQc(44322), GetFreeSpaceText() });
+            statusLabel.Text = string.Format(StringTable.StringTable.Get(44274), new object[] { checkedCount, StringTable.StringTable.Get(44292), totalCount, StringTable.StringTable.Get(44308), currentItem.EstimatedSize, StringTable.StringTable.Get(44322), GetFreeSpaceText() });
             ResumeLayout();
         }
         public void UpdateSearchResults()

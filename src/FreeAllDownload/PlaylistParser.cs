@@ -215,7 +215,7 @@ namespace FreeAllDownload
 		{
 			if (logWriter != null)
 			{
-				logWriter.Debug(StringTable.StringTable.iO0wWheBQc(70002));
+				logWriter.Debug(StringTable.StringTable.Get(70002));
 			}
 			stopRequested = false;
 			// The loop re-checks the list on each pass, so tasks added while a parse runs are
@@ -257,7 +257,7 @@ namespace FreeAllDownload
 			GC.Collect();
 			if (logWriter != null)
 			{
-				logWriter.Debug(StringTable.StringTable.iO0wWheBQc(70078));
+				logWriter.Debug(StringTable.StringTable.Get(70078));
 			}
 			object endLock;
 			Monitor.Enter(endLock = syncRoot);

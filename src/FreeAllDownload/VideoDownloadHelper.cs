@@ -182,7 +182,7 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ContinueQueue(object e)
 		{
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(65124));
+			logWriter.Debug(StringTable.StringTable.Get(65124));
 			DliItem item = e as DliItem;
 			if (item != null)
 			{
@@ -204,7 +204,7 @@ namespace FreeAllDownload
 					isFinished = true;
 				}
 			}
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(65244));
+			logWriter.Debug(StringTable.StringTable.Get(65244));
 		}
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -393,7 +393,7 @@ namespace FreeAllDownload
 			{
 				rtmpManager.uninitialize();
 				rtmpManager = null;
-				logWriter.Debug(StringTable.StringTable.iO0wWheBQc(65366));
+				logWriter.Debug(StringTable.StringTable.Get(65366));
 			}
 			if (workerThread != null && IsThreadAlive(workerThread))
 			{
@@ -453,14 +453,14 @@ namespace FreeAllDownload
 			SignalEvent(stopEvent);
 			// rtmpEvent is signalled so a DownloadVideo blocked on a streaming transfer returns.
 			SignalEvent(rtmpEvent);
-			logWriter.Debug((string)ConcatObjects(StringTable.StringTable.iO0wWheBQc(65416), stopRequested));
+			logWriter.Debug((string)ConcatObjects(StringTable.StringTable.Get(65416), stopRequested));
 			return true;
 		}
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void PauseWorker(object e)
 		{
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(65496));
+			logWriter.Debug(StringTable.StringTable.Get(65496));
 			DliItem m = e as DliItem;
 			if (m != null)
 			{
@@ -491,7 +491,7 @@ namespace FreeAllDownload
 					ExitLock(x);
 				}
 			}
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(65606));
+			logWriter.Debug(StringTable.StringTable.Get(65606));
 		}
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -536,9 +536,9 @@ namespace FreeAllDownload
 			{
 				logWriter.Debug((string)ConcatArray(new object[]
 				{
-					StringTable.StringTable.iO0wWheBQc(65718),
+					StringTable.StringTable.Get(65718),
 					m,
-					StringTable.StringTable.iO0wWheBQc(65776),
+					StringTable.StringTable.Get(65776),
 					e
 				}));
 			}
@@ -597,7 +597,7 @@ namespace FreeAllDownload
 			if (rtmpManager == null)
 			{
 				rtmpManager = new RtmpDownloadMgr();
-				logWriter.Debug(StringTable.StringTable.iO0wWheBQc(65800));
+				logWriter.Debug(StringTable.StringTable.Get(65800));
 				rtmpManager.DownloadStartedEvent = OnRtmpStarted;
 				rtmpManager.DownloadProgressEvent = OnRtmpProgress;
 				rtmpManager.DownloadCompleteEvent = OnRtmpCompleted;
@@ -607,11 +607,11 @@ namespace FreeAllDownload
 				try
 				{
 					rtmpManager.initialize(e);
-					logWriter.Debug((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(65850), e));
+					logWriter.Debug((string)ConcatStrings(StringTable.StringTable.Get(65850), e));
 				}
 				catch (Exception obj)
 				{
-					logWriter.Error((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(65898), obj.ToString()));
+					logWriter.Error((string)ConcatStrings(StringTable.StringTable.Get(65898), obj.ToString()));
 				}
 			}
 			return rtmpManager;
@@ -654,9 +654,9 @@ namespace FreeAllDownload
 			}
 			logWriter.Debug((string)ConcatArray(new object[]
 			{
-				StringTable.StringTable.iO0wWheBQc(65946),
+				StringTable.StringTable.Get(65946),
 				m,
-				StringTable.StringTable.iO0wWheBQc(65994),
+				StringTable.StringTable.Get(65994),
 				o
 			}));
 			if (!stopRequested && errorEventHandler != null)
@@ -725,7 +725,7 @@ namespace FreeAllDownload
 			uint x = 0u;
 			if (logWriter != null)
 			{
-				logWriter.Debug((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(66000), e.Url));
+				logWriter.Debug((string)ConcatStrings(StringTable.StringTable.Get(66000), e.Url));
 			}
 			uint y = 0u;
 			SetBufferLength(jobBuffer, 0);
@@ -743,7 +743,7 @@ namespace FreeAllDownload
 			}
 			if (z != 0)
 			{
-				logWriter.Error((string)ConcatObjects(StringTable.StringTable.iO0wWheBQc(66026), z));
+				logWriter.Error((string)ConcatObjects(StringTable.StringTable.Get(66026), z));
 				return z;
 			}
 			m.UrlType = o;
@@ -765,7 +765,7 @@ namespace FreeAllDownload
         private void WorkerLoop()
 		{
 			DliItemInfo dliItemInfo = null;
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(66132));
+			logWriter.Debug(StringTable.StringTable.Get(66132));
 			isFinished = false;
 			// The loop runs until the queue is empty or a stop is requested. It checks
 			// stopRequested before each dequeue, so a stopped worker leaves the rest queued.
@@ -773,7 +773,7 @@ namespace FreeAllDownload
 			{
 				if (stopRequested)
 				{
-					logWriter.Debug(StringTable.StringTable.iO0wWheBQc(66216));
+					logWriter.Debug(StringTable.StringTable.Get(66216));
 					break;
 				}
 				currentTask = DequeueTask();
@@ -805,7 +805,7 @@ namespace FreeAllDownload
 						{
 							if (stopRequested)
 							{
-								logWriter.Debug(StringTable.StringTable.iO0wWheBQc(66276));
+								logWriter.Debug(StringTable.StringTable.Get(66276));
 								// A stop inside a playlist returns right away. isFinished stays
 								// false and currentTask stays set until ContinueQueue or
 								// RemoveAllTasks updates them.
@@ -843,13 +843,13 @@ namespace FreeAllDownload
 				}
 				if (!IsDetectMode())
 				{
-					logWriter.Debug((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(66364), dliItemInfo.OutputFolder));
+					logWriter.Debug((string)ConcatStrings(StringTable.StringTable.Get(66364), dliItemInfo.OutputFolder));
 					// After each non-detect task, the output folder is scanned for pattern
 					// matches, and the result is only logged.
 					int matches = VideoDownloader.DownloadHelpers.CountPatternMatchesInFiles(dliItemInfo.OutputFolder, true);
 					if (matches != 0)
 					{
-						logWriter.Debug(StringTable.StringTable.iO0wWheBQc(66440));
+						logWriter.Debug(StringTable.StringTable.Get(66440));
 					}
 				}
 			}
@@ -859,7 +859,7 @@ namespace FreeAllDownload
 				fullCompleteEventHandler();
 			}
 			currentTask = null;
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(66500));
+			logWriter.Debug(StringTable.StringTable.Get(66500));
 		}
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -880,7 +880,7 @@ namespace FreeAllDownload
 			{
 				return;
 			}
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(66586));
+			logWriter.Debug(StringTable.StringTable.Get(66586));
 			// A resumed playlist's videos that had no job yet are downloaded as usual.
 			if (currentTask.TaskMode == Mode.Resume && (e.UserData as DliItemInfo).DownloadVideoId > 0)
 			{
@@ -897,7 +897,7 @@ namespace FreeAllDownload
 			}
 			if (state != State.DetectionSucceeded)
 			{
-				logWriter.Debug((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(66620), e.Url));
+				logWriter.Debug((string)ConcatStrings(StringTable.StringTable.Get(66620), e.Url));
 			}
 		}
 
@@ -934,7 +934,7 @@ namespace FreeAllDownload
 			}
 			// The gate is closed here and reopened on every return path and at the end.
 			ResetEvent(detectEvent);
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(66714));
+			logWriter.Debug(StringTable.StringTable.Get(66714));
 			DliItemInfo dliItemInfo = e.UserData as DliItemInfo;
 			// A playlist child may have got its job from the other helper while this one waited at
 			// the gate; its reports then carry that id.
@@ -957,12 +957,12 @@ namespace FreeAllDownload
 						// preferences: -10 for full detection, -2 for the audio-optimised
 						// detection, and -3 by default.
 						int level = -10;
-						AlnoZa.Utils.dlhpr.setProperty(StringTable.StringTable.iO0wWheBQc(66744), level.ToString());
+						AlnoZa.Utils.dlhpr.setProperty(StringTable.StringTable.Get(66744), level.ToString());
 					}
 					else
 					{
 						int num = propsProvider.getBool(Main.PreferenceKeys.FullDetection.ToString()) ? -10 : (propsProvider.getBool(Main.PreferenceKeys.AudioOnlyOptimizedDetection.ToString()) ? -2 : -3);
-						AlnoZa.Utils.dlhpr.setProperty(StringTable.StringTable.iO0wWheBQc(66792), num.ToString());
+						AlnoZa.Utils.dlhpr.setProperty(StringTable.StringTable.Get(66792), num.ToString());
 					}
 					int num3;
 					// A new helper job is added only when the item has none, or on re-detect, so
@@ -972,7 +972,7 @@ namespace FreeAllDownload
 						num3 = AddJob(e);
 						if (num3 != 0)
 						{
-							logWriter.Error((string)ConcatObjects(StringTable.StringTable.iO0wWheBQc(66840), num3));
+							logWriter.Error((string)ConcatObjects(StringTable.StringTable.Get(66840), num3));
 							dliItemInfo.LastError = VssErrCodes.ComponentErrorToInternalError((uint)num3);
 							ReportDetectionError((int)dliItemInfo.LastError);
 							SignalEvent(detectEvent);
@@ -983,19 +983,19 @@ namespace FreeAllDownload
 					// buffer cannot be freed in the middle of a detection.
 					ChangeTimer(bufferReleaseTimer, -1, -1);
 					DliItem mediaInfo = new DliItem(e.Url);
-					string errorMarker = StringTable.StringTable.iO0wWheBQc(66882);
+					string errorMarker = StringTable.StringTable.Get(66882);
 					try
 					{
-						Main.WriteExtraDebugLogDBG(StringTable.StringTable.iO0wWheBQc(66908), e);
+						Main.WriteExtraDebugLogDBG(StringTable.StringTable.Get(66908), e);
 						object obj2;
 						EnterLock(obj2 = dlhprLock);
 						try
 						{
 							logWriter.Debug((string)ConcatArray(new object[]
 							{
-								StringTable.StringTable.iO0wWheBQc(66966),
+								StringTable.StringTable.Get(66966),
 								dliItemInfo.Id,
-								StringTable.StringTable.iO0wWheBQc(67004),
+								StringTable.StringTable.Get(67004),
 								currentTask.TaskMode
 							}));
 							// The size passed must match the capacity given to the info buffer,
@@ -1012,13 +1012,13 @@ namespace FreeAllDownload
 						dliItemInfo.LastError = VssErrCodes.ComponentErrorToInternalError((uint)num3);
 						if (num3 != 0)
 						{
-							logWriter.Error((string)ConcatObjects(StringTable.StringTable.iO0wWheBQc(67030), num3));
+							logWriter.Error((string)ConcatObjects(StringTable.StringTable.Get(67030), num3));
 							// When the error marker is present, the helper's text is cut out
 							// between the marker and surrounding quotes, and the cut-out text
 							// becomes the user-facing message.
 							if (StringContains(GetInfoBuffer().ToString(), errorMarker))
 							{
-								string text = (string)TrimEndChars(TrimStartChars(GetInfoBuffer().ToString(), ConvertToCharArray(errorMarker)), ConvertToCharArray(StringTable.StringTable.iO0wWheBQc(67098)));
+								string text = (string)TrimEndChars(TrimStartChars(GetInfoBuffer().ToString(), ConvertToCharArray(errorMarker)), ConvertToCharArray(StringTable.StringTable.Get(67098)));
 								object obj3 = TrimStartChars(text, new char[] { '"' });
 								text = (string)TrimEndChars(obj3, new char[] { '"' });
 								dliItemInfo.LastErrorMessage = Functions.Utf8ToUnicode(text);
@@ -1030,7 +1030,7 @@ namespace FreeAllDownload
 					}
 					catch (Exception ex)
 					{
-						logWriter.Error((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(67106), ex.ToString()));
+						logWriter.Error((string)ConcatStrings(StringTable.StringTable.Get(67106), ex.ToString()));
 						ReportDetectionError(100);
 						SignalEvent(detectEvent);
 						return;
@@ -1044,7 +1044,7 @@ namespace FreeAllDownload
 						int ccUrls = AlnoZa.Utils.dlhpr.getCcUrls(dliItemInfo.Id, stringBuilder2, num4);
 						if (ccUrls == 0)
 						{
-							dliItemInfo.CcUrls = stringBuilder2.ToString().Split(new[] { StringTable.StringTable.iO0wWheBQc(67164) }, StringSplitOptions.RemoveEmptyEntries);
+							dliItemInfo.CcUrls = stringBuilder2.ToString().Split(new[] { StringTable.StringTable.Get(67164) }, StringSplitOptions.RemoveEmptyEntries);
 						}
 					}
 					// The helper can succeed and still return an error payload. That case is
@@ -1052,7 +1052,7 @@ namespace FreeAllDownload
 					// conversion.
 					if (StringContains(GetInfoBuffer().ToString(), errorMarker))
 					{
-						string text2 = (string)TrimEndChars(TrimStartChars(GetInfoBuffer().ToString(), ConvertToCharArray(errorMarker)), ConvertToCharArray(StringTable.StringTable.iO0wWheBQc(67170)));
+						string text2 = (string)TrimEndChars(TrimStartChars(GetInfoBuffer().ToString(), ConvertToCharArray(errorMarker)), ConvertToCharArray(StringTable.StringTable.Get(67170)));
 						object obj4 = TrimStartChars(text2, new char[] { '"' });
 						text2 = (string)TrimEndChars(obj4, new char[] { '"' });
 						dliItemInfo.LastErrorMessage = text2;
@@ -1068,7 +1068,7 @@ namespace FreeAllDownload
 					uint num5 = deserializer.parse(mediaInfoText);
 					if (num5 != 0)
 					{
-						logWriter.Error((string)ConcatFour(StringTable.StringTable.iO0wWheBQc(67178), num5.ToString(), StringTable.StringTable.iO0wWheBQc(67234), deserializer.getLastError()));
+						logWriter.Error((string)ConcatFour(StringTable.StringTable.Get(67178), num5.ToString(), StringTable.StringTable.Get(67234), deserializer.getLastError()));
 						ReportDetectionError(103);
 						SignalEvent(detectEvent);
 						return;
@@ -1080,33 +1080,33 @@ namespace FreeAllDownload
 					string text6 = "";
 					string text7 = "";
 					bool flag = false;
-					if (mediaProps.containsKey(StringTable.StringTable.iO0wWheBQc(67242)))
+					if (mediaProps.containsKey(StringTable.StringTable.Get(67242)))
 					{
-						num6 = mediaProps.@get<int>(StringTable.StringTable.iO0wWheBQc(67262), 0);
+						num6 = mediaProps.@get<int>(StringTable.StringTable.Get(67262), 0);
 					}
-					if (mediaProps.containsKey(StringTable.StringTable.iO0wWheBQc(67282)))
+					if (mediaProps.containsKey(StringTable.StringTable.Get(67282)))
 					{
-						text3 = mediaProps.@get<string>(StringTable.StringTable.iO0wWheBQc(67296), "");
+						text3 = mediaProps.@get<string>(StringTable.StringTable.Get(67296), "");
 					}
-					if (mediaProps.containsKey(StringTable.StringTable.iO0wWheBQc(67310)))
+					if (mediaProps.containsKey(StringTable.StringTable.Get(67310)))
 					{
-						text4 = mediaProps.@get<string>(StringTable.StringTable.iO0wWheBQc(67324), "");
+						text4 = mediaProps.@get<string>(StringTable.StringTable.Get(67324), "");
 					}
-					if (mediaProps.containsKey(StringTable.StringTable.iO0wWheBQc(67338)))
+					if (mediaProps.containsKey(StringTable.StringTable.Get(67338)))
 					{
-						text6 = mediaProps.@get<string>(StringTable.StringTable.iO0wWheBQc(67356), "");
+						text6 = mediaProps.@get<string>(StringTable.StringTable.Get(67356), "");
 					}
-					if (mediaProps.containsKey(StringTable.StringTable.iO0wWheBQc(67374)))
+					if (mediaProps.containsKey(StringTable.StringTable.Get(67374)))
 					{
-						text5 = mediaProps.@get<string>(StringTable.StringTable.iO0wWheBQc(67386), "");
+						text5 = mediaProps.@get<string>(StringTable.StringTable.Get(67386), "");
 					}
-					if (mediaProps.containsKey(StringTable.StringTable.iO0wWheBQc(67398)))
+					if (mediaProps.containsKey(StringTable.StringTable.Get(67398)))
 					{
-						text7 = mediaProps.@get<string>(StringTable.StringTable.iO0wWheBQc(67430), "");
+						text7 = mediaProps.@get<string>(StringTable.StringTable.Get(67430), "");
 					}
-					if (mediaProps.containsKey(StringTable.StringTable.iO0wWheBQc(67462)))
+					if (mediaProps.containsKey(StringTable.StringTable.Get(67462)))
 					{
-						flag = (mediaProps.@get<int>(StringTable.StringTable.iO0wWheBQc(67478), 0) == 1);
+						flag = (mediaProps.@get<int>(StringTable.StringTable.Get(67478), 0) == 1);
 					}
 					// The flag marks media that needs the streaming-protocol manager. Both the
 					// plugin and activation must be present. Activation is checked first, so 4001
@@ -1120,7 +1120,7 @@ namespace FreeAllDownload
 						}
 						catch (Exception ex2)
 						{
-							logWriter.Error((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(67494), ex2.ToString()));
+							logWriter.Error((string)ConcatStrings(StringTable.StringTable.Get(67494), ex2.ToString()));
 							ReportDetectionError(1);
 							SignalEvent(detectEvent);
 							return;
@@ -1128,7 +1128,7 @@ namespace FreeAllDownload
 						bool flag3 = propsProvider.getBool(AlnoZa.AppFxApi.Defs.PN.IsActivated.ToString());
 						if (!flag3 || !flag2)
 						{
-							string text8 = (!flag3) ? StringTable.StringTable.iO0wWheBQc(67600) : StringTable.StringTable.iO0wWheBQc(67556);
+							string text8 = (!flag3) ? StringTable.StringTable.Get(67600) : StringTable.StringTable.Get(67556);
 							logWriter.Error(text8);
 							ReportDetectionError(!flag3 ? 4001 : 4002);
 							SignalEvent(detectEvent);
@@ -1144,17 +1144,17 @@ namespace FreeAllDownload
 					}
 					else
 					{
-						text7 = (string)ReplaceString(text7, StringTable.StringTable.iO0wWheBQc(67716), "");
-						text7 = (string)ReplaceString(text7, StringTable.StringTable.iO0wWheBQc(67722), "");
-						text7 = (string)ReplaceString(text7, StringTable.StringTable.iO0wWheBQc(67728), StringTable.StringTable.iO0wWheBQc(67734));
-						text7 = (string)ReplaceString(text7, StringTable.StringTable.iO0wWheBQc(67740), StringTable.StringTable.iO0wWheBQc(67746));
+						text7 = (string)ReplaceString(text7, StringTable.StringTable.Get(67716), "");
+						text7 = (string)ReplaceString(text7, StringTable.StringTable.Get(67722), "");
+						text7 = (string)ReplaceString(text7, StringTable.StringTable.Get(67728), StringTable.StringTable.Get(67734));
+						text7 = (string)ReplaceString(text7, StringTable.StringTable.Get(67740), StringTable.StringTable.Get(67746));
 						dliItemInfo.UploadDateStr = text7;
 					}
 					dliItemInfo.Cookies = text6;
 					dliItemInfo.StreamDefs = deserializer.m_vStreams;
 					if (GetStreamCount(deserializer.m_vStreams) == 0)
 					{
-						logWriter.Error(StringTable.StringTable.iO0wWheBQc(67752));
+						logWriter.Error(StringTable.StringTable.Get(67752));
 						ReportDetectionError(103);
 						SignalEvent(detectEvent);
 						return;
@@ -1186,12 +1186,12 @@ namespace FreeAllDownload
 					}
 					try
 					{
-						Main.WriteExtraDebugLogDBG(StringTable.StringTable.iO0wWheBQc(67812), e);
+						Main.WriteExtraDebugLogDBG(StringTable.StringTable.Get(67812), e);
 						logWriter.Debug((string)ConcatArray(new object[]
 						{
-							StringTable.StringTable.iO0wWheBQc(67862),
+							StringTable.StringTable.Get(67862),
 							dliItemInfo.Id,
-							StringTable.StringTable.iO0wWheBQc(67890),
+							StringTable.StringTable.Get(67890),
 							currentTask.TaskMode
 						}));
 						// The detection job is removed once its data has been copied out. Download
@@ -1201,7 +1201,7 @@ namespace FreeAllDownload
 					}
 					catch (Exception obj6)
 					{
-						logWriter.Error((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(67918), obj6.ToString()));
+						logWriter.Error((string)ConcatStrings(StringTable.StringTable.Get(67918), obj6.ToString()));
 					}
 					if (!stopRequested && e.Thumbnail == null)
 					{
@@ -1227,13 +1227,13 @@ namespace FreeAllDownload
 			// that are already ready counts as detected.
 			state = State.DetectionSucceeded;
 			SignalEvent(detectEvent);
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(67976));
+			logWriter.Debug(StringTable.StringTable.Get(67976));
 		}
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void CalcSpeedLoop(object e)
 		{
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(68006));
+			logWriter.Debug(StringTable.StringTable.Get(68006));
 			DliItem m = e as DliItem;
 			float o;
 			double x;
@@ -1245,7 +1245,7 @@ namespace FreeAllDownload
 				{
 					if (stopRequested)
 					{
-						logWriter.Debug(StringTable.StringTable.iO0wWheBQc(68128));
+						logWriter.Debug(StringTable.StringTable.Get(68128));
 						return;
 					}
 					if (m.Progress >= 100f)
@@ -1285,7 +1285,7 @@ namespace FreeAllDownload
 					SleepMs(speedInterval);
 				}
 			}
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(68254));
+			logWriter.Debug(StringTable.StringTable.Get(68254));
 		}
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -1301,9 +1301,9 @@ namespace FreeAllDownload
 			{
 				logWriter.Debug((string)ConcatArray(new object[]
 				{
-					StringTable.StringTable.iO0wWheBQc(68378),
+					StringTable.StringTable.Get(68378),
 					downloadId,
-					StringTable.StringTable.iO0wWheBQc(68444),
+					StringTable.StringTable.Get(68444),
 					num
 				}));
 				if (!stopRequested && errorEventHandler != null)
@@ -1316,7 +1316,7 @@ namespace FreeAllDownload
 			// The phase and stream kind are this item's own, not those left by the previous item.
 			state = (info.DownloadAudioId > 0) ? State.DownloadVideoSuccessful : State.DetectionSucceeded;
 			isVideoOnly = VssHelpers.GetStreamDefById(info.StreamDefs, info.SelectedItemFileId).VideoFormat == AlnoZa.dlhpr_extern.WebMediaFormatType.MEDIA_FORMAT_TYPE_VIDEO_ONLY;
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(68468));
+			logWriter.Debug(StringTable.StringTable.Get(68468));
 			TrackProgress(e);
 			// Post-processing only follows a resumed video phase. A resumed audio phase goes
 			// straight to completion.
@@ -1378,7 +1378,7 @@ namespace FreeAllDownload
 					GetExceptionMessage(ex);
 				}
 			}
-			string text2 = (string)ConcatStrings(FileUtils.GetTempFileName(e.Title, text, (string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(68536), e.Title)), StringTable.StringTable.iO0wWheBQc(68560));
+			string text2 = (string)ConcatStrings(FileUtils.GetTempFileName(e.Title, text, (string)ConcatStrings(StringTable.StringTable.Get(68536), e.Title)), StringTable.StringTable.Get(68560));
 			try
 			{
 				e.YTArtworkPath = text2;
@@ -1386,14 +1386,14 @@ namespace FreeAllDownload
 			}
 			catch (Exception ex2)
 			{
-				logWriter.Debug((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(68572), ex2.ToString()));
+				logWriter.Debug((string)ConcatStrings(StringTable.StringTable.Get(68572), ex2.ToString()));
 			}
 		}
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void DownloadVideo(DliItem e)
 		{
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(68624));
+			logWriter.Debug(StringTable.StringTable.Get(68624));
 			if (IsNullOrEmptyString(e.YTArtworkPath))
 			{
 				DownloadArtwork(e);
@@ -1407,12 +1407,12 @@ namespace FreeAllDownload
 			{
 				dliItemInfo.DownloadVideoId = AlnoZa.Utils.dlhpr.download(streamUrl, Functions.UnicodeToByteArray(dliItemInfo.OutputFileNameAfterDownloading), dliItemInfo.Cookies);
 				dliItemInfo.StartDownloadTime = GetNow();
-				logWriter.Debug(StringTable.StringTable.iO0wWheBQc(68746));
+				logWriter.Debug(StringTable.StringTable.Get(68746));
 				TrackProgress(e);
 			}
 			else if (!GetRtmpManager().isInitialized())
 			{
-				logWriter.Error(StringTable.StringTable.iO0wWheBQc(68678));
+				logWriter.Error(StringTable.StringTable.Get(68678));
 				state = State.DownloadVideoFailed;
 				if (!stopRequested && errorEventHandler != null)
 				{
@@ -1421,31 +1421,31 @@ namespace FreeAllDownload
 			}
 			else
 			{
-				dliItemInfo.DownloadVideoId = (uint)GetRtmpManager().startDownload(StringTable.StringTable.iO0wWheBQc(68662), e.Url, e.Title, dliItemInfo.OutputFileNameAfterDownloading, streamDefById.FormatId);
+				dliItemInfo.DownloadVideoId = (uint)GetRtmpManager().startDownload(StringTable.StringTable.Get(68662), e.Url, e.Title, dliItemInfo.OutputFileNameAfterDownloading, streamDefById.FormatId);
 				dliItemInfo.StartDownloadTime = GetNow();
 				// Blocks until the manager's completed or failed callback, or Stop, signals
 				// rtmpEvent. The event is then reset so the next download waits again.
 				WaitForEvent(rtmpEvent);
 				ResetEvent(rtmpEvent);
 			}
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(68814));
+			logWriter.Debug(StringTable.StringTable.Get(68814));
 		}
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private int DownloadAudioAndMerge(DliItem e)
 		{
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(68852));
+			logWriter.Debug(StringTable.StringTable.Get(68852));
 			int num = 0;
 			DliItemInfo dliItemInfo = e.UserData as DliItemInfo;
 			string text = "";
 			try
 			{
-				text = (string)ChangeFileExtension(FileUtils.GetTempFileName(e.Title, dliItemInfo.OutputFolder, ""), StringTable.StringTable.iO0wWheBQc(68890));
-				logWriter.Debug((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(68902), text));
+				text = (string)ChangeFileExtension(FileUtils.GetTempFileName(e.Title, dliItemInfo.OutputFolder, ""), StringTable.StringTable.Get(68890));
+				logWriter.Debug((string)ConcatStrings(StringTable.StringTable.Get(68902), text));
 			}
 			catch (Exception ex)
 			{
-				logWriter.Debug((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(68928), ex.ToString()));
+				logWriter.Debug((string)ConcatStrings(StringTable.StringTable.Get(68928), ex.ToString()));
 			}
 			List<VssHelpers.StreamDef> audioStreams = dliItemInfo.GetAudioStreams();
 			if (GetStreamCount(audioStreams) <= 0)
@@ -1457,7 +1457,7 @@ namespace FreeAllDownload
 			VssHelpers.StreamDef audioStream = audioStreams[0];
 			string audioUrl = audioStream.StreamUrl;
 			dliItemInfo.DownloadAudioId = AlnoZa.Utils.dlhpr.download(audioUrl, Functions.UnicodeToByteArray(text), dliItemInfo.Cookies);
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(68980));
+			logWriter.Debug(StringTable.StringTable.Get(68980));
 			TrackProgress(e);
 			// Merging only happens when the audio phase set DownloadAudioSucceeded. Otherwise 0 is
 			// returned and no completion error is raised from here.
@@ -1465,7 +1465,7 @@ namespace FreeAllDownload
 			{
 				return num;
 			}
-			string text2 = (string)ChangeFileExtension(FileUtils.GetTempFileName(e.Title, dliItemInfo.OutputFolder, ""), StringTable.StringTable.iO0wWheBQc(69032));
+			string text2 = (string)ChangeFileExtension(FileUtils.GetTempFileName(e.Title, dliItemInfo.OutputFolder, ""), StringTable.StringTable.Get(69032));
 			uint num2 = 0u;
 			while (true)
 			{
@@ -1484,7 +1484,7 @@ namespace FreeAllDownload
 				{
 					if (logWriter != null)
 					{
-						logWriter.Warning((string)ConcatFour(StringTable.StringTable.iO0wWheBQc(69042), dliItemInfo.OutputFileNameAfterDownloading, StringTable.StringTable.iO0wWheBQc(69134), GetExceptionMessage(ex2)));
+						logWriter.Warning((string)ConcatFour(StringTable.StringTable.Get(69042), dliItemInfo.OutputFileNameAfterDownloading, StringTable.StringTable.Get(69134), GetExceptionMessage(ex2)));
 					}
 					// A locked file is retried every 300 ms up to 800 times, about 240 seconds,
 					// before giving up. After that the merge still runs with whatever file is
@@ -1493,7 +1493,7 @@ namespace FreeAllDownload
 					{
 						if (logWriter != null)
 						{
-							logWriter.Error((string)ConcatFour(StringTable.StringTable.iO0wWheBQc(69152), dliItemInfo.OutputFileNameAfterDownloading, StringTable.StringTable.iO0wWheBQc(69244), GetExceptionMessage(ex2)));
+							logWriter.Error((string)ConcatFour(StringTable.StringTable.Get(69152), dliItemInfo.OutputFileNameAfterDownloading, StringTable.StringTable.Get(69244), GetExceptionMessage(ex2)));
 						}
 						break;
 					}
@@ -1503,7 +1503,7 @@ namespace FreeAllDownload
 			// The merge reads the moved video and the separate audio file, and writes the result
 			// to OutputFileNameAfterDownloading.
 			num = mmconv.uniteStreams(text2, text, dliItemInfo.OutputFileNameAfterDownloading);
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(69262));
+			logWriter.Debug(StringTable.StringTable.Get(69262));
 			if (num != 0 && !stopRequested && errorEventHandler != null)
 			{
 				errorEventHandler(taskId, childId, num);
@@ -1525,7 +1525,7 @@ namespace FreeAllDownload
 			{
 				if (logWriter != null)
 				{
-					logWriter.Error((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(69316), GetExceptionMessage(ex3)));
+					logWriter.Error((string)ConcatStrings(StringTable.StringTable.Get(69316), GetExceptionMessage(ex3)));
 				}
 			}
 			return num;
@@ -1534,17 +1534,17 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private int ConvertAudio(DliItem e)
 		{
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(69370));
+			logWriter.Debug(StringTable.StringTable.Get(69370));
 			int num = 0;
 			DliItemInfo dliItemInfo = e.UserData as DliItemInfo;
 			string text = "";
 			try
 			{
-				text = (string)ChangeFileExtension(FileUtils.GetTempFileName(e.Title, dliItemInfo.OutputFolder, ""), StringTable.StringTable.iO0wWheBQc(69418));
+				text = (string)ChangeFileExtension(FileUtils.GetTempFileName(e.Title, dliItemInfo.OutputFolder, ""), StringTable.StringTable.Get(69418));
 			}
 			catch (Exception ex)
 			{
-				logWriter.Debug((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(69428), ex.ToString()));
+				logWriter.Debug((string)ConcatStrings(StringTable.StringTable.Get(69428), ex.ToString()));
 			}
 			try
 			{
@@ -1564,17 +1564,17 @@ namespace FreeAllDownload
 			{
 				if (logWriter != null)
 				{
-					logWriter.Error((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(69480), GetExceptionMessage(ex2)));
+					logWriter.Error((string)ConcatStrings(StringTable.StringTable.Get(69480), GetExceptionMessage(ex2)));
 				}
 			}
 			// The conversion runs even if the move above failed; a move failure is only logged.
 			num = mmconv.audioConvRaw(text, dliItemInfo.OutputFileNameAfterDownloading);
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(69556));
+			logWriter.Debug(StringTable.StringTable.Get(69556));
 			if (num != 0)
 			{
 				if (logWriter != null)
 				{
-					logWriter.Error((string)ConcatObjects(StringTable.StringTable.iO0wWheBQc(69610), num));
+					logWriter.Error((string)ConcatObjects(StringTable.StringTable.Get(69610), num));
 				}
 				if (!stopRequested && errorEventHandler != null)
 				{
@@ -1592,7 +1592,7 @@ namespace FreeAllDownload
 			{
 				if (logWriter != null)
 				{
-					logWriter.Error((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(69664), GetExceptionMessage(ex3)));
+					logWriter.Error((string)ConcatStrings(StringTable.StringTable.Get(69664), GetExceptionMessage(ex3)));
 				}
 			}
 			return num;
@@ -1623,7 +1623,7 @@ namespace FreeAllDownload
 				}
 				catch (Exception ex)
 				{
-					logWriter.Debug((string)ConcatFour(StringTable.StringTable.iO0wWheBQc(69718), info.OutputFolder, StringTable.StringTable.iO0wWheBQc(69786), ex.ToString()));
+					logWriter.Debug((string)ConcatFour(StringTable.StringTable.Get(69718), info.OutputFolder, StringTable.StringTable.Get(69786), ex.ToString()));
 					info.OutputFolder = propsProvider.getString(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString());
 				}
 			}
@@ -1686,7 +1686,7 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Download(DliItem e)
 		{
-			logWriter.Debug(StringTable.StringTable.iO0wWheBQc(69792));
+			logWriter.Debug(StringTable.StringTable.Get(69792));
 			try
 			{
 				int num = propsProvider.getInt(Main.PreferenceKeys.NumberOfConnections.ToString());
@@ -1736,14 +1736,14 @@ namespace FreeAllDownload
 			{
 				if (logWriter != null)
 				{
-					logWriter.Error((string)ConcatStrings(StringTable.StringTable.iO0wWheBQc(69828), e2.ToString()));
+					logWriter.Error((string)ConcatStrings(StringTable.StringTable.Get(69828), e2.ToString()));
 				}
 				if (!stopRequested && errorEventHandler != null)
 				{
 					errorEventHandler(taskId, childId, -1);
 				}
 			}
-			logWriter.Debug((string)ConcatObjects(StringTable.StringTable.iO0wWheBQc(69866), stopRequested));
+			logWriter.Debug((string)ConcatObjects(StringTable.StringTable.Get(69866), stopRequested));
 		}
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -1845,7 +1845,7 @@ namespace FreeAllDownload
 				}
 				if (finished)
 				{
-					logWriter.Debug(StringTable.StringTable.iO0wWheBQc(69942));
+					logWriter.Debug(StringTable.StringTable.Get(69942));
 					// A split download's video phase does not send 100, because the audio phase
 					// still has to fill the rest of the bar.
 					if (!stopRequested && (videoDone || !videoOnly) && progressEventHandler != null)

@@ -43,7 +43,7 @@ static object singleInstanceMutex;
     Splash splash = null;
     // Every copy builds the same name from the assembly name and a fixed suffix, so all copies
     // meet on one mutex.
-    System.String mutexName = ((string)ConcatTwoStrings((programName), (StringTable.StringTable.iO0wWheBQc(47880))));
+    System.String mutexName = ((string)ConcatTwoStrings((programName), (StringTable.StringTable.Get(47880))));
     System.Boolean createdNew;
     // The mutex is taken with initial ownership. It is held in a static field so it stays
     // referenced for the life of the process. Only the first copy sees createdNew as true.
@@ -57,7 +57,7 @@ static object singleInstanceMutex;
             splash = ((Splash.ShowSplash(
                 programName,
                 new System.Drawing.Bitmap((System.IO.Stream)OpenManifestResource(ToSystemType((typeof(AlnoZa.Resources.CommonData).TypeHandle)).@Assembly,
-                    StringTable.StringTable.iO0wWheBQc(47894))))));
+                    StringTable.StringTable.Get(47894))))));
         }
         catch { }
         try
@@ -71,8 +71,8 @@ static object singleInstanceMutex;
             if (args.Length > 1)
             {
                 string urlArgument = args[1];
-                if (IndexOfText(urlArgument, StringTable.StringTable.iO0wWheBQc(47984)) == 0
-                    || IndexOfText(urlArgument, StringTable.StringTable.iO0wWheBQc(48010)) == 0)
+                if (IndexOfText(urlArgument, StringTable.StringTable.Get(47984)) == 0
+                    || IndexOfText(urlArgument, StringTable.StringTable.Get(48010)) == 0)
                 {
                     mainForm.m_sUrlFromTheCommandLine = urlArgument;
                 }
@@ -88,7 +88,7 @@ static object singleInstanceMutex;
         {
             if (splash != null) { CloseForm(splash); }
             string errorText =
-                ((string)ConcatThreeStrings(GetSystemErrorTitle(), StringTable.StringTable.iO0wWheBQc(48030), GetExceptionMessage(typeLoadException)));
+                ((string)ConcatThreeStrings(GetSystemErrorTitle(), StringTable.StringTable.Get(48030), GetExceptionMessage(typeLoadException)));
             ShowRetCodeForm systemErrorForm = new ShowRetCodeForm(AlnoZa.Utils.Programs.GetHumanName(
                 programName),
                 errorText,
@@ -142,7 +142,7 @@ static object singleInstanceMutex;
         for (System.Int32 argIndex = 0; argIndex < args.Length; argIndex++)
         {
             commandLineText = ((string)ConcatThreeStrings(commandLineText,
-                args[argIndex], StringTable.StringTable.iO0wWheBQc(48036)));
+                args[argIndex], StringTable.StringTable.Get(48036)));
         }
         System.Byte[] commandLineBytes = ((byte[])EncodeToBytes((GetDefaultEncoding()), commandLineText));
         System.Int32 byteCount = ((commandLineBytes.Length));

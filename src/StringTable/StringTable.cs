@@ -7,24 +7,19 @@ namespace StringTable
     /// </summary>
     public static class StringTable
     {
-        public static string iO0wWheBQc(int id)
+        public static string Get(int id)
         {
             return "s" + id;
         }
 
-        public static string Get(int id)
-        {
-            return iO0wWheBQc(id);
-        }
-
         public static string GetString(int id)
         {
-            return iO0wWheBQc(id);
+            return Get(id);
         }
 
         public static string Lookup(int id)
         {
-            return iO0wWheBQc(id);
+            return Get(id);
         }
     }
 }

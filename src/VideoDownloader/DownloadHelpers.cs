@@ -131,12 +131,12 @@ namespace VideoDownloader {
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int CountPatternMatchesInFiles(Object directory, Boolean recursive = false) {
-            String pattern = StringTable.iO0wWheBQc(62954);
+            String pattern = StringTable.Get(62954);
             return DeleteFilesByPattern(pattern, directory, recursive);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int CountPatternMatchesInDirectory(Object directory, Boolean recursive = false) {
-            String pattern = StringTable.iO0wWheBQc(62980);
+            String pattern = StringTable.Get(62980);
             return DeleteFilesByPattern(pattern, directory, recursive);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -200,13 +200,13 @@ namespace VideoDownloader {
             }
             else
             {
-                extension = StringTable.iO0wWheBQc(63008);
+                extension = StringTable.Get(63008);
             }
             String separator = OptionsForm.GetSeparatorChar(((PropsProvider)props).getInt(AlnoZa.AppFxApi.Defs.PN.SeparatorIndex.ToString()));
             String name = ((PropsProvider)props).getString(AlnoZa.AppFxApi.Defs.PN.NamePrefix.ToString());
             // The saved order is a list of part numbers. Empty entries are dropped, and an empty
             // setting falls back to parts 0 through 3 in that order.
-            String[] savedOrder = ((PropsProvider)props).getString(PreferenceKeys.NameFormatOrder.ToString()).Split(StringTable.iO0wWheBQc(63020).ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            String[] savedOrder = ((PropsProvider)props).getString(PreferenceKeys.NameFormatOrder.ToString()).Split(StringTable.Get(63020).ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             String[] order = savedOrder.Length != 0 ? savedOrder : new String[4] {0.ToString(), 1.ToString(), 2.ToString(), 3.ToString()};
             foreach (String part in order)
             {
@@ -231,11 +231,11 @@ namespace VideoDownloader {
                                 String numberText = number.ToString();
                                 if (number < 10)
                                 {
-                                    numberText = StringTable.iO0wWheBQc(63030) + numberText;
+                                    numberText = StringTable.Get(63030) + numberText;
                                 }
                                 if (number < 100)
                                 {
-                                    numberText = StringTable.iO0wWheBQc(63036) + numberText;
+                                    numberText = StringTable.Get(63036) + numberText;
                                 }
                                 // Every part adds the separator only when something is already in
                                 // the name, so the name never starts with a separator.
@@ -338,28 +338,28 @@ namespace VideoDownloader {
                                 // These removals run on the whole name built so far, not just the
                                 // date, so they also strip those sequences from a title or author
                                 // added earlier.
-                                name = name.Replace(StringTable.iO0wWheBQc(63042), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63072), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63100), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63142), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63182), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63212), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63238), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63264), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63300), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63328), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63358), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63386), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63416), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63444), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63486), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63524), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63570), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63602), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63642), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63672), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63686), "");
-                                name = name.Replace(StringTable.iO0wWheBQc(63700), "");
+                                name = name.Replace(StringTable.Get(63042), "");
+                                name = name.Replace(StringTable.Get(63072), "");
+                                name = name.Replace(StringTable.Get(63100), "");
+                                name = name.Replace(StringTable.Get(63142), "");
+                                name = name.Replace(StringTable.Get(63182), "");
+                                name = name.Replace(StringTable.Get(63212), "");
+                                name = name.Replace(StringTable.Get(63238), "");
+                                name = name.Replace(StringTable.Get(63264), "");
+                                name = name.Replace(StringTable.Get(63300), "");
+                                name = name.Replace(StringTable.Get(63328), "");
+                                name = name.Replace(StringTable.Get(63358), "");
+                                name = name.Replace(StringTable.Get(63386), "");
+                                name = name.Replace(StringTable.Get(63416), "");
+                                name = name.Replace(StringTable.Get(63444), "");
+                                name = name.Replace(StringTable.Get(63486), "");
+                                name = name.Replace(StringTable.Get(63524), "");
+                                name = name.Replace(StringTable.Get(63570), "");
+                                name = name.Replace(StringTable.Get(63602), "");
+                                name = name.Replace(StringTable.Get(63642), "");
+                                name = name.Replace(StringTable.Get(63672), "");
+                                name = name.Replace(StringTable.Get(63686), "");
+                                name = name.Replace(StringTable.Get(63700), "");
                             }
                             break;
                         }
@@ -385,7 +385,7 @@ namespace VideoDownloader {
                 name = title;
             }
             // Drops a single trailing character matching this value, checked once only.
-            if (!String.IsNullOrEmpty(name) && name.EndsWith(StringTable.iO0wWheBQc(63712)))
+            if (!String.IsNullOrEmpty(name) && name.EndsWith(StringTable.Get(63712)))
             {
                 name = name.Remove(name.Length - 1);
             }
@@ -435,11 +435,11 @@ namespace VideoDownloader {
             }
             // Adds the leading mark only when the extension lacks it, so extensions with or
             // without it both come out the same.
-            if (!extension.StartsWith(StringTable.iO0wWheBQc(63718)))
+            if (!extension.StartsWith(StringTable.Get(63718)))
             {
-                extension = StringTable.iO0wWheBQc(63724) + extension;
+                extension = StringTable.Get(63724) + extension;
             }
-            return FileUtils.MakeSafeName(String.Format(StringTable.iO0wWheBQc(63730), name, extension));
+            return FileUtils.MakeSafeName(String.Format(StringTable.Get(63730), name, extension));
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void ShowActivationResult(Object result, Object owner) {
@@ -595,23 +595,23 @@ namespace VideoDownloader {
                 {
                     case 12002:
                     {
-                        return StringTable.iO0wWheBQc(63746);
+                        return StringTable.Get(63746);
                     }
                     case 103006:
                     {
-                        return StringTable.iO0wWheBQc(63794);
+                        return StringTable.Get(63794);
                     }
                     case 103007:
                     {
-                        return StringTable.iO0wWheBQc(63862);
+                        return StringTable.Get(63862);
                     }
                     case 12015:
                     {
-                        return StringTable.iO0wWheBQc(63924);
+                        return StringTable.Get(63924);
                     }
                     case 12030:
                     {
-                        return StringTable.iO0wWheBQc(63984);
+                        return StringTable.Get(63984);
                     }
                 }
             }
@@ -619,7 +619,7 @@ namespace VideoDownloader {
             {
                 case 1001:
                 {
-                    return String.Format(StringTable.iO0wWheBQc(64156), AlnoZa.YouTubeResources.Strings.VideoRequiresVerification, AlnoZa.YouTubeResources.Strings.SignInTouTubeAndPasteLinkAgain);
+                    return String.Format(StringTable.Get(64156), AlnoZa.YouTubeResources.Strings.VideoRequiresVerification, AlnoZa.YouTubeResources.Strings.SignInTouTubeAndPasteLinkAgain);
                 }
                 case 1005:
                 {
@@ -627,7 +627,7 @@ namespace VideoDownloader {
                 }
                 case 1006:
                 {
-                    return String.Format(StringTable.iO0wWheBQc(64174), AlnoZa.YouTubeResources.Strings.TryProxyFromOtherCountries, AlnoZa.YouTubeResources.Strings.ConfigureProxyServer);
+                    return String.Format(StringTable.Get(64174), AlnoZa.YouTubeResources.Strings.TryProxyFromOtherCountries, AlnoZa.YouTubeResources.Strings.ConfigureProxyServer);
                 }
                 case 1008:
                 {
@@ -635,7 +635,7 @@ namespace VideoDownloader {
                 }
                 case 3000:
                 {
-                    return AlnoZa.YouTubeResources.Strings.VerifyAgeAndRedownloadLink.Replace(StringTable.iO0wWheBQc(64192), StringTable.iO0wWheBQc(64200));
+                    return AlnoZa.YouTubeResources.Strings.VerifyAgeAndRedownloadLink.Replace(StringTable.Get(64192), StringTable.Get(64200));
                 }
                 case 3001:
                 {
@@ -647,7 +647,7 @@ namespace VideoDownloader {
                 }
                 case 4002:
                 {
-                    return StringTable.iO0wWheBQc(64112);
+                    return StringTable.Get(64112);
                 }
             }
             return null;
@@ -660,7 +660,7 @@ namespace VideoDownloader {
             {
                 if (code == 404)
                 {
-                    message = StringTable.iO0wWheBQc(64206);
+                    message = StringTable.Get(64206);
                 }
             }
             else if (code >= VssErrCodes.WinInetErrorCodeBase)
@@ -703,7 +703,7 @@ namespace VideoDownloader {
                     }
                     case 1003:
                     {
-                        message = StringTable.iO0wWheBQc(64326);
+                        message = StringTable.Get(64326);
                         break;
                     }
                     case 1006:
@@ -748,7 +748,7 @@ namespace VideoDownloader {
                     }
                     case 4002:
                     {
-                        message = StringTable.iO0wWheBQc(64282);
+                        message = StringTable.Get(64282);
                         break;
                     }
                     default:
@@ -799,8 +799,8 @@ namespace VideoDownloader {
             // prefix and the decimal count, 0 for a whole number of megabytes and 1 otherwise, and
             // the second formats the value. The bracket is never added for size 0. Example:
             // 1,572,864 bytes is 1.5 MB with one decimal.
-            format = String.Format(StringTable.iO0wWheBQc(64442), withBracket && size > 0 ? StringTable.iO0wWheBQc(64484) : "", megabytes - (int)megabytes == 0 ? 0 : 1);
-            return String.Format(format, useGigabytes ? gigabytes : megabytes, useGigabytes ? StringTable.iO0wWheBQc(64500) : StringTable.iO0wWheBQc(64492));
+            format = String.Format(StringTable.Get(64442), withBracket && size > 0 ? StringTable.Get(64484) : "", megabytes - (int)megabytes == 0 ? 0 : 1);
+            return String.Format(format, useGigabytes ? gigabytes : megabytes, useGigabytes ? StringTable.Get(64500) : StringTable.Get(64492));
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void UpdateEstimatedSize(Object item, Boolean keepWhenEmpty = false) {
@@ -825,7 +825,7 @@ namespace VideoDownloader {
         internal static void OpenSupportLink(Object text) {
             String url;
             List<String> words;
-            url = AlnoZa.Utils.DvsUrls.CompanyRootUrl + AlnoZa.Utils.DvsUrls.ForumsUrlPart + StringTable.iO0wWheBQc(64508);
+            url = AlnoZa.Utils.DvsUrls.CompanyRootUrl + AlnoZa.Utils.DvsUrls.ForumsUrlPart + StringTable.Get(64508);
             words = SplitWords(text);
             foreach (String word in words)
             {
@@ -835,14 +835,14 @@ namespace VideoDownloader {
                 // is exempt.
                 if (words.IndexOf(word) < words.Count - 1)
                 {
-                    url = url + StringTable.iO0wWheBQc(64538);
+                    url = url + StringTable.Get(64538);
                 }
             }
             AlnoZa.Utils.NetUtils.OpenUrlInBrowser(url);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static List<String> SplitWords(Object text) {
-            String separators = StringTable.iO0wWheBQc(64544);
+            String separators = StringTable.Get(64544);
             List<String> words = new List<String>(((String)text).Split(separators.ToCharArray(), StringSplitOptions.RemoveEmptyEntries));
             return words;
         }
@@ -907,7 +907,7 @@ namespace VideoDownloader {
             // Category checks run in order, so a category containing several keys takes the first
             // match. Heights that match no listed case fall through to 43, as does any category
             // matching none of the keys.
-            if (category.Contains(StringTable.iO0wWheBQc(64576)))
+            if (category.Contains(StringTable.Get(64576)))
             {
                 // Within this category 1080 and 3072 give their own codes, other heights above 720
                 // give 43, and 360 and 720 are checked separately below.
@@ -933,7 +933,7 @@ namespace VideoDownloader {
                 }
                 return 43;
             }
-            if (category.Contains(StringTable.iO0wWheBQc(64586)))
+            if (category.Contains(StringTable.Get(64586)))
             {
                 if (height == 240)
                 {
@@ -945,7 +945,7 @@ namespace VideoDownloader {
                 }
                 return 43;
             }
-            if (category.Contains(StringTable.iO0wWheBQc(64596)))
+            if (category.Contains(StringTable.Get(64596)))
             {
                 if (height == 720)
                 {
@@ -1152,24 +1152,24 @@ namespace VideoDownloader {
         [MethodImpl(MethodImplOptions.NoInlining)]
         static DownloadHelpers() {
             InitializeStartup();
-            DefaultTitle = StringTable.iO0wWheBQc(64608);
-            DefaultStatus = StringTable.iO0wWheBQc(64656);
-            DefaultCaption = StringTable.iO0wWheBQc(64712);
+            DefaultTitle = StringTable.Get(64608);
+            DefaultStatus = StringTable.Get(64656);
+            DefaultCaption = StringTable.Get(64712);
             {
                 ExcludedNames = new List<String>();
             }
             {
-                ExcludedNames.Add(StringTable.iO0wWheBQc(64782));
-                ExcludedNames.Add(StringTable.iO0wWheBQc(64852));
-                ExcludedNames.Add(StringTable.iO0wWheBQc(64906));
-                ExcludedNames.Add(StringTable.iO0wWheBQc(64954));
-                ExcludedNames.Add(StringTable.iO0wWheBQc(65002));
+                ExcludedNames.Add(StringTable.Get(64782));
+                ExcludedNames.Add(StringTable.Get(64852));
+                ExcludedNames.Add(StringTable.Get(64906));
+                ExcludedNames.Add(StringTable.Get(64954));
+                ExcludedNames.Add(StringTable.Get(65002));
             }
             {
-                NameSeparator = StringTable.iO0wWheBQc(65054);
+                NameSeparator = StringTable.Get(65054);
             }
             {
-                PresetParamsMarker = StringTable.iO0wWheBQc(65092);
+                PresetParamsMarker = StringTable.Get(65092);
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]

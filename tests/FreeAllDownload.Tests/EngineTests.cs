@@ -265,7 +265,7 @@ public class EngineTests
         Until(() => entries != null, 10);
 
         Assert.Equal(0, result);
-        string[] lines = entries.Split(new[] { StringTable.StringTable.iO0wWheBQc(11662) }, StringSplitOptions.RemoveEmptyEntries);
+        string[] lines = entries.Split(new[] { StringTable.StringTable.Get(11662) }, StringSplitOptions.RemoveEmptyEntries);
         Assert.Equal(Site.Videos.Select(v => AppFixture.SiteUrl("/video/" + v.Id)), lines.Select(e => yt.makeVideoUrl(e.Split(new[] { "url:::" }, StringSplitOptions.None)[0], false)));
         Assert.Equal(Site.Videos.Select(v => v.Title), lines.Select(e => e.Split(new[] { "url:::" }, StringSplitOptions.None)[1]));
     }

@@ -298,7 +298,7 @@ public class MainCommandsTests
                 Assert.True(AppFixture.Pump(() => View(main).Items.Count(i => (i.Url == one || i.Url == two) && i.State == DliItem.ItemState.Ready) == 2, 20));
                 // One entry a row, in the (hidden) format the program writes them in.
                 Item(main, "exportListMenuItem").PerformClick();
-                Assert.Equal(StringTable.StringTable.iO0wWheBQc(13600) + StringTable.StringTable.iO0wWheBQc(13600), File.ReadAllText(file));
+                Assert.Equal(StringTable.StringTable.Get(13600) + StringTable.StringTable.Get(13600), File.ReadAllText(file));
             }
             finally { main.Close(); }
         }
