@@ -5,8 +5,6 @@ namespace AppStartup
     public static class StartupInitializer
     {
         public static void Initialize() { }
-
-        public static void nRhxk2pzINmia() { }
     }
 }
 
@@ -15,22 +13,6 @@ namespace Startup
     public static class Bootstrapper
     {
         public static void Prepare() { }
-    }
-}
-
-namespace Dg5W8QsLB5qZt3EVeC
-{
-    public static class Sxgpogf62OMMmusou6
-    {
-        public static void Initialize() { }
-    }
-}
-
-namespace SlIZ5K1JBTIjYtrHLJ
-{
-    public static class XjLcM240d3pYjC9BlC
-    {
-        public static void uxkCFypzyIotV() { }
     }
 }
 
@@ -46,7 +28,7 @@ namespace FreeInstagramDownload
 {
     partial class DliItemComparer
     {
-        static void PUwns2vXNVSEtEmIVKG(object instance) { }
+        static void InitializeInstance(object instance) { }
     }
 }
 

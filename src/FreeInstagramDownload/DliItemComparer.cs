@@ -10,8 +10,8 @@ namespace FreeInstagramDownload {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal DliItemComparer() {
-            SlIZ5K1JBTIjYtrHLJ.XjLcM240d3pYjC9BlC.uxkCFypzyIotV();
-            PUwns2vXNVSEtEmIVKG(this);
+            AppStartup.StartupInitializer.Initialize();
+            InitializeInstance(this);
             // The defaults give ascending order by id until the caller changes them.
             Order = SortOrder.Ascending;
             SortBy = MediaFormatHelper.SortType.ById;

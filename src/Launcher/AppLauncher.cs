@@ -38,7 +38,7 @@ namespace Launcher
             // created, or Windows Forms throws.
             EnableVisualStyles();
             SetCompatibleTextRendering(false);
-            RunDiagnostics();
+            InitializeStartup();
 
             string[] args = (string[])GetCommandLineArgs();
             string sAssemblyName = (string)GetAssemblyShortName(GetAssemblyName(GetExecutingAssembly()));
@@ -171,9 +171,9 @@ namespace Launcher
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        internal static void RunDiagnostics()
+        internal static void InitializeStartup()
         {
-            Dg5W8QsLB5qZt3EVeC.Sxgpogf62OMMmusou6.Initialize();
+            AppStartup.StartupInitializer.Initialize();
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]

@@ -164,7 +164,7 @@ static object singleInstanceMutex;
 }
 [MethodImpl(MethodImplOptions.NoInlining)] internal static void ApplyVisualStyles(){System.Windows.Forms.Application.EnableVisualStyles();}
 [MethodImpl(MethodImplOptions.NoInlining)] internal static void SetCompatibleTextRendering(bool e){System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(e);}
-[MethodImpl(MethodImplOptions.NoInlining)] internal static void InitializeSharedState(){AppStartup.StartupInitializer.nRhxk2pzINmia();}
+[MethodImpl(MethodImplOptions.NoInlining)] internal static void InitializeSharedState(){AppStartup.StartupInitializer.Initialize();}
 [MethodImpl(MethodImplOptions.NoInlining)] internal static  System.Object GetCommandLine(){return (System.Environment.GetCommandLineArgs());}
 [MethodImpl(MethodImplOptions.NoInlining)] internal static  System.Object GetCurrentAssembly(){return (System.Reflection.Assembly.GetExecutingAssembly());}
 [MethodImpl(MethodImplOptions.NoInlining)] internal static  System.Object GetAssemblyName(System.Object e){return (((System.Reflection.Assembly)e).GetName());}

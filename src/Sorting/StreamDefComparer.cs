@@ -42,7 +42,7 @@ namespace Sorting
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         internal StreamDefComparer()
         {
-            ReportError();
+            InitializeStartup();
             InitializeInstance(this);
             // Defaults to descending order keyed by UseFileSize, which in Compare selects frame
             // height.
@@ -143,9 +143,9 @@ namespace Sorting
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        internal static void ReportError()
+        internal static void InitializeStartup()
         {
-            Dg5W8QsLB5qZt3EVeC.Sxgpogf62OMMmusou6.Initialize();
+            AppStartup.StartupInitializer.Initialize();
         }
     }
 }

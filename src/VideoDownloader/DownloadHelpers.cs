@@ -1450,7 +1450,7 @@ namespace VideoDownloader {
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InitializeStartup() {
-            AppStartup.StartupInitializer.nRhxk2pzINmia();
+            AppStartup.StartupInitializer.Initialize();
         }
     }
 }
