@@ -19,7 +19,7 @@ namespace FreeAllDownload
                 case 0:
                     // Section 0 also enables or disables its own controls along with marking the
                     // section item.
-                    this.xhm1LAbosc.Enabled = e.Item.Checked;
+                    this.pluginOptionCheck.Enabled = e.Item.Checked;
                     this.firstOptionCheckBox.Enabled = e.Item.Checked;
                     this.GeneralSectionItem.Checked = e.Item.Checked;
                     break;
@@ -27,13 +27,13 @@ namespace FreeAllDownload
                     this.VideoSectionItem.Checked = e.Item.Checked;
                     break;
                 case 2:
-                    this.JoHasHwW3L.Checked = e.Item.Checked;
+                    this.DownloadDateSectionItem.Checked = e.Item.Checked;
                     break;
                 case 3:
                     this.SubtitleSectionItem.Checked = e.Item.Checked;
                     break;
                 case 4:
-                    this.rccaRrY318.Checked = e.Item.Checked;
+                    this.AuthorSectionItem.Checked = e.Item.Checked;
                     break;
                 case 5:
                     this.AboutSectionItem.Checked = e.Item.Checked;
@@ -127,9 +127,9 @@ namespace FreeAllDownload
             if (disposing)
             {
                 // This field may not have been created, so it is disposed only if it exists.
-                if (null != this.DenafX4per)
+                if (null != this.components)
                 {
-                    this.DenafX4per.Dispose();
+                    this.components.Dispose();
                 }
             }
             base.Dispose(disposing);

@@ -34,14 +34,14 @@ namespace FreeAllDownload
 				return;
 			}
 
-			if ( J5fama532G )
+			if ( activationInProgress )
 			{
 				return;
 			}
 
 			// The flag is set before the worker starts and cleared only when it finishes, so a
 			// second click cannot start a parallel activation.
-			J5fama532G = true;
+			activationInProgress = true;
 			activationKeyTextBox.Enabled = false;
 			activateButton.Enabled = false;
 
@@ -101,7 +101,7 @@ namespace FreeAllDownload
 				result = new ActivationResult { ErrorCode = 100001, ExtendedErrorCode = 100001 };
 				logWriter.Debug( string.Concat( "PassportInfo", exc.ToString() ) );
 			}
-			J5fama532G = false;
+			activationInProgress = false;
 
 			// The result is passed on only while the window handle exists, so a dialog closed
 			// during activation receives nothing.
@@ -204,12 +204,12 @@ namespace FreeAllDownload
 			// The picker starts in the current folder only if that folder exists.
 			if ( Directory.Exists( folderTextBox.Text ) )
 			{
-				Dcca57Kyss.SelectedPath = folderTextBox.Text;
+				folderBrowserDialog.SelectedPath = folderTextBox.Text;
 			}
 
-			if ( Dcca57Kyss.ShowDialog() == DialogResult.OK )
+			if ( folderBrowserDialog.ShowDialog() == DialogResult.OK )
 			{
-				SetFolderText( Dcca57Kyss.SelectedPath );
+				SetFolderText( folderBrowserDialog.SelectedPath );
 			}
 		}
 

@@ -12,15 +12,15 @@ namespace FreeAllDownload
         {
             // Clear first so a repeated build leaves exactly these six entries and never fails on
             // a key that is already present.
-            MCbax5DtDR.Clear();
-            MCbax5DtDR.Add("_", StringResources.Underline);
-            MCbax5DtDR.Add(".", StringResources.Dot);
-            MCbax5DtDR.Add(",", StringResources.Comma);
-            MCbax5DtDR.Add("-", StringResources.Dash);
-            MCbax5DtDR.Add(" ", StringResources.Space);
+            DelimiterChoices.Clear();
+            DelimiterChoices.Add("_", StringResources.Underline);
+            DelimiterChoices.Add(".", StringResources.Dot);
+            DelimiterChoices.Add(",", StringResources.Comma);
+            DelimiterChoices.Add("-", StringResources.Dash);
+            DelimiterChoices.Add(" ", StringResources.Space);
             // The empty delimiter stands for the "None" choice, so fields are joined with nothing
             // between them.
-            MCbax5DtDR.Add("", StringResources.None);
+            DelimiterChoices.Add("", StringResources.None);
         }
 
         #region PRIVATE: Get/Set comboboxes values

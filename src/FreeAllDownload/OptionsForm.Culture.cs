@@ -71,8 +71,8 @@ namespace FreeAllDownload
                 switch ((NamePart)item.Tag)
                 {
                     case NamePart.Title: { item.Text = VideoSectionItem.Text; break; }
-                    case NamePart.Author: { item.Text = rccaRrY318.Text; break; }
-                    case NamePart.DownloadDate: { item.Text = JoHasHwW3L.Text; break; }
+                    case NamePart.Author: { item.Text = AuthorSectionItem.Text; break; }
+                    case NamePart.DownloadDate: { item.Text = DownloadDateSectionItem.Text; break; }
                     case NamePart.UploadDate: { item.Text = SubtitleSectionItem.Text; break; }
                     case NamePart.Numbering: { item.Text = GeneralSectionItem.Text; break; }
                     case NamePart.ResolutionStandard: { item.Text = AboutSectionItem.Text; break; }
@@ -133,8 +133,8 @@ namespace FreeAllDownload
                         // Checked is set on the template before cloning, so the added copy carries
                         // the stored option value.
                         case NamePart.Title: { VideoSectionItem.Checked = Options.DownloadsFilenameTitle; itemsListView.Items.Add(VideoSectionItem.Clone() as ListViewItem); break; }
-                        case NamePart.Author: { rccaRrY318.Checked = Options.DownloadsFilenameAuthor; itemsListView.Items.Add(rccaRrY318.Clone() as ListViewItem); break; }
-                        case NamePart.DownloadDate: { JoHasHwW3L.Checked = Options.DownloadsFilenameDownloadDate; itemsListView.Items.Add(JoHasHwW3L.Clone() as ListViewItem); break; }
+                        case NamePart.Author: { AuthorSectionItem.Checked = Options.DownloadsFilenameAuthor; itemsListView.Items.Add(AuthorSectionItem.Clone() as ListViewItem); break; }
+                        case NamePart.DownloadDate: { DownloadDateSectionItem.Checked = Options.DownloadsFilenameDownloadDate; itemsListView.Items.Add(DownloadDateSectionItem.Clone() as ListViewItem); break; }
                         case NamePart.UploadDate: { SubtitleSectionItem.Checked = Options.DownloadsFilenameUploadDate; itemsListView.Items.Add(SubtitleSectionItem.Clone() as ListViewItem); break; }
                         case NamePart.Numbering: { GeneralSectionItem.Checked = Options.DownloadsFilenameNumbering; itemsListView.Items.Add(GeneralSectionItem.Clone() as ListViewItem); break; }
                         case NamePart.ResolutionStandard: { AboutSectionItem.Checked = Options.DownloadsFilenameResolutionStandard; itemsListView.Items.Add(AboutSectionItem.Clone() as ListViewItem); break; }

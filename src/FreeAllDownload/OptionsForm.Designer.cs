@@ -164,14 +164,9 @@ namespace FreeAllDownload
             this.scheduleEndLabel = new System.Windows.Forms.Label();
             this.folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog();
             // The code reaches these designer parts under a second name as well.
-            this.DenafX4per = this.components;
-            this.hQW1gyes6T = this.dividerLabel;
             this.speedTextBox = this.noteLabel;
-            this.gnX4dodcKe = this.delayUpDown;
             this.maxPlaylistVideosUpDown = this.delayUpDown;
             this.separateEnumerationCheck = this.pluginOptionCheck;
-            this.xhm1LAbosc = this.pluginOptionCheck;
-            this.Dcca57Kyss = this.folderBrowserDialog;
             this.contextMenu.SuspendLayout();
             this.generalPage.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.TimeoutUpDown)).BeginInit();
@@ -950,13 +945,8 @@ namespace FreeAllDownload
         private CheckBox pluginOptionCheck;
         private NumericUpDown delayUpDown;
         private FolderBrowserDialog folderBrowserDialog;
-        private IContainer DenafX4per;
-        private Label hQW1gyes6T;
         private Label speedTextBox;
-        private NumericUpDown gnX4dodcKe;
         private NumericUpDown maxPlaylistVideosUpDown;
         private CheckBox separateEnumerationCheck;
-        private CheckBox xhm1LAbosc;
-        private FolderBrowserDialog Dcca57Kyss;
     }
 }

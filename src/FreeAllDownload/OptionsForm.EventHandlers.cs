@@ -336,11 +336,11 @@ namespace FreeAllDownload
 
 		private void OnCancelClick(object sender, EventArgs e)
 		{
-			// Restores the language index stored in GBlacVClwd when the selection was changed
+			// Restores the language index stored in initialLanguageIndex when the selection was changed
 			// before cancelling.
-			if (GBlacVClwd != LanguageCombo.SelectedIndex)
+			if (initialLanguageIndex != LanguageCombo.SelectedIndex)
 			{
-				LanguageCombo.SelectedIndex = GBlacVClwd;
+				LanguageCombo.SelectedIndex = initialLanguageIndex;
 			}
 
 			this.DialogResult = DialogResult.Cancel;

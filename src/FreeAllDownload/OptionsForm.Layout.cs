@@ -19,29 +19,29 @@ namespace FreeAllDownload
         /// The file-name separators (the separator, then its display name). The position of an
         /// entry is what the SeparatorIndex setting stores.
         /// </summary>
-        private static readonly IDictionary<string, string> MCbax5DtDR = new Dictionary<string, string>();
+        private static readonly IDictionary<string, string> DelimiterChoices = new Dictionary<string, string>();
 
         /// <summary>
         /// The template items of the author and download-date file-name parts.
         /// </summary>
-        private ListViewItem rccaRrY318;
-        private ListViewItem JoHasHwW3L;
+        private ListViewItem AuthorSectionItem;
+        private ListViewItem DownloadDateSectionItem;
 
         /// <summary>
         /// The colours of the lines around the file-name part list: its frame and its background.
         /// </summary>
-        private Color owhan8WPwL = Color.FromArgb(171, 173, 179);
-        private Color gd6aoDMOIT = Color.FromArgb(226, 227, 234);
+        private Color ListFrameColor = Color.FromArgb(171, 173, 179);
+        private Color ListBackColor = Color.FromArgb(226, 227, 234);
 
         /// <summary>
         /// True while an activation runs on its worker thread.
         /// </summary>
-        private volatile bool J5fama532G;
+        private volatile bool activationInProgress;
 
         /// <summary>
         /// The language list position when the settings were loaded, which Cancel puts back.
         /// </summary>
-        private int GBlacVClwd;
+        private int initialLanguageIndex;
 
         /// <summary>
         /// The designed top of the licence link, taken once before it is shifted.

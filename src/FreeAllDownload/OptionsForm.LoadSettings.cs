@@ -185,7 +185,7 @@ namespace FreeAllDownload
                             break;
                         case NamePart.DownloadDate:
                             item.Checked = provider.getBool(Defs.PN.IncludeDownloadDate.ToString());
-                            JoHasHwW3L.Checked = provider.getBool(Defs.PN.IncludeDownloadDate.ToString());
+                            DownloadDateSectionItem.Checked = provider.getBool(Defs.PN.IncludeDownloadDate.ToString());
                             break;
                         case NamePart.UploadDate:
                             item.Checked = provider.getBool(Defs.PN.IncludeUploadDate.ToString());
@@ -193,7 +193,7 @@ namespace FreeAllDownload
                             break;
                         case NamePart.Author:
                             item.Checked = provider.getBool(Main.PreferenceKeys.IncludeAuthorName.ToString());
-                            rccaRrY318.Checked = provider.getBool(Main.PreferenceKeys.IncludeAuthorName.ToString());
+                            AuthorSectionItem.Checked = provider.getBool(Main.PreferenceKeys.IncludeAuthorName.ToString());
                             break;
                         case NamePart.ResolutionStandard:
                             item.Checked = provider.getBool(Main.PreferenceKeys.IncludeResolutionStandard.ToString());
@@ -233,7 +233,7 @@ namespace FreeAllDownload
             {
                 // The language selection is recorded after all values have been loaded. It is kept
                 // as the starting value to compare against later.
-                GBlacVClwd = LanguageCombo.SelectedIndex;
+                initialLanguageIndex = LanguageCombo.SelectedIndex;
                 ApplyUpdateAvailability();
                 InitializeLinkLabels();
                 InitializeOptionControls();

@@ -62,19 +62,19 @@ namespace FreeAllDownload
             /// </summary>
             public object Owner;
 
-            private int zijHeight;
+            private int itemsListViewHeight;
 
-            private int hQWHeight;
+            private int dividerLabelHeight;
 
-            private int mpLHeight;
+            private int descriptionLabelHeight;
 
-            private Point o851Location;
+            private Point footerLabelLocation;
 
-            private Point d1D4Location;
+            private Point activateButtonLocation;
 
-            private Point lwkLocation;
+            private Point applyButtonLocation;
 
-            private Size vxnMaximumSize;
+            private Size channelLabelMaximumSize;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public override void Init(Form e = null)
@@ -86,13 +86,13 @@ namespace FreeAllDownload
                 // Owner must be an OptionsForm whose controls already exist, or the cast or the
                 // read fails. Init must run before AdjustOnDpiChange, because until then every
                 // saved value is zero.
-                zijHeight = GetControlHeight(((OptionsForm)Owner).itemsListView);
-                hQWHeight = GetControlHeight(((OptionsForm)Owner).hQW1gyes6T);
-                mpLHeight = GetControlHeight(((OptionsForm)Owner).DescriptionLabel);
-                o851Location = GetControlLocation(((OptionsForm)Owner).FooterLabel);
-                d1D4Location = GetControlLocation(((OptionsForm)Owner).activateButton);
-                lwkLocation = GetControlLocation(((OptionsForm)Owner).applyButton);
-                vxnMaximumSize = GetControlMaximumSize(((OptionsForm)Owner).channelLabel);
+                itemsListViewHeight = GetControlHeight(((OptionsForm)Owner).itemsListView);
+                dividerLabelHeight = GetControlHeight(((OptionsForm)Owner).dividerLabel);
+                descriptionLabelHeight = GetControlHeight(((OptionsForm)Owner).DescriptionLabel);
+                footerLabelLocation = GetControlLocation(((OptionsForm)Owner).FooterLabel);
+                activateButtonLocation = GetControlLocation(((OptionsForm)Owner).activateButton);
+                applyButtonLocation = GetControlLocation(((OptionsForm)Owner).applyButton);
+                channelLabelMaximumSize = GetControlMaximumSize(((OptionsForm)Owner).channelLabel);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -112,19 +112,19 @@ namespace FreeAllDownload
                 // size plus the offset. Calling this again therefore gives the same result and
                 // doesn't add up. With a saved list height of 200, for example, every call sets
                 // 209.
-                SetControlHeight(((OptionsForm)Owner).itemsListView, zijHeight + 9);
-                SetControlHeight(((OptionsForm)Owner).hQW1gyes6T, hQWHeight + 9);
-                SetControlHeight(((OptionsForm)Owner).DescriptionLabel, mpLHeight + 9);
+                SetControlHeight(((OptionsForm)Owner).itemsListView, itemsListViewHeight + 9);
+                SetControlHeight(((OptionsForm)Owner).dividerLabel, dividerLabelHeight + 9);
+                SetControlHeight(((OptionsForm)Owner).DescriptionLabel, descriptionLabelHeight + 9);
                 // The footer moves down by the same 9 pixels that the controls above it grow, so
                 // it keeps its gap below them.
-                SetControlLocation(((OptionsForm)Owner).FooterLabel, new Point(o851Location.X, o851Location.Y + 9));
+                SetControlLocation(((OptionsForm)Owner).FooterLabel, new Point(footerLabelLocation.X, footerLabelLocation.Y + 9));
                 // The buttons move only 1 and 2 pixels, much less than the 9-pixel growth, so only
                 // the vertical position shifts and X stays as saved.
-                SetControlLocation(((OptionsForm)Owner).activateButton, new Point(d1D4Location.X, d1D4Location.Y + 1));
-                SetControlLocation(((OptionsForm)Owner).applyButton, new Point(lwkLocation.X, lwkLocation.Y + 2));
+                SetControlLocation(((OptionsForm)Owner).activateButton, new Point(activateButtonLocation.X, activateButtonLocation.Y + 1));
+                SetControlLocation(((OptionsForm)Owner).applyButton, new Point(applyButtonLocation.X, applyButtonLocation.Y + 2));
                 // Only the height limit of the label is raised, by 4, and its width limit stays as
                 // saved. A width of 0 in MaximumSize means no limit in Windows Forms.
-                SetControlMaximumSize(((OptionsForm)Owner).channelLabel, new Size(vxnMaximumSize.Width, vxnMaximumSize.Height + 4));
+                SetControlMaximumSize(((OptionsForm)Owner).channelLabel, new Size(channelLabelMaximumSize.Width, channelLabelMaximumSize.Height + 4));
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]

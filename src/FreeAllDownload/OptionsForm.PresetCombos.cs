@@ -38,12 +38,12 @@ namespace FreeAllDownload
             GeneralSectionItem.SubItems.Add(StringTable.StringTable.Get(48884));
             VideoSectionItem = new ListViewItem(VideoSectionText());
             VideoSectionItem.SubItems.Add(StringTable.StringTable.Get(48910));
-            rccaRrY318 = new ListViewItem(FifthSectionText());
-            rccaRrY318.SubItems.Add(StringTable.StringTable.Get(48928));
+            AuthorSectionItem = new ListViewItem(FifthSectionText());
+            AuthorSectionItem.SubItems.Add(StringTable.StringTable.Get(48928));
             AboutSectionItem = new ListViewItem(AboutSectionText());
             AboutSectionItem.SubItems.Add(StringTable.StringTable.Get(48948));
-            JoHasHwW3L = new ListViewItem(ThirdSectionText());
-            JoHasHwW3L.SubItems.Add(StringTable.StringTable.Get(48992));
+            DownloadDateSectionItem = new ListViewItem(ThirdSectionText());
+            DownloadDateSectionItem.SubItems.Add(StringTable.StringTable.Get(48992));
             SubtitleSectionItem = new ListViewItem(SubtitleSectionText());
             SubtitleSectionItem.SubItems.Add(StringTable.StringTable.Get(49024));
 
@@ -51,9 +51,9 @@ namespace FreeAllDownload
             // relies on these values, so each one must stay unique.
             GeneralSectionItem.Tag = 0;
             VideoSectionItem.Tag = 1;
-            rccaRrY318.Tag = 4;
+            AuthorSectionItem.Tag = 4;
             AboutSectionItem.Tag = 5;
-            JoHasHwW3L.Tag = 2;
+            DownloadDateSectionItem.Tag = 2;
             SubtitleSectionItem.Tag = 3;
 
             HintLabel.Location = itemsListView.Location;
@@ -62,7 +62,7 @@ namespace FreeAllDownload
             FooterLabel.Location = new System.Drawing.Point(itemsListView.Left, itemsListView.Top + itemsListView.Height - 1);
             DescriptionLabel.Location = itemsListView.Location;
             // This label sits one pixel inside the list's right edge, so the side borders overlap.
-            hQW1gyes6T.Location = new System.Drawing.Point(itemsListView.Left + itemsListView.Width - 1, itemsListView.Top);
+            dividerLabel.Location = new System.Drawing.Point(itemsListView.Left + itemsListView.Width - 1, itemsListView.Top);
 
             // The colors are applied once here because the handler only runs after the first
             // selection change.
@@ -76,10 +76,10 @@ namespace FreeAllDownload
 
         private void UpdateLabelColors(object sender, System.EventArgs args)
         {
-            HintLabel.ForeColor = owhan8WPwL;
+            HintLabel.ForeColor = ListFrameColor;
             FooterLabel.ForeColor = ErrorLabelColor;
-            DescriptionLabel.ForeColor = gd6aoDMOIT;
-            hQW1gyes6T.ForeColor = gd6aoDMOIT;
+            DescriptionLabel.ForeColor = ListBackColor;
+            dividerLabel.ForeColor = ListBackColor;
         }
 
         public void FillAdvancedVideoPresets()
@@ -121,7 +121,7 @@ namespace FreeAllDownload
             CancelButton.Width = 186;
             ConfirmButton.Width = 186;
 
-            gnX4dodcKe.Left = ConcurrencyLabel.Left + ConcurrencyLabel.Width + 24;
+            delayUpDown.Left = ConcurrencyLabel.Left + ConcurrencyLabel.Width + 24;
 
             // Option controls are initialized after the manual positioning above.
             InitializeOptionControls();
@@ -135,7 +135,7 @@ namespace FreeAllDownload
 
             PresetCombo.Items.Clear();
 
-            foreach (KeyValuePair<string, string> pair in MCbax5DtDR)
+            foreach (KeyValuePair<string, string> pair in DelimiterChoices)
             {
                 PresetCombo.Items.Add(new AlnoZa.Utils.NamedStr(pair.Key, (string)(pair.Key + StringTable.StringTable.Get(49052) + pair.Value + StringTable.StringTable.Get(49060))));
             }

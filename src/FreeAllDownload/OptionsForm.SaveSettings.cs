@@ -199,7 +199,7 @@ namespace FreeAllDownload
 			// Walks the separators in enumeration order, so the stored SeparatorIndex picks the key at
 			// that position; index 0 gives the first key.
 			int current = 0;
-			foreach (KeyValuePair<string, string> pair in MCbax5DtDR)
+			foreach (KeyValuePair<string, string> pair in DelimiterChoices)
 			{
 				if (current++ == index)
 					return pair.Key;
