@@ -199,9 +199,9 @@ namespace FreeAllDownload
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnBlackLinkNavigation()
         {
-            this.l18emag6W5.Stop();
+            this.bannerRefreshTimer.Stop();
             this.UpdateBannerLayout(true, false);
-            this.l18emag6W5.Start();
+            this.bannerRefreshTimer.Start();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -274,7 +274,7 @@ namespace FreeAllDownload
             // instead of restoring the layout now.
             if (this.m_bActivated)
             {
-                this.l18emag6W5.Stop();
+                this.bannerRefreshTimer.Stop();
                 // Returns the height taken in OnBannerReady.
                 this.downloadView.Height += this.webBanner.Height;
                 this.LayoutStartupControls();
@@ -312,7 +312,7 @@ namespace FreeAllDownload
             this.webBanner.Parent = this;
             this.webBanner.Visible = true;
             this.webBanner.showBanner(lnk, delayInMs, 0);
-            this.l18emag6W5.Start();
+            this.bannerRefreshTimer.Start();
             this.LayoutStartupControls();
         }
     }

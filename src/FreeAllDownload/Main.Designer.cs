@@ -58,9 +58,9 @@ namespace FreeAllDownload
         private ToolStripMenuItem ChangeMusicVideoModeStripMenuItem;
         private ToolStripMenuItem PrimaryToolStripMenuItem;
         private ToolStripMenuItem moreProgramsMenuItem;
-        private System.Windows.Forms.Timer l18emag6W5;
-        private ToolStripMenuItem Tfve2j7lo4;
-        private ToolStripMenuItem J47eIObldC;
+        private System.Windows.Forms.Timer bannerRefreshTimer;
+        private ToolStripMenuItem downloadSubtitlesMenuItem;
+        private ToolStripMenuItem fullDetectionMenuItem;
         private ToolStripMenuItem copyUrlsMenuItem;
         private ToolStripMenuItem openInBrowserMenuItem;
         private ToolStripMenuItem renameMenuItem;
@@ -347,9 +347,9 @@ namespace FreeAllDownload
             this.ChangeMusicVideoModeStripMenuItem = new ToolStripMenuItem();
             this.PrimaryToolStripMenuItem = new ToolStripMenuItem();
             this.moreProgramsMenuItem = new ToolStripMenuItem();
-            this.l18emag6W5 = new System.Windows.Forms.Timer(this.components);
-            this.Tfve2j7lo4 = new ToolStripMenuItem();
-            this.J47eIObldC = new ToolStripMenuItem();
+            this.bannerRefreshTimer = new System.Windows.Forms.Timer(this.components);
+            this.downloadSubtitlesMenuItem = new ToolStripMenuItem();
+            this.fullDetectionMenuItem = new ToolStripMenuItem();
             this.copyUrlsMenuItem = new ToolStripMenuItem();
             this.openInBrowserMenuItem = new ToolStripMenuItem();
             this.renameMenuItem = new ToolStripMenuItem();
@@ -429,12 +429,12 @@ namespace FreeAllDownload
             // Tools. SetCulture hides the tag items when the edition doesn't edit tags.
             this.settingsMenuItem2.Text = "&Options...";
             this.settingsMenuItem2.Click += new EventHandler(this.ApplySettings);
-            this.Tfve2j7lo4.Text = "Download &subtitles";
-            this.Tfve2j7lo4.CheckOnClick = true;
-            this.Tfve2j7lo4.Click += new EventHandler(this.OnDownloadSubtitlesChanged);
-            this.J47eIObldC.Text = "&Full detection";
-            this.J47eIObldC.CheckOnClick = true;
-            this.J47eIObldC.Click += new EventHandler(this.toolStripMenuItemFullDetection_Click);
+            this.downloadSubtitlesMenuItem.Text = "Download &subtitles";
+            this.downloadSubtitlesMenuItem.CheckOnClick = true;
+            this.downloadSubtitlesMenuItem.Click += new EventHandler(this.OnDownloadSubtitlesChanged);
+            this.fullDetectionMenuItem.Text = "&Full detection";
+            this.fullDetectionMenuItem.CheckOnClick = true;
+            this.fullDetectionMenuItem.Click += new EventHandler(this.toolStripMenuItemFullDetection_Click);
             this.tagsMenuItem.Text = "Edit &tags...";
             this.tagsMenuItem.Click += new EventHandler(this.OnConvertClicked);
             this.DownloadExToolStripMenuItem.Text = "&Get tags";
@@ -444,7 +444,7 @@ namespace FreeAllDownload
             // BuildMoreProgramsMenu adds the company's programs installed here.
             this.moreProgramsMenuItem.Text = "&More programs";
             this.settingsMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
-                this.settingsMenuItem2, this.Tfve2j7lo4, this.J47eIObldC, this.tagsSeparator, this.tagsMenuItem,
+                this.settingsMenuItem2, this.downloadSubtitlesMenuItem, this.fullDetectionMenuItem, this.tagsSeparator, this.tagsMenuItem,
                 this.DownloadExToolStripMenuItem, this.menuSeparator24, this.proxyMenuItem, this.moreProgramsMenuItem });
 
             // Help: the company's pages, the reports and the update check.
@@ -659,8 +659,8 @@ namespace FreeAllDownload
             this.CloseTimer.Tick += new EventHandler(this.OnPollTimerTick);
             this.historyTimer.Tick += new EventHandler(this.OnHistoryTimerTick);
             this.idleTimer.Tick += new EventHandler(this.OnIdleTimerTick);
-            this.l18emag6W5.Interval = 30000;
-            this.l18emag6W5.Tick += new EventHandler(this.OnRefreshBanner);
+            this.bannerRefreshTimer.Interval = 30000;
+            this.bannerRefreshTimer.Tick += new EventHandler(this.OnRefreshBanner);
             this.refreshTimer.Interval = 1000;
             this.exportSaveDialog.Filter = "Text files (*.txt)|*.txt|All files (*.*)|*.*";
             this.importOpenDialog.Filter = "Text files (*.txt)|*.txt|All files (*.*)|*.*";

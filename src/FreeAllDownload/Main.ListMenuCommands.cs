@@ -235,10 +235,10 @@ namespace FreeAllDownload
                 CloseSplash();
                 RestoreIfMinimized();
                 var mb = new CheckedMessageBox(this);
-                mb.Show(GSUUc0QaSuoHQkZXP2m(),
-                        NO4nXUQjlZ5ppORg48j().Replace(StringTable.StringTable.Get(13614),
+                mb.Show(GetThirdPartyWarningCaption(),
+                        GetThirdPartyWarningText().Replace(StringTable.StringTable.Get(13614),
                                                       StringTable.StringTable.Get(13622)),
-                        pggYpBJPY8xQYR5mNoL(), ref dontShowIt,
+                        GetDontShowAgainText(), ref dontShowIt,
                         CheckedMessageBox.BtnsMode.SingleBtn);
                 GetProvider().@set(PreferenceKeys.DontShow3rdPartyWarning.ToString(), dontShowIt);
             }
@@ -295,7 +295,7 @@ namespace FreeAllDownload
             // Any program ID other than these four gets the default layout.
             isDefault = !isDailyMotion && !isNicoVideo && !isInstagram && !isCoub;
 
-            statusLabel.Text = P6FpPUJW8P58vk5J86J(FEuOl7QR7J8bSyBVYSt(),
+            statusLabel.Text = AppendEditionText(GetEmptyListHint(),
                                                    isDailyMotion ? dailymotionLabelText :
                                                    isNicoVideo ? nicoVideoLabelText :
                                                    isInstagram ? instagramLabelText :

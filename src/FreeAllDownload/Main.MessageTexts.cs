@@ -169,17 +169,17 @@ namespace FreeAllDownload
         /// <summary>
         /// Caption, text and check box of the warning about third-party software.
         /// </summary>
-        private string GSUUc0QaSuoHQkZXP2m()
+        private string GetThirdPartyWarningCaption()
         {
             return (string)GetWarningText();
         }
 
-        private string NO4nXUQjlZ5ppORg48j()
+        private string GetThirdPartyWarningText()
         {
             return (string)GetThirdPartyAccountNoteText();
         }
 
-        private string pggYpBJPY8xQYR5mNoL()
+        private string GetDontShowAgainText()
         {
             return Strings.DontShowAgain;
         }
@@ -187,12 +187,12 @@ namespace FreeAllDownload
         /// <summary>
         /// The hint of the empty list, followed by the edition's own words.
         /// </summary>
-        private string FEuOl7QR7J8bSyBVYSt()
+        private string GetEmptyListHint()
         {
             return (string)GetCopyLinkPasteHereText();
         }
 
-        private string P6FpPUJW8P58vk5J86J(string hint, string editionText)
+        private string AppendEditionText(string hint, string editionText)
         {
             return string.IsNullOrEmpty(editionText) ? hint : hint + " " + editionText;
         }

@@ -579,7 +579,7 @@ namespace FreeAllDownload
 
             // This read uses a direct (string) cast, so it throws if the stored object is not a
             // string. The InfoSlots read above uses "as" and passes null instead.
-            Fagb8JoBak = FormattingFunctions.ConvertStringToInt(
+            ConversionSlots = FormattingFunctions.ConvertStringToInt(
                             (string)propman.GetObject(
                                 SAppFxSubDir + @"\" + SAppFxName + @"\" + SAppFxSubDir + @"\" + @"Options\" +
                                 PreferenceKeys.SlotsForConversion.ToString()));

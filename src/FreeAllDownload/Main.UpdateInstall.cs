@@ -154,11 +154,11 @@ namespace FreeAllDownload {
 		}
 
 		private void OnDownloadSubtitlesChanged(object sender, EventArgs e) {
-			GetProvider().set(PreferenceKeys.DownloadSubtitles.ToString(), Tfve2j7lo4.Checked);
+			GetProvider().set(PreferenceKeys.DownloadSubtitles.ToString(), downloadSubtitlesMenuItem.Checked);
 		}
 
 		private void toolStripMenuItemFullDetection_Click(object sender, EventArgs e) {
-			GetProvider().set(PreferenceKeys.FullDetection.ToString(), J47eIObldC.Checked);
+			GetProvider().set(PreferenceKeys.FullDetection.ToString(), fullDetectionMenuItem.Checked);
 		}
 
 		private void OnPollTimerTick(object sender, EventArgs e) {

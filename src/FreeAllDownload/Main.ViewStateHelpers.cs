@@ -14,7 +14,7 @@ namespace FreeAllDownload
     public partial class Main : DvsMain
     {
         private IntPtr nextClipboardViewer;
-        private int Fagb8JoBak;
+        private int ConversionSlots;
 
         private string DefaultPresetName
         {

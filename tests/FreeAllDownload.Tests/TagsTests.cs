@@ -92,7 +92,7 @@ public class TagsTests
         Main main = ConversionTests.Start(folder, true);
         try
         {
-            AppFixture.Get<ToolStripMenuItem>(main, "Tfve2j7lo4").PerformClick();
+            AppFixture.Get<ToolStripMenuItem>(main, "downloadSubtitlesMenuItem").PerformClick();
             Download(main, "v1");
             string srt = File.ReadAllText(Assert.Single(Directory.GetFiles(folder, "*.srt")));
             Assert.Contains("00:00:00,000 --> 00:00:01,500", srt);
