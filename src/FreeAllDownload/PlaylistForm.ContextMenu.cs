@@ -20,15 +20,15 @@ namespace FreeAllDownload
         {
             // Runs before the selection is counted so every enable rule below sees the result of
             // the click.
-            TmEnkSfenl.SelectItemAtPoint(WinApi.GetCursorPos());
+            downloadView.SelectItemAtPoint(WinApi.GetCursorPos());
 
             int nSelected = GetSelectedVideoItems().Count;
 
             menuCancel.Enabled = false;
-            oD9noghIBv.Enabled = false;
+            menuCheckNotOnDisk.Enabled = false;
             menuDelete.Enabled = (nSelected > 0);
             menuPause.Enabled = !CheckHelperState(currentItem) && HasFailedItems();
-            w8knIrAVEU.Enabled = currentItem.State == DliItem.ItemState.Processing;
+            menuGoToCurrent.Enabled = currentItem.State == DliItem.ItemState.Processing;
             menuOpenItemFolder.Enabled = (nSelected > 0);
             copyLinkMenuItem.Enabled = (nSelected > 0);
             menuCopyUrl.Enabled = (nSelected > 0);
@@ -209,7 +209,7 @@ namespace FreeAllDownload
             {
                 int isel = IsLargePlaylist()
                     ? (itemListView.FocusedItem != null ? itemListView.FocusedItem.Index : -1)
-                    : TmEnkSfenl.FocusedIndex;
+                    : downloadView.FocusedIndex;
 
                 if (isel != -1)
                 {
@@ -219,7 +219,7 @@ namespace FreeAllDownload
                     }
                     else
                     {
-                        TmEnkSfenl.Items.Remove(TmEnkSfenl.Items[isel], false);
+                        downloadView.Items.Remove(downloadView.Items[isel], false);
                     }
                 }
             }
@@ -241,7 +241,7 @@ namespace FreeAllDownload
                         }
                         else
                         {
-                            TmEnkSfenl.Items.Remove(li, false);
+                            downloadView.Items.Remove(li, false);
                         }
 
                         index++;
@@ -264,7 +264,7 @@ namespace FreeAllDownload
                 }
 
                 // Both views are cleared because only one of them is in use at a time.
-                TmEnkSfenl.Items.Clear();
+                downloadView.Items.Clear();
                 itemListView.Items.Clear();
                 UpdateSelectAllState();
             }
@@ -332,7 +332,7 @@ namespace FreeAllDownload
 
         private void OnMenuDropDownClosing(object sender, ToolStripDropDownClosingEventArgs e)
         {
-            TmEnkSfenl.NotifyParentEvent(Dl2View.ParentEvent.Activated);
+            downloadView.NotifyParentEvent(Dl2View.ParentEvent.Activated);
         }
 
         private void OnSimplifiedCheckChanged(object sender, EventArgs e)
@@ -348,13 +348,13 @@ namespace FreeAllDownload
 
         private System.Windows.Forms.Control GetPlaylistControl()
         {
-            // A large playlist (IsLargePlaylist) uses itemListView; otherwise TmEnkSfenl is used.
+            // A large playlist (IsLargePlaylist) uses itemListView; otherwise downloadView is used.
             if (IsLargePlaylist())
             {
                 return itemListView;
             }
 
-            return TmEnkSfenl;
+            return downloadView;
         }
     }
 }

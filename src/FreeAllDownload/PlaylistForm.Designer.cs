@@ -74,9 +74,9 @@ namespace FreeAllDownload
             this.menuDelete = this.contextMenuItem6;
             this.menuCancel = this.contextMenuItem7;
             this.menuOpenItemFolder = this.contextMenuItem8;
-            this.w8knIrAVEU = this.contextMenuItem9;
+            this.menuGoToCurrent = this.contextMenuItem9;
             this.menuPause = this.contextMenuItem10;
-            this.oD9noghIBv = this.contextMenuItem11;
+            this.menuCheckNotOnDisk = this.contextMenuItem11;
             this.menuStart = this.checkAllMenuItem;
             this.menuStartAll = this.checkAvailableMenuItem;
             this.exportMenuItem = this.uncheckAllMenuItem;
@@ -475,13 +475,10 @@ namespace FreeAllDownload
         private System.Windows.Forms.ColumnHeader columnHeader2;
         private System.Windows.Forms.ColumnHeader columnHeader3;
         private System.Windows.Forms.ColumnHeader columnHeader4;
-        // The code's names: "go to the current video" and "tick videos not on disk yet" of the
-        // list menu, the "select format" item of the format menu (made by
-        // CreateShowAllFormatsItem), and the download view.
-        private System.Windows.Forms.ToolStripMenuItem w8knIrAVEU;
-        private System.Windows.Forms.ToolStripMenuItem oD9noghIBv;
+        // "Go to the current video" and "tick videos not on disk yet" of the list menu, and the
+        // "select format" item of the format menu (made by CreateShowAllFormatsItem).
+        private System.Windows.Forms.ToolStripMenuItem menuGoToCurrent;
+        private System.Windows.Forms.ToolStripMenuItem menuCheckNotOnDisk;
         private System.Windows.Forms.ToolStripMenuItem showAllFormatsMenuItem;
-        private System.Windows.Forms.ToolStripItem BSinueeVQP { get { return showAllFormatsMenuItem; } }
-        private AlnoZa.Controls.Dl2View TmEnkSfenl { get { return downloadView; } }
     }
 }

@@ -37,7 +37,7 @@ namespace FreeAllDownload
 
 		private void CheckAllAvailableItems(Object sender, EventArgs e)
         {
-			foreach (DliItem childItem in IsLargePlaylist() ? itemListView.Items.Cast<ListViewItem>().Select(row => row.Tag as DliItem) : TmEnkSfenl.Items)
+			foreach (DliItem childItem in IsLargePlaylist() ? itemListView.Items.Cast<ListViewItem>().Select(row => row.Tag as DliItem) : downloadView.Items)
 				if (IsItemSelectable(childItem))
 					childItem.Checked = true;
 

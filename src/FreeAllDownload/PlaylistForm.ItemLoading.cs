@@ -66,11 +66,11 @@ namespace FreeAllDownload
         private void AddItemsToView(IList<DliItem> items)
         {
             logWriter.Debug(StringTable.Get(44458));
-            TmEnkSfenl.Items.Clear();
+            downloadView.Items.Clear();
             itemListView.Items.Clear();
             // Per-add refreshing stays off for the whole loop and is switched back on only after
             // every item has been added.
-            TmEnkSfenl.RefreshUpdateOnItemCountChanged = false;
+            downloadView.RefreshUpdateOnItemCountChanged = false;
             for (int i = 0; i < items.Count; i++)
             {
                 DliItem item = items[i];
@@ -81,13 +81,13 @@ namespace FreeAllDownload
                 }
                 else
                 {
-                    TmEnkSfenl.Items.Add(item);
+                    downloadView.Items.Add(item);
                     // Refresh once when the first screenful is filled, or at the last item when
                     // the list is shorter than one screen, so the visible rows appear without
                     // redrawing on every add.
-                    if (i == TmEnkSfenl.VisibleCount - 1 || (i == items.Count - 1 && i < TmEnkSfenl.VisibleCount))
+                    if (i == downloadView.VisibleCount - 1 || (i == items.Count - 1 && i < downloadView.VisibleCount))
                     {
-                        TmEnkSfenl.Refresh(justUpdateVisibleRows: true);
+                        downloadView.Refresh(justUpdateVisibleRows: true);
                     }
                 }
                 UpdateItemState(item);
@@ -99,8 +99,8 @@ namespace FreeAllDownload
                     return;
                 }
             }
-            TmEnkSfenl.RefreshUpdateOnItemCountChanged = true;
-            TmEnkSfenl.Refresh(justUpdateVisibleRows: true);
+            downloadView.RefreshUpdateOnItemCountChanged = true;
+            downloadView.Refresh(justUpdateVisibleRows: true);
             itemListView.Refresh();
             logWriter.Debug(StringTable.Get(44512));
         }
@@ -166,11 +166,11 @@ namespace FreeAllDownload
             // Auto width is the inverse of editability.
             autoWidthEnabled = !editable;
             itemListView.Visible = IsLargePlaylist();
-            TmEnkSfenl.Visible = !IsLargePlaylist();
+            downloadView.Visible = !IsLargePlaylist();
             UpdateSelectAllState(editable);
             UpdateVideosInfo();
             UpdateSelectAllState();
-            pkmeQQsaaeDLrqdBaYi(presets);
+            RefillPresets(presets);
             tagsMenuItem.Visible = propsProvider.getBool(Defs.PN.TagsEditingEnabled.ToString());
             tagsSeparator.Visible = propsProvider.getBool(Defs.PN.TagsEditingEnabled.ToString());
             BuildPresetsMenu();
@@ -180,7 +180,7 @@ namespace FreeAllDownload
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SetItemChecksEnabled(bool enabled)
         {
-            TmEnkSfenl.SetChecksEnabled(enabled);
+            downloadView.SetChecksEnabled(enabled);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -191,8 +191,8 @@ namespace FreeAllDownload
             statusLabel.Visible = enabled;
             // The label starts at 0 when auto width is on, or at defaultWidth otherwise. It then
             // stretches up to the size label.
-            rLxoSXXqEl().Left = autoWidthEnabled ? 0 : defaultWidth;
-            rLxoSXXqEl().Width = sizeLabel.Left - rLxoSXXqEl().Left;
+            GetSearchBox().Left = autoWidthEnabled ? 0 : defaultWidth;
+            GetSearchBox().Width = sizeLabel.Left - GetSearchBox().Left;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -224,7 +224,7 @@ namespace FreeAllDownload
                 return;
             }
             BuildFormatMenu(info);
-            contextMenu.Show(TmEnkSfenl.GetRowSpecialPoint(item));
+            contextMenu.Show(downloadView.GetRowSpecialPoint(item));
             UpdateVideosInfo();
         }
 
@@ -251,7 +251,7 @@ namespace FreeAllDownload
             contextMenu.Items.Add(new ToolStripSeparator());
             contextMenu.Items.Add(presetsMenu);
             contextMenu.Items.Add(new ToolStripSeparator());
-            contextMenu.Items.Add(BSinueeVQP);
+            contextMenu.Items.Add(showAllFormatsMenuItem);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -32,7 +32,7 @@ namespace FreeAllDownload
         /// The control beside the select-all box: the search box. It takes the box's place when the
         /// box is hidden.
         /// </summary>
-        private Control rLxoSXXqEl()
+        private Control GetSearchBox()
         {
             return searchBox;
         }
@@ -41,7 +41,7 @@ namespace FreeAllDownload
         /// Fills list with the presets that suit the playlist's videos (AddFormatItemsIfNeeded);
         /// false when there are no presets at all.
         /// </summary>
-        private bool pkmeQQsaaeDLrqdBaYi(List<Preset> list)
+        private bool RefillPresets(List<Preset> list)
         {
             ClearPresets(list);
             if (presetList == null || presetList.Count == 0)

@@ -168,7 +168,7 @@ namespace FreeAllDownload
         {
             set 
             {              
-                TmEnkSfenl.Blind = value;
+                downloadView.Blind = value;
             }
         }
         public new DialogResult ShowDialog(IWin32Window owner)
@@ -199,7 +199,7 @@ namespace FreeAllDownload
         }
         public void ChangeItemStateToFailed(DliItem failedItem)
         {
-            if (TmEnkSfenl.Items.Contains(failedItem))
+            if (downloadView.Items.Contains(failedItem))
             {
                 failedItem.Checked = false;
                 failedItem.Enabled = false;
@@ -209,7 +209,7 @@ namespace FreeAllDownload
         {
             IList<DliItem> selectedItems;
             if (!IsLargePlaylist())
-                return TmEnkSfenl.SelectedItems;
+                return downloadView.SelectedItems;
 
             selectedItems = new List<DliItem>();
             foreach (ListViewItem listItem in itemListView.SelectedItems)
@@ -305,7 +305,7 @@ namespace FreeAllDownload
         }
         private void OnFormActivated(object sender, EventArgs e)
         {
-            TmEnkSfenl.NotifyParentEvent(Dl2View.ParentEvent.Activated);
+            downloadView.NotifyParentEvent(Dl2View.ParentEvent.Activated);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace FreeAllDownload
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ScrollToCurrent(object e, EventArgs m)
 		{
-			this.TmEnkSfenl.JumpToCurrent();
+			this.downloadView.JumpToCurrent();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
