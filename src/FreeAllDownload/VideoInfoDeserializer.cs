@@ -25,10 +25,10 @@ namespace FreeAllDownload
          s_sQuot = new char[]{'"'};
       }
 
-      private string unbashe64(string s)
+      private string unquote(string s)
       {
-         var permitedIn = s.Trim(s_sQuot);
-         return permitedIn.Replace(@"\u002F", @"/");
+         var unquoted = s.Trim(s_sQuot);
+         return unquoted.Replace(@"\u002F", @"/");
       }
 
       /// <summary>
@@ -58,7 +58,7 @@ namespace FreeAllDownload
             key = "id";
             if (root[key] != null)
             {
-               m_propsCache.set(key, unbashe64(root[key].ToString()));
+               m_propsCache.set(key, unquote(root[key].ToString()));
             }
 
             // A missing "adaptiveFormats" key makes the cast yield null and the loop throw, so
@@ -76,7 +76,7 @@ namespace FreeAllDownload
                key = "url";
                if (jsonLines[key] != null)
                {
-                  strUrl = unbashe64(jsonLines[key].ToString());
+                  strUrl = unquote(jsonLines[key].ToString());
                }
 
                key = "itag";
@@ -133,13 +133,13 @@ namespace FreeAllDownload
             key = "author";
             if (root[key] != null)
             {
-               m_propsCache.set(key, unbashe64(root[key].ToString()));
+               m_propsCache.set(key, unquote(root[key].ToString()));
             }
 
             key = "ownerChannelName";
             if (root[key] != null)
             {
-               m_propsCache.set(key, unbashe64(root[key].ToString()));
+               m_propsCache.set(key, unquote(root[key].ToString()));
             }
 
             key = "viewCount";
@@ -151,19 +151,19 @@ namespace FreeAllDownload
             key = "lengthSeconds";
             if (root[key] != null)
             {
-               m_propsCache.set(key, unbashe64(root[key].ToString()));
+               m_propsCache.set(key, unquote(root[key].ToString()));
             }
 
             key = "thumbnail";
             if (root[key] != null)
             {
-               m_propsCache.set(key, unbashe64(root[key].ToString()));
+               m_propsCache.set(key, unquote(root[key].ToString()));
             }
 
             key = "thumbnailUrl";
             if (root[key] != null)
             {
-               m_propsCache.set(key, unbashe64(root[key].ToString()));
+               m_propsCache.set(key, unquote(root[key].ToString()));
             }
 
             key = "likes";
@@ -179,7 +179,7 @@ namespace FreeAllDownload
                if (property.Value.Type == JTokenType.Integer)
                   m_propsCache.set(property.Name, (int)Math.Min((long)property.Value, int.MaxValue));
                else if (property.Value.Type == JTokenType.String)
-                  m_propsCache.set(property.Name, unbashe64(property.Value.ToString()));
+                  m_propsCache.set(property.Name, unquote(property.Value.ToString()));
             }
          }
 
