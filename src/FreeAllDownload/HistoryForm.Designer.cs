@@ -38,7 +38,7 @@ namespace FreeAllDownload
       linkLabel1.AutoSize = true;
       linkLabel1.Top = 10;
       linkLabel1.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-      textBoxSx1.SetBounds(12, 44, 260, textBoxSx1.Height);
+      searchTextBox.SetBounds(12, 44, 260, searchTextBox.Height);
       label1.SetBounds(0, 72, ClientSize.Width, 1);
       label1.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
       dl2View.SetBounds(0, 73, ClientSize.Width, ClientSize.Height - 73);

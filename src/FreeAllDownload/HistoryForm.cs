@@ -124,10 +124,10 @@ namespace FreeAllDownload
       }
     }
 
-    private void TextBoxSx1_TextChanged(object sender, EventArgs e)
+    private void SearchTextBox_TextChanged(object sender, EventArgs e)
     {
       FilterHistoryItems();
-      textBoxSx1.Focus();
+      searchTextBox.Focus();
     }
 
     /// <summary>
@@ -314,7 +314,7 @@ namespace FreeAllDownload
       this.label2 = new System.Windows.Forms.Label();
       this.linkLabel1 = new System.Windows.Forms.LinkLabel();
       this.dl2View = new AlnoZa.Controls.Dl2View();
-      this.textBoxSx1 = new AlnoZa.Controls.SearchTextBox();
+      this.searchTextBox = new AlnoZa.Controls.SearchTextBox();
 
       this.contextMenu.SuspendLayout();
       this.panel1.SuspendLayout();
@@ -387,10 +387,10 @@ namespace FreeAllDownload
       this.dl2View.TabStop = false;
       this.dl2View.RowAction += new System.EventHandler<AlnoZa.Controls.Dl2View.RowActionEventArgs>(this.Dl2View_RowAction);
 
-      resources.ApplyResources(this.textBoxSx1, "textBoxSx1");
-      this.textBoxSx1.BackColor = System.Drawing.Color.White;
-      this.textBoxSx1.Name = "textBoxSx1";
-      this.textBoxSx1.TextChanged += new System.EventHandler(this.TextBoxSx1_TextChanged);
+      resources.ApplyResources(this.searchTextBox, "searchTextBox");
+      this.searchTextBox.BackColor = System.Drawing.Color.White;
+      this.searchTextBox.Name = "searchTextBox";
+      this.searchTextBox.TextChanged += new System.EventHandler(this.SearchTextBox_TextChanged);
 
       resources.ApplyResources(this, "$this");
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
@@ -399,7 +399,7 @@ namespace FreeAllDownload
       this.Controls.Add(this.panel1);
       this.Controls.Add(this.label1);
       this.Controls.Add(this.dl2View);
-      this.Controls.Add(this.textBoxSx1);
+      this.Controls.Add(this.searchTextBox);
       this.KeyPreview = true;
       this.Name = "HistoryForm";
       this.ShowInTaskbar = false;
@@ -425,13 +425,13 @@ namespace FreeAllDownload
       {
         stopFiltering = true;
       }
-      lock (textBoxSx1)
+      lock (searchTextBox)
       {
         List<DliItem> filteredItems = new List<DliItem>();
         isFiltering = true;
         foreach (DliItem item in historyItems)
         {
-          if (item.Title.ToLower().IndexOf(textBoxSx1.Text.ToLower()) >= 0)
+          if (item.Title.ToLower().IndexOf(searchTextBox.Text.ToLower()) >= 0)
           {
             filteredItems.Add(item);
           }
@@ -527,7 +527,7 @@ namespace FreeAllDownload
     private LinkLabel linkLabel1;
     private Label label2;
 
-    private SearchTextBox textBoxSx1;
+    private SearchTextBox searchTextBox;
     private ToolStripSeparator toolStripMenuItem2;
     private ToolStripMenuItem exportToolStripMenuItem;
   }
