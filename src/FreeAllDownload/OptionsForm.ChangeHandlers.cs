@@ -19,8 +19,8 @@ namespace FreeAllDownload
                 case 0:
                     // Section 0 also enables or disables its own controls along with marking the
                     // section item.
-                    this.pluginOptionCheck.Enabled = e.Item.Checked;
-                    this.firstOptionCheckBox.Enabled = e.Item.Checked;
+                    this.separateEnumerationCheck.Enabled = e.Item.Checked;
+                    this.reverseEnumerationCheck.Enabled = e.Item.Checked;
                     this.GeneralSectionItem.Checked = e.Item.Checked;
                     break;
                 case 1:
@@ -44,12 +44,12 @@ namespace FreeAllDownload
 
             // The dialog is refreshed after every tick, including ticks on unknown indexes, so the
             // display follows the list state.
-            this.OnResetClick(sender, e);
+            this.OnNameOptionChanged(sender, e);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnFirstHandler(object sender, EventArgs e)
         {
-            this.UpdateStatusLabels();
+            this.UpdateProxyFields();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void LaunchExternalLink(object sender, EventArgs e)
@@ -72,7 +72,7 @@ namespace FreeAllDownload
         private void OnUseValueChanged(object sender, EventArgs e)
         {
             // The buffer size can only be edited while the proxy box is ticked.
-            this.BufferSizeUpDown.Enabled = this.UseProxyCheck.Checked;
+            this.maxTitleLengthUpDown.Enabled = this.limitTitleCheck.Checked;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void RefreshOptions(object sender, EventArgs e)
@@ -85,33 +85,33 @@ namespace FreeAllDownload
             // The preset combo is enabled only when the last output format is selected. An empty
             // list gives a count minus one of -1, which matches "no selection", so it is enabled
             // then too.
-            this.AdvancedPresetCombo.Enabled = (this.OutputFormatCombo.SelectedIndex == (this.OutputFormatCombo.Items.Count - 1));
+            this.videoQualityCombo.Enabled = (this.OutputFormatCombo.SelectedIndex == (this.OutputFormatCombo.Items.Count - 1));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void SyncFourthOptionState(object sender, EventArgs e)
+        private void SyncSkipDownloadingState(object sender, EventArgs e)
         {
             // Ticking the third option clears the fourth, so the two are never on together.
-            if (this.thirdOptionCheckBox.Checked && this.fourthOptionCheckBox.Checked)
+            if (this.overwriteFilesCheck.Checked && this.skipDownloadingCheck.Checked)
             {
-                this.fourthOptionCheckBox.Checked = false;
+                this.skipDownloadingCheck.Checked = false;
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void SyncThirdOptionState(object sender, EventArgs e)
+        private void SyncOverwriteFilesState(object sender, EventArgs e)
         {
-            if (!this.fourthOptionCheckBox.Checked)
+            if (!this.skipDownloadingCheck.Checked)
             {
                 return;
             }
-            if (!this.thirdOptionCheckBox.Checked)
+            if (!this.overwriteFilesCheck.Checked)
             {
                 return;
             }
             // This is the mirror rule: ticking the fourth option clears the third. Each uncheck
             // raises the other handler again, but by then one box is already off, so nothing
             // further changes.
-            this.thirdOptionCheckBox.Checked = false;
+            this.overwriteFilesCheck.Checked = false;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnPlaceholderEventOne(object sender, EventArgs e)

@@ -138,13 +138,13 @@ namespace FreeAllDownload
 
 		private void OnLimitEnabledChanged( object sender, EventArgs e )
 		{
-			accelerationConnectionsUpDown.Enabled = betaChannelCheck.Checked;
-			RetryCountLabel.Enabled = betaChannelCheck.Checked;
+			accelerationConnectionsUpDown.Enabled = acceleratedDownloadCheck.Checked;
+			connectionsLabel.Enabled = acceleratedDownloadCheck.Checked;
 		}
 
-		private void OnRefreshRequested( object sender, EventArgs e )
+		private void OnProxyModeChanged( object sender, EventArgs e )
 		{
-			UpdateStatusLabels();
+			UpdateProxyFields();
 		}
 
 		private void OnAboutCudaClicked( object sender, EventArgs e )
@@ -188,15 +188,15 @@ namespace FreeAllDownload
 
 		private void OnSecondOptionChanged( object sender, EventArgs e )
 		{
-			KeepSourceCheck.Checked = mediaKeysCheck.Checked;
-			AutoStartCheck.Checked = mediaKeysCheck.Checked;
+			ieMenuCheck.Checked = browserMenuCheck.Checked;
+			firefoxMenuCheck.Checked = browserMenuCheck.Checked;
 		}
 
 		private void OnFirstOptionChanged( object sender, EventArgs e )
 		{
 			// The combined box is checked when either linked box is checked; OnSecondOptionChanged
 			// sets both linked boxes to its state.
-			mediaKeysCheck.Checked = KeepSourceCheck.Checked || AutoStartCheck.Checked;
+			browserMenuCheck.Checked = ieMenuCheck.Checked || firefoxMenuCheck.Checked;
 		}
 
 		private void OnBrowseFolderClicked( object sender, EventArgs e )
@@ -216,11 +216,11 @@ namespace FreeAllDownload
 		private void OnFormatSelectionChanged( object sender, EventArgs e )
 		{
 			// Index 0 leaves the conversion option disabled; any later preset enables it.
-			darkModeCheck.Enabled = AdvancedPresetCombo.SelectedIndex > 0;
+			convertCheck.Enabled = videoQualityCombo.SelectedIndex > 0;
 
 			// The label follows the selected preset's file extension, and an unrecognised format
 			// is labelled "video".
-			WebMediaFormatType format = MediaFormatHelper.GetFormatByExt( presets[ AdvancedPresetCombo.SelectedIndex ].Extension );
+			WebMediaFormatType format = MediaFormatHelper.GetFormatByExt( presets[ videoQualityCombo.SelectedIndex ].Extension );
 
 			string formatName;
 			switch ( format )
@@ -246,7 +246,7 @@ namespace FreeAllDownload
 				break;
 			}
 
-			darkModeCheck.Text = string.Concat( Strings.ConvertTo, formatName );
+			convertCheck.Text = string.Concat( Strings.ConvertTo, formatName );
 		}
 
 		#endregion
@@ -283,7 +283,7 @@ namespace FreeAllDownload
 
 			itemsListView.EndUpdate();
 
-			OnResetClick( sender, e );
+			OnNameOptionChanged( sender, e );
 		}
 
 		private void OnMoveItemsDown( object sender, EventArgs e )
@@ -319,7 +319,7 @@ namespace FreeAllDownload
 
 			itemsListView.EndUpdate();
 
-			OnResetClick( sender, e );
+			OnNameOptionChanged( sender, e );
 		}
 
 		#endregion

@@ -37,22 +37,22 @@ namespace FreeAllDownload
         /// </summary>
         private void LoadUpdateSettings()
         {
-            int idx = idleTimeComboBox.SelectedIndex;
+            int idx = updateCheckCombo.SelectedIndex;
 
             if (idx == -1)
             {
                 idx = provider.get(Defs.PN.CheckForUpdatesIndex.ToString(), 0);
             }
 
-            idleTimeComboBox.Items.Clear();
-            idleTimeComboBox.Items.Add(Main.CHECK_FOR_NEW_VERSION_VALUES[0]);
-            idleTimeComboBox.Items.Add(Main.CHECK_FOR_NEW_VERSION_VALUES[1]);
+            updateCheckCombo.Items.Clear();
+            updateCheckCombo.Items.Add(Main.CHECK_FOR_NEW_VERSION_VALUES[0]);
+            updateCheckCombo.Items.Add(Main.CHECK_FOR_NEW_VERSION_VALUES[1]);
 
             // A saved index outside the list, for instance from a stale preference, falls back to
             // the first item instead of throwing.
-            idleTimeComboBox.SelectedIndex = (idx >= 0 && idx < idleTimeComboBox.Items.Count) ? idx : 0;
+            updateCheckCombo.SelectedIndex = (idx >= 0 && idx < updateCheckCombo.Items.Count) ? idx : 0;
             // Update-check choices stay locked until the product is activated.
-            idleTimeComboBox.Enabled = provider.get(Defs.PN.IsActivated.ToString(), false);
+            updateCheckCombo.Enabled = provider.get(Defs.PN.IsActivated.ToString(), false);
         }
 
         /// <summary>
@@ -108,24 +108,24 @@ namespace FreeAllDownload
 
         private void LoadProxyMode()
         {
-            int index = languageComboBox.SelectedIndex;
+            int index = proxyModeCombo.SelectedIndex;
 
             if (index == -1)
             {
                 index = provider.get(Defs.CommonPN.UseProxy.ToString(), 0);
             }
 
-            languageComboBox.Items.Clear();
-            languageComboBox.Items.Add(GlobalConst.CommonPN.ProxySetting.No);
-            languageComboBox.Items.Add(GlobalConst.CommonPN.ProxySetting.System);
-            languageComboBox.Items.Add(GlobalConst.CommonPN.ProxySetting.Manual);
+            proxyModeCombo.Items.Clear();
+            proxyModeCombo.Items.Add(GlobalConst.CommonPN.ProxySetting.No);
+            proxyModeCombo.Items.Add(GlobalConst.CommonPN.ProxySetting.System);
+            proxyModeCombo.Items.Add(GlobalConst.CommonPN.ProxySetting.Manual);
 
-            languageComboBox.SelectedIndex = (index >= 0 && index < languageComboBox.Items.Count) ? index : 0;
+            proxyModeCombo.SelectedIndex = (index >= 0 && index < proxyModeCombo.Items.Count) ? index : 0;
         }
 
         private void LoadClearHistory()
         {
-            int clearHistoryPeriod = ProxyTypeCombo.SelectedIndex;
+            int clearHistoryPeriod = clearHistoryCombo.SelectedIndex;
 
             if (clearHistoryPeriod == -1)
             {
@@ -133,12 +133,12 @@ namespace FreeAllDownload
                 clearHistoryPeriod = provider.get(Main.PreferenceKeys.ClearHistoryIndex.ToString(), 1);
             }
 
-            ProxyTypeCombo.Items.Clear();
-            ProxyTypeCombo.Items.Add(Main.CLEAR_HISTORY_VALUES[0]);
-            ProxyTypeCombo.Items.Add(Main.CLEAR_HISTORY_VALUES[1]);
-            ProxyTypeCombo.Items.Add(Main.CLEAR_HISTORY_VALUES[2]);
+            clearHistoryCombo.Items.Clear();
+            clearHistoryCombo.Items.Add(Main.CLEAR_HISTORY_VALUES[0]);
+            clearHistoryCombo.Items.Add(Main.CLEAR_HISTORY_VALUES[1]);
+            clearHistoryCombo.Items.Add(Main.CLEAR_HISTORY_VALUES[2]);
 
-            ProxyTypeCombo.SelectedIndex = (clearHistoryPeriod >= 0 && clearHistoryPeriod < ProxyTypeCombo.Items.Count) ? clearHistoryPeriod : 0;
+            clearHistoryCombo.SelectedIndex = (clearHistoryPeriod >= 0 && clearHistoryPeriod < clearHistoryCombo.Items.Count) ? clearHistoryPeriod : 0;
         }
 
         #endregion
@@ -224,15 +224,15 @@ namespace FreeAllDownload
             // reports activation state 1.
             if (regResultCode == 0 && res.WebServerActivationState == 1)
             {
-                idleTimeComboBox.Enabled = true;
+                updateCheckCombo.Enabled = true;
                 accelerationConnectionsUpDown.Maximum = Main.MAX_NR_OF_CONNECTIONS_WITH_ACCELERATION;
                 accelerationConnectionsUpDown.Value = Main.DEFAULT_NR_OF_CONNECTIONS_WITH_ACCELERATION;
                 // The new default is also written to the preferences so it persists without a
                 // separate save.
                 provider.set(Main.PreferenceKeys.NumberOfConnections.ToString(), Main.DEFAULT_NR_OF_CONNECTIONS_WITH_ACCELERATION);
 
-                TimeoutUpDown.Maximum = Main.MAX_NR_OF_CONNECTIONS_WITH_ACCELERATION;
-                TimeoutUpDown.Value = Main.DEFAULT_NR_OF_CONNECTIONS_THROUGH_PROXY;
+                proxyConnectionsUpDown.Maximum = Main.MAX_NR_OF_CONNECTIONS_WITH_ACCELERATION;
+                proxyConnectionsUpDown.Value = Main.DEFAULT_NR_OF_CONNECTIONS_THROUGH_PROXY;
             }
 
             // Input is re-enabled whatever the outcome, so the user can retry.

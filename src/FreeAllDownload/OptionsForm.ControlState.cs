@@ -16,9 +16,9 @@ namespace FreeAllDownload
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void RefreshLabelLayout()
 		{
-			// Keeps channelLabel 2 pixels to the right of updateLabel. It is run after the label
+			// Keeps exampleNameLabel 2 pixels to the right of exampleLabel. It is run after the label
 			// text changes.
-			channelLabel.Left = updateLabel.Right + 2;
+			exampleNameLabel.Left = exampleLabel.Right + 2;
 		}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -27,33 +27,33 @@ namespace FreeAllDownload
 			UpdateGpuLogo();
 			UpdateOriginalNameLabel();
 
-			PrimaryIconButton.Left = mainTabControl.Right - PrimaryIconButton.Width;
+			newVersionButton.Left = mainTabControl.Right - newVersionButton.Width;
 
 			if (repositionConnections)
 			{
-				int afterLabel = RetryCountLabel.Right + 16;
-				int beforeBanner = bannerPicture.Left - accelerationConnectionsUpDown.Width - 18;
+				int afterLabel = connectionsLabel.Right + 16;
+				int beforeBanner = gpuLogoPicture.Left - accelerationConnectionsUpDown.Width - 18;
 				// Math.Max keeps the spinner at least 16 pixels right of its label, even when the
 				// banner would push it further left.
 				accelerationConnectionsUpDown.Location = new Point(Math.Max(afterLabel, beforeBanner), accelerationConnectionsUpDown.Top);
 			}
 
 			PositionFormControls();
-			OnFormatSelectionChanged(AdvancedPresetCombo, null);
+			OnFormatSelectionChanged(videoQualityCombo, null);
 
 			// With the M3U option disabled, these controls move up into the row of
-			// animationsCheck. The spinner sits 3 pixels higher to line up with the check box.
+			// m3uPlaylistCheck. The spinner sits 3 pixels higher to line up with the check box.
 			if (!provider.@get<bool>(Defs.PN.EnableM3UOption.ToString()))
 			{
-				UseProxyCheck.Top = animationsCheck.Top;
-				BufferSizeUpDown.Top = animationsCheck.Top - 3;
+				limitTitleCheck.Top = m3uPlaylistCheck.Top;
+				maxTitleLengthUpDown.Top = m3uPlaylistCheck.Top - 3;
 			}
 
 			bool isActivated = provider.getBool(Defs.PN.IsActivated.ToString());
 
 			if (isActivated)
 			{
-				Graphics graphics = aboutPage.CreateGraphics();
+				Graphics graphics = premiumPage.CreateGraphics();
 				licenseLink.Height = (int)graphics.MeasureString(licenseLink.Text, licenseLink.Font).Height + 2;
 			}
 
@@ -91,11 +91,11 @@ namespace FreeAllDownload
 				// Zero or negative days show the plain activated text instead of a count.
 				if (remainingDays > 0)
 				{
-					donateLabel.Text = string.Format(GetDaysLeftText(), remainingDays);
+					activationStatusLabel.Text = string.Format(GetDaysLeftText(), remainingDays);
 				}
 				else
 				{
-					donateLabel.Text = GetActivatedText();
+					activationStatusLabel.Text = GetActivatedText();
 				}
 			}
 
@@ -104,7 +104,7 @@ namespace FreeAllDownload
 			// Above 96 DPI the link takes the smaller label font.
 			if (this.dpiX > 96f)
 			{
-				licenseLink.Font = RetryCountLabel.Font;
+				licenseLink.Font = connectionsLabel.Font;
 			}
 
 			if (!isActivated)
@@ -116,13 +116,13 @@ namespace FreeAllDownload
 
 			licenseLink.Top = licenseLinkTop + shift;
 
-			donateLabel.Enabled = isActivated;
+			activationStatusLabel.Enabled = isActivated;
 			licenseLink.Enabled = !isActivated;
-			copyrightLabel.Enabled = activationKeyTextBox.Enabled = activateButton.Enabled = !isActivated;
+			activationKeyLabel.Enabled = activationKeyTextBox.Enabled = activateButton.Enabled = !isActivated;
 
 			if (isActivated)
 			{
-				Graphics graphics = aboutPage.CreateGraphics();
+				Graphics graphics = premiumPage.CreateGraphics();
 				licenseLink.Height = (int)graphics.MeasureString(licenseLink.Text, licenseLink.Font).Height + 2;
 			}
 
@@ -191,19 +191,19 @@ namespace FreeAllDownload
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void UpdateStatusLabels()
+		private void UpdateProxyFields()
 		{
 			bool showBasic = false;
 			bool showExtended = false;
 
 			// Index 2 shows both groups, any other positive index shows only the basic group, and
 			// 0 or -1 hides everything.
-			if (languageComboBox.SelectedIndex == 2)
+			if (proxyModeCombo.SelectedIndex == 2)
 			{
 				showExtended = true;
 				showBasic = true;
 			}
-			else if (languageComboBox.SelectedIndex > 0)
+			else if (proxyModeCombo.SelectedIndex > 0)
 			{
 				showBasic = true;
 				showExtended = false;
@@ -214,18 +214,18 @@ namespace FreeAllDownload
 				showExtended = false;
 			}
 
-			nameTextBox.Visible = showBasic;
-			sizeLabel.Visible = showBasic;
+			proxyUserTextBox.Visible = showBasic;
+			proxyUserLabel.Visible = showBasic;
 
-			speedLabel.Visible = showExtended;
-			valueTextBox.Visible = showExtended;
+			proxyAddressLabel.Visible = showExtended;
+			proxyAddressTextBox.Visible = showExtended;
 
 
-			filterTextBox.Visible = showExtended;
-			pathLabel.Visible = showBasic;
+			proxyPortTextBox.Visible = showExtended;
+			proxyPasswordLabel.Visible = showBasic;
 
-			pathTextBox.Visible = showBasic;
-			speedTextBox.Visible = showExtended;
+			proxyPasswordTextBox.Visible = showBasic;
+			portLabel.Visible = showExtended;
 
 		}
 
@@ -235,25 +235,25 @@ namespace FreeAllDownload
 			string originalName = AlnoZa.DialogForms.StringResources.OriginalName;
 			string displayName = TruncateTextToWidth(MakeName(originalName, true));
 
-			channelLabel.Text = string.Format(StringTable.GetString(50416), displayName);
+			exampleNameLabel.Text = string.Format(StringTable.GetString(50416), displayName);
 
 			// Runs before the tooltip is set, once the new text is in place.
 			RefreshLabelLayout();
 
-			ToolTipHelper.SetToolTip(channelLabel, channelLabel.Text.Replace(StringTable.GetString(50430), StringTable.GetString(50438)));
+			ToolTipHelper.SetToolTip(exampleNameLabel, exampleNameLabel.Text.Replace(StringTable.GetString(50430), StringTable.GetString(50438)));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private string TruncateTextToWidth(string text)
 		{
-			Size labelSize = channelLabel.Size;
+			Size labelSize = exampleNameLabel.Size;
 			// Reserves 40 pixels of the label width for the text that the format string in
 			// UpdateOriginalNameLabel wraps around the name.
 			int maxWidth = labelSize.Width - 40;
 			int removedChars = 0;
 
 			string result = text;
-			int width = (int)this.GetGraphics().MeasureString(result, channelLabel.Font).Width;
+			int width = (int)this.GetGraphics().MeasureString(result, exampleNameLabel.Font).Width;
 
 			while (width > maxWidth)
 			{
@@ -261,7 +261,7 @@ namespace FreeAllDownload
 				// measures again, until the result fits. For a 20-character name the first pass
 				// keeps 19 characters, the next keeps 18, and so on.
 				result = text.Substring(0, text.Length - removedChars++ - 1) + StringTable.GetString(50444);
-				width = (int)this.GetGraphics().MeasureString(result, channelLabel.Font).Width;
+				width = (int)this.GetGraphics().MeasureString(result, exampleNameLabel.Font).Width;
 			}
 
 			return result;
@@ -277,47 +277,47 @@ namespace FreeAllDownload
 			switch (tab)
 			{
 				case TabType.Premium:
-					page = aboutPage;
+					page = premiumPage;
 					break;
 
 				case TabType.General:
-					page = shortcutsPage;
+					page = generalPage;
 					break;
 
 				case TabType.Output:
 					page = folderTab;
 					break;
 				case TabType.Filename:
-					page = pluginsPage;
+					page = fileNamePage;
 					break;
 
 				case TabType.Tags:
 					// The Tags tab falls back to the shortcuts page when the advanced page has
 					// been removed from the tab control.
-					if (mainTabControl.TabPages.Contains(advancedPage))
+					if (mainTabControl.TabPages.Contains(tagsPage))
 					{
-						page = advancedPage;
+						page = tagsPage;
 					}
 					else
 					{
-						page = shortcutsPage;
+						page = generalPage;
 					}
 					break;
 
 				case TabType.Advanced:
-					page = networkPage;
+					page = advancedPage;
 					break;
 
 				case TabType.Proxy:
-					page = generalPage;
+					page = proxyPage;
 					break;
 
 				case TabType.Accounts:
-					page = logTab;
+					page = accountsPage;
 					break;
 
 				default:
-					page = shortcutsPage;
+					page = generalPage;
 					break;
 			}
 			return page;

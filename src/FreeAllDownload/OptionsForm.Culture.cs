@@ -16,7 +16,7 @@ namespace FreeAllDownload
             base.SetCulture(culture);
 
             BuildDelimiterChoices();
-            FillPresetCombo();
+            FillSeparatorCombo();
             LoadProxyMode();
             LoadDateFormat();
             LoadClearHistory();
@@ -28,8 +28,8 @@ namespace FreeAllDownload
                 InitializeLinkLabels();
             }
 
-            hintLabel.Text = parent.Text;
-            PrimaryIconButton.AdjustSize();
+            appTitleLabel.Text = parent.Text;
+            newVersionButton.AdjustSize();
 
             // Init runs only once. The DPI adjustment then runs on every culture change.
             if (!dpiLayoutHelper.Initialized)
@@ -85,7 +85,7 @@ namespace FreeAllDownload
         public override void BeforeSetControlValues()
         {
             logWriter.Debug("Currently enabled plugins: ");
-            FillPresetCombo();
+            FillSeparatorCombo();
             LoadProxyMode();
             LoadClearHistory();
             LoadCookieSite();

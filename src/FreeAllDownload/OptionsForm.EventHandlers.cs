@@ -29,9 +29,9 @@ namespace FreeAllDownload
 
 			// The upper check uses <= Count, so only the SelectedIndex >= 0 test keeps an
 			// unselected combo (index -1) out.
-			if (PresetCombo.SelectedIndex >= 0 && PresetCombo.SelectedIndex <= PresetCombo.Items.Count)
+			if (separatorCombo.SelectedIndex >= 0 && separatorCombo.SelectedIndex <= separatorCombo.Items.Count)
 			{
-				NamedStr selectedItem = (NamedStr)PresetCombo.SelectedItem;
+				NamedStr selectedItem = (NamedStr)separatorCombo.SelectedItem;
 
 				separator = selectedItem.Name;
 			}
@@ -40,7 +40,7 @@ namespace FreeAllDownload
 				return string.Empty;
 			}
 
-			fileName = pluginPathBox.Text;
+			fileName = prefixTextBox.Text;
 
 			foreach(ListViewItem item in itemsListView.Items)
 			{
@@ -103,13 +103,13 @@ namespace FreeAllDownload
 				}
 			}
 
-			if (!String.IsNullOrEmpty(pluginUrlBox.Text))
+			if (!String.IsNullOrEmpty(suffixTextBox.Text))
 			{
 				if (!String.IsNullOrEmpty(fileName))
 				{
 					fileName += separator;
 				}
-				fileName += pluginUrlBox.Text;
+				fileName += suffixTextBox.Text;
 			}
 
 			if (String.IsNullOrEmpty(fileName))
@@ -134,7 +134,7 @@ namespace FreeAllDownload
 		private void OnFormLoad(object sender, EventArgs e)
 		{
 			activationKeyTextBox.Text = "";
-			hintLabel.Text = provider.getString(PN.AppTitleWithVersion.ToString());
+			appTitleLabel.Text = provider.getString(PN.AppTitleWithVersion.ToString());
 
 			mainTabControl.SelectedTab = GetNecessaryTabPage();
 
@@ -143,11 +143,11 @@ namespace FreeAllDownload
 			{
 				folderTextBox.Focus();
 			}
-			else if (!mainTabControl.SelectedTab.Equals(generalPage))
+			else if (!mainTabControl.SelectedTab.Equals(proxyPage))
 			{
-				if (mainTabControl.SelectedTab.Equals(logTab))
+				if (mainTabControl.SelectedTab.Equals(accountsPage))
 				{
-					logTextBox.Focus();
+					accountLoginTextBox.Focus();
 				}
 			}
 
@@ -239,13 +239,13 @@ namespace FreeAllDownload
 			int value;
 			// An empty filter is accepted. Any other non-integer text cancels validation and holds
 			// focus in the box.
-			if (!String.IsNullOrEmpty(filterTextBox.Text) && !int.TryParse(filterTextBox.Text, out value))
+			if (!String.IsNullOrEmpty(proxyPortTextBox.Text) && !int.TryParse(proxyPortTextBox.Text, out value))
 			{
 				e.Cancel = true;
 			}
 		}
 
-		private void OnResetClick(object sender, EventArgs e)
+		private void OnNameOptionChanged(object sender, EventArgs e)
 		{
 			UpdateOriginalNameLabel();
 		}
@@ -307,7 +307,7 @@ namespace FreeAllDownload
 			}
 		}
 
-		private void OnAppOpenClick(object sender, EventArgs e)
+		private void OnNewVersionClick(object sender, EventArgs e)
 		{
 			Programs.ID currentProgramId = (Programs.ID)provider.get<int>(PN.AppId.ToString(),-1);
 			string upgradeUrlString = null;

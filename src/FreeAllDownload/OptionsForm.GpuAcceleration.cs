@@ -19,7 +19,7 @@ namespace FreeAllDownload
             if (provider.get<bool>(Defs.PN.IsActivated.ToString(), false))
             {
             accelerationConnectionsUpDown.Value = Main.MAX_NR_OF_CONNECTIONS_WITH_ACCELERATION;
-            TimeoutUpDown.Value = Main.MAX_NR_OF_CONNECTIONS_WITH_ACCELERATION;
+            proxyConnectionsUpDown.Value = Main.MAX_NR_OF_CONNECTIONS_WITH_ACCELERATION;
             }
 
             EGpuTranscoder gpu = (EGpuTranscoder)provider.get<int>(Defs.PN.TranscoderAvailableType.ToString(), 0);
@@ -58,11 +58,11 @@ namespace FreeAllDownload
             else
                 imageName = null;
 
-            bannerPicture.SizeMode = PictureBoxSizeMode.AutoSize;
+            gpuLogoPicture.SizeMode = PictureBoxSizeMode.AutoSize;
             if (string.IsNullOrEmpty(imageName))
-                bannerPicture.Visible = false;
+                gpuLogoPicture.Visible = false;
             else
-                bannerPicture.Image = new Bitmap(typeof(AlnoZa.Resources.CommonData).Assembly.GetManifestResourceStream(string.Concat(imageName, cipo == 0 ? "" : "_problem", ".png")));
+                gpuLogoPicture.Image = new Bitmap(typeof(AlnoZa.Resources.CommonData).Assembly.GetManifestResourceStream(string.Concat(imageName, cipo == 0 ? "" : "_problem", ".png")));
 
             // The caption falls back to the second speed label for any kind other than ATI or
             // CUDA.

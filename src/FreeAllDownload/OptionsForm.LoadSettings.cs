@@ -35,92 +35,92 @@ namespace FreeAllDownload
 
                 FillAdvancedVideoPresets();
 
-                startupCheck.Checked = provider.getBool(Defs.PN.AutoPasteUrl.ToString());
-                scheduleRepeatCheck.Checked = provider.getBool(Main.PreferenceKeys.AutoRedownloadFailedVideos.ToString());
-                winModifierCheck.Checked = provider.getBool(Main.PreferenceKeys.AskToPastePlaylist.ToString());
-                shiftModifierCheck.Checked = provider.getBool(Main.PreferenceKeys.AskToPasteAddedUrls.ToString());
-                ctrlModifierCheck.Checked = provider.getBool(Main.PreferenceKeys.AskAboutItunesUnsupportedFiles.ToString());
-                numLockCheck.Checked = provider.getBool(Defs.PN.ShutDown.ToString());
-                trayIconCheck.Checked = provider.getBool(Main.PreferenceKeys.AutoDownload.ToString());
-                useAuthCheck.Checked = provider.getBool(Main.PreferenceKeys.SaveHistory.ToString());
-                autoConnectCheck.Checked = provider.getBool(Main.PreferenceKeys.NonVisualAccessSupport.ToString());
-                fourthOptionCheckBox.Checked = provider.getBool(Main.PreferenceKeys.SkipDownloading.ToString());
-                ipv6Check.Checked = provider.getBool(Main.PreferenceKeys.ParseDMPlaylists.ToString());
-                nightOnlyCheck.Checked = provider.getBool(Main.PreferenceKeys.ConversionAfterDownload.ToString());
-                ShowTooltipsCheck.Checked = provider.get<bool>(Defs.CommonPN.UseCookies.ToString(), false);
-                globalHotkeyCheck.Checked = provider.get<bool>(Main.PreferenceKeys.FullDetection.ToString(), false);
-                scheduleEnabledCheck.Checked = provider.get<bool>(Main.PreferenceKeys.MinimizeToSystemTray.ToString(), false);
-                enableProxyCheck.Checked = provider.getBool(Main.PreferenceKeys.Show3DFormats.ToString());
-                darkModeCheck.Checked = provider.getBool(Main.PreferenceKeys.PreferMP4.ToString());
-                wakeOnScheduleCheck.Checked = provider.getBool(Main.PreferenceKeys.SaveCover.ToString());
-                idleOnlyCheck.Checked = provider.getBool(Main.PreferenceKeys.DownloadSubtitles.ToString());
-                altModifierCheck.Checked = provider.getBool(Defs.PN.EnableSounds.ToString());
-                minimizeToTrayCheck.Checked = provider.getBool(Main.PreferenceKeys.SimplifiedPlaylist.ToString());
+                autoPasteCheck.Checked = provider.getBool(Defs.PN.AutoPasteUrl.ToString());
+                retryFailedCheck.Checked = provider.getBool(Main.PreferenceKeys.AutoRedownloadFailedVideos.ToString());
+                askToPastePlaylistCheck.Checked = provider.getBool(Main.PreferenceKeys.AskToPastePlaylist.ToString());
+                askToPasteAddedUrlsCheck.Checked = provider.getBool(Main.PreferenceKeys.AskToPasteAddedUrls.ToString());
+                askAboutITunesCheck.Checked = provider.getBool(Main.PreferenceKeys.AskAboutItunesUnsupportedFiles.ToString());
+                shutDownCheck.Checked = provider.getBool(Defs.PN.ShutDown.ToString());
+                autoDownloadCheck.Checked = provider.getBool(Main.PreferenceKeys.AutoDownload.ToString());
+                saveHistoryCheck.Checked = provider.getBool(Main.PreferenceKeys.SaveHistory.ToString());
+                screenReaderCheck.Checked = provider.getBool(Main.PreferenceKeys.NonVisualAccessSupport.ToString());
+                skipDownloadingCheck.Checked = provider.getBool(Main.PreferenceKeys.SkipDownloading.ToString());
+                parseDMPlaylistsCheck.Checked = provider.getBool(Main.PreferenceKeys.ParseDMPlaylists.ToString());
+                convertAfterDownloadCheck.Checked = provider.getBool(Main.PreferenceKeys.ConversionAfterDownload.ToString());
+                useCookiesCheck.Checked = provider.get<bool>(Defs.CommonPN.UseCookies.ToString(), false);
+                fullDetectionCheck.Checked = provider.get<bool>(Main.PreferenceKeys.FullDetection.ToString(), false);
+                minimizeToTrayCheck.Checked = provider.get<bool>(Main.PreferenceKeys.MinimizeToSystemTray.ToString(), false);
+                show3DFormatsCheck.Checked = provider.getBool(Main.PreferenceKeys.Show3DFormats.ToString());
+                convertCheck.Checked = provider.getBool(Main.PreferenceKeys.PreferMP4.ToString());
+                saveCoverCheck.Checked = provider.getBool(Main.PreferenceKeys.SaveCover.ToString());
+                downloadSubtitlesCheck.Checked = provider.getBool(Main.PreferenceKeys.DownloadSubtitles.ToString());
+                enableSoundsCheck.Checked = provider.getBool(Defs.PN.EnableSounds.ToString());
+                simplePlaylistCheck.Checked = provider.getBool(Main.PreferenceKeys.SimplifiedPlaylist.ToString());
 
                 bool isActivated = provider.get<bool>(Defs.PN.IsActivated.ToString(), false);
                 // The saved update-check index is used only when activated; otherwise the first
                 // entry is shown and the combo box is locked. The stored index is not
                 // range-checked here, so an out-of-range value throws and skips the rest of this
                 // block.
-                idleTimeComboBox.SelectedIndex = isActivated ? provider.getInt(Defs.PN.CheckForUpdatesIndex.ToString()) : 0;
-                idleTimeComboBox.Enabled = isActivated;
+                updateCheckCombo.SelectedIndex = isActivated ? provider.getInt(Defs.PN.CheckForUpdatesIndex.ToString()) : 0;
+                updateCheckCombo.Enabled = isActivated;
 
                 accelerationConnectionsUpDown.Value = new decimal(provider.get<int>(Main.PreferenceKeys.NumberOfConnections.ToString(), Main.DEFAULT_NR_OF_CONNECTIONS));
-                TimeoutUpDown.Value = new decimal(provider.get<int>(Main.PreferenceKeys.NumberOfConnectionsThroughProxy.ToString(), Main.DEFAULT_NR_OF_CONNECTIONS_THROUGH_PROXY));
+                proxyConnectionsUpDown.Value = new decimal(provider.get<int>(Main.PreferenceKeys.NumberOfConnectionsThroughProxy.ToString(), Main.DEFAULT_NR_OF_CONNECTIONS_THROUGH_PROXY));
                 maxPlaylistVideosUpDown.Value = new decimal(provider.getInt(Main.PreferenceKeys.MaxVideoCountForPlaylist.ToString()));
-                shutdownAfterCheck.Checked = provider.getInt(Main.PreferenceKeys.ConversionPriority.ToString()) == 1;
+                lowPriorityConversionCheck.Checked = provider.getInt(Main.PreferenceKeys.ConversionPriority.ToString()) == 1;
 
                 LimitUpDown.Value = provider.get<int>(Main.PreferenceKeys.DownloadMaxSpeed.ToString(), 0);
 
-                KeepSourceCheck.Checked = provider.getBool(Main.PreferenceKeys.AddToIECtxMenu.ToString());
-                AutoStartCheck.Checked = provider.getBool(Main.PreferenceKeys.AddToFFCtxMenu.ToString());
+                ieMenuCheck.Checked = provider.getBool(Main.PreferenceKeys.AddToIECtxMenu.ToString());
+                firefoxMenuCheck.Checked = provider.getBool(Main.PreferenceKeys.AddToFFCtxMenu.ToString());
                 // This box is checked whenever either browser context-menu option is on, so it is
                 // only a derived summary of those two settings.
-                mediaKeysCheck.Checked = KeepSourceCheck.Checked || AutoStartCheck.Checked;
+                browserMenuCheck.Checked = ieMenuCheck.Checked || firefoxMenuCheck.Checked;
 
-                UseProxyCheck.Checked = provider.getBool(Main.PreferenceKeys.LimitTitleSize.ToString());
-                BufferSizeUpDown.Value = new decimal(provider.get<int>(Main.PreferenceKeys.MaxTitleLength.ToString(), Main.DEFAULT_MAX_TITLE_SIZE));
-                BufferSizeUpDown.Enabled = UseProxyCheck.Checked;
+                limitTitleCheck.Checked = provider.getBool(Main.PreferenceKeys.LimitTitleSize.ToString());
+                maxTitleLengthUpDown.Value = new decimal(provider.get<int>(Main.PreferenceKeys.MaxTitleLength.ToString(), Main.DEFAULT_MAX_TITLE_SIZE));
+                maxTitleLengthUpDown.Enabled = limitTitleCheck.Checked;
 
-                resumeCheck.Checked = provider.getBool(Main.PreferenceKeys.FIFOProcessing.ToString());
+                fifoOrderCheck.Checked = provider.getBool(Main.PreferenceKeys.FIFOProcessing.ToString());
 
                 // When the iTunes option is forbidden, the box is forced off and disabled,
                 // whatever value was saved for it.
                 if (provider.get<bool>(Defs.PN.ForbidITunesOption.ToString()))
                 {
-                    largeIconsCheck.Checked = false;
-                    largeIconsCheck.Enabled = false;
+                    iTunesPlaylistCheck.Checked = false;
+                    iTunesPlaylistCheck.Enabled = false;
                 }
                 else
                 {
-                    largeIconsCheck.Checked = provider.getBool(Defs.PN.CreateITunesPlaylist.ToString());
+                    iTunesPlaylistCheck.Checked = provider.getBool(Defs.PN.CreateITunesPlaylist.ToString());
                 }
 
                 if (provider.get<bool>(Defs.PN.EnableM3UOption.ToString()))
                 {
-                    animationsCheck.Checked = provider.getBool(Defs.PN.CreateM3UPlaylist.ToString());
+                    m3uPlaylistCheck.Checked = provider.getBool(Defs.PN.CreateM3UPlaylist.ToString());
                 }
                 else
                 {
-                    animationsCheck.Checked = false;
-                    animationsCheck.Enabled = false;
-                    animationsCheck.Visible = false;
+                    m3uPlaylistCheck.Checked = false;
+                    m3uPlaylistCheck.Enabled = false;
+                    m3uPlaylistCheck.Visible = false;
                     // When the M3U option is hidden, the controls below it move up into its place.
                     // The number box stays 3 pixels above its check box, the same offset it has in
                     // the normal layout.
-                    UseProxyCheck.Top = animationsCheck.Top;
-                    BufferSizeUpDown.Top = UseProxyCheck.Top - 3;
-                    // This puts the box 10 pixels below the bottom of idleOnlyCheck. For example,
+                    limitTitleCheck.Top = m3uPlaylistCheck.Top;
+                    maxTitleLengthUpDown.Top = limitTitleCheck.Top - 3;
+                    // This puts the box 10 pixels below the bottom of downloadSubtitlesCheck. For example,
                     // with Top 200 and Height 17 it lands at Top 227.
-                    wakeOnScheduleCheck.Top = idleOnlyCheck.Top + idleOnlyCheck.Height + 10;
+                    saveCoverCheck.Top = downloadSubtitlesCheck.Top + downloadSubtitlesCheck.Height + 10;
                 }
 
-                closeToTrayCheck.Checked = provider.getBool(Main.PreferenceKeys.LimitDownloadTo3threads.ToString());
+                limitTo3ThreadsCheck.Checked = provider.getBool(Main.PreferenceKeys.LimitDownloadTo3threads.ToString());
 
                 // Both the stored flag and activation must be true for this box to show as
                 // checked. Without activation it also stays disabled.
-                betaChannelCheck.Checked = provider.get<bool>(Main.PreferenceKeys.EnableAcceleratedDownload.ToString(), false) && provider.get<bool>(Defs.PN.IsActivated.ToString(), false);
-                betaChannelCheck.Enabled = provider.get<bool>(Defs.PN.IsActivated.ToString(), false);
+                acceleratedDownloadCheck.Checked = provider.get<bool>(Main.PreferenceKeys.EnableAcceleratedDownload.ToString(), false) && provider.get<bool>(Defs.PN.IsActivated.ToString(), false);
+                acceleratedDownloadCheck.Enabled = provider.get<bool>(Defs.PN.IsActivated.ToString(), false);
             }
             catch (System.Exception exc)
             {
@@ -129,10 +129,10 @@ namespace FreeAllDownload
 
             try
             {
-                roundedCornersCheck.Checked = provider.getBool(Defs.PN.SaveOriginalFiles.ToString());
-                thirdOptionCheckBox.Checked = provider.getBool(Main.PreferenceKeys.OverrideExistingFiles.ToString());
+                saveOriginalFilesCheck.Checked = provider.getBool(Defs.PN.SaveOriginalFiles.ToString());
+                overwriteFilesCheck.Checked = provider.getBool(Main.PreferenceKeys.OverrideExistingFiles.ToString());
                 SetFolderText(provider.getString(Defs.PN.OutputFolder.ToString()));
-                holidayCheck.Checked = provider.getBool(Main.PreferenceKeys.CreateFolderForPlaylist.ToString());
+                createPlaylistFolderCheck.Checked = provider.getBool(Main.PreferenceKeys.CreateFolderForPlaylist.ToString());
             }
             catch (System.Exception exc)
             {
@@ -144,24 +144,24 @@ namespace FreeAllDownload
                 int index = provider.get<int>(Defs.CommonPN.UseProxy.ToString(), 0);
                 // A stored index outside the item range falls back to 0, so a stale or bad value
                 // never throws here. For example, 5 with 3 items gives 0.
-                languageComboBox.SelectedIndex = index >= 0 && index < languageComboBox.Items.Count ? index : 0;
+                proxyModeCombo.SelectedIndex = index >= 0 && index < proxyModeCombo.Items.Count ? index : 0;
 
                 // When no value is stored, the default is 1. It is still range-checked like the
                 // index above.
                 index = provider.get<int>(Main.PreferenceKeys.ClearHistoryIndex.ToString(), 1);
-                ProxyTypeCombo.SelectedIndex = index >= 0 && index < ProxyTypeCombo.Items.Count ? index : 0;
+                clearHistoryCombo.SelectedIndex = index >= 0 && index < clearHistoryCombo.Items.Count ? index : 0;
 
-                valueTextBox.Text = provider.getString(Defs.PN.ProxyAddress.ToString());
-                filterTextBox.Text = provider.getString(Defs.PN.ProxyPort.ToString());
-                nameTextBox.Text = provider.getString(Defs.PN.ProxyUserName.ToString());
+                proxyAddressTextBox.Text = provider.getString(Defs.PN.ProxyAddress.ToString());
+                proxyPortTextBox.Text = provider.getString(Defs.PN.ProxyPort.ToString());
+                proxyUserTextBox.Text = provider.getString(Defs.PN.ProxyUserName.ToString());
                 // The stored password is passed through ecdc.make with its own key name before it
                 // is shown.
                 string password = ecdc.make(provider.getString(Defs.PN.ProxyPassword.ToString()), Defs.PN.ProxyPassword.ToString(), false);
-                pathTextBox.Text = password;
-                UpdateStatusLabels();
+                proxyPasswordTextBox.Text = password;
+                UpdateProxyFields();
 
-                pluginPathBox.Text = provider.getString(Defs.PN.NamePrefix.ToString());
-                pluginUrlBox.Text = provider.getString(Defs.PN.NamePostfix.ToString());
+                prefixTextBox.Text = provider.getString(Defs.PN.NamePrefix.ToString());
+                suffixTextBox.Text = provider.getString(Defs.PN.NamePostfix.ToString());
 
                 // The handler is detached while the name-part items are checked from code.
                 // Otherwise each assignment would raise OnItemChecked during loading. It is
@@ -208,21 +208,21 @@ namespace FreeAllDownload
                 // Both enumeration sub-options are enabled only when numbering of output file
                 // names is on, even though their own checked values load regardless.
                 separateEnumerationCheck.Enabled = provider.getBool(Main.PreferenceKeys.EnumerateOutputFileNames.ToString());
-                firstOptionCheckBox.Enabled = provider.getBool(Main.PreferenceKeys.EnumerateOutputFileNames.ToString());
-                firstOptionCheckBox.Checked = provider.getBool(Main.PreferenceKeys.ReverseEnumeration.ToString());
-                pluginEnabledCheck.Checked = provider.getBool(Main.PreferenceKeys.ReplaceUmlauts.ToString());
+                reverseEnumerationCheck.Enabled = provider.getBool(Main.PreferenceKeys.EnumerateOutputFileNames.ToString());
+                reverseEnumerationCheck.Checked = provider.getBool(Main.PreferenceKeys.ReverseEnumeration.ToString());
+                replaceUmlautsCheck.Checked = provider.getBool(Main.PreferenceKeys.ReplaceUmlauts.ToString());
 
                 int separatorIndex = provider.getInt(Defs.PN.SeparatorIndex.ToString());
                 // An out-of-range separator index falls back to the first item, or to -1 (no
                 // selection) when the list is empty. This avoids an exception from setting an
                 // invalid SelectedIndex.
-                PresetCombo.SelectedIndex = separatorIndex >= 0 && separatorIndex < PresetCombo.Items.Count
+                separatorCombo.SelectedIndex = separatorIndex >= 0 && separatorIndex < separatorCombo.Items.Count
                     ? separatorIndex
-                    : PresetCombo.Items.Count > 0 ? 0 : -1;
+                    : separatorCombo.Items.Count > 0 ? 0 : -1;
 
                 password = ecdc.make(provider.getString(Main.PreferenceKeys.NicoVideoPasswd.ToString()), Main.PreferenceKeys.NicoVideoPasswd.ToString(), false);
-                scheduleStartBox.Text = password;
-                logTextBox.Text = provider.getString(Main.PreferenceKeys.NicoVideoLogin.ToString());
+                accountPasswordTextBox.Text = password;
+                accountLoginTextBox.Text = provider.getString(Main.PreferenceKeys.NicoVideoLogin.ToString());
             }
             catch (System.Exception exc)
             {
@@ -266,17 +266,17 @@ namespace FreeAllDownload
                 // its field is cleared. The null and Contains checks make repeated calls harmless.
                 if (provider.getBool(Defs.PN.TagsEditingEnabled.ToString()))
                 {
-                    sleepCheck.Checked = provider.getBool(Defs.PN.AutoNumberTracks.ToString());
-                    notifyCheck.Checked = provider.getBool(Main.PreferenceKeys.UseYTTitle.ToString());
-                    keepHistoryCheck.Checked = provider.getBool(Defs.PN.AutoCompleteTags.ToString());
-                    compressCheck.Checked = provider.getBool(Defs.PN.WriteCurrentYearToTags.ToString());
-                    cacheFolderBox.Text = provider.getString(Defs.PN.DefaultComment.ToString());
-                    cacheEnabledCheck.Checked = provider.getBool(Defs.PN.AddArtwork.ToString());
+                    autoNumberTracksCheck.Checked = provider.getBool(Defs.PN.AutoNumberTracks.ToString());
+                    useTitleCheck.Checked = provider.getBool(Main.PreferenceKeys.UseYTTitle.ToString());
+                    autoCompleteTagsCheck.Checked = provider.getBool(Defs.PN.AutoCompleteTags.ToString());
+                    currentYearCheck.Checked = provider.getBool(Defs.PN.WriteCurrentYearToTags.ToString());
+                    commentTextBox.Text = provider.getString(Defs.PN.DefaultComment.ToString());
+                    addArtworkCheck.Checked = provider.getBool(Defs.PN.AddArtwork.ToString());
                 }
-                else if (advancedPage != null && mainTabControl.TabPages.Contains(advancedPage))
+                else if (tagsPage != null && mainTabControl.TabPages.Contains(tagsPage))
                 {
-                    mainTabControl.TabPages.Remove(advancedPage);
-                    advancedPage = null;
+                    mainTabControl.TabPages.Remove(tagsPage);
+                    tagsPage = null;
                 }
 
                 // This runs whether or not the advanced page was removed.

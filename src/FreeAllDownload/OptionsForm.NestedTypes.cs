@@ -64,17 +64,17 @@ namespace FreeAllDownload
 
             private int itemsListViewHeight;
 
-            private int dividerLabelHeight;
+            private int listRightLineHeight;
 
-            private int descriptionLabelHeight;
+            private int listLeftLineHeight;
 
-            private Point footerLabelLocation;
+            private Point listBottomLineLocation;
 
             private Point activateButtonLocation;
 
-            private Point applyButtonLocation;
+            private Point browseButtonLocation;
 
-            private Size channelLabelMaximumSize;
+            private Size exampleNameLabelMaximumSize;
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public override void Init(Form e = null)
@@ -87,12 +87,12 @@ namespace FreeAllDownload
                 // read fails. Init must run before AdjustOnDpiChange, because until then every
                 // saved value is zero.
                 itemsListViewHeight = GetControlHeight(((OptionsForm)Owner).itemsListView);
-                dividerLabelHeight = GetControlHeight(((OptionsForm)Owner).dividerLabel);
-                descriptionLabelHeight = GetControlHeight(((OptionsForm)Owner).DescriptionLabel);
-                footerLabelLocation = GetControlLocation(((OptionsForm)Owner).FooterLabel);
+                listRightLineHeight = GetControlHeight(((OptionsForm)Owner).listRightLine);
+                listLeftLineHeight = GetControlHeight(((OptionsForm)Owner).listLeftLine);
+                listBottomLineLocation = GetControlLocation(((OptionsForm)Owner).listBottomLine);
                 activateButtonLocation = GetControlLocation(((OptionsForm)Owner).activateButton);
-                applyButtonLocation = GetControlLocation(((OptionsForm)Owner).applyButton);
-                channelLabelMaximumSize = GetControlMaximumSize(((OptionsForm)Owner).channelLabel);
+                browseButtonLocation = GetControlLocation(((OptionsForm)Owner).browseButton);
+                exampleNameLabelMaximumSize = GetControlMaximumSize(((OptionsForm)Owner).exampleNameLabel);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -113,18 +113,18 @@ namespace FreeAllDownload
                 // doesn't add up. With a saved list height of 200, for example, every call sets
                 // 209.
                 SetControlHeight(((OptionsForm)Owner).itemsListView, itemsListViewHeight + 9);
-                SetControlHeight(((OptionsForm)Owner).dividerLabel, dividerLabelHeight + 9);
-                SetControlHeight(((OptionsForm)Owner).DescriptionLabel, descriptionLabelHeight + 9);
+                SetControlHeight(((OptionsForm)Owner).listRightLine, listRightLineHeight + 9);
+                SetControlHeight(((OptionsForm)Owner).listLeftLine, listLeftLineHeight + 9);
                 // The footer moves down by the same 9 pixels that the controls above it grow, so
                 // it keeps its gap below them.
-                SetControlLocation(((OptionsForm)Owner).FooterLabel, new Point(footerLabelLocation.X, footerLabelLocation.Y + 9));
+                SetControlLocation(((OptionsForm)Owner).listBottomLine, new Point(listBottomLineLocation.X, listBottomLineLocation.Y + 9));
                 // The buttons move only 1 and 2 pixels, much less than the 9-pixel growth, so only
                 // the vertical position shifts and X stays as saved.
                 SetControlLocation(((OptionsForm)Owner).activateButton, new Point(activateButtonLocation.X, activateButtonLocation.Y + 1));
-                SetControlLocation(((OptionsForm)Owner).applyButton, new Point(applyButtonLocation.X, applyButtonLocation.Y + 2));
+                SetControlLocation(((OptionsForm)Owner).browseButton, new Point(browseButtonLocation.X, browseButtonLocation.Y + 2));
                 // Only the height limit of the label is raised, by 4, and its width limit stays as
                 // saved. A width of 0 in MaximumSize means no limit in Windows Forms.
-                SetControlMaximumSize(((OptionsForm)Owner).channelLabel, new Size(channelLabelMaximumSize.Width, channelLabelMaximumSize.Height + 4));
+                SetControlMaximumSize(((OptionsForm)Owner).exampleNameLabel, new Size(exampleNameLabelMaximumSize.Width, exampleNameLabelMaximumSize.Height + 4));
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]

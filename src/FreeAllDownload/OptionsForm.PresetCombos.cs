@@ -18,11 +18,11 @@ namespace FreeAllDownload
     {
         private void InitializeLayout()
         {
-            SecondaryIconButton.ImageNorm = (System.Drawing.Image)GetResourceObject(StringTable.StringTable.Get(48792));
-            SecondaryIconButton.ImageOver = (System.Drawing.Image)GetResourceObject(StringTable.StringTable.Get(48804));
-            TertiaryIconButton.ImageNorm = (System.Drawing.Image)GetResourceObject(StringTable.StringTable.Get(48826));
-            TertiaryIconButton.ImageOver = (System.Drawing.Image)GetResourceObject(StringTable.StringTable.Get(48834));
-            PrimaryIconButton.ImageNorm = (System.Drawing.Image)GetResourceObject(StringTable.StringTable.Get(48852));
+            moveDownButton.ImageNorm = (System.Drawing.Image)GetResourceObject(StringTable.StringTable.Get(48792));
+            moveDownButton.ImageOver = (System.Drawing.Image)GetResourceObject(StringTable.StringTable.Get(48804));
+            moveUpButton.ImageNorm = (System.Drawing.Image)GetResourceObject(StringTable.StringTable.Get(48826));
+            moveUpButton.ImageOver = (System.Drawing.Image)GetResourceObject(StringTable.StringTable.Get(48834));
+            newVersionButton.ImageNorm = (System.Drawing.Image)GetResourceObject(StringTable.StringTable.Get(48852));
             itemsListView.Items.Clear();
 
 #region HostedEvent
@@ -56,19 +56,19 @@ namespace FreeAllDownload
             DownloadDateSectionItem.Tag = 2;
             SubtitleSectionItem.Tag = 3;
 
-            HintLabel.Location = itemsListView.Location;
+            listTopLine.Location = itemsListView.Location;
             // The footer starts one pixel above the list's bottom edge, so the two borders overlap
             // instead of leaving a gap.
-            FooterLabel.Location = new System.Drawing.Point(itemsListView.Left, itemsListView.Top + itemsListView.Height - 1);
-            DescriptionLabel.Location = itemsListView.Location;
+            listBottomLine.Location = new System.Drawing.Point(itemsListView.Left, itemsListView.Top + itemsListView.Height - 1);
+            listLeftLine.Location = itemsListView.Location;
             // This label sits one pixel inside the list's right edge, so the side borders overlap.
-            dividerLabel.Location = new System.Drawing.Point(itemsListView.Left + itemsListView.Width - 1, itemsListView.Top);
+            listRightLine.Location = new System.Drawing.Point(itemsListView.Left + itemsListView.Width - 1, itemsListView.Top);
 
             // The colors are applied once here because the handler only runs after the first
             // selection change.
             UpdateLabelColors(itemsListView, null);
 
-            ToolTipHelper.SetToolTip(ShowTooltipsCheck, ShowTooltipsHint());
+            ToolTipHelper.SetToolTip(useCookiesCheck, ShowTooltipsHint());
             // decimal(-1, -1, -1, false, 0) sets all 96 bits of the value with scale 0, which is
             // decimal.MaxValue, so the limit box accepts any whole number.
             LimitUpDown.Maximum = new decimal(-1, -1, -1, false, (byte)0);
@@ -76,10 +76,10 @@ namespace FreeAllDownload
 
         private void UpdateLabelColors(object sender, System.EventArgs args)
         {
-            HintLabel.ForeColor = ListFrameColor;
-            FooterLabel.ForeColor = ErrorLabelColor;
-            DescriptionLabel.ForeColor = ListBackColor;
-            dividerLabel.ForeColor = ListBackColor;
+            listTopLine.ForeColor = ListFrameColor;
+            listBottomLine.ForeColor = ErrorLabelColor;
+            listLeftLine.ForeColor = ListBackColor;
+            listRightLine.ForeColor = ListBackColor;
         }
 
         public void FillAdvancedVideoPresets()
@@ -88,7 +88,7 @@ namespace FreeAllDownload
             {
                 return;
             }
-            AdvancedPresetCombo.Items.Clear();
+            videoQualityCombo.Items.Clear();
             System.Resources.ResourceManager resourceManager = new ResourceManager(StringTable.StringTable.Get(49090), typeof(AlnoZa.Resources.CommonData).Assembly);
             foreach (AlnoZa.Presets.Preset preset in presets)
             {
@@ -100,47 +100,47 @@ namespace FreeAllDownload
                 }
                 // A preset name with no localized entry falls back to its raw name.
                 string pName = resourceManager.GetString(preset.Name);
-                this.AdvancedPresetCombo.Items.Add(String.IsNullOrEmpty(pName) ? preset.Name : pName);
+                this.videoQualityCombo.Items.Add(String.IsNullOrEmpty(pName) ? preset.Name : pName);
             }
             int videoQuality = provider.getInt(AlnoZa.AppFxApi.Defs.PN.DesiredVideoQuality.ToString());
             // The saved quality is used as an index only when it is below the item count;
             // otherwise the first item is chosen, or -1 when the list is empty. A negative saved
             // value is not rejected here.
-            this.AdvancedPresetCombo.SelectedIndex = AdvancedPresetCombo.Items.Count > 0 && videoQuality < AdvancedPresetCombo.Items.Count ? videoQuality : AdvancedPresetCombo.Items.Count > 0 ? 0 : -1;
+            this.videoQualityCombo.SelectedIndex = videoQualityCombo.Items.Count > 0 && videoQuality < videoQualityCombo.Items.Count ? videoQuality : videoQualityCombo.Items.Count > 0 ? 0 : -1;
         }
 
         private void PositionFormControls()
         {
-            AutoStartCheck.Left = KeepSourceCheck.Left + KeepSourceCheck.Width + 30;
-            accelerationConnectionsUpDown.Left = RetryCountLabel.Left + RetryCountLabel.Width + 20;
-            TimeoutUpDown.Left = TimeoutLabel.Left + TimeoutLabel.Width + 20;
-            BufferSizeUpDown.Left = UseProxyCheck.Left + UseProxyCheck.Width + 20;
-            ProxyTypeCombo.Left = ProxyTypeLabel.Left + ProxyTypeLabel.Width + 10;
+            firefoxMenuCheck.Left = ieMenuCheck.Left + ieMenuCheck.Width + 30;
+            accelerationConnectionsUpDown.Left = connectionsLabel.Left + connectionsLabel.Width + 20;
+            proxyConnectionsUpDown.Left = proxyConnectionsLabel.Left + proxyConnectionsLabel.Width + 20;
+            maxTitleLengthUpDown.Left = limitTitleCheck.Left + limitTitleCheck.Width + 20;
+            clearHistoryCombo.Left = clearHistoryLabel.Left + clearHistoryLabel.Width + 10;
 
             // Both buttons get the same fixed width so they line up.
-            CancelButton.Width = 186;
-            ConfirmButton.Width = 186;
+            openDiscordButton.Width = 186;
+            sendLogReportButton.Width = 186;
 
-            delayUpDown.Left = ConcurrencyLabel.Left + ConcurrencyLabel.Width + 24;
+            maxPlaylistVideosUpDown.Left = maxPlaylistVideosLabel.Left + maxPlaylistVideosLabel.Width + 24;
 
             // Option controls are initialized after the manual positioning above.
             InitializeOptionControls();
         }
 
-        private void FillPresetCombo()
+        private void FillSeparatorCombo()
         {
             // The selection is read before Clear resets it. Only an index above zero is restored,
             // so a previous index of 0 or -1 falls through to the first item.
-            int t = PresetCombo.SelectedIndex;
+            int t = separatorCombo.SelectedIndex;
 
-            PresetCombo.Items.Clear();
+            separatorCombo.Items.Clear();
 
             foreach (KeyValuePair<string, string> pair in DelimiterChoices)
             {
-                PresetCombo.Items.Add(new AlnoZa.Utils.NamedStr(pair.Key, (string)(pair.Key + StringTable.StringTable.Get(49052) + pair.Value + StringTable.StringTable.Get(49060))));
+                separatorCombo.Items.Add(new AlnoZa.Utils.NamedStr(pair.Key, (string)(pair.Key + StringTable.StringTable.Get(49052) + pair.Value + StringTable.StringTable.Get(49060))));
             }
 
-            PresetCombo.SelectedIndex = t > 0 && PresetCombo.Items.Count > t ? t : PresetCombo.Items.Count > 0 ? 0 : -1;
+            separatorCombo.SelectedIndex = t > 0 && separatorCombo.Items.Count > t ? t : separatorCombo.Items.Count > 0 ? 0 : -1;
         }
 
         private void LoadDateFormat()

@@ -13,68 +13,68 @@ namespace FreeAllDownload
 		public override void RememberControlValues()
 		{
 			provider.set(Defs.PN.OutputFolder.ToString(), folderTextBox.Text);
-			provider.set(Defs.PN.AutoPasteUrl.ToString(), startupCheck.Checked);
-			provider.set(Main.PreferenceKeys.AskToPastePlaylist.ToString(), winModifierCheck.Checked);
-			provider.set(Main.PreferenceKeys.AskToPasteAddedUrls.ToString(), shiftModifierCheck.Checked);
-			provider.set(Main.PreferenceKeys.AskAboutItunesUnsupportedFiles.ToString(), ctrlModifierCheck.Checked);
-			provider.set(Main.PreferenceKeys.FullDetection.ToString(), globalHotkeyCheck.Checked);
-			provider.set(Defs.PN.ShutDown.ToString(), numLockCheck.Checked);
-			provider.set(Main.PreferenceKeys.AutoDownload.ToString(), trayIconCheck.Checked);
-			provider.set(Main.PreferenceKeys.ConversionAfterDownload.ToString(), nightOnlyCheck.Checked);
-			provider.set(Main.PreferenceKeys.ClearHistoryIndex.ToString(), ProxyTypeCombo.SelectedIndex);
-			provider.set(Main.PreferenceKeys.NonVisualAccessSupport.ToString(), autoConnectCheck.Checked);
-			provider.set(Main.PreferenceKeys.SaveCover.ToString(), wakeOnScheduleCheck.Checked);
-			provider.set(Defs.PN.SaveOriginalFiles.ToString(), roundedCornersCheck.Checked);
-			provider.set(Main.PreferenceKeys.OverrideExistingFiles.ToString(), thirdOptionCheckBox.Checked);
-			provider.set(Main.PreferenceKeys.SaveHistory.ToString(), useAuthCheck.Checked);
-			provider.set(Defs.PN.DesiredVideoQuality.ToString(), AdvancedPresetCombo.SelectedIndex);
-			provider.set(Main.PreferenceKeys.MinimizeToSystemTray.ToString(), scheduleEnabledCheck.Checked);
-			provider.set(Main.PreferenceKeys.AutoRedownloadFailedVideos.ToString(), scheduleRepeatCheck.Checked);
-			provider.set(Main.PreferenceKeys.CreateFolderForPlaylist.ToString(), holidayCheck.Checked);
-			provider.set(Main.PreferenceKeys.DownloadSubtitles.ToString(), idleOnlyCheck.Checked);
-			provider.set(Defs.PN.CheckForUpdatesIndex.ToString(), idleTimeComboBox.SelectedIndex);
-			provider.set(Main.PreferenceKeys.ConversionPriority.ToString(), shutdownAfterCheck.Checked ? 1 : 0);
+			provider.set(Defs.PN.AutoPasteUrl.ToString(), autoPasteCheck.Checked);
+			provider.set(Main.PreferenceKeys.AskToPastePlaylist.ToString(), askToPastePlaylistCheck.Checked);
+			provider.set(Main.PreferenceKeys.AskToPasteAddedUrls.ToString(), askToPasteAddedUrlsCheck.Checked);
+			provider.set(Main.PreferenceKeys.AskAboutItunesUnsupportedFiles.ToString(), askAboutITunesCheck.Checked);
+			provider.set(Main.PreferenceKeys.FullDetection.ToString(), fullDetectionCheck.Checked);
+			provider.set(Defs.PN.ShutDown.ToString(), shutDownCheck.Checked);
+			provider.set(Main.PreferenceKeys.AutoDownload.ToString(), autoDownloadCheck.Checked);
+			provider.set(Main.PreferenceKeys.ConversionAfterDownload.ToString(), convertAfterDownloadCheck.Checked);
+			provider.set(Main.PreferenceKeys.ClearHistoryIndex.ToString(), clearHistoryCombo.SelectedIndex);
+			provider.set(Main.PreferenceKeys.NonVisualAccessSupport.ToString(), screenReaderCheck.Checked);
+			provider.set(Main.PreferenceKeys.SaveCover.ToString(), saveCoverCheck.Checked);
+			provider.set(Defs.PN.SaveOriginalFiles.ToString(), saveOriginalFilesCheck.Checked);
+			provider.set(Main.PreferenceKeys.OverrideExistingFiles.ToString(), overwriteFilesCheck.Checked);
+			provider.set(Main.PreferenceKeys.SaveHistory.ToString(), saveHistoryCheck.Checked);
+			provider.set(Defs.PN.DesiredVideoQuality.ToString(), videoQualityCombo.SelectedIndex);
+			provider.set(Main.PreferenceKeys.MinimizeToSystemTray.ToString(), minimizeToTrayCheck.Checked);
+			provider.set(Main.PreferenceKeys.AutoRedownloadFailedVideos.ToString(), retryFailedCheck.Checked);
+			provider.set(Main.PreferenceKeys.CreateFolderForPlaylist.ToString(), createPlaylistFolderCheck.Checked);
+			provider.set(Main.PreferenceKeys.DownloadSubtitles.ToString(), downloadSubtitlesCheck.Checked);
+			provider.set(Defs.PN.CheckForUpdatesIndex.ToString(), updateCheckCombo.SelectedIndex);
+			provider.set(Main.PreferenceKeys.ConversionPriority.ToString(), lowPriorityConversionCheck.Checked ? 1 : 0);
 			// The stored value is only overwritten while it is below 2, so a level of 2 or more
 			// set elsewhere survives this dialog; the checkbox can only switch between 0 and 1.
 			if (provider.get<int>(Main.PreferenceKeys.EnableExtraDebugLogs.ToString(), 0) < 2)
 				provider.set(Main.PreferenceKeys.EnableExtraDebugLogs.ToString(), enableLoggingCheckBox.Checked ? 1 : 0);
-			provider.set(Defs.PN.CreateITunesPlaylist.ToString(), largeIconsCheck.Checked);
-			provider.set(Defs.PN.CreateM3UPlaylist.ToString(), animationsCheck.Checked);
-			provider.set(Defs.PN.EnableSounds.ToString(), altModifierCheck.Checked);
-			provider.set(Main.PreferenceKeys.Show3DFormats.ToString(), enableProxyCheck.Checked);
-			provider.set(Defs.CommonPN.UseCookies.ToString(), ShowTooltipsCheck.Checked);
+			provider.set(Defs.PN.CreateITunesPlaylist.ToString(), iTunesPlaylistCheck.Checked);
+			provider.set(Defs.PN.CreateM3UPlaylist.ToString(), m3uPlaylistCheck.Checked);
+			provider.set(Defs.PN.EnableSounds.ToString(), enableSoundsCheck.Checked);
+			provider.set(Main.PreferenceKeys.Show3DFormats.ToString(), show3DFormatsCheck.Checked);
+			provider.set(Defs.CommonPN.UseCookies.ToString(), useCookiesCheck.Checked);
 			provider.set(Defs.PN.AccelerateEncoding.ToString(), accelerateEncodingCheckBox.Checked);
-			provider.set(Main.PreferenceKeys.EnableAcceleratedDownload.ToString(), betaChannelCheck.Checked);
-			provider.set(Main.PreferenceKeys.SkipDownloading.ToString(), fourthOptionCheckBox.Checked);
-			provider.set(Main.PreferenceKeys.SimplifiedPlaylist.ToString(), minimizeToTrayCheck.Checked);
+			provider.set(Main.PreferenceKeys.EnableAcceleratedDownload.ToString(), acceleratedDownloadCheck.Checked);
+			provider.set(Main.PreferenceKeys.SkipDownloading.ToString(), skipDownloadingCheck.Checked);
+			provider.set(Main.PreferenceKeys.SimplifiedPlaylist.ToString(), simplePlaylistCheck.Checked);
 			provider.set(Main.PreferenceKeys.NumberOfConnections.ToString(), (int)accelerationConnectionsUpDown.Value);
 			provider.set(Main.PreferenceKeys.DownloadMaxSpeed.ToString(), (int)LimitUpDown.Value);
-			provider.set(Main.PreferenceKeys.NumberOfConnectionsThroughProxy.ToString(), (int)TimeoutUpDown.Value);
+			provider.set(Main.PreferenceKeys.NumberOfConnectionsThroughProxy.ToString(), (int)proxyConnectionsUpDown.Value);
 			provider.set(Main.PreferenceKeys.MaxVideoCountForPlaylist.ToString(), (int)maxPlaylistVideosUpDown.Value);
-			provider.set(Programs.RVN.ShowInBrowserCtxMenu.ToString(), mediaKeysCheck.Checked);
-			provider.set(Main.PreferenceKeys.AddToIECtxMenu.ToString(), KeepSourceCheck.Checked);
-			provider.set(Main.PreferenceKeys.AddToFFCtxMenu.ToString(), AutoStartCheck.Checked);
-			provider.set(Main.PreferenceKeys.PreferMP4.ToString(), darkModeCheck.Checked);
-			provider.set(Main.PreferenceKeys.LimitTitleSize.ToString(), UseProxyCheck.Checked);
-			provider.set(Main.PreferenceKeys.MaxTitleLength.ToString(), (int)BufferSizeUpDown.Value);
-			provider.set(Main.PreferenceKeys.FIFOProcessing.ToString(), resumeCheck.Checked);
+			provider.set(Programs.RVN.ShowInBrowserCtxMenu.ToString(), browserMenuCheck.Checked);
+			provider.set(Main.PreferenceKeys.AddToIECtxMenu.ToString(), ieMenuCheck.Checked);
+			provider.set(Main.PreferenceKeys.AddToFFCtxMenu.ToString(), firefoxMenuCheck.Checked);
+			provider.set(Main.PreferenceKeys.PreferMP4.ToString(), convertCheck.Checked);
+			provider.set(Main.PreferenceKeys.LimitTitleSize.ToString(), limitTitleCheck.Checked);
+			provider.set(Main.PreferenceKeys.MaxTitleLength.ToString(), (int)maxTitleLengthUpDown.Value);
+			provider.set(Main.PreferenceKeys.FIFOProcessing.ToString(), fifoOrderCheck.Checked);
 			SaveProxySettings();
 
 			// The password is encrypted on every save, but it is only stored when the selected
 			// cookie site is NicoVideo; for any other site the stored login and password are left
 			// unchanged.
-			var encryptedNicoVideoPassword = ecdc.make(scheduleStartBox.Text,
+			var encryptedNicoVideoPassword = ecdc.make(accountPasswordTextBox.Text,
 														Main.PreferenceKeys.NicoVideoPasswd.ToString(), true);
 			if (cookieSiteBox.SelectedItem as string == VideoSite.NicoVideo.ToString())
 			{
 				provider.set(Main.PreferenceKeys.NicoVideoPasswd.ToString(), encryptedNicoVideoPassword);
-				provider.set(Main.PreferenceKeys.NicoVideoLogin.ToString(), logTextBox.Text);
+				provider.set(Main.PreferenceKeys.NicoVideoLogin.ToString(), accountLoginTextBox.Text);
 			}
 
-			provider.set(Defs.PN.SeparatorIndex.ToString(), PresetCombo.SelectedIndex);
-			provider.set(Defs.PN.NamePrefix.ToString(), pluginPathBox.Text);
-			provider.set(Defs.PN.NamePostfix.ToString(), pluginUrlBox.Text);
-			provider.set(Main.PreferenceKeys.LimitDownloadTo3threads.ToString(), closeToTrayCheck.Checked);
+			provider.set(Defs.PN.SeparatorIndex.ToString(), separatorCombo.SelectedIndex);
+			provider.set(Defs.PN.NamePrefix.ToString(), prefixTextBox.Text);
+			provider.set(Defs.PN.NamePostfix.ToString(), suffixTextBox.Text);
+			provider.set(Main.PreferenceKeys.LimitDownloadTo3threads.ToString(), limitTo3ThreadsCheck.Checked);
 
 			string maskOrder = "";
 			foreach (ListViewItem item in itemsListView.Items)
@@ -110,9 +110,9 @@ namespace FreeAllDownload
 			provider.set(Main.PreferenceKeys.NameFormatOrder.ToString(), maskOrder);
 
 			provider.set(Main.PreferenceKeys.SeparateEnumeration.ToString(), separateEnumerationCheck.Checked);
-			provider.set(Main.PreferenceKeys.ReverseEnumeration.ToString(), firstOptionCheckBox.Checked);
+			provider.set(Main.PreferenceKeys.ReverseEnumeration.ToString(), reverseEnumerationCheck.Checked);
 			provider.set(Main.PreferenceKeys.DateFormat.ToString(), (string)DateFormatCombo.SelectedItem);
-			provider.set(Main.PreferenceKeys.ReplaceUmlauts.ToString(), pluginEnabledCheck.Checked);
+			provider.set(Main.PreferenceKeys.ReplaceUmlauts.ToString(), replaceUmlautsCheck.Checked);
 
 			// With logging turned off the level is always stored as 0, whatever the combo shows.
 			int num = enableLoggingCheckBox.Checked ? this.GetLogLevelFromCombo() : 0;
@@ -122,15 +122,15 @@ namespace FreeAllDownload
 			// values stay as they were.
 			if (provider.getBool(Defs.PN.TagsEditingEnabled.ToString()))
 			{
-				provider.set(Defs.PN.AutoNumberTracks.ToString(), sleepCheck.Checked);
-				provider.set(Defs.PN.AutoCompleteTags.ToString(), keepHistoryCheck.Checked);
-				provider.set(Defs.PN.WriteCurrentYearToTags.ToString(), compressCheck.Checked);
-				provider.set(Defs.PN.DefaultComment.ToString(), cacheFolderBox.Text);
-				provider.set(Defs.PN.AddArtwork.ToString(), cacheEnabledCheck.Checked);
-				provider.set(Main.PreferenceKeys.UseYTTitle.ToString(), notifyCheck.Checked);
+				provider.set(Defs.PN.AutoNumberTracks.ToString(), autoNumberTracksCheck.Checked);
+				provider.set(Defs.PN.AutoCompleteTags.ToString(), autoCompleteTagsCheck.Checked);
+				provider.set(Defs.PN.WriteCurrentYearToTags.ToString(), currentYearCheck.Checked);
+				provider.set(Defs.PN.DefaultComment.ToString(), commentTextBox.Text);
+				provider.set(Defs.PN.AddArtwork.ToString(), addArtworkCheck.Checked);
+				provider.set(Main.PreferenceKeys.UseYTTitle.ToString(), useTitleCheck.Checked);
 			}
 
-			provider.set(Main.PreferenceKeys.ParseDMPlaylists.ToString(), ipv6Check.Checked);
+			provider.set(Main.PreferenceKeys.ParseDMPlaylists.ToString(), parseDMPlaylistsCheck.Checked);
 			// The cookie policy is stored as the mapped value, not as the combo index.
 			int value =
 				this.GetCookiePolicy();
@@ -167,24 +167,24 @@ namespace FreeAllDownload
 		{
 			// Selection 2 needs a valid proxy name; if the name is invalid the selection is reset
 			// to 0 before it is stored, so an unusable proxy setting is never saved.
-			if (languageComboBox.SelectedIndex == 2 && !FormattingFunctions.IsProxyNameValid(valueTextBox.Text))
-				languageComboBox.SelectedIndex = 0;
+			if (proxyModeCombo.SelectedIndex == 2 && !FormattingFunctions.IsProxyNameValid(proxyAddressTextBox.Text))
+				proxyModeCombo.SelectedIndex = 0;
 
 			// An empty port with selection 2 is filled with the default proxy port, so the port is
 			// never stored empty in that mode.
-			if (languageComboBox.SelectedIndex == 2 && string.IsNullOrEmpty(filterTextBox.Text))
-				filterTextBox.Text = WebDefs.kDefaultProxyPort.ToString();
+			if (proxyModeCombo.SelectedIndex == 2 && string.IsNullOrEmpty(proxyPortTextBox.Text))
+				proxyPortTextBox.Text = WebDefs.kDefaultProxyPort.ToString();
 
-			provider.set(Defs.CommonPN.UseProxy.ToString(), languageComboBox.SelectedIndex);
+			provider.set(Defs.CommonPN.UseProxy.ToString(), proxyModeCombo.SelectedIndex);
 
 			// The same encrypted password and user name go to both the proxy keys and the system
 			// proxy keys, so the two always hold the same credentials after a save.
-			string encryptedPassword = ecdc.make(pathTextBox.Text, Defs.PN.ProxyPassword.ToString(), true);
-			provider.set(Defs.PN.ProxyAddress.ToString(), valueTextBox.Text);
-			provider.set(Defs.PN.ProxyPort.ToString(), filterTextBox.Text);
-			provider.set(Defs.PN.ProxyUserName.ToString(), nameTextBox.Text);
+			string encryptedPassword = ecdc.make(proxyPasswordTextBox.Text, Defs.PN.ProxyPassword.ToString(), true);
+			provider.set(Defs.PN.ProxyAddress.ToString(), proxyAddressTextBox.Text);
+			provider.set(Defs.PN.ProxyPort.ToString(), proxyPortTextBox.Text);
+			provider.set(Defs.PN.ProxyUserName.ToString(), proxyUserTextBox.Text);
 			provider.set(Defs.PN.ProxyPassword.ToString(), encryptedPassword);
-			provider.set(Defs.PN.SystemProxyUserName.ToString(), nameTextBox.Text);
+			provider.set(Defs.PN.SystemProxyUserName.ToString(), proxyUserTextBox.Text);
 			provider.set(Defs.PN.SystemProxyPassword.ToString(), encryptedPassword);
 		}
 
@@ -215,7 +215,7 @@ namespace FreeAllDownload
 			UpdateCheckResult result = provider.get<UpdateCheckResult>(Defs.PN.CheckUpdateResult.ToString(), UpdateCheckResult.VersionIsUpToDate);
 			// The button shows only when the stored result says an update is available; with no
 			// stored result the up-to-date default keeps it hidden.
-			PrimaryIconButton.Visible = result == UpdateCheckResult.UpdateIsAvailable;
+			newVersionButton.Visible = result == UpdateCheckResult.UpdateIsAvailable;
 		}
 	}
 }

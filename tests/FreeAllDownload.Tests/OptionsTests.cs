@@ -44,7 +44,7 @@ public class OptionsTests
             finally
             {
                 if (form != null && form.Visible && form.DialogResult == DialogResult.None)
-                    AppFixture.Get<Button>(form, "okButton").PerformClick();
+                    AppFixture.Get<Button>(form, "cancelButton").PerformClick();
             }
         };
         timer.Start();
@@ -69,19 +69,19 @@ public class OptionsTests
             WithDialog(main, AppFixture.Get<ToolStripMenuItem>(main, "settingsMenuItem2").PerformClick, form =>
             {
                 Control<TextBox>(form, "folderTextBox").Text = folder;
-                Control<TextBox>(form, "pluginPathBox").Text = "pre";
-                Control<ComboBox>(form, "PresetCombo").SelectedIndex = 3;
+                Control<TextBox>(form, "prefixTextBox").Text = "pre";
+                Control<ComboBox>(form, "separatorCombo").SelectedIndex = 3;
                 // "Start downloading automatically".
-                Control<CheckBox>(form, "trayIconCheck").Checked = true;
+                Control<CheckBox>(form, "autoDownloadCheck").Checked = true;
                 // The author part, ticked and moved to the top of the list, comes before the title.
-                Control<TabControl>(form, "mainTabControl").SelectedTab = Control<TabPage>(form, "pluginsPage");
+                Control<TabControl>(form, "mainTabControl").SelectedTab = Control<TabPage>(form, "fileNamePage");
                 ListView parts = Control<ListView>(form, "itemsListView");
                 ListViewItem author = parts.Items.Cast<ListViewItem>().First(i => (OptionsForm.NamePart)i.Tag == OptionsForm.NamePart.Author);
                 author.Checked = true;
                 author.Selected = true;
                 for (int i = 0; i < parts.Items.Count; i++)
-                    Control<IconButton>(form, "TertiaryIconButton").PerformClick();
-                Control<Button>(form, "saveButton").PerformClick();
+                    Control<IconButton>(form, "moveUpButton").PerformClick();
+                Control<Button>(form, "okButton").PerformClick();
             });
             // What the name builder reads (the built name itself is hidden behind a StringTable format).
             PropsProvider provider = main.GetProvider();
@@ -101,7 +101,7 @@ public class OptionsTests
         try
         {
             WithDialog(next, AppFixture.Get<ToolStripMenuItem>(next, "settingsMenuItem2").PerformClick,
-                form => Assert.Equal("pre", Control<TextBox>(form, "pluginPathBox").Text));
+                form => Assert.Equal("pre", Control<TextBox>(form, "prefixTextBox").Text));
         }
         finally { next.Close(); }
     }
@@ -118,7 +118,7 @@ public class OptionsTests
                 Assert.Equal(folder, Control<TextBox>(form, "folderTextBox").Text);
                 Control<TextBox>(form, "folderTextBox").Text = AppFixture.NewFolder();
                 // okButton is the dialog's Cancel button (saveButton is its OK).
-                Control<Button>(form, "okButton").PerformClick();
+                Control<Button>(form, "cancelButton").PerformClick();
             });
             Assert.Equal(folder, main.GetProvider().getString(Defs.PN.OutputFolder.ToString()));
         }
@@ -133,7 +133,7 @@ public class OptionsTests
         {
             WithDialog(main, AppFixture.Get<IconButton>(main, "SettingsIconButton").PerformClick, form =>
             {
-                TextBox port = Control<TextBox>(form, "filterTextBox");
+                TextBox port = Control<TextBox>(form, "proxyPortTextBox");
                 port.Text = "abc";
                 Assert.False(form.ValidateChildren());
                 port.Text = "8080";
