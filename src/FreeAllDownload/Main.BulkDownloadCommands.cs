@@ -159,9 +159,9 @@ namespace FreeAllDownload
     }
     #endregion
 
-    #region [PausePendingItems]
+    #region [ResumeItems]
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void PausePendingItems(DliItem item)
+    private void ResumeItems(DliItem item)
     {
       if (Log.IsDebugEnabled)
       {
@@ -198,9 +198,9 @@ namespace FreeAllDownload
     }
     #endregion
 
-    #region [StartDownloadingItems]
+    #region [PauseItems]
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void StartDownloadingItems(DliItem item)
+    private void PauseItems(DliItem item)
     {
       if (Log.IsDebugEnabled)
       {

@@ -18,7 +18,7 @@ namespace FreeAllDownload
 		/// Calls PauseProgress only when no item is both in progress and not paused; one running
 		/// item returns early. An empty list also reaches PauseProgress.
 		/// </summary>
-		private void ResumePausedItems()
+		private void PauseProgressWhenIdle()
 		{
 			foreach (DliItem current in downloadView.Items)
 			{
@@ -133,13 +133,13 @@ namespace FreeAllDownload
 			int dliItemCount = downloadView.SelectedItems.Count;
 			bool enabled;
 			menuAddItem.Enabled = addButton.Enabled;
-			menuRetryFailed.Enabled = HasUnfinishedItems();
+			menuResume.Enabled = HasUnfinishedItems();
 			menuDelete.Enabled = (dliItemCount > 0);
 			menuPause.Enabled = (dliItemCount > 0);
 			// Needs a failed item somewhere in the list, not in the selection, and nothing
 			// pending.
-			menuOpenFile.Enabled = (HasFailedItemOrSubItem() && !hasPendingItems);
-			menuClearSelection.Enabled = (dliItemCount > 0);
+			menuRetryFailed.Enabled = (HasFailedItemOrSubItem() && !hasPendingItems);
+			menuDownloadAgain.Enabled = (dliItemCount > 0);
 			menuRemove.Enabled = (dliItemCount > 0);
 			menuOpenFolder.Enabled = (dliItemCount > 0);
 			menuStop.Enabled = (dliItemCount > 0);
@@ -155,15 +155,15 @@ namespace FreeAllDownload
 					enabled = downloadView.SelectedItems[0].State == DliItem.ItemState.Completed;
 					if (AlnoZa.Utils.VideoDefs.IsVideoFormat(dliItemInfo.OutputFileNameAfterDownloading))
 					{
-						menuQuality.Text = Strings.MenuPlay;
+						menuPlay.Text = Strings.MenuPlay;
 					}
 					else
 					{
-						menuQuality.Text = Strings.MenuOpen;
+						menuPlay.Text = Strings.MenuOpen;
 					}
 				}
 			}
-			menuQuality.Visible = enabled;
+			menuPlay.Visible = enabled;
 			menuStart.Enabled = AnySelectedPending();
 			menuPresets.Enabled = AnySelectedNotExcluded();
 			// Rebuilding may switch menuPresets off again when no preset fits, so it must run
@@ -172,7 +172,7 @@ namespace FreeAllDownload
 			{
 				RebuildPresetMenu();
 			}
-			menuCancel.Enabled = AnySelectedReady();
+			menuOutputFolder.Enabled = AnySelectedReady();
 		}
 		
 		private void RebuildPresetMenu()

@@ -51,7 +51,7 @@ namespace FreeAllDownload
         private ToolStripMenuItem standardMenuItem7;
         private ToolStripMenuItem standardMenuItem8;
         private ToolStripMenuItem standardMenuItem9;
-        private ToolStripMenuItem DownloadExToolStripMenuItem;
+        private ToolStripMenuItem getTagsMenuItem;
         private ToolStripMenuItem tagsMenuItem;
         private ToolStripSeparator tagsSeparator;
         private ToolStripMenuItem DownloadMusicStripMenuItem;
@@ -145,11 +145,11 @@ namespace FreeAllDownload
             this.listContextMenu = new ContextMenuStrip(this.components);
             this.menuAddItem = new ToolStripMenuItem();
             this.menuDelete = new ToolStripMenuItem();
-            this.menuRetryFailed = new ToolStripMenuItem();
+            this.menuResume = new ToolStripMenuItem();
             this.menuSeparator01 = new ToolStripSeparator();
             this.menuRemove = new ToolStripMenuItem();
             this.filterMenuItem = new ToolStripMenuItem();
-            this.menuClearSelection = new ToolStripMenuItem();
+            this.menuDownloadAgain = new ToolStripMenuItem();
             this.presetComboBox = new ComboBox();
             this.selectAllMenuItem = new ToolStripMenuItem();
             this.menuSeparator02 = new ToolStripSeparator();
@@ -169,7 +169,7 @@ namespace FreeAllDownload
             this.exitMenuItem = new ToolStripMenuItem();
             this.mainToolTip = new ToolTip(this.components);
             this.actionButton = new Button();
-            this.settingsMenuItem2 = new ToolStripMenuItem();
+            this.openOptionsMenuItem = new ToolStripMenuItem();
             this.languageMenuItem = new ToolStripMenuItem();
             this.proxyMenuItem = new ToolStripMenuItem();
             this.activateMenuItem = new ToolStripMenuItem();
@@ -180,7 +180,7 @@ namespace FreeAllDownload
             this.autoDownloadMenuItem = new ToolStripMenuItem();
             this.shutDownMenuItem = new ToolStripMenuItem();
             this.viewMenuItem = new ToolStripMenuItem();
-            this.menuQuality = new ToolStripMenuItem();
+            this.menuPlay = new ToolStripMenuItem();
             this.menuSeparator07 = new ToolStripSeparator();
             this.registerMenuItem = new ToolStripMenuItem();
             this.menuSeparator08 = new ToolStripSeparator();
@@ -211,7 +211,7 @@ namespace FreeAllDownload
             this.menuSeparator15 = new ToolStripSeparator();
             this.downloadMenuItem = new ToolStripMenuItem();
             this.menuSeparator16 = new ToolStripSeparator();
-            this.formatMenu = new ToolStripMenuItem();
+            this.languagesMenu = new ToolStripMenuItem();
             this.menuSeparator17 = new ToolStripSeparator();
             this.pauseMenuItem = new ToolStripMenuItem();
             this.menuSeparator18 = new ToolStripSeparator();
@@ -242,7 +242,7 @@ namespace FreeAllDownload
             this.AddIconButton = new IconButton();
             this.RemoveIconButton = new IconButton();
             this.SettingsIconButton = new IconButton();
-            this.menuOpenFile = new ToolStripMenuItem();
+            this.menuRetryFailed = new ToolStripMenuItem();
             this.stopMenuItem = new ToolStripMenuItem();
             this.restartMenuItem = new ToolStripMenuItem();
             this.pauseAllMenuItem = new ToolStripMenuItem();
@@ -278,13 +278,13 @@ namespace FreeAllDownload
             this.menuSeparator25 = new ToolStripSeparator();
             this.HelpLinkLabel = new LinkLabel();
             this.popularSeparator = new ToolStripSeparator();
-            this.fallbackMenuItem = new ToolStripMenuItem();
+            this.configurePopularMenuItem = new ToolStripMenuItem();
             this.statusTimer = new System.Windows.Forms.Timer(this.components);
             this.notifyMenuItem = new ToolStripMenuItem();
             this.trayIcon = new NotifyIcon(this.components);
             this.trayContextMenu = new ContextMenuStrip(this.components);
             this.notifyShowMenuItem = new ToolStripMenuItem();
-            this.menuCancel = new ToolStripMenuItem();
+            this.menuOutputFolder = new ToolStripMenuItem();
             this.headerPanel = new Panel();
             this.statusLabel2 = new Label();
             this.iconPictureBox = new PictureBox();
@@ -301,7 +301,7 @@ namespace FreeAllDownload
             this.removeAllMenuItem = new ToolStripMenuItem();
             this.clearCompletedMenuItem = new ToolStripMenuItem();
             this.updateLinkLabel = new LinkLabel();
-            this.settingsMenuItem = new ToolStripMenuItem();
+            this.toolsMenuItem = new ToolStripMenuItem();
             this.helpMenuItem = new ToolStripMenuItem();
             this.textItem1 = new Label();
             this.textItem2 = new Label();
@@ -340,7 +340,7 @@ namespace FreeAllDownload
             this.standardMenuItem7 = new ToolStripMenuItem();
             this.standardMenuItem8 = new ToolStripMenuItem();
             this.standardMenuItem9 = new ToolStripMenuItem();
-            this.DownloadExToolStripMenuItem = new ToolStripMenuItem();
+            this.getTagsMenuItem = new ToolStripMenuItem();
             this.tagsMenuItem = new ToolStripMenuItem();
             this.tagsSeparator = new ToolStripSeparator();
             this.DownloadMusicStripMenuItem = new ToolStripMenuItem();
@@ -361,10 +361,10 @@ namespace FreeAllDownload
             this.editMenuItem.Text = "&Edit";
             this.viewMenuItem.Text = "&View";
             this.popularMenu.Text = "&Popular";
-            this.settingsMenuItem.Text = "&Tools";
+            this.toolsMenuItem.Text = "&Tools";
             this.helpMenuItem.Text = "&Help";
             this.mainMenuStrip.Items.AddRange(new ToolStripItem[] {
-                this.downloadMenuItem, this.editMenuItem, this.viewMenuItem, this.popularMenu, this.settingsMenuItem, this.helpMenuItem });
+                this.downloadMenuItem, this.editMenuItem, this.viewMenuItem, this.popularMenu, this.toolsMenuItem, this.helpMenuItem });
 
             // Downloads: the commands for the whole list. Pause and resume act on the selection
             // when there is one.
@@ -378,9 +378,9 @@ namespace FreeAllDownload
             this.downloadAllMenuItem.Text = "&Download all";
             this.downloadAllMenuItem.Click += new EventHandler(this.OnMainFormLoad2);
             this.pauseAllMenuItem.Text = "Pa&use";
-            this.pauseAllMenuItem.Click += new EventHandler(this.OnListSelectionUpdated);
+            this.pauseAllMenuItem.Click += new EventHandler(this.OnPauseClick);
             this.resumeAllMenuItem.Text = "&Resume";
-            this.resumeAllMenuItem.Click += new EventHandler(this.OnRemoveSelectedClick);
+            this.resumeAllMenuItem.Click += new EventHandler(this.OnResumeClick);
             this.stopMenuItem.Text = "&Stop all";
             this.stopMenuItem.Click += (sender, e) => this.CollectActiveItems();
             this.cancelAllMenuItem.Text = "&Cancel all";
@@ -417,18 +417,18 @@ namespace FreeAllDownload
             this.showStatsMenuItem.Text = "&Statistics";
             this.showStatsMenuItem.Click += new EventHandler(this.OnStatisticsClicked);
             // The language items are made by BuildLanguageMenu; a click runs OnPresetChosen.
-            this.formatMenu.Text = "&Language";
-            this.viewMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.historyMenuItem, this.showStatsMenuItem, this.formatMenu });
+            this.languagesMenu.Text = "&Language";
+            this.viewMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.historyMenuItem, this.showStatsMenuItem, this.languagesMenu });
 
             // Popular: BuildPopularMenu fills it with the lists, the separator and the item that
             // configures them.
-            this.fallbackMenuItem.Text = "&Configure...";
-            this.fallbackMenuItem.Click += new EventHandler(this.OnConfigurePopularListClick);
-            this.popularMenu.DropDownItems.AddRange(new ToolStripItem[] { this.popularSeparator, this.fallbackMenuItem });
+            this.configurePopularMenuItem.Text = "&Configure...";
+            this.configurePopularMenuItem.Click += new EventHandler(this.OnConfigurePopularListClick);
+            this.popularMenu.DropDownItems.AddRange(new ToolStripItem[] { this.popularSeparator, this.configurePopularMenuItem });
 
             // Tools. SetCulture hides the tag items when the edition doesn't edit tags.
-            this.settingsMenuItem2.Text = "&Options...";
-            this.settingsMenuItem2.Click += new EventHandler(this.ApplySettings);
+            this.openOptionsMenuItem.Text = "&Options...";
+            this.openOptionsMenuItem.Click += new EventHandler(this.ApplySettings);
             this.downloadSubtitlesMenuItem.Text = "Download &subtitles";
             this.downloadSubtitlesMenuItem.CheckOnClick = true;
             this.downloadSubtitlesMenuItem.Click += new EventHandler(this.OnDownloadSubtitlesChanged);
@@ -437,15 +437,15 @@ namespace FreeAllDownload
             this.fullDetectionMenuItem.Click += new EventHandler(this.toolStripMenuItemFullDetection_Click);
             this.tagsMenuItem.Text = "Edit &tags...";
             this.tagsMenuItem.Click += new EventHandler(this.OnConvertClicked);
-            this.DownloadExToolStripMenuItem.Text = "&Get tags";
-            this.DownloadExToolStripMenuItem.Click += new EventHandler(this.OnGetTagsClick);
+            this.getTagsMenuItem.Text = "&Get tags";
+            this.getTagsMenuItem.Click += new EventHandler(this.OnGetTagsClick);
             this.proxyMenuItem.Text = "Connection &troubleshooter...";
             this.proxyMenuItem.Click += new EventHandler(this.RunTroubleshooter);
             // BuildMoreProgramsMenu adds the company's programs installed here.
             this.moreProgramsMenuItem.Text = "&More programs";
-            this.settingsMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
-                this.settingsMenuItem2, this.downloadSubtitlesMenuItem, this.fullDetectionMenuItem, this.tagsSeparator, this.tagsMenuItem,
-                this.DownloadExToolStripMenuItem, this.menuSeparator24, this.proxyMenuItem, this.moreProgramsMenuItem });
+            this.toolsMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
+                this.openOptionsMenuItem, this.downloadSubtitlesMenuItem, this.fullDetectionMenuItem, this.tagsSeparator, this.tagsMenuItem,
+                this.getTagsMenuItem, this.menuSeparator24, this.proxyMenuItem, this.moreProgramsMenuItem });
 
             // Help: the company's pages, the reports and the update check.
             this.standardMenuItem1.Text = "&Help";
@@ -504,28 +504,28 @@ namespace FreeAllDownload
             this.menuStart.Text = "&Download";
             this.menuStart.Click += new EventHandler(this.OnMainFormLoad2);
             this.menuPause.Text = "&Pause";
-            this.menuPause.Click += new EventHandler(this.OnListSelectionUpdated);
-            this.menuRetryFailed.Text = "R&esume";
-            this.menuRetryFailed.Click += new EventHandler(this.OnRemoveSelectedClick);
+            this.menuPause.Click += new EventHandler(this.OnPauseClick);
+            this.menuResume.Text = "R&esume";
+            this.menuResume.Click += new EventHandler(this.OnResumeClick);
             this.menuStop.Text = "S&top all";
             this.menuStop.Click += (sender, e) => this.CollectActiveItems();
-            this.menuOpenFile.Text = "Retry &failed";
-            this.menuOpenFile.Click += new EventHandler(this.OnRetryFailedClick);
-            this.menuQuality.Text = "P&lay";
-            this.menuQuality.Click += new EventHandler(this.OpenSelectedFiles);
+            this.menuRetryFailed.Text = "Retry &failed";
+            this.menuRetryFailed.Click += new EventHandler(this.OnRetryFailedClick);
+            this.menuPlay.Text = "P&lay";
+            this.menuPlay.Click += new EventHandler(this.OpenSelectedFiles);
             this.menuOpenFolder.Text = "Open output &folder";
             this.menuOpenFolder.Click += new EventHandler(this.OnOpenOutputClicked);
-            this.menuCancel.Text = "&Output folder...";
-            this.menuCancel.Click += new EventHandler(this.OnBrowseOutputClicked);
+            this.menuOutputFolder.Text = "&Output folder...";
+            this.menuOutputFolder.Click += new EventHandler(this.OnBrowseOutputClicked);
             this.menuPresets.Text = "Pre&set";
-            this.menuClearSelection.Text = "Download &again";
-            this.menuClearSelection.Click += new EventHandler(this.DownloadSelectedAgain);
+            this.menuDownloadAgain.Text = "Download &again";
+            this.menuDownloadAgain.Click += new EventHandler(this.DownloadSelectedAgain);
             this.menuDelete.Text = "&Remove";
             this.menuDelete.Click += new EventHandler(this.OnListItemActivated);
             this.listContextMenu.Items.AddRange(new ToolStripItem[] {
-                this.menuAddItem, this.menuSeparator01, this.menuStart, this.menuPause, this.menuRetryFailed, this.menuStop,
-                this.menuOpenFile, this.menuSeparator02, this.menuQuality, this.menuOpenFolder, this.menuCancel, this.menuPresets,
-                this.menuSeparator03, this.menuClearSelection, this.menuDelete });
+                this.menuAddItem, this.menuSeparator01, this.menuStart, this.menuPause, this.menuResume, this.menuStop,
+                this.menuRetryFailed, this.menuSeparator02, this.menuPlay, this.menuOpenFolder, this.menuOutputFolder, this.menuPresets,
+                this.menuSeparator03, this.menuDownloadAgain, this.menuDelete });
             this.listContextMenu.Opening += new CancelEventHandler(this.OnContextMenuOpening);
             this.listContextMenu.Closing += new ToolStripDropDownClosingEventHandler(this.OnDropDownClosing);
 

@@ -214,10 +214,10 @@ namespace FreeAllDownload
                     }
                     break;
 
-                // A pause click calls StartDownloadingItems and a stop click calls
+                // A pause click calls PauseItems and a stop click calls
                 // ClearAllDownloads for the row's item.
                 case ListItemActionType.PauseButtonClicked:
-                    this.StartDownloadingItems(e.Item);
+                    this.PauseItems(e.Item);
                     break;
 
                 case ListItemActionType.StopButtonClicked:

@@ -96,7 +96,7 @@ namespace FreeAllDownload
 
             downloadView.Refresh(true);
             UpdateStatusBar();
-            StartDownloadWorker();
+            SaveAndRefreshList();
         }
 
       

@@ -67,28 +67,28 @@ namespace FreeAllDownload
             RemoveItemsFromView(null);
         }
 
-        private void OnListSelectionUpdated(object sender, EventArgs e)
+        private void OnPauseClick(object sender, EventArgs e)
         {
             if (downloadView.SelectedItems.Count == 0)
             {
-                StartDownloadingItems(null);
-                ResumePausedItems();
+                PauseItems(null);
+                PauseProgressWhenIdle();
             }
             else
             {
-                StopSelectedItems(sender, e);
+                PauseSelected(sender, e);
             }
         }
 
-        private void OnRemoveSelectedClick(object sender, EventArgs e)
+        private void OnResumeClick(object sender, EventArgs e)
         {
             if (downloadView.SelectedItems.Count == 0)
             {
-                PausePendingItems(null);
+                ResumeItems(null);
                 return;
             }
 
-            PauseSelectedItems(sender, e);
+            ResumeSelected(sender, e);
         }
 
         private void ExportUrlListToFile(object sender, EventArgs e)
@@ -140,7 +140,7 @@ namespace FreeAllDownload
 
         private void OnRefreshListClick(object sender, EventArgs e)
         {
-            StartDownloadWorker();
+            SaveAndRefreshList();
         }
 
         private void OnAddItemClick(object sender, EventArgs e)

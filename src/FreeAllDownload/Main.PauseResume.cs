@@ -96,7 +96,7 @@ namespace FreeAllDownload
 			}
 			else if (e.State == DliItem.ItemState.Paused)
 			{
-				this.PausePendingItems(e);
+				this.ResumeItems(e);
 			}
 			this.queuedItems.Add(e);
 			this.RefreshItemStatus(e);

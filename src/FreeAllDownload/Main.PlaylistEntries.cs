@@ -106,7 +106,7 @@ namespace FreeAllDownload
             }
 
             UpdateStatusBar();
-            StartDownloadWorker();
+            SaveAndRefreshList();
 
             // Once the list is empty, idleTimer runs. Its tick switches itself off and clears the
             // error message, so that happens once per empty list.

@@ -94,7 +94,7 @@ namespace FreeAllDownload
 			// otherwise precedes it.
 			if (psiItems == null || psiItems.Count == 0)
 			{
-				popularMenu.DropDownItems.Add(fallbackMenuItem);
+				popularMenu.DropDownItems.Add(configurePopularMenuItem);
 				return;
 			}
 			
@@ -138,7 +138,7 @@ namespace FreeAllDownload
 			}
 			
 			popularMenu.DropDownItems.Add(popularSeparator);
-			popularMenu.DropDownItems.Add(fallbackMenuItem);
+			popularMenu.DropDownItems.Add(configurePopularMenuItem);
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]

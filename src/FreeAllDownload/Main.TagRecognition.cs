@@ -44,21 +44,21 @@ namespace FreeAllDownload
 			
 			// One pass finds both the current and requested items by the culture name kept in each
 			// Tag.
-			for (i = 0; i < this.formatMenu.DropDownItems.Count; i++)
+			for (i = 0; i < this.languagesMenu.DropDownItems.Count; i++)
 			{
-				if (this.formatMenu.DropDownItems [i].Tag as string == currentCulture)
+				if (this.languagesMenu.DropDownItems [i].Tag as string == currentCulture)
 				{
 					currentIndex = i;
 				}
 				
-				if (this.formatMenu.DropDownItems [i].Tag as string == cultureName)
+				if (this.languagesMenu.DropDownItems [i].Tag as string == cultureName)
 				{
 					newIndex = i;
 				}
 			}
 			
-			(this.formatMenu.DropDownItems [currentIndex] as ToolStripMenuItem).Checked = false;
-			(this.formatMenu.DropDownItems [newIndex] as ToolStripMenuItem).Checked = true;
+			(this.languagesMenu.DropDownItems [currentIndex] as ToolStripMenuItem).Checked = false;
+			(this.languagesMenu.DropDownItems [newIndex] as ToolStripMenuItem).Checked = true;
 			
 			// The culture is applied and saved only after the checks are moved.
 			ApplyCulture (cultureName);

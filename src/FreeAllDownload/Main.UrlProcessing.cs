@@ -160,9 +160,7 @@ namespace FreeAllDownload
                         bMessagesAboutBrokenLinks = true;
                         continue;
                     }
-                    // IsDuplicateUrl returns false when the URL should be skipped, not when it is
-                    // a duplicate.
-                    if (checkDuplicates && !IsDuplicateUrl(curUrl))
+                    if (checkDuplicates && !ShouldAddUrl(curUrl))
                     {
                         continue;
                     }
@@ -380,7 +378,7 @@ namespace FreeAllDownload
                     if (DvsMain.Log != null)
                     {
                         fullSaveList();
-                        StartDownloadWorker();
+                        SaveAndRefreshList();
                     }
                     else
                     {
@@ -436,7 +434,7 @@ namespace FreeAllDownload
             return url.Length - firstDot >= 2;
         }
 
-        bool IsDuplicateUrl(string url)
+        bool ShouldAddUrl(string url)
         {
             if (DvsMain.Log.IsDebugEnabled)
             {

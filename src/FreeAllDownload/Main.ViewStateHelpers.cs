@@ -96,7 +96,7 @@ namespace FreeAllDownload
         /// <summary>
         /// Brings the list, its saved copy and the commands up to date after a change.
         /// </summary>
-        private void StartDownloadWorker()
+        private void SaveAndRefreshList()
         {
             fullSaveList();
             RefreshItemList();
@@ -347,7 +347,7 @@ namespace FreeAllDownload
         private void ApplyLocalizedMenuText()
         {
             exitMenuItem.Text = tr("Exit");
-            settingsMenuItem2.Text = tr("Settings");
+            openOptionsMenuItem.Text = tr("Settings");
             historyMenuItem.Text = tr("History");
             aboutMenuItem.Text = tr("About");
         }

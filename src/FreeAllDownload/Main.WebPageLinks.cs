@@ -19,25 +19,25 @@ namespace FreeAllDownload
             // disabled, and the settings item is hidden.
             activateMenuItem.Enabled = !m_bActivated;
             activateMenuItem.Checked = m_bActivated;
-            settingsMenuItem.Visible = !m_bActivated;
+            toolsMenuItem.Visible = !m_bActivated;
             // Debug is available only while the download list has at least one item.
             debugMenuItem.Enabled = downloadView.Items.Count > 0;
         }
 
-        private void StopSelectedItems(object sender, EventArgs e)
+        private void PauseSelected(object sender, EventArgs e)
         {
             foreach (DliItem item in downloadView.SelectedItems)
             {
-                StartDownloadingItems(item);
+                PauseItems(item);
             }
         }
 
-        private void PauseSelectedItems(object sender, EventArgs e)
+        private void ResumeSelected(object sender, EventArgs e)
         {
-            // Each selected item is handed to PausePendingItems on its own, not as a batch.
+            // Each selected item is handed to ResumeItems on its own, not as a batch.
             foreach (DliItem item in downloadView.SelectedItems)
             {
-                PausePendingItems(item);
+                ResumeItems(item);
             }
         }
 

@@ -49,14 +49,14 @@ namespace FreeAllDownload
             cultures.AddRange(LocaleUtils.CulturesSupportedOnSite);
             if (!cultures.Contains(current))
                 cultures.Insert(0, current);
-            formatMenu.DropDownItems.Clear();
+            languagesMenu.DropDownItems.Clear();
             foreach (string culture in cultures)
             {
                 ToolStripMenuItem item = new ToolStripMenuItem(CultureInfo.GetCultureInfo(culture).NativeName);
                 item.Tag = culture;
                 item.Checked = culture == current;
                 item.Click += new EventHandler(OnPresetChosen);
-                formatMenu.DropDownItems.Add(item);
+                languagesMenu.DropDownItems.Add(item);
             }
         }
 

@@ -254,7 +254,7 @@ namespace FreeAllDownload
 
         private ToolStripMenuItem menuDelete;
 
-        private ToolStripMenuItem menuRetryFailed;
+        private ToolStripMenuItem menuResume;
 
         private ToolStripSeparator menuSeparator01;
 
@@ -262,7 +262,7 @@ namespace FreeAllDownload
 
         private ToolStripMenuItem filterMenuItem;
 
-        private ToolStripMenuItem menuClearSelection;
+        private ToolStripMenuItem menuDownloadAgain;
 
         private ComboBox presetComboBox;
 
@@ -302,7 +302,7 @@ namespace FreeAllDownload
 
         private Button actionButton;
 
-        private ToolStripMenuItem settingsMenuItem2;
+        private ToolStripMenuItem openOptionsMenuItem;
 
         private ToolStripMenuItem languageMenuItem;
 
@@ -324,7 +324,7 @@ namespace FreeAllDownload
 
         private ToolStripMenuItem viewMenuItem;
 
-        private ToolStripMenuItem menuQuality;
+        private ToolStripMenuItem menuPlay;
 
         private ToolStripSeparator menuSeparator07;
 
@@ -386,7 +386,7 @@ namespace FreeAllDownload
 
         private ToolStripSeparator menuSeparator16;
 
-        private ToolStripMenuItem formatMenu;
+        private ToolStripMenuItem languagesMenu;
 
         private ToolStripSeparator menuSeparator17;
 
@@ -448,7 +448,7 @@ namespace FreeAllDownload
 
         private IconButton SettingsIconButton;
 
-        private ToolStripMenuItem menuOpenFile;
+        private ToolStripMenuItem menuRetryFailed;
 
         private ToolStripMenuItem stopMenuItem;
 
@@ -520,7 +520,7 @@ namespace FreeAllDownload
 
         private ToolStripSeparator popularSeparator;
 
-        private ToolStripMenuItem fallbackMenuItem;
+        private ToolStripMenuItem configurePopularMenuItem;
 
         private System.Windows.Forms.Timer statusTimer;
 
@@ -532,7 +532,7 @@ namespace FreeAllDownload
 
         private ToolStripMenuItem notifyShowMenuItem;
 
-        private ToolStripMenuItem menuCancel;
+        private ToolStripMenuItem menuOutputFolder;
 
         private Panel headerPanel;
 
@@ -566,7 +566,7 @@ namespace FreeAllDownload
 
         private LinkLabel updateLinkLabel;
 
-        private ToolStripMenuItem settingsMenuItem;
+        private ToolStripMenuItem toolsMenuItem;
 
         private ToolStripMenuItem helpMenuItem;
 

@@ -149,7 +149,7 @@ namespace FreeAllDownload
 
 			if (!FormattingFunctions.IsTrueValue(propman[App_TagsEditingEnabled_EN]))
 			{
-				DownloadExToolStripMenuItem.Visible = false;
+				getTagsMenuItem.Visible = false;
 				menuRepeat.Visible = false;
 				tagsMenuItem.Visible = false;
 				tagsSeparator.Visible = false;

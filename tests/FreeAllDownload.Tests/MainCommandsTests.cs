@@ -157,7 +157,7 @@ public class MainCommandsTests
         {
             DliItem item = Paste(main, url, DliItem.ItemState.Ready);
 
-            ClickInContextMenu(main, item, "menuClearSelection");
+            ClickInContextMenu(main, item, "menuDownloadAgain");
             Assert.True(AppFixture.Pump(() => View(main).Items.Count(i => i.Url == url) == 2, 10));
 
             View(main).SelectItem(item);
@@ -235,7 +235,7 @@ public class MainCommandsTests
                 // A download that failed on its way is downloaded again.
                 DliItem failed = Paste(main, AppFixture.SiteUrl("/video/v1"), DliItem.ItemState.Ready);
                 failed.State = DliItem.ItemState.Failed;
-                ClickInContextMenu(main, failed, "menuOpenFile");
+                ClickInContextMenu(main, failed, "menuRetryFailed");
                 Assert.True(AppFixture.Pump(() => failed.State == DliItem.ItemState.Completed, 30), "retry: " + failed.State);
                 // The failed row's own Retry link does the same, once the engine's worker is gone
                 // (a task queued while it ends waits for the next start).
@@ -323,7 +323,7 @@ public class MainCommandsTests
             {
                 DliItem item = Paste(main, AppFixture.SiteUrl("/video/v1"), DliItem.ItemState.Ready);
                 ((DliItemInfo)item.UserData).OutputFolder = folder;
-                ClickInContextMenu(main, item, "menuCancel");
+                ClickInContextMenu(main, item, "menuOutputFolder");
                 Assert.Equal(chosen, ((DliItemInfo)item.UserData).OutputFolder);
             }
             finally { main.Close(); }
@@ -380,12 +380,12 @@ public class MainCommandsTests
                 ((ToolStripMenuItem)popular.DropDownItems[0]).PerformClick();
                 Assert.True(AppFixture.Pump(() => View(main).Items.Any(i => i.Url == url && i.State == DliItem.ItemState.Ready), 10));
 
-                Item(main, "fallbackMenuItem").PerformClick();
+                Item(main, "configurePopularMenuItem").PerformClick();
                 Assert.Single(popular.DropDownItems.Cast<ToolStripItem>(), i => i.Tag is MediaFormatHelper.PopularListItem);
                 Assert.Equal("Other", AppFixture.Get<YouTubeDownloadQueue.DownloadListStore>(main, "downloadQueue").PopularItems.Single().Title);
 
                 // "Reset to default" brings back the program's shipped list.
-                Item(main, "fallbackMenuItem").PerformClick();
+                Item(main, "configurePopularMenuItem").PerformClick();
                 var shipped = (List<MediaFormatHelper.PopularListItem>)AppFixture.Call(main, "GetPopularItems2");
                 Assert.Equal(shipped.Select(i => i.Title), AppFixture.Get<YouTubeDownloadQueue.DownloadListStore>(main, "downloadQueue").PopularItems.Select(i => i.Title));
             }
@@ -400,7 +400,7 @@ public class MainCommandsTests
         string before = System.Threading.Thread.CurrentThread.CurrentUICulture.Name;
         try
         {
-            ToolStripMenuItem languages = Item(main, "formatMenu");
+            ToolStripMenuItem languages = Item(main, "languagesMenu");
             var german = (ToolStripMenuItem)languages.DropDownItems.Cast<ToolStripItem>().First(i => (string)i.Tag == "de-DE");
             german.PerformClick();
             Assert.True(german.Checked);
@@ -557,7 +557,7 @@ public class MainCommandsTests
                 Item(main, "tagsMenuItem").PerformClick();
                 Assert.Contains(Site.Videos[0].Title, edited);
                 // The recognizer isn't here, so its box closes as soon as the scan is done.
-                Item(main, "DownloadExToolStripMenuItem").PerformClick();
+                Item(main, "getTagsMenuItem").PerformClick();
                 GettingTagsForm getting = AppFixture.Get<GettingTagsForm>(main, "gettingTagsForm");
                 Assert.NotNull(getting);
                 Assert.True(AppFixture.Pump(() => !getting.Visible, 10));

@@ -66,7 +66,7 @@ public class OptionsTests
         string folder = AppFixture.NewFolder();
         try
         {
-            WithDialog(main, AppFixture.Get<ToolStripMenuItem>(main, "settingsMenuItem2").PerformClick, form =>
+            WithDialog(main, AppFixture.Get<ToolStripMenuItem>(main, "openOptionsMenuItem").PerformClick, form =>
             {
                 Control<TextBox>(form, "folderTextBox").Text = folder;
                 Control<TextBox>(form, "prefixTextBox").Text = "pre";
@@ -100,7 +100,7 @@ public class OptionsTests
         Main next = AppFixture.StartMain(AppFixture.NewFolder(), true);
         try
         {
-            WithDialog(next, AppFixture.Get<ToolStripMenuItem>(next, "settingsMenuItem2").PerformClick,
+            WithDialog(next, AppFixture.Get<ToolStripMenuItem>(next, "openOptionsMenuItem").PerformClick,
                 form => Assert.Equal("pre", Control<TextBox>(form, "prefixTextBox").Text));
         }
         finally { next.Close(); }
