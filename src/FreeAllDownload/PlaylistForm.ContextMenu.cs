@@ -24,31 +24,31 @@ namespace FreeAllDownload
 
             int nSelected = GetSelectedVideoItems().Count;
 
-            menuCancel.Enabled = false;
+            menuClearList.Enabled = false;
             menuCheckNotOnDisk.Enabled = false;
             menuDelete.Enabled = (nSelected > 0);
-            menuPause.Enabled = !CheckHelperState(currentItem) && HasFailedItems();
+            menuDownloadFailedAgain.Enabled = !CheckHelperState(currentItem) && HasFailedItems();
             menuGoToCurrent.Enabled = currentItem.State == DliItem.ItemState.Processing;
             menuOpenItemFolder.Enabled = (nSelected > 0);
-            copyLinkMenuItem.Enabled = (nSelected > 0);
+            menuCopyTitles.Enabled = (nSelected > 0);
             menuCopyUrl.Enabled = (nSelected > 0);
             helpMenuItem.Enabled = (playlistInfo.SubItems.Count > 0);
             menuExportUrls.Enabled = playlistInfo.SubItems.Count > 0 && !String.IsNullOrEmpty(searchBox.Text);
             menuOpenFile.Enabled = IsSingleCompletedItemSelected();
 
             bool bReady = currentItem.State == DliItem.ItemState.Ready && playlistInfo.SubItems.Count >= 0;
-            menuStart.Enabled = bReady;
-            menuStartAll.Enabled = bReady;
-            exportMenuItem.Enabled = bReady;
+            menuCheckAll.Enabled = bReady;
+            menuCheckAvailable.Enabled = bReady;
+            menuUncheckAll.Enabled = bReady;
 
             sortMenu.Enabled = !CheckHelperState(currentItem);
 
-            // Reads menuStartAll.Enabled, so this must stay after bReady has been applied to it
+            // Reads menuCheckAvailable.Enabled, so this must stay after bReady has been applied to it
             // above.
-            bool bCanMove = menuStartAll.Enabled && AllSelectedItemsFinished();
-            largeIconsMenuItem.Enabled = bCanMove;
-            deselectMenuItem.Enabled = bCanMove;
-            menuMoveUp.Enabled = bCanMove;
+            bool bCanMove = menuCheckAvailable.Enabled && NoSelectedItemFinished();
+            menuCheckSelected.Enabled = bCanMove;
+            menuUncheckSelected.Enabled = bCanMove;
+            menuInvertChecks.Enabled = bCanMove;
 
             tagsMenuItem.Enabled = (nSelected > 0);
         }
@@ -57,7 +57,7 @@ namespace FreeAllDownload
         /// Returns true only when no selected item is Completed, Failed or Cancelled; an empty
         /// selection also gives true.
         /// </summary>
-        private bool AllSelectedItemsFinished()
+        private bool NoSelectedItemFinished()
         {
             foreach (DliItem theLi in GetSelectedVideoItems())
             {

@@ -68,21 +68,21 @@ namespace FreeAllDownload
             this.columnHeader4 = new System.Windows.Forms.ColumnHeader();
             // The names the code gives the list menu's items (UpdateContextMenuState enables them by
             // these names). Two of them stand for no item of the menu.
-            this.copyLinkMenuItem = this.contextMenuItem1;
+            this.menuCopyTitles = this.contextMenuItem1;
             this.menuCopyUrl = this.contextMenuItem2;
             this.helpMenuItem = this.contextMenuItem4;
             this.menuDelete = this.contextMenuItem6;
-            this.menuCancel = this.contextMenuItem7;
+            this.menuClearList = this.contextMenuItem7;
             this.menuOpenItemFolder = this.contextMenuItem8;
             this.menuGoToCurrent = this.contextMenuItem9;
-            this.menuPause = this.contextMenuItem10;
+            this.menuDownloadFailedAgain = this.contextMenuItem10;
             this.menuCheckNotOnDisk = this.contextMenuItem11;
-            this.menuStart = this.checkAllMenuItem;
-            this.menuStartAll = this.checkAvailableMenuItem;
-            this.exportMenuItem = this.uncheckAllMenuItem;
-            this.largeIconsMenuItem = this.checkVisibleMenuItem;
-            this.deselectMenuItem = this.uncheckVisibleMenuItem;
-            this.menuMoveUp = this.invertSelectionMenuItem;
+            this.menuCheckAll = this.checkAllMenuItem;
+            this.menuCheckAvailable = this.checkAvailableMenuItem;
+            this.menuUncheckAll = this.uncheckAllMenuItem;
+            this.menuCheckSelected = this.checkVisibleMenuItem;
+            this.menuUncheckSelected = this.uncheckVisibleMenuItem;
+            this.menuInvertChecks = this.invertSelectionMenuItem;
             this.menuExportUrls = new System.Windows.Forms.ToolStripMenuItem();
             this.menuOpenFile = new System.Windows.Forms.ToolStripMenuItem();
             this.listContextMenu.SuspendLayout();
