@@ -34,20 +34,20 @@ namespace FreeAllDownload
       panel1.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
       label2.Text = "Downloaded videos";
       label2.SetBounds(12, 10, 300, 18);
-      linkLabel1.Text = "Clear history";
-      linkLabel1.AutoSize = true;
-      linkLabel1.Top = 10;
-      linkLabel1.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+      clearHistoryLink.Text = "Clear history";
+      clearHistoryLink.AutoSize = true;
+      clearHistoryLink.Top = 10;
+      clearHistoryLink.Anchor = AnchorStyles.Top | AnchorStyles.Right;
       searchTextBox.SetBounds(12, 44, 260, searchTextBox.Height);
       label1.SetBounds(0, 72, ClientSize.Width, 1);
       label1.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
       dl2View.SetBounds(0, 73, ClientSize.Width, ClientSize.Height - 73);
       dl2View.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-      removeToolStripMenuItem.Text = "Download again";
+      redownloadMenuItem.Text = "Download again";
       removefromListToolStripMenuItem.Text = "Remove from history";
       clearToolStripMenuItem.Text = "Clear history";
       exportToolStripMenuItem.Text = "Export the list...";
-      ResizeLblPath();
+      PlaceClearHistoryLink();
       ResumeLayout(false);
     }
   }

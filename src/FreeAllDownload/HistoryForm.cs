@@ -95,7 +95,7 @@ namespace FreeAllDownload
       }
       ProcessDates(historyItems);
       dl2View.SetItems(historyItems);
-      ResizeLblPath();
+      PlaceClearHistoryLink();
       Show(owner);
     }
 
@@ -134,7 +134,7 @@ namespace FreeAllDownload
     /// Raises RedownloadActionClick once for each selected item's URL; nothing happens if no
     /// handler is attached.
     /// </summary>
-    private void MenuItem_RemoveClick(object sender, EventArgs e)
+    private void MenuItem_RedownloadClick(object sender, EventArgs e)
     {
       foreach (DliItem item in dl2View.SelectedItems)
       {
@@ -285,7 +285,7 @@ namespace FreeAllDownload
     public override void SetCulture(string culture)
     {
       dl2View.OnCultureChanged(Thread.CurrentThread.CurrentUICulture.Name);
-      ResizeLblPath();
+      PlaceClearHistoryLink();
     }
 
     protected override void Dispose(bool disposing)
@@ -303,7 +303,7 @@ namespace FreeAllDownload
       this.components = new System.ComponentModel.Container();
       System.ComponentModel.ComponentResourceManager resources = new DesignerResources(typeof(HistoryForm));
       this.contextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-      this.removeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+      this.redownloadMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripSeparator();
       this.removefromListToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.clearToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -312,7 +312,7 @@ namespace FreeAllDownload
       this.label1 = new System.Windows.Forms.Label();
       this.panel1 = new System.Windows.Forms.Panel();
       this.label2 = new System.Windows.Forms.Label();
-      this.linkLabel1 = new System.Windows.Forms.LinkLabel();
+      this.clearHistoryLink = new System.Windows.Forms.LinkLabel();
       this.dl2View = new AlnoZa.Controls.Dl2View();
       this.searchTextBox = new AlnoZa.Controls.SearchTextBox();
 
@@ -322,7 +322,7 @@ namespace FreeAllDownload
 
       resources.ApplyResources(this.contextMenu, "C");
       this.contextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-        this.removeToolStripMenuItem,
+        this.redownloadMenuItem,
         this.toolStripMenuItem1,
         this.removefromListToolStripMenuItem,
         this.clearToolStripMenuItem,
@@ -331,9 +331,9 @@ namespace FreeAllDownload
       this.contextMenu.Name = "C";
       this.contextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.C_Opening);
        
-      resources.ApplyResources(this.removeToolStripMenuItem, "removeToolStripMenuItem");
-      this.removeToolStripMenuItem.Name = "removeToolStripMenuItem";
-      this.removeToolStripMenuItem.Click += new System.EventHandler(this.MenuItem_RemoveClick);
+      resources.ApplyResources(this.redownloadMenuItem, "redownloadMenuItem");
+      this.redownloadMenuItem.Name = "redownloadMenuItem";
+      this.redownloadMenuItem.Click += new System.EventHandler(this.MenuItem_RedownloadClick);
 
       resources.ApplyResources(this.toolStripMenuItem1, "toolStripMenuItem1");
       this.toolStripMenuItem1.Name = "toolStripMenuItem1";
@@ -365,13 +365,13 @@ namespace FreeAllDownload
       resources.ApplyResources(this.label2, "label2");
       this.label2.Name = "label2";
        
-      resources.ApplyResources(this.linkLabel1, "linkLabel1");
-      this.linkLabel1.ActiveLinkColor = System.Drawing.Color.FromArgb(17, 88, 206);
-      this.linkLabel1.BackColor = System.Drawing.Color.FromArgb(0, 0, 0, 0);
-      this.linkLabel1.LinkColor =  System.Drawing.Color.FromArgb(17, 88, 206);
-      this.linkLabel1.Name = "linkLabel1";
-      this.linkLabel1.TabStop = true;
-      this.linkLabel1.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.ClearHistory_LinkClicked);
+      resources.ApplyResources(this.clearHistoryLink, "clearHistoryLink");
+      this.clearHistoryLink.ActiveLinkColor = System.Drawing.Color.FromArgb(17, 88, 206);
+      this.clearHistoryLink.BackColor = System.Drawing.Color.FromArgb(0, 0, 0, 0);
+      this.clearHistoryLink.LinkColor =  System.Drawing.Color.FromArgb(17, 88, 206);
+      this.clearHistoryLink.Name = "clearHistoryLink";
+      this.clearHistoryLink.TabStop = true;
+      this.clearHistoryLink.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.ClearHistory_LinkClicked);
 
       resources.ApplyResources(this.dl2View, "dl2View");
       this.dl2View.BackColor = System.Drawing.SystemColors.Window;
@@ -395,7 +395,7 @@ namespace FreeAllDownload
       resources.ApplyResources(this, "$this");
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
       this.BackColor = System.Drawing.Color.White;
-      this.Controls.Add(this.linkLabel1);
+      this.Controls.Add(this.clearHistoryLink);
       this.Controls.Add(this.panel1);
       this.Controls.Add(this.label1);
       this.Controls.Add(this.dl2View);
@@ -509,22 +509,22 @@ namespace FreeAllDownload
     /// <summary>
     /// Keeps the link 20 pixels from the right edge after layout or text changes.
     /// </summary>
-    private void ResizeLblPath()
+    private void PlaceClearHistoryLink()
     {
-      linkLabel1.Left = ClientSize.Width - linkLabel1.Width - 20;
+      clearHistoryLink.Left = ClientSize.Width - clearHistoryLink.Width - 20;
     }
 
     private System.ComponentModel.IContainer components;
     private AlnoZa.Controls.Dl2View dl2View;
     private ContextMenuStrip contextMenu;
-    private ToolStripMenuItem removeToolStripMenuItem;
+    private ToolStripMenuItem redownloadMenuItem;
     private ToolStripSeparator toolStripMenuItem1;
     private ToolStripMenuItem removefromListToolStripMenuItem;
     private ToolStripMenuItem clearToolStripMenuItem;
     private Label label1;
 
     private Panel panel1;
-    private LinkLabel linkLabel1;
+    private LinkLabel clearHistoryLink;
     private Label label2;
 
     private SearchTextBox searchTextBox;

@@ -62,7 +62,7 @@ public class HistoryTests
         {
             Dl2View rows = AppFixture.Get<Dl2View>(history, "dl2View");
             rows.SelectItem(rows.Items[0]);
-            AppFixture.Get<ToolStripMenuItem>(history, "removeToolStripMenuItem").PerformClick();
+            AppFixture.Get<ToolStripMenuItem>(history, "redownloadMenuItem").PerformClick();
             Dl2View view = AppFixture.Get<Dl2View>(main, "downloadView");
             Assert.True(AppFixture.Pump(() => view.Items.Cast<DliItem>().Count(i => i.Url == url && i.State == DliItem.ItemState.Completed) == 2, 60));
         }
