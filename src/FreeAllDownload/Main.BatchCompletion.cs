@@ -190,7 +190,7 @@ namespace FreeAllDownload
                 bool bUseCookies = Regedit.ReadInt(false, Programs.GetRegKey(Programs.ID.FreeStudio),
                     Defs.CommonPN.UseCookies.ToString(), 1) != 0;
 
-                if (dliItemInfo.LastError == 3000 || dliItemInfo.LastError == 1001)
+                if (dliItemInfo.LastError == VssErrCodes.AgeRestrictedContent || dliItemInfo.LastError == VssErrCodes.MustBeLoggedInToGetVideo)
                 {
                     if (!bUseCookies)
                     {
@@ -213,7 +213,7 @@ namespace FreeAllDownload
                         }
                     }
                 }
-                else if (dliItemInfo.LastError == 3001)
+                else if (dliItemInfo.LastError == VssErrCodes.EnterVerificationCode)
                 {
                     if (!bUseCookies)
                     {

@@ -40,12 +40,12 @@ namespace FreeAllDownload
                 errorCode = dliItemInfo.LastError;
                 // Codes 1006 and 3000 mark a live stream, which changes the message box form used
                 // below and keeps the FAQ page from opening in its place.
-                isLiveStream = (dliItemInfo.LastError == 1006u) || (dliItemInfo.LastError == 3000u);
+                isLiveStream = (dliItemInfo.LastError == VssErrCodes.NotAvailableInYourCountry) || (dliItemInfo.LastError == VssErrCodes.AgeRestrictedContent);
             }
 
             // Code 4002 offers to start an external process instead; declining or a failure to
             // launch ends handling with no further message.
-            if (errorCode == 4002u)
+            if (errorCode == VssErrCodes.AdobePluginMissed)
             {
                 string text = DownloadHelpers.GetErrorMessage(errorCode);
                 if (MessageBox.Show(text, GetMessageCaption(), MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk) != DialogResult.OK)
@@ -70,13 +70,13 @@ namespace FreeAllDownload
                 return;
             }
 
-            if (errorCode == 1001u)
+            if (errorCode == VssErrCodes.MustBeLoggedInToGetVideo)
             {
                 ShowLinkedNotice();
                 return;
             }
 
-            if (errorCode == 4001u)
+            if (errorCode == VssErrCodes.RtmpNotSupported)
             {
                 // Tag 1 tells the close timer which close reason to act on; the analytics event is
                 // sent as the timer starts.
@@ -105,13 +105,13 @@ namespace FreeAllDownload
 
             // dliItemInfo is only assigned when TryGetItemInfo succeeds, so every branch works from
             // errorCode, which stays at its default of 1 on failure.
-            if (errorCode == 825u)
+            if (errorCode == VssErrCodes.ProbablyMustBeLoggedInToGetRtmpVideo)
             {
                 MessageBox.Show(this, StringTable.StringTable.Get(16422), GetMessageCaption(), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return;
             }
 
-            if (errorCode == 3000u)
+            if (errorCode == VssErrCodes.AgeRestrictedContent)
             {
                 // The error message for 3000 is shown as a Yes/No question; only Yes opens the
                 // item URL in the browser.
@@ -126,7 +126,7 @@ namespace FreeAllDownload
 
             // Code 3001 needs an update; after the user agrees, the URL is kept in the timer tag
             // so the item can be re-added later, and the failed row is removed now.
-            if (errorCode == 3001u)
+            if (errorCode == VssErrCodes.EnterVerificationCode)
             {
                 if (!PromptForUpdate())
                     return;

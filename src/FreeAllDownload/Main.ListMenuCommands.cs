@@ -185,7 +185,7 @@ namespace FreeAllDownload
 
                             // Sub-items whose last error is 4003 are never queued again, so a
                             // retry pass never touches them.
-                            if ((subItem.UserData as DliItemInfo).LastError == 4003)
+                            if ((subItem.UserData as DliItemInfo).LastError == VssErrCodes.SignatureNotFound)
                             {
                                 continue;
                             }
@@ -197,7 +197,7 @@ namespace FreeAllDownload
                         }
                     }
                 }
-                else if (item.State == DliItem.ItemState.Failed && info.LastError != 4003)
+                else if (item.State == DliItem.ItemState.Failed && info.LastError != VssErrCodes.SignatureNotFound)
                 {
                     GetDownloadHelper().AddTask(item, mode, -1);
                 }

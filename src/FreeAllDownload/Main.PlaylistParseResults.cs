@@ -47,7 +47,7 @@ namespace FreeAllDownload
                 currItemInfo.LastError = (uint)errorCode;
                 // Code 4003 carries URLs inside the error message. They are reported only when the
                 // message parses.
-                if (itemInfo.LastError == 4003u && TryParseUrls(itemInfo.LastErrorMessage, out signatureUrls))
+                if (itemInfo.LastError == VssErrCodes.SignatureNotFound && TryParseUrls(itemInfo.LastErrorMessage, out signatureUrls))
                     ReportSignatureError(signatureUrls);
                 if (string.IsNullOrEmpty(itemInfo.LastErrorMessage)) {
                     string sFailedStageDescr = DownloadHelpers.GetErrorMessage(currItemInfo.LastError);
@@ -80,7 +80,7 @@ namespace FreeAllDownload
             }
             else if (!mainItem.IsMultiItem) {
                 itemInfo.LastError = (uint)errorCode;
-                if (itemInfo.LastError == 4003u && TryParseUrls(itemInfo.LastErrorMessage, out signatureUrls))
+                if (itemInfo.LastError == VssErrCodes.SignatureNotFound && TryParseUrls(itemInfo.LastErrorMessage, out signatureUrls))
                     ReportSignatureError(signatureUrls);
                 itemInfo.DownloadSpeed = 0d;
                 if (string.IsNullOrEmpty(itemInfo.LastErrorMessage)) {

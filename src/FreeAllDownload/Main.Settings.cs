@@ -53,7 +53,7 @@ namespace FreeAllDownload
             GetProvider().set(PreferenceKeys.NumberOfConnections.ToString(), Math.Min(value, MAX_NR_OF_CONNECTIONS_WITH_ACCELERATION));
 
             GetProvider().set(Defs.PN.CheckUpdateResult.ToString(), updateChecker.Result);
-            GetProvider().set(Defs.PN.LogLevel.ToString(), Regedit.ReadInt(false, Programs.DVS_REG_ROOT + Defs.PN.Logger.ToString(), Defs.PN.LogLevel.ToString(), 5));
+            GetProvider().set(Defs.PN.LogLevel.ToString(), Regedit.ReadInt(false, Programs.DVS_REG_ROOT + Defs.PN.Logger.ToString(), Defs.PN.LogLevel.ToString(), Logger.LevelTrace));
             GetProvider().set(Defs.PN.AppTitleWithVersion.ToString(), getAppTitleWithVersion());
 
             SetDialogCulture(GetCultureInfo(GetCurrentCultureName()));

@@ -298,7 +298,7 @@ namespace FreeAllDownload
                     // the no-video message as a fallback.
                     if (outUrlType == -3 || outUrlType == -2 || outUrlType == -1)
                     {
-                        unpArgs.LastError = 1000;
+                        unpArgs.LastError = VssErrCodes.GetVideoInfoFailed;
                         if (string.IsNullOrEmpty(unpArgs.LastErrorMessage))
                         {
                             String errorText = (string)GetHelperValue(unpArgs.LastError);

@@ -57,7 +57,7 @@ namespace FreeAllDownload
 		/// <summary>
 		/// This is the default log level until a saved value replaces it.
 		/// </summary>
-		private int savedLogLevel = 5;
+		private int savedLogLevel = Logger.LevelTrace;
 
 		/// <summary>
 		/// The dictionary is static, so its contents are shared by every instance and last for the
