@@ -47,8 +47,8 @@ namespace FreeAllDownload
 			StopQueue(downloadQueue);
 			SaveQueue(downloadQueue);
 
-			DownloadHelpers.CountPatternMatchesInDirectory(GetProvider().getString(((object)AlnoZa.AppFxApi.Defs.PN.OutputFolder).ToString()), true);
-			DownloadHelpers.CountPatternMatchesInFiles(GetProvider().getString(((object)AlnoZa.AppFxApi.Defs.PN.OutputFolder).ToString()), true);
+			DownloadHelpers.CountPatternMatchesInDirectory(GetProvider().getString(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString()), true);
+			DownloadHelpers.CountPatternMatchesInFiles(GetProvider().getString(AlnoZa.AppFxApi.Defs.PN.OutputFolder.ToString()), true);
 
 			ReleaseResources();
 
@@ -76,11 +76,11 @@ namespace FreeAllDownload
 							{
 								// When the preference is off, the title is set to an empty string
 								// rather than left as it was.
-								conv_item_dest.Title = GetProvider().getBool(((object)PreferenceKeys.UseYTTitle).ToString()) ? sub_item.Title : "";
+								conv_item_dest.Title = GetProvider().getBool(PreferenceKeys.UseYTTitle.ToString()) ? sub_item.Title : "";
 								// The year written is the current year at the time of this call,
 								// not a year taken from the item.
-								conv_item_dest.Year = GetProvider().getBool(((object)AlnoZa.AppFxApi.Defs.PN.WriteCurrentYearToTags).ToString()) ? DateTime.Now.Year.ToString() : "";
-								conv_item_dest.AttachPicture = GetProvider().getBool(((object)AlnoZa.AppFxApi.Defs.PN.AddArtwork).ToString());
+								conv_item_dest.Year = GetProvider().getBool(AlnoZa.AppFxApi.Defs.PN.WriteCurrentYearToTags.ToString()) ? DateTime.Now.Year.ToString() : "";
+								conv_item_dest.AttachPicture = GetProvider().getBool(AlnoZa.AppFxApi.Defs.PN.AddArtwork.ToString());
 							}
 						}
 					}
@@ -92,9 +92,9 @@ namespace FreeAllDownload
 						conv_item_src = ((item.UserData as DliItemInfo).ConvItem.Info) as ConversionInfo;
 						if (conv_item_src != null)
 						{
-							conv_item_src.Title = GetProvider().getBool(((object)PreferenceKeys.UseYTTitle).ToString()) ? item.Title : "";
-							conv_item_src.Year = GetProvider().getBool(((object)AlnoZa.AppFxApi.Defs.PN.WriteCurrentYearToTags).ToString()) ? DateTime.Now.Year.ToString() : "";
-							conv_item_src.AttachPicture = GetProvider().getBool(((object)AlnoZa.AppFxApi.Defs.PN.AddArtwork).ToString());
+							conv_item_src.Title = GetProvider().getBool(PreferenceKeys.UseYTTitle.ToString()) ? item.Title : "";
+							conv_item_src.Year = GetProvider().getBool(AlnoZa.AppFxApi.Defs.PN.WriteCurrentYearToTags.ToString()) ? DateTime.Now.Year.ToString() : "";
+							conv_item_src.AttachPicture = GetProvider().getBool(AlnoZa.AppFxApi.Defs.PN.AddArtwork.ToString());
 						}
 					}
 				}
@@ -116,7 +116,7 @@ namespace FreeAllDownload
 			{
 				// With auto numbering on, tracks follow collection order: three collected infos
 				// get 1, 2 and 3. With it off, every info gets track 1.
-				conv_info.Track = GetProvider().getBool(((object)AlnoZa.AppFxApi.Defs.PN.AutoNumberTracks).ToString()) ? trackNum++ : 1;
+				conv_info.Track = GetProvider().getBool(AlnoZa.AppFxApi.Defs.PN.AutoNumberTracks.ToString()) ? trackNum++ : 1;
 			}
 		}
 		
@@ -136,9 +136,9 @@ namespace FreeAllDownload
 			if((convItems.Count == 1) && convItems[0].IsMultiItem && ((((convItems[0].UserData) as DliItemInfo).ConvItem) != null))
 			{
 				stateData = (((convItems[0].UserData) as DliItemInfo).ConvItem).StateData;
-				stateData.AutoNumberTracks = GetProvider().getBool(((object)AlnoZa.AppFxApi.Defs.PN.AutoNumberTracks).ToString());
-				stateData.UseYear = GetProvider().getBool(((object)AlnoZa.AppFxApi.Defs.PN.WriteCurrentYearToTags).ToString());
-				stateData.UseTitle = GetProvider().getBool(((object)PreferenceKeys.UseYTTitle).ToString());
+				stateData.AutoNumberTracks = GetProvider().getBool(AlnoZa.AppFxApi.Defs.PN.AutoNumberTracks.ToString());
+				stateData.UseYear = GetProvider().getBool(AlnoZa.AppFxApi.Defs.PN.WriteCurrentYearToTags.ToString());
+				stateData.UseTitle = GetProvider().getBool(PreferenceKeys.UseYTTitle.ToString());
 			}
 
 			foreach (DliItem item in convItems)
@@ -190,7 +190,7 @@ namespace FreeAllDownload
 
 			// The first entry is read unconditionally, so infos must hold at least one element.
 			// Its artwork flag becomes the stored preference for all items.
-			GetProvider().@set(((object)PreferenceKeys.AddArtWork).ToString(), infos[0].AttachPicture);
+			GetProvider().@set(PreferenceKeys.AddArtWork.ToString(), infos[0].AttachPicture);
 
 			foreach (DliItem item in downloadView.SelectedItems)
 			{
@@ -253,7 +253,7 @@ namespace FreeAllDownload
 			//Retrieve current value at registry
 			startup_cmd = AlnoZa.Utils.Regedit.ReadString(false, AlnoZa.Utils.Programs.STARTUP_REG_KEY, appAsmName, "");
 
-			auto_start = GetProvider().Get(((object)AlnoZa.AppFxApi.Defs.PN.AutoStart).ToString(), false);
+			auto_start = GetProvider().Get(AlnoZa.AppFxApi.Defs.PN.AutoStart.ToString(), false);
 
 			//Check if we need to set or remove record
 			if (!String.IsNullOrEmpty(startup_cmd))

@@ -29,7 +29,7 @@ namespace FreeAllDownload
             uint errorCode = 1u;
             string errorMessage = "";
             bool isLiveStream = false;
-            LinkedMessageBox customMsgBox = new LinkedMessageBox(this as Form);
+            LinkedMessageBox customMsgBox = new LinkedMessageBox(this);
             DliItemInfo dliItemInfo;
 
             Log.Debug(string.Format(StringTable.StringTable.Get(16206), errorCode));

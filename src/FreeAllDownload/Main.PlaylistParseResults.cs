@@ -243,7 +243,7 @@ namespace FreeAllDownload
                 // Downloads start on their own when the AutoDownload preference is set, when
                 // command-line URLs or a URL file came with auto-download, or when a banner was
                 // shown.
-                if (GetProvider().getBool(((object)Main.PreferenceKeys.AutoDownload).ToString()) ||
+                if (GetProvider().getBool(Main.PreferenceKeys.AutoDownload.ToString()) ||
                     ((!string.IsNullOrEmpty(CommandLineHelper.Urls) || !string.IsNullOrEmpty(CommandLineHelper.UrlsFilePath)) && CommandLineHelper.AutoDownload) ||
                     bannerShown) {
                     AssignOutputIndex(dli);
@@ -267,7 +267,7 @@ namespace FreeAllDownload
                 DownloadHelpers.SetItemErrorStatus(dli, dli_info.LastError, GetUnknownErrorText());
 
                 // The detection-failure test log is written only when EnableTestLogs equals 1.
-                if (GetProvider().@get<int>(((object)Main.PreferenceKeys.EnableTestLogs).ToString(), 0) == 1) {
+                if (GetProvider().@get<int>(Main.PreferenceKeys.EnableTestLogs.ToString(), 0) == 1) {
                     TestResult nTestResult = TestResult.DetectionFailed;
                     if (CommandLineHelper.RemoveUrlAfterProcessing) {
                         try {
