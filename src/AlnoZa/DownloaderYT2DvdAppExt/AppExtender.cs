@@ -306,8 +306,8 @@ namespace AlnoZa.DownloaderYT2DvdAppExt
 			_dlg.IsActive = provider.getBool(Defs.PN.DVDVIDEO_MODE.ToString());
 			_dlg.IsCompleting = provider.getBool(Defs.PN.BURNER_GENERATE_ISO.ToString());
 
-			// The list is kept for OnConversionComplete, which deletes these files unless keeping
-			// converted video is enabled.
+			// The list is kept for OnConversionComplete, which deletes these files after a DVD is made,
+			// unless keeping converted video is enabled.
 			this.files = files;
 			_dlg.Start2(files, n);
 
