@@ -178,6 +178,7 @@ namespace FreeAllDownload
             if (string.IsNullOrEmpty(sEntries) && dli_info.OriginalUrlSubtype == 1) {
                 RemoveItem(dli, false);
                 ProcessUrls(dli_info.OriginalUrl, false, true, true, false, false);
+                return;
             }
 
             // Header fields come first. The first field not starting with '$' ends the scan. A
@@ -199,9 +200,7 @@ namespace FreeAllDownload
                     int nPos = saParams[q].IndexOf(StringTable.GetString(11726));
                     if (nPos != -1)
                         thumb = saParams[q].Substring(nPos + 1);
-                    // The thumbnail field is dereferenced without a check. If the thumb prefix
-                    // matches but no separator is found, thumb stays null here.
-                    if (thumb.StartsWith(StringTable.GetString(11732)))
+                    if (thumb != null && thumb.StartsWith(StringTable.GetString(11732)))
                         thumb = StringTable.GetString(11740) + thumb;
                 }
             }
@@ -219,9 +218,7 @@ namespace FreeAllDownload
                 return;
 
             DownloadHelpers.DownloadThumbnail(dli);
-            // sEntries is not null-checked here. The subtype-1 branch above does not return, so it
-            // reaches this line too.
-            if (sEntries.Length > 0)
+            if (!string.IsNullOrEmpty(sEntries))
                 resultLines = new List<string>(sEntries.Split(separators.ToArray(), StringSplitOptions.RemoveEmptyEntries));
 
             // At least one entry makes this a Ready playlist. Zero entries, for any errorCode, is
