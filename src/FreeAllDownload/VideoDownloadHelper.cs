@@ -1222,6 +1222,8 @@ namespace FreeAllDownload
 			finally
 			{
 				ExitLock(stringBuilder);
+				// A throw, or the abort of Close during a detection, reopens the gate too.
+				SignalEvent(detectEvent);
 			}
 			// This is also reached when the detection block was skipped, so an item with streams
 			// that are already ready counts as detected.
@@ -1421,10 +1423,12 @@ namespace FreeAllDownload
 			}
 			else
 			{
+				ResetEvent(rtmpEvent);
 				dliItemInfo.DownloadVideoId = (uint)GetRtmpManager().startDownload(StringTable.StringTable.Get(68662), e.Url, e.Title, dliItemInfo.OutputFileNameAfterDownloading, streamDefById.FormatId);
 				dliItemInfo.StartDownloadTime = GetNow();
 				// Blocks until the manager's completed or failed callback, or Stop, signals
-				// rtmpEvent. The event is then reset so the next download waits again.
+				// rtmpEvent. The event is reset before and after, so a Stop that came while no
+				// streaming download waited does not end this wait at once.
 				WaitForEvent(rtmpEvent);
 				ResetEvent(rtmpEvent);
 			}

@@ -159,6 +159,18 @@ public class EngineTests
             && s.Size == (ulong)Site.GetMedia(Site.MuxedPath(video)).Length);
         Assert.Contains(info.StreamDefs, s => s.VideoFormat == WebMediaFormatType.MEDIA_FORMAT_TYPE_AUDIO);
         Assert.True(info.ItemsReadyToDownload);
+
+        // A helper closed while its detection is in a listener (a window closing) leaves the next detection free.
+        var entered = new ManualResetEvent(false);
+        VideoDownloadHelper closing = Helper(Settings(AppFixture.NewFolder()), new Events());
+        closing.detectCompletedEventHandler = (task, child, data) => { entered.Set(); Thread.Sleep(Timeout.Infinite); };
+        DliItem cut = AddUrl(AppFixture.SiteUrl("/video/v1"));
+        cut.Kind = DliItem.ItemKind.Video;
+        closing.AddTask(cut, VideoDownloadHelper.Mode.Detect, 0);
+        Assert.True(entered.WaitOne(10000));
+        closing.Close();
+        events = new Events();
+        Assert.NotNull(Detect(Helper(Settings(AppFixture.NewFolder()), events), events, AddUrl(AppFixture.SiteUrl("/video/v1"))));
     }
 
     [Fact]

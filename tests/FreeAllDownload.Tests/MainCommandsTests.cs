@@ -294,7 +294,7 @@ public class MainCommandsTests
             try
             {
                 Item(main, "importListMenuItem").PerformClick();
-                // Detected before the window closes: a detection cut off by the close keeps the engine's gate shut for the next window.
+                // Both rows are detected before the export and the close.
                 Assert.True(AppFixture.Pump(() => View(main).Items.Count(i => (i.Url == one || i.Url == two) && i.State == DliItem.ItemState.Ready) == 2, 20));
                 // One entry a row, in the (hidden) format the program writes them in.
                 Item(main, "exportListMenuItem").PerformClick();
