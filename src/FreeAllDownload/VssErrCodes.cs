@@ -84,12 +84,10 @@ namespace FreeAllDownload
             {
                 switch (e)
                 {
-                    // The component codes 3000 and 3001 come back exchanged: 3000 returns 3001,
-                    // and 3001 returns 3000.
                     case AgeRestrictedContent:
-                        return EnterVerificationCode;
-                    case EnterVerificationCode:
                         return AgeRestrictedContent;
+                    case EnterVerificationCode:
+                        return EnterVerificationCode;
                     case ProtocolNotSupported:
                         return ProtocolNotSupported;
                     case RtmpNotSupported:

@@ -58,6 +58,7 @@ public class EngineDataTests
     [InlineData(103006u, 103006u)]
     [InlineData(1008u, 1008u)]
     [InlineData(4001u, 4001u)]
+    [InlineData(3000u, 3000u)]
     [InlineData(4003u, 1u)]
     [InlineData(50u, 1u)]
     public void ComponentErrorsMapToTheProgramsCodes(uint component, uint expected)
