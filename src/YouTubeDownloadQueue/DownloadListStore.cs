@@ -310,13 +310,13 @@ namespace YouTubeDownloadQueue
 				{
 					if (log.IsWarningEnabled)
 						log.Warning(string.Format(StringTable.Get(70302), ex.Message));
-					RestoredItems.Clear();
+					PopularItems.Clear();
 				}
 				catch (Exception ex)
 				{
 					if (log.IsWarningEnabled)
 						log.Warning(string.Format(StringTable.Get(70460), ex.Message));
-					RestoredItems.Clear();
+					PopularItems.Clear();
 				}
 			}
 			finally
