@@ -19,10 +19,10 @@ namespace FreeAllDownload
             {
                 return outputPath;
             }
-            // A path that does not end with "Video" gets "\Music" appended, so "C:\Downloads"
-            // becomes "C:\Downloads\Music". Only a path that already ended with "Video" can match
-            // the video folder check below.
-            if (!outputPath.EndsWith("Video"))
+            // With an audio-only preset, a path that does not end with "Video" gets "\Music"
+            // appended, so "C:\Downloads" becomes "C:\Downloads\Music". Only a path that already
+            // ended with "Video" can match the video folder check below.
+            if (!outputPath.EndsWith("Video") && SelectedPreset() != null && SelectedPreset().IsAudioOnly())
             {
                 outputPath = outputPath + "\\Music";
             }
